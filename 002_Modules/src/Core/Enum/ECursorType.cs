@@ -1,0 +1,11 @@
+namespace Core.Enum
+{
+    public enum ECursorType
+    {
+        Default,
+        Movement,
+        DblMovement,
+        Interract,
+        Attack
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Core.Enum
+{
+    /// <summary>
+    /// Flags: a mask can hold several difficulties, for example Normal | Hard = 3.
+    /// </summary>
+    [Flags]
+    public enum EDifficulty
+    {
+        Normal = 1,
+        Hard = 1 << 1,
+        Horrific = 1 << 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core.Enum
+{
+    public enum EHitResult
+    {
+        Miss,
+        Hit,
+        CriticalHit
+    }
+}

@@ -1,0 +1,8 @@
+namespace Core.Enum
+{
+    public enum EInputMode
+    {
+        None,
+        Default
+    }
+}

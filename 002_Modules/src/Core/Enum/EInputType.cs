@@ -1,0 +1,10 @@
+namespace Core.Enum
+{
+    public enum EInputType
+    {
+        Axis,
+        KeyDown,
+        KeyHold,
+        KeyUp
+    }
+}

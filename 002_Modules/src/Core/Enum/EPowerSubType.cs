@@ -1,0 +1,9 @@
+namespace Core.Enum
+{
+    public enum EPowerSubType
+    {
+        None,
+        Default,
+        RingOfFrost
+    }
+}

@@ -1,0 +1,11 @@
+namespace Core.Enum
+{
+    public enum EPowerType
+    {
+        None,
+        AtWill,
+        Utility,
+        Daily,
+        Item
+    }
+}

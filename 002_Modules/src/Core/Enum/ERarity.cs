@@ -1,0 +1,14 @@
+namespace Core.Enum
+{
+    /// <summary>
+    /// Ordered from lowest to highest rarity.
+    /// </summary>
+    public enum ERarity
+    {
+        Common,
+        Uncommon,
+        Rare,
+        VeryRare,
+        Legendary
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using UnityEngine;
+using Core.Enum;
+using Core.Interface;
+using Modules.AttackSpell;
+
+public interface IBaseModule : IDisposable
+{
+    /// <summary>
+    /// Returns a Coroutine so the caller can yield until the module has finished initializing.
+    /// </summary>
+    Coroutine Initialize();
+}

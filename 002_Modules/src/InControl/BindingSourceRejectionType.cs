@@ -1,0 +1,10 @@
+namespace InControl {
+    /// <summary>
+    /// None is zero, so a default value means no rejection.
+    /// </summary>
+    public enum BindingSourceRejectionType {
+        None,
+        DuplicateBindingOnAction,
+        DuplicateBindingOnActionSet
+    }
+}

@@ -1,0 +1,13 @@
+namespace InControl {
+    /// <summary>
+    /// Unknown is zero, so an uninitialized device class reads as Unknown.
+    /// </summary>
+    public enum InputDeviceClass {
+        Unknown,
+        Keyboard,
+        Mouse,
+        Controller,
+        Remote,
+        FlightStick
+    }
+}

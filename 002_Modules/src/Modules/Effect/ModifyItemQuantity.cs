@@ -1,0 +1,9 @@
+namespace Modules.Effect
+{
+    /// <summary>
+    /// Declares nothing beyond BaseEffect.
+    /// </summary>
+    public class ModifyItemQuantity : BaseEffect
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using Core.DataTypes;
+using Core.Enum;
+
+namespace Modules.Inventory
+{
+    /// <summary>
+    /// Marker behaviour without logic of its own.
+    /// </summary>
+    public class AdditionalAction : BaseItemBehaviour
+    {
+        public AdditionalAction()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Core.DataTypes;
+using Modules.AttackSpell;
+
+namespace Modules.Inventory
+{
+    /// <summary>
+    /// Empty behaviour type; the class exists only as a marker.
+    /// </summary>
+    public class Rechargeable : BaseItemBehaviour
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Core.Enum;
+
+namespace Modules.Screen
+{
+	public interface ICursorSwitchSystem
+	{
+		void UpdateCursor(ECursorType cursorType);
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Modules.Screen
+{
+	public interface IScreenContainer
+	{
+		void Add(Canvas canvas);
+	}
+}
