@@ -7,7 +7,6 @@ using Core.Enum;
 using Core.Interface;
 using Core.Utils;
 using Core.Utils.UI;
-using DG.Tweening;
 using Modules.Character;
 using Modules.Inventory;
 using Modules.Item;

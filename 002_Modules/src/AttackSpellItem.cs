@@ -4,7 +4,6 @@ using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Trace.Events;
 using I2.Loc;
 using Modules.AttackSpell;
 using Modules.Character;

@@ -159,7 +159,7 @@ public class BoardUtil
         go.GetComponent<MeshRenderer>().material = mat;
 
         //get tile position
-        Vector3 tilePosition = Core.Engine.GameEngine.Module<IBoardModule>().GetPositionFromSquareId(id);
+        Vector3 tilePosition = GameEngine.Module<IBoardModule>().GetPositionFromSquareId(id);
         tilePosition.y += yOffset;
 
         //Set up rendered
@@ -198,7 +198,7 @@ public class BoardUtil
     /// </summary>
     public static List<SquareId> ComputeMovePath(IEntity source, IEntity target, List<TargetValidation> validations, PathfindingRange minRange, PathfindingRange maxRange)
     {
-        IBoardModule board = Core.Engine.GameEngine.Module<IBoardModule>();
+        IBoardModule board = GameEngine.Module<IBoardModule>();
         SquareId sourceId = board.GetSquareIdFromEntity(source);
 
         List<SquareId> movePath = new List<SquareId>();
@@ -254,7 +254,7 @@ public class BoardUtil
     /// </summary>
     public static List<SquareId> GetSquaresInAdjacentRange(IEntity source, PathfindingRange range, List<SquareId> origin, bool unoccupiedSquaresOnly = false)
     {
-        IBoardModule board = Core.Engine.GameEngine.Module<IBoardModule>();
+        IBoardModule board = GameEngine.Module<IBoardModule>();
         List<SquareId> squaresInRange = new List<SquareId>();
         int start = -range.amount;
         int end = range.amount;
@@ -324,7 +324,7 @@ public class BoardUtil
     private static List<SquareId> GetEntityAdjacentSquaresWithOffset(IEntity source, IEntity target)
     {
         List<SquareId> squaresInRange = new List<SquareId>();
-        IBoardModule board = Core.Engine.GameEngine.Module<IBoardModule>();
+        IBoardModule board = GameEngine.Module<IBoardModule>();
 
         //get offset
         int offset = source.Size - 1;
@@ -396,7 +396,7 @@ public class BoardUtil
             return true;
         }
 
-        IBoardModule board = Core.Engine.GameEngine.Module<IBoardModule>();
+        IBoardModule board = GameEngine.Module<IBoardModule>();
         List<SquareId> sourceOccupiedSquares = PathfindingUtil.GetEntityOwnedSquares(source, square);
         foreach (SquareId sourceOccupiedSquare in sourceOccupiedSquares)
         {

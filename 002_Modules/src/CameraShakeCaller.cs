@@ -1,5 +1,4 @@
 using Core.DataTypes;
-using Core.Engine;
 using Core.Interface;
 using UnityEngine;
 

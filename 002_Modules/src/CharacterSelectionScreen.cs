@@ -1,4 +1,6 @@
 using Core;
+using Core.Component.Generic;
+using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
 using Modules.Character;

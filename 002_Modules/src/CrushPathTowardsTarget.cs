@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Modules.AttackSpell;
 using Modules.Board;
-using Modules.Board.Tile;
 using Modules.Behaviours;
 using Modules.Entity;
 
@@ -82,10 +81,9 @@ public class CrushPathTowardsTarget : MoveTowardsTarget
                     availableTargets.Add(targets[0].Entity);
                 }
 
-                List<EntityId> cards = null;
                 IAttackSpellRequest playSpellRequest = GameEngine.Module<IDatabasesHolder>().GetAttackSpellRequest(attackSpellOnBlocked);
                 yield return playSpellRequest;
-                yield return playSpellRequest.attackSpell.UseAttackSpell(source, availableTargets, cards);
+                yield return playSpellRequest.attackSpell.UseAttackSpell(source, availableTargets);
             }
             else
             {

@@ -1,6 +1,4 @@
 using Core.Enum;
-using Core.Manager;
-using Data.Localization;
 using Modules.Save;
 using UnityEngine;
 

@@ -107,7 +107,7 @@ public class DiceRoller
     /// </summary>
     /// <param name="allowModification"> Value used to determine if an other class can reroll the dice, set to false to avoid assistance from an outside source.</param>
     /// <returns>The result of the roll.</returns>
-    public int Roll(bool allowModification)
+    public int Roll(bool allowModification = true)
     {
         int result = UnityEngine.Random.Range(minRoll, maxRoll);
         if (allowModification && OnDiceRolled != null)

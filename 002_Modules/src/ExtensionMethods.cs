@@ -44,6 +44,16 @@ public static class ExtensionMethods
         return true;
     }
 
+    public static bool Has(this Core.Enum.EDifficulty op, Core.Enum.EDifficulty checkflag)
+    {
+        return (op & checkflag) == checkflag;
+    }
+
+    public static bool Has(this Core.Enum.EMonsterSubType op, Core.Enum.EMonsterSubType checkflag)
+    {
+        return (op & checkflag) == checkflag;
+    }
+
     public static EDirection Opposite(this EDirection start)
     {
         switch (start)
@@ -110,9 +120,9 @@ public static class ExtensionMethods
 
     public static bool IsZero(this PathfindingRange range)
     {
-        // Only a range measured in hexes counts as zero; a zero amount in any other unit returns
+        // Only a range measured in squares counts as zero; a zero amount in any other unit returns
         // false.
-        return range.unit == PathfindingRange.EDistanceUnit.Hex && range.amount == 0;
+        return range.unit == EDistanceUnit.Square && range.amount == 0;
     }
 
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Core.DataTypes;
-using Core.Engine;
 using Core.Interface;
 using Modules.Vfx;
 using UnityEngine;

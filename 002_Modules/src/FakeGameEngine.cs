@@ -1,8 +1,6 @@
 using System.Reflection;
 using Core.Config;
 using UnityEngine;
-using Core.Engine;
-using Core.Extension;
 
 public class FakeGameEngine : MonoBehaviour
 {

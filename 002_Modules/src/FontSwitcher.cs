@@ -1,5 +1,4 @@
 using I2.Loc;
-using ArabicSupport;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

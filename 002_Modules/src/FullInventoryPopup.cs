@@ -1,6 +1,5 @@
 using Torrotor.Framework.AssetBundle;
 using Core.Interface;
-using Core.Trace;
 using Modules.AttackSpell;
 using Modules.AlbeTiaInput;
 using Modules.GamePhases;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using GameEngine;
-using GameEngine.Signaling;
 using UnityEngine;
 using Color = UnityEngine.Color;
 using Object = UnityEngine.Object;

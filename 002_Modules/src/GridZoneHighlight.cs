@@ -60,7 +60,7 @@ public class GridZoneHighlight : MonoBehaviour
 		List<Vector3> normals = new List<Vector3>();
 		List<Vector3> vertices = new List<Vector3>();
 
-        var board = GameEngine.GameEngine.Module<Core.Interface.IBoardModule>();
+        var board = GameEngine.Module<Core.Interface.IBoardModule>();
 
 		foreach (SquareId tile in toHighlight)
 		{
@@ -332,7 +332,7 @@ public class GridZoneHighlight : MonoBehaviour
 	/// </summary>
 	public bool HasNeighborAtPosition(SquareId tile, int xOffset, int yOffset)
 	{
-	    var board = GameEngine.GameEngine.Module<Core.Interface.IBoardModule>();
+	    var board = GameEngine.Module<Core.Interface.IBoardModule>();
 		SquareId neighbour = new SquareId(tile.x + xOffset, tile.y + yOffset);
 
         if (!board.SquareExist(neighbour))

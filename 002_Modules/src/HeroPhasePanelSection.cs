@@ -1,7 +1,5 @@
 using Core;
 using Core.Interface;
-using Logic.Engine.Event;
-using Modules.AssetBundle;
 using Modules.GamePhases;
 using System;
 using System.Collections.Generic;

@@ -352,7 +352,7 @@ public class HudScreen : AnimateScreenBehaviour, IScreen {
         if(phasePanel.CurrentPhase == EPhase.Hero_Phase
             && !phasePanel.IsLootSelectionShowing()
             && !gamePhasesModule.IsPaused
-            && GameEngine.Module<IInputModule>().IsInputUsed(AlbeTiaInput.InputRef.EndPhase)) {
+            && GameEngine.Module<IInputModule>().IsInputUsed(Modules.AlbeTiaInput.InputRef.EndPhase)) {
             // The event data carries no pointer state. It only satisfies ExecuteEvents, so the
             // button reacts as if submitted from the keyboard.
             PointerEventData ped = new PointerEventData(EventSystem.current);
@@ -361,13 +361,13 @@ public class HudScreen : AnimateScreenBehaviour, IScreen {
 
         // Cancel takes effect only in power mode. In other modes the cancel input is ignored here.
         if(currentActionMode == ActionMode.POWER &&
-            GameEngine.Module<IInputModule>().IsInputUsed(AlbeTiaInput.InputRef.CancelSpell)) {
+            GameEngine.Module<IInputModule>().IsInputUsed(Modules.AlbeTiaInput.InputRef.CancelSpell)) {
             OnCancelActionSpellEvent();
         }
 
         // Only while the phases module allows quitting does the pause input open or close the
         // pause menu.
-        if(gamePhasesModule.CanQuit && GameEngine.Module<IInputModule>().IsInputUsed(AlbeTiaInput.InputRef.Pause)) {
+        if(gamePhasesModule.CanQuit && GameEngine.Module<IInputModule>().IsInputUsed(Modules.AlbeTiaInput.InputRef.Pause)) {
             gamePhasesModule.TogglePauseMenu();
         }
     }

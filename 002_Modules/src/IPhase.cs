@@ -20,7 +20,7 @@ public interface IPhase
     /// <summary>
     /// The update flag is passed through to the phase implementation.
     /// </summary>
-    void OnSquareSelected( SquareId squareId, bool update );
+    void OnSquareSelected( SquareId squareId, bool update = false );
     void SquareClick(SquareId squareId);
     void AddMonsters(List<IEntity> monsters);
     void OnDefaultPowerClick();

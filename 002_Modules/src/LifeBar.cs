@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
+using Core.Component.Generic;
 using Core.Interface;
 using Modules.Character;
 using Modules.AlbeTiaStatus;

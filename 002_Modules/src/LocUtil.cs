@@ -1,9 +1,7 @@
 using Core.Enum;
-using Core.Extensions;
 using Core.Interface;
 using Modules.AttackSpell;
 using Modules.AlbeTiaStatus;
-using Modules.Extensions;
 using Modules.Inventory;
 using Modules.Quest;
 using System;

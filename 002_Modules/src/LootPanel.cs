@@ -25,7 +25,7 @@ public class LootPanel : MonoBehaviour {
     /// <summary>
     /// Callers can yield on the returned coroutine to wait until the popup has closed.
     /// </summary>
-    public Coroutine ShowLoot(ItemLoot itemLoot, int goldQnt) {
+    public Coroutine ShowLoot(ItemLoot itemLoot, int goldQnt = 0) {
         gameObject.SetActive(true);
         itemContainer.SetActive(false);
         goldContainer.SetActive(false);

@@ -1,4 +1,5 @@
 using Core.DataTypes;
+using Core.Component.Generic;
 using Core.Interface;
 using Modules.Character;
 using Modules.Entity;

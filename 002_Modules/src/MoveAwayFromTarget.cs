@@ -9,7 +9,6 @@ using Modules.Board;
 using Modules.Behaviours;
 using Modules.Actions;
 using Core.DataTypes;
-using Modules.Board.Tile;
 
 /// <summary>
 /// Moves to a random reachable square, preferring tiles that hold no matching entities.

@@ -8,7 +8,6 @@ using Core.Interface;
 using Modules.AttackSpell;
 using Modules.Board;
 using Modules.Character;
-using Modules.Classes;
 using Modules.Effect;
 using UnityEngine;
 

@@ -1,11 +1,9 @@
-using Logic.Engine.Event;
-using Modules.AssetBundle;
 using Modules.Character;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using static Core.DataTypes;
+using Core.DataTypes;
 
 /// <summary>
 /// Bar of hero powers; a slot can be clicked or chosen with the hotkey of the same index.

@@ -1,4 +1,3 @@
-using Modules.AssetBundle;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -5,7 +5,6 @@ using System.Linq;
 using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Events.Args;
 using Core.Interface;
 using Modules.Character;
 using Modules.Entity;

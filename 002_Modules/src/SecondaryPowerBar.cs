@@ -68,7 +68,7 @@ public class SecondaryPowerBar : MonoBehaviour {
 
         var dynamicSlot = attackSlot.GetComponent<DynamicSlot>();
         dynamicSlot.SetTooltipDirection(EDirection.Top);
-        dynamicSlot.Init(spell.AttackSpell, currentHero, () => onSpellUsed(spell.AttackSpell.Id), -1, InputActionId.Invalid, interactable: true);
+        dynamicSlot.Init(spell.AttackSpell, currentHero, () => onSpellUsed(spell.AttackSpell.Id), -1, InputActionId.Invalid, forceAvailable: true);
         // Dictionary.Add throws if the same spell id is added twice.
         slots.Add(spell.AttackSpell.Id, dynamicSlot);
     }

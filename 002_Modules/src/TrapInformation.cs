@@ -1,5 +1,4 @@
 using Core.Interface;
-using Modules.Trap;
 using TMPro;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Core.Interface;
 using Modules.Effect;
-using View.AttackSpell;
 
 /// <summary>
 /// Hides the target by disabling every renderer under its visual, including nested children;

@@ -1,9 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using Core.DataTypes;
-using Core.Extension;
+using Core.Enum;
 using Core.Interface;
-using DiceRoller;
 using GameAnalyticsSDK;
 using Modules.AttackSpell;
 using Modules.Character;

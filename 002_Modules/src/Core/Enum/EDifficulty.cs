@@ -8,6 +8,7 @@ namespace Core.Enum
     [Flags]
     public enum EDifficulty
     {
+        None = 0,
         Normal = 1,
         Hard = 1 << 1,
         Horrific = 1 << 2

@@ -8,6 +8,7 @@ namespace Core.Enum
     [Flags]
     public enum EEntitySide
     {
+        None = 0,
         Ally = 1,
         Enemy = 1 << 1,
         Neutral = 1 << 2

@@ -5,6 +5,7 @@ namespace Core.Enum
     /// </summary>
     public enum EEntityType
     {
+        None = -1,
         Wall,
         Hole,
         Hero,

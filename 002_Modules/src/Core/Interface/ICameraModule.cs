@@ -112,9 +112,9 @@ namespace Core.Interface
 
         void SetShakeContext(CameraShakeContext shake);
 
-        Coroutine MoveOnPlane(Vector3 movement, float speed, bool instant);
+        Coroutine MoveOnPlane(Vector3 movement, float speed, bool instant = false);
 
-        Coroutine Zoom(float zoomAmount, float speed, bool instant);
+        Coroutine Zoom(float zoomAmount, float speed, bool instant = false);
 
         Coroutine Rotate(float rotationAmount, float speed, bool instant);
         

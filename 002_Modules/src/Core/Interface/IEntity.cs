@@ -7,7 +7,6 @@ using Core.Enum;
 using Modules.AttackSpell;
 using Modules.Board;
 using Modules.Entity;
-using Modules.Power;
 using Modules.AlbeTiaStats;
 using Modules.AlbeTiaStatus;
 using UnityEngine;

@@ -10,9 +10,9 @@ namespace Core.Interface
         /// <summary>
         /// Input is checked per player id.
         /// </summary>
-        bool IsInputUsed(InputActionId id, int playerId);
+        bool IsInputUsed(InputActionId id, int playerId = 0);
         
-        Modules.AlbeTiaInput.InputInfo GetInputInfo(InputActionId id, int playerId);
+        Modules.AlbeTiaInput.InputInfo GetInputInfo(InputActionId id, int playerId = 0);
 
         /// <summary>
         /// Coroutine that waits for a key and reports through the callback.

@@ -1,7 +1,6 @@
 using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Enum;
-using Modules.AlbeTiaSettings;
 using Modules.Save;
 using Modules.Sound;
 using UnityEngine;

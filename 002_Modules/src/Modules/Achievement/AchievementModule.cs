@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using Core;
 using Core.DataTypes;
+using Core.Enum;
 using Core.Interface;
 using Modules.Encounter;
 using Modules.Progression;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Interface;
-using Core.Util;
 using Modules.Board;
 using UnityEngine;
 

@@ -37,11 +37,10 @@ namespace Modules.Actions
                         source.SetLookAtTarget( availableTargets[0].Position );
                     }
 
-                    List<EntityId> cards = null;
                     IAttackSpellRequest playSpellRequest = GameEngine.Module<IDatabasesHolder>().GetAttackSpellRequest(attackSpellId);
                     // The request is yielded first so the spell is loaded before it is used.
                     yield return playSpellRequest;
-                    yield return playSpellRequest.attackSpell.UseAttackSpell(source, availableTargets, cards);
+                    yield return playSpellRequest.attackSpell.UseAttackSpell(source, availableTargets);
                 }
             }
 

@@ -2,14 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
-using DiceRoller;
 using Modules.Board;
 using Modules.Effect;
 using Modules.Entity;
 using Modules.GamePhases;
-using Sirenix.OdinInspector;
 using UnityEngine;
 
 namespace Modules.Actions

@@ -4,9 +4,8 @@ using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.Backface;
 using Modules.Board;
-using Modules.Movement;
+using Modules.Effect;
 using Modules.Vfx;
 using UnityEngine;
 

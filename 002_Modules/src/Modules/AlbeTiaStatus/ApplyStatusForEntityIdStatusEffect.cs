@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common;
 using Core;
 using Core.DataTypes;
 using Core.Interface;
@@ -68,7 +67,7 @@ namespace Modules.AlbeTiaStatus
         List<IEntity> FilterEntities(TeamId teamId)
         {
             List<IEntity> entityList = new List<IEntity>();
-            entityList.AddRange(boardModule.GetAllEntity());
+            entityList.AddRange(boardModule.GetAllEntity(new List<Board.TargetValidation>()));
             // Walks backwards so removing an entity does not shift the ones still to be checked.
             for (int i = entityList.Count - 1; i >= 0; i--)
             {

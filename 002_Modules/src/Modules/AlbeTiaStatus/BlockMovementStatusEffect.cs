@@ -2,7 +2,6 @@ using System;
 using Core;
 using Core.DataTypes;
 using Core.Interface;
-using Core.Utility;
 using I2.Loc;
 using UnityEngine;
 

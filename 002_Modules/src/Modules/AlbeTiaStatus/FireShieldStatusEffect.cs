@@ -1,16 +1,12 @@
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using Modules.AttackSpell;
 using Modules.Character;
-using Modules.Trajectory;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Crosstales;
-using Modules.Component;
-using Modules.Loots;
 
 namespace Modules.AlbeTiaStatus
 {

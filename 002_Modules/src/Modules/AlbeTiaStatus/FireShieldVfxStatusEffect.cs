@@ -3,10 +3,9 @@ using Modules.Vfx;
 using System.Collections.Generic;
 using UnityEngine;
 using Modules.Character;
-using DiceRoller;
+using static DiceRoller;
 using Core.Enum;
 using Core.Interface;
-using Modules.Trajectory;
 
 namespace Modules.AlbeTiaStatus
 {

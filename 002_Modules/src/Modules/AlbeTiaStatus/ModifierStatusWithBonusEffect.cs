@@ -11,7 +11,7 @@ namespace Modules.AlbeTiaStatus
 	public class ModifierStatusWithBonusEffect : BaseStatusEffect
 	{
 		[SerializeField]
-		private CompositeStatus.EEffectSource effectSource = CompositeStatus.EEffectSource.OWNER;
+		private CompositeStatus.EEffectSource effectSource = CompositeStatus.EEffectSource.Owner;
 		[SerializeField]
 		private StatModifierInfo modifiers;
 		[SerializeField]
@@ -39,7 +39,7 @@ namespace Modules.AlbeTiaStatus
 		{
 			// The bonus stat comes from the owner or from the status source, depending on
 			// effectSource. Power types other than the three listed give no bonus.
-			var source = effectSource == CompositeStatus.EEffectSource.OWNER ? owner : status.Source;
+			var source = effectSource == CompositeStatus.EEffectSource.Owner ? owner : status.Source;
 			switch (bonusType)
 			{
 			    case EPowerType.AtWill:

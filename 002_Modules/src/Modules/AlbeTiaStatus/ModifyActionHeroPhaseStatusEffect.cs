@@ -3,18 +3,11 @@ using System.Collections;
 using UnityEngine;
 using Modules.Character;
 using Modules.GamePhases;
-using Crosstales;
 using Core.DataTypes;
 using Core.Enum;
 using Modules.Vfx;
 using Core.Interface;
-using Modules.Component;
-using DiceRoller;
 using Modules.AlbeTiaStats;
-using Modules.Loots;
-using Modules.PowerTiles;
-using Modules.Selection;
-using Modules.Trajectory;
 
 namespace Modules.AlbeTiaStatus
 {
@@ -149,7 +142,7 @@ namespace Modules.AlbeTiaStatus
             }
             else
             {
-                heroPhase.RemoveOneActionTokenOfType(tokenType, -(int)quantity);
+                heroPhase.RemoveOneActionTokenOfType(new[] { tokenType }, -(int)quantity);
             }
 
             return true;

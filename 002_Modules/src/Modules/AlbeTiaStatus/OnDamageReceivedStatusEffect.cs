@@ -3,7 +3,7 @@ using Core.Interface;
 using Core.DataTypes;
 using UnityEngine;
 using Modules.Character;
-using DiceRoller;
+using static DiceRoller;
 using Core.Enum;
 using Modules.AttackSpell;
 using System.Collections.Generic;

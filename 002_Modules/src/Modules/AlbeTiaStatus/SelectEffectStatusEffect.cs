@@ -7,7 +7,6 @@ using Modules.Database;
 using Modules.AttackSpell;
 using System.Linq;
 using Core.Enum;
-using Modules.Component;
 
 namespace Modules.AlbeTiaStatus
 {
@@ -91,7 +90,7 @@ namespace Modules.AlbeTiaStatus
             yield return screenModule.LoadScreen(EScreen.SelectEffectPopup);
             // The caster shown in the popup is the status source when effectSource is
             // StatusCaster, otherwise the owner.
-            var info = new EffectSelectionInfos(spellChoices.Select<IAttackSpellRequest, object>(s => s.attackSpell).ToList(), effectSource == CompositeStatus.EEffectSource.StatusCaster ? status.Source : owner, this.choseEffectTitle, this.choseEffectDescription, false, index => choice = index, icon : this.icon);
+            var info = new EffectSelectionInfos(spellChoices.Select<IAttackSpellRequest, object>(s => s.attackSpell).ToList(), effectSource == CompositeStatus.EEffectSource.StatusCaster ? status.Source : owner, this.choseEffectTitle, this.choseEffectDescription, false, index => choice = index, iconId : this.icon);
             yield return screenModule.ShowScreen(EScreen.SelectEffectPopup, info);
 
             while (choice < -1)

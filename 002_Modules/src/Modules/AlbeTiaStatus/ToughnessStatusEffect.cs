@@ -1,6 +1,5 @@
 using System;
 using Modules.Character;
-using DiceRoller;
 using Core.Enum;
 using Core.Interface;
 

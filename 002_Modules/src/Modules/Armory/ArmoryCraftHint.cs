@@ -37,7 +37,7 @@ namespace Modules.Armory
         private void UpdateHint()
         {
             var equipments =
-                GameEngine.Module<IArmoryModule>().GetHighestCraftable(hero, hintType == EHintType.HeroSpecific ? EEquipmentType.Unknown : equipmentType);
+                GameEngine.Module<IArmoryModule>().GetHighestCraftable(hero, hintType == EHintType.HeroSpecific ? EEquipmentType.NONE : equipmentType);
 
             // Deactivating the object does not stop inventory events, so the hint can reappear by
             // itself.

@@ -64,7 +64,7 @@ namespace Modules.Armory
             
             foreach (EHero hero in Enum.GetValues(typeof(EHero)))
             {
-                if (hero == EHero.HERO_NONE)
+                if (hero == EHero.None)
                 {
                     continue;
                 }
@@ -154,7 +154,7 @@ namespace Modules.Armory
             heroEquipment.Clear();
             foreach(EHero e in Enum.GetValues(typeof(EHero)))
             {
-                if(e == EHero.HERO_NONE)
+                if(e == EHero.None)
                 {
                     continue;
                 }

@@ -3,7 +3,7 @@ using System.Collections;
 using Core.DataTypes;
 using Core.Interface;
 using System.Collections.Generic;
-using DiceRoller;
+using static DiceRoller;
 using Core.Enum;
 using Modules.Character;
 
@@ -346,7 +346,7 @@ namespace Modules.AttackSpell
             attackBonus += source.GetSpecialAttackBonus(target);
 
             // Width of the rollable range for the chance formula, which ignores minCritValue.
-            int maxRollZone = DiceRoller.DiceRoller.MaxRoll - 1 - DiceRoller.DiceRoller.MinRoll;
+            int maxRollZone = DiceRoller.MaxRoll - 1 - DiceRoller.MinRoll;
             int hitValueRequired = ac - attackBonus;
             float value = 1f - (hitValueRequired / (float)maxRollZone);
             value = Mathf.Clamp01(value);

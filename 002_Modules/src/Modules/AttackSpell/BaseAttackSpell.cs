@@ -229,8 +229,4 @@ namespace Modules.AttackSpell
 
 		#endregion
 	}
-	#region delegates
-	public delegate void AttackSpellCompleteEvent(IBaseAttackSpell attackSpell, List<HitResults> hitResults);
-	public delegate void AttackSpellEvent(IBaseAttackSpell attackSpell);
-	#endregion
 }

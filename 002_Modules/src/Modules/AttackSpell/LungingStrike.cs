@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
 using Modules.AttackSpell;
 using Modules.Board;

@@ -1,6 +1,6 @@
 using Core.DataTypes;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using Modules.Effect;
 using System;
 using System.Collections;

@@ -5,7 +5,6 @@ using Core.Interface;
 using Core.Enum;
 using Modules.Board;
 using Modules.Actions;
-using DiceRoller; 
 
 namespace Modules.AttackSpell
 {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Core.Analysis;
 using Core.Interface;
-using Core.Type;
 using Modules.Actions;
 using Modules.Behaviours.Conditions;
 using UnityEngine;

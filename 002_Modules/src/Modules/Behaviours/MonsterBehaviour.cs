@@ -1,7 +1,6 @@
 using Core.DataTypes;
 using Core.Enum;
 using Modules.Actions;
-using Modules.Anim;
 using UnityEngine;
 
 namespace Modules.Behaviours

@@ -2,10 +2,8 @@ using Torrotor.Framework.AssetBundle;
 using Torrotor.Framework.Diagnostics;
 using Core.DataTypes;
 using Core.Interface;
-using Core.Team.PlayerInputs;
 using Modules.Board;
 using Modules.Quest;
-using Sirenix.OdinInspector;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -139,7 +137,7 @@ namespace Modules.Board
         /// <summary>
         /// Get All TileDesignIds that match the environment
         /// </summary>
-        TileDesignId[] GetTilesForEnvironment(global::Modules.Quest.EEnvironment env)
+        TileDesignId[] GetTilesForEnvironment(global::Modules.Board.EEnvironment env)
         {
             // Special tiles are excluded from random draws; they can only enter through
             // RequiredTiles or a probability table.

@@ -99,7 +99,7 @@ namespace Modules.Board {
         public EDistanceUnit unit;
         public int amount = 1;
 
-        public PathfindingRange(int amount, EDistanceUnit unit) {
+        public PathfindingRange(int amount, EDistanceUnit unit = EDistanceUnit.Square) {
             this.amount = amount;
             this.unit = unit;
         }

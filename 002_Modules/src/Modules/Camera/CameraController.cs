@@ -94,14 +94,14 @@ namespace Modules.Camera {
 
             // Edge scrolling triggers within moveBorder pixels of a screen edge, and also up to 30
             // pixels outside it, so the cursor can stray slightly off-screen.
-            if (inputModule.IsInputUsed(MoveCameraUp) || (Input.mousePosition.y > Screen.height - moveBorder && Input.mousePosition.y < Screen.height + 30)) {
+            if (inputModule.IsInputUsed(MoveCameraUp) || (Input.mousePosition.y > UnityEngine.Screen.height - moveBorder && Input.mousePosition.y < UnityEngine.Screen.height + 30)) {
                 // Opposite keys or edges cancel, and diagonal movement adds two 0.25 components.
                 direction += Vector3.forward * .25f;
             }
             if (inputModule.IsInputUsed(MoveCameraDown) || (Input.mousePosition.y < moveBorder && Input.mousePosition.y > -30)) {
                 direction += Vector3.back * .25f;
             }
-            if (inputModule.IsInputUsed(MoveCameraRight) || (Input.mousePosition.x > Screen.width - moveBorder && Input.mousePosition.x < Screen.width + 30)) {
+            if (inputModule.IsInputUsed(MoveCameraRight) || (Input.mousePosition.x > UnityEngine.Screen.width - moveBorder && Input.mousePosition.x < UnityEngine.Screen.width + 30)) {
                 direction += Vector3.right * .25f;
             }
             if (inputModule.IsInputUsed(MoveCameraLeft) || (Input.mousePosition.x < moveBorder && Input.mousePosition.x > -30)) {

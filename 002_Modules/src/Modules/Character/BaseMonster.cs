@@ -2,7 +2,7 @@ using Core.Enum;
 using I2.Loc;
 using Modules.Actions;
 using Modules.Behaviours;
-using Modules.Screen.ToolTipSystem;
+using Modules.Screen;
 using System;
 using System.Collections;
 using System.Collections.Generic;

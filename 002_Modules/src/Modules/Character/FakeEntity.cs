@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.Data;
 using Modules.AlbeTiaStatus;
 using Modules.AlbeTiaStats;
 using Modules.Vfx;

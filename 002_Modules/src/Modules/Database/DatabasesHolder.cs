@@ -2,7 +2,6 @@ using System.Collections;
 using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Interface;
-using LostScript;
 using Modules.AttackSpell;
 using Modules.AlbeTiaStatus;
 using Modules.Quest;

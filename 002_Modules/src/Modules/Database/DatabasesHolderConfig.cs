@@ -2,8 +2,6 @@ using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using GameEngine.Config;
-using LostScript;
 using UnityEngine;
 using UnityEngine.Serialization;
 

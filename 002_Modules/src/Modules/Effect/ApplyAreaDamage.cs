@@ -2,10 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
 using Modules.Board;
-using Sirenix.Utilities;
 using UnityEngine;
 
 

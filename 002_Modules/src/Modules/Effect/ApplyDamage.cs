@@ -1,8 +1,6 @@
 using System.Collections;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
-using Sirenix.Utilities;
 using UnityEngine;
 
 namespace Modules.Effect

@@ -1,6 +1,5 @@
 using System.Collections;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
 using Modules.Character;
 using UnityEngine;

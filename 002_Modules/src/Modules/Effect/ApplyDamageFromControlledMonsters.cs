@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Linq;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
 using Modules.Character;
-using Sirenix.Utilities;
 using UnityEngine;
 using UnityEngine.Assertions;
 

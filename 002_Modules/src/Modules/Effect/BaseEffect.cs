@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Interface;
 using Modules.Character;
-using DiceRoller;
+using static DiceRoller;
 using UnityEngine;
 
 namespace Modules.Effect

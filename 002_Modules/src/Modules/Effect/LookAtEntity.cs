@@ -2,7 +2,6 @@ namespace Modules.Effect
 {
     using Core.Enum;
     using Core.Interface;
-    using Core.InternalDataPool;
     using System.Collections;
     using UnityEngine;
 

@@ -1,13 +1,10 @@
 using Core.DataTypes;
-using Core.DataTypes.UI;
 using Core.Enum;
 using Core.Interface;
-using Core.Loading;
 using Modules.AttackSpell;
 using Modules.Character;
 using Modules.Inventory;
 using Modules.Item;
-using Modules.View.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

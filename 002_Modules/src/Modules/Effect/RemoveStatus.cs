@@ -1,16 +1,13 @@
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Loading;
 using Modules.AttackSpell;
 using Modules.Character;
-using Modules.ClassDraw;
 using Modules.AlbeTiaStatus;
 using Modules.Effect;
 using Modules.GamePhases;
 using Modules.Inventory;
 using Modules.Item;
-using Modules.StatsModifier.Checker;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

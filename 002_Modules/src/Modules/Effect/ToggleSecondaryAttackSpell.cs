@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Interface;
-using View.Entity;
 using Modules.Character;
 using Core.DataTypes;
 

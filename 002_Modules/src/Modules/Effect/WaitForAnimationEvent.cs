@@ -1,8 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Character;
-using Coffee.UIEffects;
-using Core.Event;
 using Core.Interface;
 using Modules.Character;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Torrotor.Framework.AssetBundle;
-using Core.Constant;
 using Core.DataTypes;
 using Core.Interface;
 

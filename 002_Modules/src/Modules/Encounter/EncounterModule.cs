@@ -4,8 +4,6 @@ using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using GameEngine;
-using LostScript;
 using Modules.Character;
 using Modules.Database;
 using Modules.Encounter;

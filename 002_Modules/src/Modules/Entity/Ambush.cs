@@ -1,10 +1,7 @@
 using System.Collections;
-using Core.Database;
-using Database.Ambush;
 using UnityEngine;
 using Core.Enum;
 using Core.Interface;
-using Modules.Trap;
 
 namespace Modules.Entity
 {

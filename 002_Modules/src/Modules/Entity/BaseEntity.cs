@@ -10,7 +10,6 @@ using Core.Interface;
 using Torrotor.Framework.AssetBundle;
 using Core;
 using System.Collections;
-using Torrotor.Framework.Unity;
 
 namespace Modules.Entity
 {

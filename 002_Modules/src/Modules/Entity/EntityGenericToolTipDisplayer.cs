@@ -6,7 +6,7 @@ using Core.Interface;
 using Core.Screen;
 using Modules.Board;
 using Modules.Physic;
-using Modules.Screen.ToolTipSystem;
+using static Modules.Screen.ToolTipSystem;
 
 namespace Modules.Entity
 {

@@ -8,7 +8,6 @@ using Core;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.Entity.Data;
 using UnityEngine;
 
 namespace Modules.Entity

@@ -5,7 +5,6 @@ using System;
 using Core.DataTypes;
 using Core.Enum;
 using Core;
-using Modules.HUD;
 
 namespace Modules.Entity
 {

@@ -99,9 +99,9 @@ namespace Modules.GamePhases
             canvasGroup.alpha = 0;
 
             // Hide camera behind hud
-            if (Camera.main != null)
+            if (UnityEngine.Camera.main != null)
             {
-                Camera.main.enabled = false;
+                UnityEngine.Camera.main.enabled = false;
             }
 
             // The outro plays only for the finale quest, and only if it has not yet been shown at

@@ -908,9 +908,9 @@ namespace Modules.GamePhases
 			}
 
 			//Destroy all entities on tiles
-			foreach (var tile in allTileCreated)
+			foreach (var oldTile in allTileCreated)
 			{
-				foreach (var entity in tile.EntitiesCreated)
+				foreach (var entity in oldTile.EntitiesCreated)
 				{
 					var mono = entity as BaseEntity;
 					if (entity != null && entity.Equals(null) == false && mono != null && mono.gameObject != null)
@@ -1603,7 +1603,7 @@ namespace Modules.GamePhases
 				Debug.Log("ShowLoot: Add item to inventory");
 				var addResult = rewardModule.AddItem(loot, currentHero.InventoryId);
 
-				if (addResult == ITEM_ADD_RESULT.Success)
+				if (addResult == ITEM_ADD_RESULT.ItemAdded)
 				{
 					Debug.Log("ShowLoot: item added");
 					if (itemData.IsQuestItem)

@@ -10,14 +10,11 @@ using Modules.Actions;
 using Modules.AttackSpell;
 using Modules.Board;
 using Modules.Character;
-using Modules.Interaction;
 using Modules.Inventory;
-using Modules.PowerCard;
 using Modules.Quest;
 using Modules.Tutorial;
 using Modules.Vfx;
 using UnityEngine;
-using Utils;
 
 namespace Modules.GamePhases
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Log;
 using UnityEngine;
 using Modules.Ambience;
 using Modules.Character;
@@ -13,7 +12,6 @@ using Modules.Entity;
 using Modules.Tutorial;
 using Core;
 using Modules.Camera;
-using Modules.Decor;
 using Modules.Board;
 using Core.Utils;
 

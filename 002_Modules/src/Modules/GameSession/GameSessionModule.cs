@@ -2,7 +2,6 @@ using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using DiceRoller;
 using Modules.Adrenaline;
 using Modules.Board;
 using Modules.Character;
@@ -87,8 +86,8 @@ namespace Modules.GameSession
             // The NoScreen screen is unloaded only after the map state is entered, so the
             // transition overlay stays up until the new state is reached.
             GameEngine.Module<IScreenModule>().UnloadScreen(EScreen.NoScreen);
-            if (Camera.main != null)
-                Camera.main.enabled = true;
+            if (UnityEngine.Camera.main != null)
+                UnityEngine.Camera.main.enabled = true;
         }
 
         private void PlayMapMusic()
@@ -137,8 +136,8 @@ namespace Modules.GameSession
             // until EnterMap enables it again after the map state is entered.
             yield return SceneManager.LoadSceneAsync("MainMenu", LoadSceneMode.Single);
 
-            if (Camera.main != null)
-                Camera.main.enabled = false;
+            if (UnityEngine.Camera.main != null)
+                UnityEngine.Camera.main.enabled = false;
 
             PlayMapMusic();
             EnterMap();
@@ -655,8 +654,8 @@ namespace Modules.GameSession
                 yield return SceneManager.LoadSceneAsync("MainMenu", LoadSceneMode.Single);
             }
 
-            if (Camera.main != null)
-                Camera.main.enabled = false;
+            if (UnityEngine.Camera.main != null)
+                UnityEngine.Camera.main.enabled = false;
 
             ISoundModule soundModule = GameEngine.Module<ISoundModule>();
             // Sound banks are preloaded only on the first visit to the main menu. The flag keeps
@@ -715,8 +714,8 @@ namespace Modules.GameSession
             isBoardgameActive = false;
             isBoardgameLoading = false;
 
-            if (Camera.main != null)
-                Camera.main.enabled = true;
+            if (UnityEngine.Camera.main != null)
+                UnityEngine.Camera.main.enabled = true;
         }
 
         public void StopMainMenuMusic()

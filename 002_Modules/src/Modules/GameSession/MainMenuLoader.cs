@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Core.Interface;
-using GameEngine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
@@ -29,7 +28,7 @@ namespace Modules.GameSession
 		{
 			// Clears any previous load before a new one starts; Unload does nothing at present.
 			Unload();
-			CoroutineRunner.Invoke(StartLoading());
+			GameEngine.CoroutineRunner.Invoke(StartLoading());
 		}
 
 		public void Unload()

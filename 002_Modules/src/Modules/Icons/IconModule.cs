@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Torrotor.Framework.AssetBundle;
-using Modules.Common;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using Core.DataTypes;
-using Services;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -250,7 +250,7 @@ namespace Modules.Inventory
                 var allItems = inventory.GetItems();
                 foreach (var item in allItems)
                 {
-                    if (item.ItemData.Type != EItemType.Currency && item.ItemData.Type != EItemType.Quest && item.ItemData.Rarity <= ERarity.RARE)
+                    if (item.ItemData.Type != EItemType.Currency && item.ItemData.Type != EItemType.Quest && item.ItemData.Rarity <= ERarity.Rare)
                         itemsToSteal.Add(item.ItemData.Id);
                 }
             }

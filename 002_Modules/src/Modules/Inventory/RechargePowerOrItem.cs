@@ -1,8 +1,6 @@
-using Modules.Interactables;
 using Modules.AttackSpell;
 using Core.DataTypes;
 using Core.Interface;
-using Core.Manager;
 using UnityEngine;
 
 namespace Modules.Inventory

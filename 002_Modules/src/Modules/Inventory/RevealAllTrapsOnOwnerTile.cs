@@ -1,4 +1,3 @@
-using Modules.Interactables;
 
 namespace Modules.Inventory
 {

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Core;
 using Core.DataTypes;
-using Modules.Dialog;
-using Modules.GameStats;
-using Src.Modules.Dialog.Data;
 using UnityEngine;
 
 namespace Modules.Progression

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Validation;
 using Modules.AttackSpell;
 using Modules.Database;
 using Modules.Entity;

@@ -2,7 +2,6 @@ using System;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Validation;
 using Modules.AttackSpell;
 using Modules.Database;
 using Modules.Entity;

@@ -4,7 +4,6 @@ using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Validation;
 using Modules.Database;
 using Modules.Entity;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Validation;
 using UnityEngine;
 
 namespace Modules.Progression

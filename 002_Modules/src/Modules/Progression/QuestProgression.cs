@@ -1,5 +1,6 @@
 using Core.DataTypes;
 using Core.Enum;
+using Core.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

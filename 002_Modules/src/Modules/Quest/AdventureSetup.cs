@@ -4,10 +4,8 @@ using System;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Database;
 using Modules.Board;
 using Modules.Character;
-using Modules.Generator;
 using Modules.Spawning;
 using UnityEngine;
 

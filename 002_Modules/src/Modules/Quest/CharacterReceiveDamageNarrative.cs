@@ -1,7 +1,7 @@
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using Modules.Character;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using UnityEngine;
 
 namespace Modules.Quest

@@ -4,7 +4,7 @@ using Core;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using Modules.Board;
 using Modules.Character;
 using Modules.Entity;
@@ -160,7 +160,7 @@ namespace Modules.Quest
 			ownedSquares.Add(startId);
 			if (interactableVisual != null)
 			{
-				List<SquareId> sqId = board.GetSquaresInRange(this, startId, range: new PathfindingRange(1, EDistanceUnit.Square), ignoreHoles: true, ignoreStairs: true);
+				List<SquareId> sqId = board.GetSquaresInRange(this, startId, false, new PathfindingRange(1, EDistanceUnit.Square));
 				foreach (SquareId id in sqId)
 				{
 					Vector3 position = board.GetPositionFromSquareId(id);
@@ -230,10 +230,10 @@ namespace Modules.Quest
 			if (ownedSquares.Count > 0)
 			{
 				foreach (SquareId id in ownedSquares)
-					squaresInRange.AddRange(board.GetSquaresInRange(this, id, range: new PathfindingRange(1, EDistanceUnit.Square), ignoreHoles: true, ignoreStairs: true));
+					squaresInRange.AddRange(board.GetSquaresInRange(this, id, false, new PathfindingRange(1, EDistanceUnit.Square)));
 			}
 			else
-				squaresInRange = board.GetSquaresInRange(this, interactableItemSquareId, range: new PathfindingRange(1, EDistanceUnit.Square), ignoreHoles: true, ignoreStairs: true);
+				squaresInRange = board.GetSquaresInRange(this, interactableItemSquareId, false, new PathfindingRange(1, EDistanceUnit.Square));
 
 			return squaresInRange.Contains(sourceSquareId) || interactableItemSquareId == sourceSquareId;
 		}

@@ -1,5 +1,4 @@
 using Core.Enum;
-using Core.Localization;
 using TMPro;
 using UnityEngine;
 

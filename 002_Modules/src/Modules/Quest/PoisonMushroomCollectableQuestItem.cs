@@ -28,7 +28,7 @@ namespace Modules.Quest
 			if (action.Type == EInteractableActionType.COLLECT)
 			{
 				// Listeners receive the raw roll before success is decided.
-				int rollDice = DiceRoller.Dice.Roll(false);
+				int rollDice = source.Dice.Roll(false);
 				Debug.Log("Mushroom roll : " + rollDice);
 
 				if (OnPoisonMushroomRoll != null)

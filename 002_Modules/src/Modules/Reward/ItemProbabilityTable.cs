@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.DataTypes;
 using Modules.Inventory;
-using Modules.Inventory.ItemData;
-using Modules.Inventory.ItemDesign;
 using Util.Weight;
 using UnityEngine;
 using Random = UnityEngine.Random;

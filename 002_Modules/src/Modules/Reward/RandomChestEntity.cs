@@ -4,7 +4,6 @@ using Modules.Board;
 using Modules.Entity;
 using Core.DataTypes;
 using Core.Interface;
-using Core.Manager;
 using UnityEngine;
 using Torrotor.Framework.AssetBundle;
 using Torrotor.Framework.Diagnostics;

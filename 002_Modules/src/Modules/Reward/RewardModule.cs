@@ -7,7 +7,6 @@ using Core.Interface;
 using Modules.Inventory;
 using Modules.Quest;
 using UnityEngine;
-using Util.Miscellaneous;
 using Util.Weight;
 
 namespace Modules.Reward

@@ -1,13 +1,13 @@
 using Torrotor.Framework.AssetBundle;
 using Core.Enum;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using I2.Loc;
 using Modules.Actions;
 using Modules.Behaviours.Conditions;
 using Modules.Board;
 using Modules.Character;
-using Modules.Screen.ToolTipSystem;
+using Modules.Screen;
 using Modules.Sound;
 using Modules.Vfx;
 using System;

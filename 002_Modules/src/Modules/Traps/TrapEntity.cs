@@ -6,7 +6,7 @@ using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using DiceRoller;
+using static DiceRoller;
 using I2.Loc;
 using Modules.Actions;
 using Modules.AttackSpell;
@@ -15,7 +15,6 @@ using Modules.Board;
 using Modules.Character;
 using Modules.Effect;
 using Modules.Entity;
-using Modules.GameAnalytics.Enum;
 using Modules.Sound;
 using UnityEngine;
 
@@ -366,7 +365,7 @@ namespace Modules.Traps
                 trapInfoRequest = GameEngine.AssetBundleModule.GetAsset<GameObject>(trapInfoPrefab);
                 yield return trapInfoRequest;
                 GameObject go = GameObject.Instantiate(trapInfoRequest.Asset);
-                trapInfoUi = hudScreen.AnchoredUi.AddAnchoredUiItem(go.GetComponent<RectTransform>(), transform);
+                trapInfoUi = hudScreen.AnchoredUi.AddAnchoredUiItem(go.GetComponent<RectTransform>(), transform, false);
                 yield return InitTrapInfo(go.GetComponent<TrapInformation>());
             }
         }

@@ -1,10 +1,9 @@
 using System.Collections;
 using Core.Interface;
 using Modules.Board;
-using DiceRoller;
+using static DiceRoller;
 using I2.Loc;
 using Modules.Character;
-using Modules.GameAnalytics.Enum;
 
 namespace Modules.Traps
 {

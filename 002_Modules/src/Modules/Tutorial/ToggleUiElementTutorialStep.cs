@@ -3,7 +3,6 @@
 using System.Collections;
 using Core.Enum;
 using Core.Interface;
-using Core.Log;
 using UnityEngine;
 #endregion
 

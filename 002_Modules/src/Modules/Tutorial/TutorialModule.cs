@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Torrotor.Framework.AssetBundle;
-using Core.Constants;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
@@ -256,11 +255,11 @@ namespace Modules.Tutorial
             {
                 var hero = (EHero)heroEnum;
 
-                // Undefined has no hero entity, so it is skipped.
-                if (hero == EHero.Undefined)
+                // None has no hero entity, so it is skipped.
+                if (hero == EHero.None)
                     continue;
 
-                EntityId heroId = hero.GetEntityId();
+                EntityId heroId = HeroUtil.GetEntityId(hero);
 
                 heroesProgression.GetHeroProgression(heroId).ToggleHeroSelection(isSelected(heroId), true);
             }

@@ -9,7 +9,7 @@ namespace Util.Weight
     /// </summary>
     interface IWeightSystem<T> where T : Id<T>
     {
-        void Init(WeightSystem<T>.WeightData[] elementsToDraw, List<IDrawRule<T>> rules);
+        void Init(WeightSystem<T>.WeightData[] elementsToDraw, List<IDrawRule<T>> rules = null);
         T DrawElement(bool useRules = true, T forceDraw = null);
         void RemoveEntry(T id);
         void AddEntry(T id, float weight);

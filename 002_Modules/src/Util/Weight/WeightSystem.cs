@@ -54,7 +54,7 @@ namespace Util.Weight
         private bool stackMode;
 
 
-        public WeightSystem(float baseRefreshRate, float baseOnDrawReduceWeight,bool stackMode)
+        public WeightSystem(float baseRefreshRate = 0f, float baseOnDrawReduceWeight = 0f, bool stackMode = false)
         {
             this.baseRefreshRate = baseRefreshRate;
             this.baseOnDrawReduceWeight = baseOnDrawReduceWeight;
@@ -65,7 +65,7 @@ namespace Util.Weight
         /// Must run before any draw, since draws index into weights. A null rules list leaves any
         /// rules from before in place.
         /// </summary>
-        public void Init(WeightData[] elementsToDraw, List<IDrawRule<T>> rules)
+        public void Init(WeightData[] elementsToDraw, List<IDrawRule<T>> rules = null)
         {
             drawCount = 0;
             weights = new List<WeightItem<T>>(elementsToDraw.Length);

@@ -8,7 +8,6 @@ using Modules.Behaviours;
 using Modules.Board;
 using Modules.AlbeTiaStats;
 using Modules.Effect;
-using Modules.Skill;
 using UnityEngine;
 
 namespace Modules.Behaviours.Conditions

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Type;
 using Modules.Board;
-using Modules.Character.Enum;
 using UnityEngine;
 
 namespace Modules.Behaviours.Conditions

@@ -3,9 +3,6 @@ using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.State;
-using Core.Type;
-using Modules.Character.Enum;
 using UnityEngine;
 
 namespace Modules.Behaviours.Conditions

@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.Enum;
 using Core.Interface;
-using Core.State;
-using Core.Type;
 using Modules.Board;
-using Modules.Character.Enum;
 using UnityEngine;
 
 namespace Modules.Behaviours.Conditions

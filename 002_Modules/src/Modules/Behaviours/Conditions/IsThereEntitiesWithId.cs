@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Interface;
-using Core.State;
-using Core.Type;
 using Modules.Board;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Core.Interface;
 using Modules.Character;
-using Modules.StateMachine;
 using UnityEngine;
 
 namespace Modules.Behaviours.Conditions

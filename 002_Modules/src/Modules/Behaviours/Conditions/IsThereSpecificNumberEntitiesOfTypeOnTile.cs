@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Core.Interface;
-using Core.State;
-using Core.Type;
 using Modules.Board;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
 using UnityEngine;
 

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Core.DataTypes;
-using Core.DataTypes.DataEvents;
 using Core.Enum;
-using Core.Extension;
 using Core.Interface;
 using Modules.Behaviours;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core.DataTypes;
-using Core.Extension;
 using Core.Interface;
 using UnityEngine;
 

@@ -1,0 +1,9 @@
+namespace Torrotor.Framework.AssetBundle
+{
+    public interface IAssetPath
+    {
+        string AssetBundle { get; }
+
+        string AssetName { get; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.DataTypes
+{
+    [Serializable]
+    public class ItemId : Id<ItemId>
+    {
+        public ItemId(string id) : base(id) {}
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.DataTypes
+{
+    [Serializable]
+    public class ObjectiveId : Id<ObjectiveId>
+    {
+        public ObjectiveId(string id) : base(id) {}
+    }
+}

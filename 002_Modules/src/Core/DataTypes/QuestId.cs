@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.DataTypes
+{
+    [Serializable]
+    public class QuestId : Id<QuestId>
+    {
+        public QuestId(string id) : base(id) {}
+    }
+}

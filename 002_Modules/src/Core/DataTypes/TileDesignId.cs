@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.DataTypes
+{
+    [Serializable]
+    public class TileDesignId : Id<TileDesignId>
+    {
+        public TileDesignId(string id) : base(id) {}
+    }
+}

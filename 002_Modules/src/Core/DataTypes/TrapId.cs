@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.DataTypes
+{
+    [Serializable]
+    public class TrapId : Id<TrapId>
+    {
+        public TrapId(string id) : base(id) {}
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the components that receive animation events on an animated object.
+/// </summary>
+public class GenericSfxVfxEventListener : MonoBehaviour
+{
+}

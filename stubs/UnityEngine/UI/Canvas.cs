@@ -1,0 +1,34 @@
+// Stand-in for Unity's Canvas, CanvasGroup and CanvasRenderer: the root of a UI tree and alpha state.
+// Nothing is drawn; a disabled Canvas hides its tree from the device stand-in's screen.
+namespace UnityEngine
+{
+    public class Canvas : Behaviour
+    {
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        [SerializeField] private float m_Alpha = 1f;
+
+        public float alpha
+        {
+            get { return m_Alpha; }
+            set { m_Alpha = value; }
+        }
+    }
+
+    public class CanvasRenderer : Component
+    {
+        private float alpha = 1f;
+
+        public void SetAlpha(float alpha)
+        {
+            this.alpha = alpha;
+        }
+
+        public float GetAlpha()
+        {
+            return alpha;
+        }
+    }
+}

@@ -1,0 +1,178 @@
+// Stand-in for the player's devices and screen: the Player and tests hand it one device event a line.
+//   click <path>   a pointer click on the active GameObject at that path ("Canvas/Panel/Button", as
+//                  GameObject.Find). A UI object (with a RectTransform, or under a Canvas) gets it
+//                  through the EventSystem as a mouse gives it: pointer exit/enter where the hovered
+//                  object changes, then a click on the first object up the hierarchy that handles it.
+//                  A world object has the mouse pressed at its screen point (Camera.main) for the next
+//                  frame, so that the game's own raycast selection finds it.
+//   key <KeyCode>  the key is down for the next frame.
+//   frames <n>     runs n frames.
+//   show           prints Screen(): the active UI, each active GameObject under an enabled Canvas
+//                  indented by depth, with its texts and the state of its controls.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class DeviceEvents
+    {
+        public static void Handle(string line)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string command = parts.Length > 0 ? parts[0] : "";
+            string argument = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (command)
+            {
+                case "click":
+                    Click(argument);
+                    break;
+                case "key":
+                    KeyCode key;
+                    if (Enum.TryParse(argument, true, out key))
+                        Input.SimulateKeyDown(key);
+                    else
+                        Console.WriteLine("unknown key: " + argument);
+                    break;
+                case "frames":
+                    int n;
+                    if (int.TryParse(argument, out n))
+                        EngineLoop.RunFrames(n);
+                    else
+                        Console.WriteLine("frames needs a number: " + argument);
+                    break;
+                case "show":
+                    Console.Write(Screen());
+                    break;
+                default:
+                    Console.WriteLine("unknown device event: " + line + " (click <path>, key <KeyCode>, frames <n>, show)");
+                    break;
+            }
+        }
+
+        private static void Click(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            if (target == null)
+            {
+                Console.WriteLine("click: no active GameObject at " + path);
+                return;
+            }
+            if (target.GetComponent<RectTransform>() != null || target.GetComponentInParent<Canvas>() != null)
+            {
+                PointerEventData data = new PointerEventData(EventSystem.current);
+                MovePointer(target, data);
+                data.pointerPress = ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
+                if (data.pointerPress != null)
+                    ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+                return;
+            }
+            Camera camera = Camera.main;
+            if (camera == null)
+            {
+                Console.WriteLine("click: no main camera to see " + path);
+                return;
+            }
+            Vector3 point = target.transform.position;
+            Collider collider = target.GetComponent<Collider>();
+            if (collider != null)
+                point = collider.bounds.center;
+            MovePointer(null, new PointerEventData(EventSystem.current));
+            Input.SimulateMouseDown(0, camera.WorldToScreenPoint(point));
+        }
+
+        /// <summary>
+        /// Moves the pointer onto target (null: off the UI). As in Unity, the objects it leaves get
+        /// pointer exit and the objects it enters get pointer enter, up to their common parent.
+        /// </summary>
+        private static void MovePointer(GameObject target, PointerEventData data)
+        {
+            List<GameObject> left = Ancestry(EventSystem.pointerOver);
+            List<GameObject> entered = Ancestry(target);
+            foreach (GameObject go in left)
+            {
+                if (!entered.Contains(go))
+                    ExecuteEvents.Execute(go, data, ExecuteEvents.pointerExitHandler);
+            }
+            EventSystem.pointerOver = target;
+            data.pointerEnter = target;
+            foreach (GameObject go in entered)
+            {
+                if (!left.Contains(go))
+                    ExecuteEvents.Execute(go, data, ExecuteEvents.pointerEnterHandler);
+            }
+        }
+
+        private static List<GameObject> Ancestry(GameObject go)
+        {
+            List<GameObject> list = new List<GameObject>();
+            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
+                list.Add(t.gameObject);
+            return list;
+        }
+
+        /// <summary>
+        /// The screen: each active GameObject under an enabled Canvas, indented by depth, with its texts.
+        /// </summary>
+        public static string Screen()
+        {
+            StringBuilder screen = new StringBuilder();
+            foreach (GameObject go in GameObject.AllLive())
+            {
+                if (go.transform.parent == null && go.activeInHierarchy)
+                    Print(go, -1, screen);
+            }
+            return screen.ToString();
+        }
+
+        /// <summary>
+        /// Prints go and its active children at depth; depth is -1 until the first Canvas.
+        /// </summary>
+        private static void Print(GameObject go, int depth, StringBuilder screen)
+        {
+            Canvas canvas = go.GetComponent<Canvas>();
+            if (canvas != null && !canvas.enabled)
+                return;
+            if (depth < 0 && canvas != null)
+                depth = 0;
+            if (depth >= 0)
+            {
+                screen.Append(' ', depth * 2).Append(go.name).Append(Describe(go)).Append('\n');
+                depth++;
+            }
+            foreach (Transform child in go.transform)
+            {
+                if (child.gameObject.activeSelf)
+                    Print(child.gameObject, depth, screen);
+            }
+        }
+
+        private static string Describe(GameObject go)
+        {
+            StringBuilder text = new StringBuilder();
+            foreach (Component component in go.GetComponents<Component>())
+            {
+                Behaviour behaviour = component as Behaviour;
+                if (behaviour != null && !behaviour.enabled)
+                    continue;
+                if (component is Text)
+                    text.Append(" \"").Append(((Text)component).text).Append('"');
+                else if (component is TMP_Text)
+                    text.Append(" \"").Append(((TMP_Text)component).text).Append('"');
+                else if (component is Button)
+                    text.Append(((Button)component).interactable ? " [button]" : " [button, not interactable]");
+                else if (component is Toggle)
+                    text.Append(((Toggle)component).isOn ? " [toggle on]" : " [toggle off]");
+                else if (component is Slider)
+                    text.Append(" [slider ").Append(((Slider)component).value.ToString(CultureInfo.InvariantCulture)).Append(']');
+                else if (component is InputField)
+                    text.Append(" [input \"").Append(((InputField)component).text).Append("\"]");
+            }
+            return text.ToString();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+// Stand-in for Unity's UnityEngine.UI.Image and RawImage: hold their sprite, fill amount and texture.
+namespace UnityEngine.UI
+{
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private float m_FillAmount = 1f;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+
+        /// <summary>
+        /// Kept between 0 and 1, as in Unity.
+        /// </summary>
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] private Texture m_Texture;
+
+        public Texture texture
+        {
+            get { return m_Texture; }
+            set { m_Texture = value; }
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Core.DataTypes;
+using Modules.Quest;
+using Modules.Spawning;
+using UnityEngine;
+using Util.Weight;
+using Xunit;
+
+namespace Tests.Characters
+{
+    /// <summary>
+    /// The spawner as GamePhasesModule builds it: a weight system over the adventure's monsters, with
+    /// the adventure's draw rule (an Orc forced on the first draw, once) and its spawning ruleset.
+    /// </summary>
+    public class MonsterSpawnerTests : IDisposable
+    {
+        private readonly string assets = Path.Combine(Path.GetTempPath(), "characters-" + Guid.NewGuid().ToString("N"));
+
+        private const string Adventure = @"{""$type"": ""GameObject"", ""name"": ""Adventure"",
+  ""components"": [
+    {""$type"": ""MonsterSpawnRulePerDifficulty"", ""difficulty"": ""Normal"", ""affectedId"": {""id"": ""Orc""},
+     ""initialPercent"": 100, ""drawNeeded"": 0, ""stopAtTargetCount"": 1},
+    {""$type"": ""SpawningRuleset""}]}";
+
+        private readonly MonsterSpawner spawner;
+
+        public MonsterSpawnerTests()
+        {
+            EngineLoop.Reset();
+            Directory.CreateDirectory(Path.Combine(assets, "Resources"));
+            File.WriteAllText(Path.Combine(assets, "Resources", "Adventure.json"), Adventure);
+            Application.SetDataPath(assets);
+
+            GameObject adventure = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Adventure"));
+            var weights = new WeightSystem<EntityId>(1f, 0f, false);
+            // The Orc has no weight: only the rule can draw it.
+            weights.Init(new[]
+            {
+                new WeightSystem<EntityId>.WeightData(new EntityId("Goblin"), 1f),
+                new WeightSystem<EntityId>.WeightData(new EntityId("Orc"), 0f)
+            }, adventure.GetComponents<RulePerDifficulty>().OfType<IDrawRule<EntityId>>().ToList());
+            spawner = new MonsterSpawner(adventure.GetComponent<SpawningRuleset>(), weights.Clone());
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Reset();
+            Application.SetDataPath(null);
+            Directory.Delete(assets, true);
+        }
+
+        [Fact]
+        public void DrawsByWeight_AfterTheRuleForcedItsMonster()
+        {
+            List<EntityId> monsters = spawner.GetMonstersToSpawn(3);
+
+            Assert.Equal(new[] { "Orc", "Goblin", "Goblin" }, monsters.Select(m => m.ToString()));
+        }
+
+        [Fact]
+        public void AnExcludedMonsterIsDrawnAgain()
+        {
+            List<EntityId> monsters = spawner.GetMonstersToSpawn(2, new List<EntityId> { new EntityId("Orc") });
+
+            Assert.Equal(new[] { "Goblin", "Goblin" }, monsters.Select(m => m.ToString()));
+        }
+    }
+}
