@@ -1,9 +1,7 @@
 using System;
-using Core.Asset;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

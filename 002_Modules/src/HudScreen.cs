@@ -10,7 +10,6 @@ using Core.Interface;
 using I2.Loc;
 using Modules;
 using Modules.Character;
-using Modules.Component.Character;
 using Modules.Encounter;
 using Modules.Entity;
 using Modules.GamePhases;

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using Core.Enum;
-using Core.Interface;
-using Modules.AttackSpell;
 
 public interface IBaseModule : IDisposable
 {

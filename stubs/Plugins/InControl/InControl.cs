@@ -5,14 +5,14 @@ namespace InControl
     /// <summary>
     /// A gamepad.
     /// </summary>
-    public class InputDevice
+    public partial class InputDevice
     {
     }
 
     /// <summary>
     /// One control of a gamepad (a button, a stick axis).
     /// </summary>
-    public class InputControl
+    public partial class InputControl
     {
     }
 

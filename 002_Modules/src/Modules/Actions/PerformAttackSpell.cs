@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System;
 using System.Collections;
 using Core.DataTypes;
-using Core.Entity;
 using Modules.Entity;
 
 namespace Modules.Actions

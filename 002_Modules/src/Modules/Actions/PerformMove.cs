@@ -7,10 +7,8 @@ using System.Collections.Generic;
 using Core.DataTypes;
 using Modules.Behaviours;
 using Modules.Board;
-using Modules.Animation;
 using Modules.Sound;
 using Modules.Entity;
-using Core.Entity;
 using Modules.Camera;
 
 namespace Modules.Actions

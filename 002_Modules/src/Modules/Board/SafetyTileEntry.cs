@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using static Modules.Quest.QuestModule;
 
 namespace Modules.Board
 {

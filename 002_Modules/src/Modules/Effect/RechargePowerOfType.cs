@@ -4,7 +4,6 @@ using Core.Interface;
 using Modules.AttackSpell;
 using Modules.Character;
 using Modules.Inventory;
-using Modules.Item;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

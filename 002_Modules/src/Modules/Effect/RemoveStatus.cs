@@ -7,7 +7,6 @@ using Modules.AlbeTiaStatus;
 using Modules.Effect;
 using Modules.GamePhases;
 using Modules.Inventory;
-using Modules.Item;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

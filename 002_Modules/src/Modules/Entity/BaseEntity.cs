@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using Core.Enum;
 using Core.DataTypes;
-using Core.Screen;
 using Core.Interface;
 using Torrotor.Framework.AssetBundle;
 using Core;

@@ -3,9 +3,8 @@ using UnityEngine;
 using Core.Enum;
 using Core.DataTypes;
 using Core.Interface;
-using Core.Screen;
 using Modules.Board;
-using Modules.Physic;
+using Modules.Screen;
 using static Modules.Screen.ToolTipSystem;
 
 namespace Modules.Entity

@@ -13,7 +13,6 @@ using Modules.Tutorial;
 using Core;
 using Modules.Camera;
 using Modules.Board;
-using Core.Utils;
 
 namespace Modules.GamePhases
 {
