@@ -1,15 +1,11 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Core.Asset;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Core.Utils;
-using Core.Utils.UI;
 using Modules.Character;
 using Modules.Inventory;
-using Modules.Item;
 using UnityEngine;
 
 

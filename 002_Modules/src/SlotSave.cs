@@ -1,4 +1,3 @@
-using Modules.FTUE;
 using Modules.Save;
 using System;
 using UnityEngine;

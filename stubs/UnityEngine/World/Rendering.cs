@@ -69,7 +69,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Shader shader;
+        /// <summary>A material always has a shader: "Standard" unless its data or constructor names another.</summary>
+        public Shader shader = Shader.Find("Standard");
         public Color color = Color.white;
         public Texture mainTexture;
         public Vector2 mainTextureScale = Vector2.one;

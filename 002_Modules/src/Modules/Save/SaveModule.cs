@@ -2,7 +2,6 @@ using Torrotor.Framework.AssetBundle;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.FTUE;
 using Modules.Screen;
 using System;
 using System.Collections;
