@@ -620,7 +620,7 @@ namespace UnityEngine
             Advance(deltaTime * m_Speed);
         }
 
-        private void Advance(float dt)
+        private void Advance(float dt, int hops = 0)
         {
             AnimatorControllerState state = current;
             float before = stateTime;
@@ -655,9 +655,9 @@ namespace UnityEngine
                     float rest = stateTime - length;
                     Exit();
                     Enter(next, 0f);
-                    if (rest > 0f && next != state)
+                    if (rest > 0f && next != state && hops < 8)
                     {
-                        Advance(rest / Math.Max(next.speed, 0.0001f));
+                        Advance(rest / Math.Max(state.speed, 0.0001f), hops + 1);
                     }
                 }
             }
