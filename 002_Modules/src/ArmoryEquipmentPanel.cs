@@ -35,9 +35,19 @@ public class ArmoryEquipmentPanel : MonoBehaviour
     private EEquipmentType equipmentType;
     private IArmoryModule armoryModule;
     private IInventoryModule inventoryModule;
+    private bool isInit;
 
-    private void Awake()
+    /// <summary>
+    /// Also called by SetModel, as the screen sets the model before it first activates the panel;
+    /// guarded by isInit so the handlers are added once.
+    /// </summary>
+    public void Awake()
     {
+        if (isInit)
+        {
+            return;
+        }
+        isInit = true;
         armoryModule = GameEngine.Module<IArmoryModule>();
         inventoryModule = GameEngine.Module<IInventoryModule>();
         armoryModule.OnUnlockedEvent += OnArmoryChange;
@@ -57,6 +67,7 @@ public class ArmoryEquipmentPanel : MonoBehaviour
     /// </summary>
     public void SetModel(ArmoryEquipmentPanelModel model)
     {
+        Awake();
         this.model = model;
         ArmoryEquipmentModel first = model.defaultEquipment != null ? model.defaultEquipment : model.equipments.Count > 0 ? model.equipments[0] : null;
         if (first != null)

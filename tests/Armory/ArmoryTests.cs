@@ -53,7 +53,7 @@ namespace Tests.Armory
   ""ArmoryScreen"": {""$type"": ""GameObject"", ""name"": ""Armory"",
   ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""Canvas""}, {""$type"": ""ArmoryScreen"", ""craftingPopup"": {""$ref"": ""Popup""}}],
   ""children"": [
-    {""name"": ""Equipment"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""ArmoryEquipmentPanel"", ""armoryScreen"": {""$ref"": """"},
+    {""name"": ""Equipment"", ""active"": false, ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""ArmoryEquipmentPanel"", ""armoryScreen"": {""$ref"": """"},
       ""defaultEquipmentIcon"": {""$ref"": ""Equipment/Default""}, ""equipmentIcons"": [{""$ref"": ""Equipment/Item0""}],
       ""itemName"": {""$ref"": ""Equipment/Info""}, ""itemDescription"": {""$ref"": ""Equipment/Info""}, ""rarity"": {""$ref"": ""Equipment/Info""},
       ""enhancementLvl"": {""$ref"": ""Equipment/Info""}, ""powerType"": {""$ref"": ""Equipment/Info""},
@@ -187,6 +187,37 @@ namespace Tests.Armory
             save.SelectedSlot = ESlots.SLOT_0;
         }
 
+        /// <summary>
+        /// Opens the armory screen on Artus's main weapons as the screen opens a tab: the model
+        /// first, then the panel shown.
+        /// </summary>
+        private void OpenMainWeaponTab()
+        {
+            IAssetRequest<GameObject> screen = bundles.GetAsset<GameObject>(Asset("ArmoryScreen"));
+            Assert.True(EngineLoop.RunUntil(() => screen.Complete, 10));
+            GameObject armoryScreen = UnityEngine.Object.Instantiate(screen.Asset);
+            armoryScreen.name = "Armory";
+            ArmoryEquipmentPanel panel = armoryScreen.GetComponentInChildren<ArmoryEquipmentPanel>(true);
+            panel.SetModel(armory.GetArmoryEquipmentPanelModel(EHero.ArtusCimber, EEquipmentType.MAIN_WEAPON));
+            panel.gameObject.SetActive(true);
+            EngineLoop.RunFrame();
+        }
+
+        [Fact]
+        public void EquippingAnUnlockedItemFromTheEquipmentTab_ReplacesTheEquippedOne()
+        {
+            StartGame();
+            armory.Unlock(EHero.ArtusCimber, Sword);
+            OpenMainWeaponTab();
+
+            DeviceEvents.Handle("click Armory/Equipment/Item0");
+            DeviceEvents.Handle("click Armory/Equipment/Equip");
+
+            ArmoryEquipmentPanelModel model = armory.GetArmoryEquipmentPanelModel(EHero.ArtusCimber, EEquipmentType.MAIN_WEAPON);
+            Assert.True(model.equipments[0].isEquipped);
+            Assert.False(model.defaultEquipment.isEquipped);
+        }
+
         [Fact]
         public void CraftingFromTheEquipmentTabSpendsTheRecipeAndGold_EquipsTheItem_KeptInTheSlotSave()
         {
@@ -196,12 +227,7 @@ namespace Tests.Armory
             inventory.AddItemToPlayerInventory(new ItemId("Wood"), 2);
             inventory.AddItemToPlayerInventory(new ItemId("Gem"), 1);
             inventory.AddItemToPlayerInventory(Gold, 60);
-            IAssetRequest<GameObject> screen = bundles.GetAsset<GameObject>(Asset("ArmoryScreen"));
-            Assert.True(EngineLoop.RunUntil(() => screen.Complete, 10));
-            GameObject armoryScreen = UnityEngine.Object.Instantiate(screen.Asset);
-            armoryScreen.name = "Armory";
-            armoryScreen.GetComponentInChildren<ArmoryEquipmentPanel>().SetModel(armory.GetArmoryEquipmentPanelModel(EHero.ArtusCimber, EEquipmentType.MAIN_WEAPON));
-            EngineLoop.RunFrame();
+            OpenMainWeaponTab();
 
             DeviceEvents.Handle("click Armory/Equipment/Item0");
             DeviceEvents.Handle("click Armory/Equipment/Craft");
