@@ -65,26 +65,21 @@ namespace Tests.Plugins
             modules.Add(typeof(IGamePhasesModule), new GamePhasesModule(none));
             var achievements = new AchievementModule(JsonUtility.FromJson<AssetPath>("{\"assetBundle\": \"configs\", \"assetName\": \"Achievements\"}"));
             modules.Add(typeof(IAchievementModule), achievements);
-            Run(runner, Wait(achievements.Initialize()));
+            Run(runner, achievements.Initialize());
             return achievements;
         }
 
-        private static void Run(CoroutineRunner runner, IEnumerator routine)
+        private static void Run(CoroutineRunner runner, object routine)
         {
             bool done = false;
             runner.Invoke(Then(routine, () => done = true));
             Assert.True(EngineLoop.RunUntil(() => done, 200));
         }
 
-        private static IEnumerator Then(IEnumerator routine, Action done)
+        private static IEnumerator Then(object routine, Action done)
         {
             yield return routine;
             done();
-        }
-
-        private static IEnumerator Wait(Coroutine coroutine)
-        {
-            yield return coroutine;
         }
 
         [Fact]
@@ -101,11 +96,12 @@ namespace Tests.Plugins
         }
 
         [Fact]
-        public void WithoutSteamTheUnlockIsDropped()
+        public void WithoutSteamTheUnlockIsDroppedNotQueued()
         {
             AchievementModule achievements = StartAchievements();
             achievements.CheckDiceRollAchievement(20);
             SteamManager.SignIn(76561198000000001, "Tester");
+            EngineLoop.RunFrames(40);
 
             bool achieved;
             SteamUserStats.GetAchievement("ACH_NATURAL_20", out achieved);

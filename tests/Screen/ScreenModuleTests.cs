@@ -10,10 +10,12 @@ using Modules.Screen;
 using TMPro;
 using Torrotor.Framework.AssetBundle;
 using UnityEngine;
-using Xunit;
 
 namespace Tests.Screen
 {
+    // Inside the namespace, so that Xunit.Assert wins over the game's own internal Assert.
+    using Xunit;
+
     public class ScreenModuleTests : IDisposable
     {
         private const string Bundle = @"{""$bundle"": {
