@@ -20,8 +20,6 @@ using Xunit;
 
 namespace Tests.Armory
 {
-    using Assert = Xunit.Assert;
-
     /// <summary>
     /// The save, screen, sound, inventory and armory modules as GameEngine builds and registers
     /// them, over one configs bundle holding their configs, a few items and an armory screen with

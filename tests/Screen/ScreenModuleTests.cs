@@ -53,6 +53,9 @@ namespace Tests.Screen
         {
             EngineLoop.Reset();
             Application.SetPersistentDataPath(folder);
+            // The save folder is found beside the data folder once signed in to Steam.
+            Application.SetDataPath(Path.Combine(folder, "Assets"));
+            SteamManager.SignIn(76561198000000000, "Tester");
             string bundleFolder = Path.Combine(folder, "AssetBundles", "StandaloneLinux64");
             Directory.CreateDirectory(bundleFolder);
             File.WriteAllText(Path.Combine(bundleFolder, "screens"), Bundle);
@@ -66,6 +69,7 @@ namespace Tests.Screen
         public void Dispose()
         {
             engine.Dispose();
+            SteamManager.SignOut();
             EngineLoop.Reset();
             Directory.Delete(folder, true);
         }
@@ -130,6 +134,20 @@ namespace Tests.Screen
             Wait(screenModule.ReturnToPreviousState());
             Assert.Equal(EScreenState.MainMenu, screenModule.CurrentState);
             Assert.True(screenModule.IsShown(EScreen.MainMenu));
+            Assert.False(screenModule.IsShown(EScreen.GameLoading));
+        }
+
+        [Fact]
+        public void AHideRequestedWhileTheScreenLoadsCancelsItsShow()
+        {
+            var screenModule = AddModule<IScreenModule, ScreenModule>(new ScreenModule(AssetAt("ScreenModuleConfig")));
+
+            screenModule.ShowScreen(EScreen.GameLoading);
+            Assert.False(screenModule.IsScreenLoaded(EScreen.GameLoading));
+            screenModule.HideScreen(EScreen.GameLoading);
+
+            Assert.True(EngineLoop.RunUntil(() => screenModule.IsScreenLoaded(EScreen.GameLoading), 100));
+            EngineLoop.RunFrames(2);
             Assert.False(screenModule.IsShown(EScreen.GameLoading));
         }
     }

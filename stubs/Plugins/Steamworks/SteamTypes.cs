@@ -47,7 +47,7 @@ namespace Steamworks
 
     public enum ELeaderboardUploadScoreMethod
     {
-        k_ELeaderboardUploadScoreMethodKeepBest = 1
+        k_ELeaderboardUploadScoreMethodKeepBest
     }
 
     public struct LeaderboardFindResult_t

@@ -28,6 +28,9 @@ namespace Steamworks
             return true;
         }
 
+        /// <summary>
+        /// What the game unlocked; fails (false) when Steam is not initialized.
+        /// </summary>
         public static bool GetAchievement(string pchName, out bool pbAchieved)
         {
             pbAchieved = SteamManager.Initialized && achievements.Contains(pchName);

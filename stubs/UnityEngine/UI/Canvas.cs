@@ -1,5 +1,7 @@
 // Stand-in for Unity's Canvas, CanvasGroup and CanvasRenderer: the root of a UI tree and alpha state.
 // Nothing is drawn; a disabled Canvas hides its tree from the device stand-in's screen.
+using System;
+
 namespace UnityEngine
 {
     public class Canvas : Behaviour
@@ -19,7 +21,7 @@ namespace UnityEngine
 
     public class CanvasRenderer : Component
     {
-        private float alpha = 1f;
+        [NonSerialized] private float alpha = 1f;
 
         public void SetAlpha(float alpha)
         {

@@ -179,7 +179,7 @@ namespace Modules.Screen
 
         public Coroutine ReturnToPreviousState()
         {
-            return StartCoroutine(ExitState_Internal());
+            return ExitState();
         }
 
         private IEnumerator InitBaseState_Internal()
@@ -187,9 +187,10 @@ namespace Modules.Screen
             states.Clear();
             states.Add(baseState);
 
-            // Permanent screens stay shown whatever state is entered later.
+            // Permanent screens stay shown whatever state is entered later, and are ready before
+            // the base state's screens.
             foreach (EScreen screen in config.PermanentScreens)
-                MakeScreenPermanentActive(screen);
+                yield return MakePermanentActive(screen);
 
             yield return SwitchState(EScreenState.None, baseState);
         }
@@ -331,12 +332,7 @@ namespace Modules.Screen
         /// </summary>
         public void MakeScreenPermanentActive(EScreen screenType)
         {
-            int count;
-            permanentScreens.TryGetValue(screenType, out count);
-            permanentScreens[screenType] = count + 1;
-
-            if (count == 0)
-                ShowScreen(screenType);
+            MakePermanentActive(screenType);
         }
 
         public void ReleasePemanentScreenActive(EScreen screenType)
@@ -353,6 +349,18 @@ namespace Modules.Screen
 
             permanentScreens.Remove(screenType);
             HideScreen(screenType);
+        }
+
+        /// <summary>
+        /// Returns the show of the first call, null for the others.
+        /// </summary>
+        private Coroutine MakePermanentActive(EScreen screenType)
+        {
+            int count;
+            permanentScreens.TryGetValue(screenType, out count);
+            permanentScreens[screenType] = count + 1;
+
+            return count == 0 ? ShowScreen(screenType) : null;
         }
 
         private ScreenHandle GetOrLoadHandle(EScreen screenType)

@@ -1,12 +1,14 @@
 // Stand-in for Unity's UnityEngine.EventSystems.EventSystem: the current event system, the selected
 // object, and whether the pointer is over UI (set by the device stand-in's clicks).
+using System;
+
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
         private static EventSystem s_Current;
 
-        private GameObject m_CurrentSelected;
+        [NonSerialized] private GameObject m_CurrentSelected;
 
         /// <summary>
         /// The UI object the pointer is over, null when it is over the world (set by DeviceEvents).

@@ -1,5 +1,6 @@
 // Stand-in for Unity's UnityEngine.UI.Graphic and MaskableGraphic: a UI element's colour and its
 // CanvasRenderer's alpha. Nothing is drawn.
+using System;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -8,7 +9,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
 
-        private CanvasRenderer m_CanvasRenderer;
+        [NonSerialized] private CanvasRenderer m_CanvasRenderer;
 
         public virtual Color color
         {
