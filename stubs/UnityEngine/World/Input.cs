@@ -6,9 +6,9 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly Dictionary<KeyCode, int> keyDownFrame = new Dictionary<KeyCode, int>();
-        static readonly Dictionary<int, int> mouseDownFrame = new Dictionary<int, int>();
-        static Vector3 lastMousePosition;
+        private static readonly Dictionary<KeyCode, int> keyDownFrame = new Dictionary<KeyCode, int>();
+        private static readonly Dictionary<int, int> mouseDownFrame = new Dictionary<int, int>();
+        private static Vector3 lastMousePosition;
 
         /// <summary>Presses key during the next frame that runs.</summary>
         public static void SimulateKeyDown(KeyCode key)
@@ -31,15 +31,11 @@ namespace UnityEngine
             lastMousePosition = Vector3.zero;
         }
 
-        static bool IsThisFrame(int frame) { return frame == Time.frameCount; }
+        private static bool IsThisFrame(int frame) { return frame == Time.frameCount; }
 
         public static Vector3 mousePosition { get { return lastMousePosition; } }
 
-        public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-
         public static Touch[] touches { get { return new Touch[0]; } }
-
-        public static int touchCount { get { return 0; } }
 
         public static bool GetKeyDown(KeyCode key)
         {
@@ -63,12 +59,6 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return GetMouseButtonDown(button); }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            int frame;
-            return mouseDownFrame.TryGetValue(button, out frame) && frame == Time.frameCount - 1;
-        }
-
         public static bool anyKeyDown
         {
             get
@@ -81,15 +71,11 @@ namespace UnityEngine
             }
         }
 
-        public static bool anyKey { get { return anyKeyDown; } }
-
         public static float GetAxis(string axisName) { return 0f; }
     }
 
     /// <summary>A touch on a touch screen; there is none here.</summary>
     public struct Touch
     {
-        public int fingerId;
-        public Vector2 position;
     }
 }

@@ -15,7 +15,7 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        private static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             Vector3 n = axis.normalized;
             float half = angle * Mathf.Deg2Rad * 0.5f;
@@ -54,7 +54,7 @@ namespace UnityEngine
             set { this = Euler(value); }
         }
 
-        static float Wrap(float angle)
+        private static float Wrap(float angle)
         {
             angle %= 360f;
             return angle < 0f ? angle + 360f : angle;
@@ -74,7 +74,7 @@ namespace UnityEngine
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
-        static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
+        private static Quaternion FromBasis(Vector3 c0, Vector3 c1, Vector3 c2)
         {
             float m00 = c0.x, m10 = c0.y, m20 = c0.z;
             float m01 = c1.x, m11 = c1.y, m21 = c1.z;
@@ -104,13 +104,13 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion Normalize(Quaternion q)
+        private static Quaternion Normalize(Quaternion q)
         {
             float m = (float)Math.Sqrt(Dot(q, q));
             return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
         }
 
-        public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+        private static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
@@ -138,12 +138,6 @@ namespace UnityEngine
             float sa = (float)Math.Sin((1f - t) * theta) / (float)Math.Sin(theta);
             float sb = (float)Math.Sin(t * theta) / (float)Math.Sin(theta);
             return new Quaternion(a.x * sa + b.x * sb, a.y * sa + b.y * sb, a.z * sa + b.z * sb, a.w * sa + b.w * sb);
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            return angle == 0f ? to : Slerp(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)

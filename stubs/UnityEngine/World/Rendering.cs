@@ -13,20 +13,11 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D() { }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class RenderTexture : Texture
     {
         public int depth;
-
-        public RenderTexture() { }
 
         public RenderTexture(int width, int height, int depth)
         {
@@ -34,20 +25,12 @@ namespace UnityEngine
             this.height = height;
             this.depth = depth;
         }
-
-        public void Release() { }
     }
 
     public class Sprite : Object
     {
         public Rect rect;
         public Texture2D texture;
-        public Vector2 pivot;
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
-        }
     }
 
     public class Shader : Object
@@ -72,9 +55,7 @@ namespace UnityEngine
         /// <summary>A material always has a shader: "Standard" unless its data or constructor names another.</summary>
         public Shader shader = Shader.Find("Standard");
         public Color color = Color.white;
-        public Texture mainTexture;
-        public Vector2 mainTextureScale = Vector2.one;
-        public Vector2 mainTextureOffset = Vector2.zero;
+        public Vector2 mainTextureScale = new Vector2(1f, 1f);
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
@@ -90,19 +71,13 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             color = source.color;
-            mainTexture = source.mainTexture;
             mainTextureScale = source.mainTextureScale;
-            mainTextureOffset = source.mainTextureOffset;
             colors = new Dictionary<string, Color>(source.colors);
             floats = new Dictionary<string, float>(source.floats);
         }
 
         public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-        public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : default(Color); }
         public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-        public float GetFloat(string propertyName) { float f; return floats.TryGetValue(propertyName, out f) ? f : 0f; }
-        public void SetInt(string propertyName, int value) { floats[propertyName] = value; }
-        public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName) || floats.ContainsKey(propertyName); }
     }
 
     public sealed class MaterialPropertyBlock
@@ -111,14 +86,12 @@ namespace UnityEngine
         internal readonly Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) { Color c; return colors.TryGetValue(name, out c) ? c : default(Color); }
         public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { float f; return floats.TryGetValue(name, out f) ? f : 0f; }
-        public void Clear() { colors.Clear(); floats.Clear(); }
 
         internal void CopyFrom(MaterialPropertyBlock other)
         {
-            Clear();
+            colors.Clear();
+            floats.Clear();
             foreach (KeyValuePair<string, Color> kv in other.colors) colors[kv.Key] = kv.Value;
             foreach (KeyValuePair<string, float> kv in other.floats) floats[kv.Key] = kv.Value;
         }
@@ -131,18 +104,6 @@ namespace UnityEngine
         public Vector2[] uv = new Vector2[0];
         public Vector3[] normals = new Vector3[0];
         public Color[] colors = new Color[0];
-
-        /// <summary>The box around the vertices.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                if (vertices == null || vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
-                Bounds b = new Bounds(vertices[0], Vector3.zero);
-                foreach (Vector3 v in vertices) b.Encapsulate(v);
-                return b;
-            }
-        }
 
         /// <summary>Face normals averaged at each vertex.</summary>
         public void RecalculateNormals()
@@ -159,19 +120,11 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             normals = n;
         }
-
-        public void RecalculateBounds() { }
     }
 
     public sealed class MeshFilter : Component
     {
-        public Mesh sharedMesh;
-
-        public Mesh mesh
-        {
-            get { return sharedMesh; }
-            set { sharedMesh = value; }
-        }
+        public Mesh mesh;
     }
 
     public class Renderer : Component
@@ -180,7 +133,6 @@ namespace UnityEngine
         public Material[] sharedMaterials = new Material[0];
         public UnityEngine.Rendering.ShadowCastingMode shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.On;
         public bool receiveShadows = true;
-        public int sortingOrder;
         [NonSerialized] private Material[] instanceMaterials;
         [NonSerialized] private readonly MaterialPropertyBlock propertyBlock = new MaterialPropertyBlock();
 
@@ -227,9 +179,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>A box of the renderer's size at its transform (a unit box: nothing is drawn).</summary>
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-
         public void GetPropertyBlock(MaterialPropertyBlock properties) { properties.CopyFrom(propertyBlock); }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties) { propertyBlock.CopyFrom(properties); }
@@ -251,29 +200,17 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-
-        public Vector3 GetPosition(int index) { return positions[index]; }
-    }
-
-    public enum LightType
-    {
-        Spot,
-        Directional,
-        Point
     }
 
     public class Light : Behaviour
     {
-        public LightType type = LightType.Directional;
         public Color color = Color.white;
         public float intensity = 1f;
-        public float range = 10f;
     }
 
     public static class RenderSettings
     {
         public static Color ambientLight = Color.gray;
-        public static bool fog;
         public static Color fogColor = Color.gray;
         public static float fogStartDistance;
         public static float fogEndDistance = 300f;
@@ -285,9 +222,6 @@ namespace UnityEngine
         public static Color color = Color.white;
 
         public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 
     [Serializable]
@@ -295,8 +229,6 @@ namespace UnityEngine
     {
         public Color color;
         public float time;
-
-        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
     }
 
     [Serializable]
@@ -304,21 +236,18 @@ namespace UnityEngine
     {
         public float alpha;
         public float time;
-
-        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
     }
 
     /// <summary>Colour keys and alpha keys along 0..1, blended linearly.</summary>
     [Serializable]
     public class Gradient
     {
-        public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0f), new GradientColorKey(Color.white, 1f) };
-        public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1f, 0f), new GradientAlphaKey(1f, 1f) };
+        public GradientColorKey[] colorKeys = new GradientColorKey[0];
+        public GradientAlphaKey[] alphaKeys = new GradientAlphaKey[0];
 
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys)
+        private static float Fraction(float from, float to, float time)
         {
-            this.colorKeys = colorKeys;
-            this.alphaKeys = alphaKeys;
+            return from != to ? Mathf.Clamp01((time - from) / (to - from)) : 0f;
         }
 
         public Color Evaluate(float time)
@@ -332,7 +261,7 @@ namespace UnityEngine
                     if (time <= colorKeys[i].time)
                     {
                         c = i == 0 ? colorKeys[0].color : Color.Lerp(colorKeys[i - 1].color, colorKeys[i].color,
-                            Mathf.InverseLerp(colorKeys[i - 1].time, colorKeys[i].time, time));
+                            Fraction(colorKeys[i - 1].time, colorKeys[i].time, time));
                         break;
                     }
                     c = colorKeys[i].color;
@@ -347,7 +276,7 @@ namespace UnityEngine
                     if (time <= alphaKeys[i].time)
                     {
                         a = i == 0 ? alphaKeys[0].alpha : Mathf.Lerp(alphaKeys[i - 1].alpha, alphaKeys[i].alpha,
-                            Mathf.InverseLerp(alphaKeys[i - 1].time, alphaKeys[i].time, time));
+                            Fraction(alphaKeys[i - 1].time, alphaKeys[i].time, time));
                         break;
                     }
                     a = alphaKeys[i].alpha;

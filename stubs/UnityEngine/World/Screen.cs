@@ -11,15 +11,8 @@ namespace UnityEngine
         public int height { get; set; }
         public int refreshRate { get; set; }
 
+        /// <summary>Includes the refresh rate, as in Unity.</summary>
         public override string ToString() { return string.Format("{0} x {1} @ {2}Hz", width, height, refreshRate); }
-    }
-
-    public enum FullScreenMode
-    {
-        ExclusiveFullScreen,
-        FullScreenWindow,
-        MaximizedWindow,
-        Windowed
     }
 
     public static class Screen
@@ -34,14 +27,7 @@ namespace UnityEngine
 
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static float dpi { get { return 96f; } }
-
-        public static bool fullScreen
-        {
-            get { return fullScreenMode != FullScreenMode.Windowed; }
-            set { fullScreenMode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
+        public static bool fullScreen { get; set; } = true;
 
         /// <summary>The display's own mode (the desktop), whatever the game's window size.</summary>
         public static Resolution currentResolution { get { return Mode(1920, 1080); } }
@@ -56,18 +42,11 @@ namespace UnityEngine
             Screen.fullScreen = fullscreen;
         }
 
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
-        {
-            Screen.width = width;
-            Screen.height = height;
-            fullScreenMode = fullscreenMode;
-        }
-
         internal static void Reset()
         {
             width = 1920;
             height = 1080;
-            fullScreenMode = FullScreenMode.FullScreenWindow;
+            fullScreen = true;
         }
     }
 
@@ -75,23 +54,13 @@ namespace UnityEngine
     {
         private static int level = 3;
 
-        public static string[] names { get { return new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" }; } }
-
-        public static int vSyncCount { get; set; } = 1;
-
         public static int GetQualityLevel() { return level; }
 
-        public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
-
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges)
-        {
-            level = Mathf.Clamp(index, 0, names.Length - 1);
-        }
+        public static void SetQualityLevel(int index) { level = index; }
 
         internal static void Reset()
         {
             level = 3;
-            vSyncCount = 1;
         }
     }
 
@@ -104,14 +73,12 @@ namespace UnityEngine
 
     public enum CursorMode
     {
-        Auto,
-        ForceSoftware
+        Auto
     }
 
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
 
         /// <summary>No pointer is drawn: the image is not kept.</summary>
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
@@ -121,7 +88,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             lockState = CursorLockMode.None;
-            visible = true;
         }
     }
 

@@ -33,11 +33,10 @@ namespace UnityEngine
             foreach (Action serve in now) serve();
         }
 
-        /// <summary>Fetches url: its bytes, or an error; code is the HTTP status (200 for a file read).</summary>
-        internal static byte[] Fetch(string url, out string error, out long code)
+        /// <summary>Fetches url: its bytes, or null and an error (an HTTP error status still returns the body).</summary>
+        internal static byte[] Fetch(string url, out string error)
         {
             error = null;
-            code = 0;
             try
             {
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
@@ -48,7 +47,6 @@ namespace UnityEngine
                         error = "Cannot connect to destination host";
                         return null;
                     }
-                    code = 200;
                     return File.ReadAllBytes(path);
                 }
                 Uri uri = new Uri(url);
@@ -58,13 +56,7 @@ namespace UnityEngine
                     return null;
                 }
                 HttpResponseMessage response = http.GetAsync(uri).GetAwaiter().GetResult();
-                code = (long)response.StatusCode;
-                byte[] data = response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
-                if (!response.IsSuccessStatusCode)
-                {
-                    error = "HTTP/1.1 " + code + " " + response.ReasonPhrase;
-                }
-                return data;
+                return response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
             }
             catch (Exception e)
             {
@@ -75,11 +67,9 @@ namespace UnityEngine
     }
 
     /// <summary>Legacy download: yielded by a coroutine until done.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         private readonly string requestUrl;
-        private byte[] data;
-        private string errorText;
         private bool done;
 
         public WWW(string url)
@@ -90,122 +80,76 @@ namespace UnityEngine
 
         private void Serve()
         {
-            long code;
-            data = WebRequests.Fetch(requestUrl, out errorText, out code);
+            string errorText;
+            WebRequests.Fetch(requestUrl, out errorText);
+            error = errorText;
             done = true;
         }
 
         public override bool keepWaiting { get { return !done; } }
 
-        public string url { get { return requestUrl; } }
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1f : 0f; } }
-        public string error { get { return errorText; } }
-        public byte[] bytes { get { return data ?? new byte[0]; } }
-        public string text { get { return data != null ? System.Text.Encoding.UTF8.GetString(data) : ""; } }
+        public string error { get; private set; }
 
         /// <summary>The downloaded video: a placeholder that plays for zero seconds.</summary>
         public MovieTexture GetMovieTexture()
         {
             return new MovieTexture { name = Path.GetFileNameWithoutExtension(requestUrl) };
         }
-
-        public void Dispose() { }
     }
 }
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         internal byte[] bytes;
 
         public byte[] data { get { return bytes; } }
-        public string text { get { return bytes != null ? System.Text.Encoding.UTF8.GetString(bytes) : null; } }
-        public bool isDone { get; internal set; }
-
-        public void Dispose() { }
-    }
-
-    public sealed class DownloadHandlerBuffer : DownloadHandler
-    {
-    }
-
-    public sealed class UnityWebRequestAsyncOperation : AsyncOperation
-    {
-        public UnityWebRequest webRequest { get; internal set; }
-
-        internal void Finish() { SetDone(); }
     }
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result
-        {
-            InProgress,
-            Success,
-            ConnectionError,
-            ProtocolError,
-            DataProcessingError
-        }
+        private AsyncOperation operation;
 
-        private UnityWebRequestAsyncOperation operation;
-
-        public UnityWebRequest(string url, string method)
+        private UnityWebRequest(string url)
         {
             this.url = url;
-            this.method = method;
         }
 
         public static UnityWebRequest Get(string uri)
         {
-            return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
+            return new UnityWebRequest(uri) { downloadHandler = new DownloadHandler() };
         }
 
-        public string url { get; set; }
-        public string method { get; set; }
-        public DownloadHandler downloadHandler { get; set; }
+        public string url { get; private set; }
+        public DownloadHandler downloadHandler { get; private set; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
-        public Result result { get; private set; }
-        public bool isNetworkError { get { return result == Result.ConnectionError; } }
-        public bool isHttpError { get { return result == Result.ProtocolError; } }
 
-        /// <summary>Legacy flag: a failure to reach the source (an HTTP error status does not count).</summary>
-        public bool isError { get { return isNetworkError; } }
+        /// <summary>Legacy flag: the source could not be reached or read.</summary>
+        public bool isError { get { return error != null; } }
 
-        public float downloadProgress { get { return isDone ? 1f : operation != null ? 0f : -1f; } }
+        public float downloadProgress { get { return isDone ? 1f : 0f; } }
 
-        /// <summary>Starts the request; it is served at the start of the next frame.</summary>
-        public UnityWebRequestAsyncOperation SendWebRequest()
+        /// <summary>Starts the request (legacy name of SendWebRequest); it is served at the start of the next frame.</summary>
+        public AsyncOperation Send()
         {
             if (operation == null)
             {
-                operation = new UnityWebRequestAsyncOperation { webRequest = this };
+                operation = new AsyncOperation();
                 WebRequests.Enqueue(Serve);
             }
             return operation;
         }
 
-        /// <summary>Legacy name of SendWebRequest.</summary>
-        public AsyncOperation Send() { return SendWebRequest(); }
-
         private void Serve()
         {
             string errorText;
-            long code;
-            byte[] data = WebRequests.Fetch(url, out errorText, out code);
-            responseCode = code;
+            downloadHandler.bytes = WebRequests.Fetch(url, out errorText);
             error = errorText;
-            result = code == 0 ? Result.ConnectionError : errorText != null ? Result.ProtocolError : Result.Success;
-            if (downloadHandler != null)
-            {
-                downloadHandler.bytes = data;
-                downloadHandler.isDone = true;
-            }
             isDone = true;
-            operation.Finish();
+            operation.SetDone();
         }
 
         public void Dispose() { }
