@@ -100,6 +100,7 @@ namespace Tests.Characters
         public CombatTests()
         {
             EngineLoop.Reset();
+            ForgetEntityModule();
             Application.SetPersistentDataPath(folder);
             string bundleFolder = Directory.CreateDirectory(Path.Combine(folder, "AssetBundles", "StandaloneLinux64")).FullName;
             File.WriteAllText(Path.Combine(bundleFolder, "combat"), Bundle);
@@ -129,7 +130,17 @@ namespace Tests.Characters
             modules.Remove(typeof(IAchievementModule));
             engine.Dispose();
             EngineLoop.Reset();
+            ForgetEntityModule();
             Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// HeroUtil keeps the first entity module it finds for the whole run, as the game has one;
+        /// each test's engine has its own.
+        /// </summary>
+        private static void ForgetEntityModule()
+        {
+            typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         private void Add<TInterface>(IBaseModule module)
