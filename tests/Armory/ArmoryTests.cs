@@ -1,10 +1,4 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Security.Cryptography;
-using Core.Config;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
@@ -25,14 +19,9 @@ namespace Tests.Armory
     /// them, over one configs bundle holding their configs, a few items and an armory screen with
     /// its equipment tab and crafting popup; a Steam user is signed in and a new slot selected.
     /// </summary>
-    public class ArmoryTests : IDisposable
+    public class ArmoryTests : TestGame
     {
-        private const string Platform = "StandaloneLinux64";
         private const uint ExplorerAppId = 9001;
-        private const ulong SteamId = 76561198000000001;
-        private readonly string root = Path.Combine(Path.GetTempPath(), "armory-" + Guid.NewGuid().ToString("N"));
-        private readonly Type engineType = typeof(BaseModule).Assembly.GetType("GameEngine");
-        private AssetBundleModule bundles;
         private SaveModule save;
         private IInventoryModule inventory;
         private IArmoryModule armory;
@@ -100,47 +89,7 @@ namespace Tests.Armory
 
         public ArmoryTests()
         {
-            EngineLoop.Reset();
-            Application.SetDataPath(Directory.CreateDirectory(Path.Combine(root, "Assets")).FullName);
-            Application.SetPersistentDataPath(Path.Combine(root, "persistent"));
-            Application.SetStreamingAssetsPath(Path.Combine(root, "StreamingAssets"));
-            SteamManager.SignIn(SteamId, "Tester");
-        }
-
-        public void Dispose()
-        {
-            SteamManager.SignOut();
-            EngineLoop.Reset();
-            Directory.Delete(root, true);
-        }
-
-        private void WriteBundles()
-        {
-            string source = Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", Platform)).FullName;
-            File.WriteAllText(Path.Combine(source, "versioning.ab"), "1.0");
-            File.WriteAllText(Path.Combine(source, "1.0"), "{\"$bundle\": {\"AssetBundleManifest\": {\"$type\": \"AssetBundleManifest\", \"bundles\": [\"configs\"]}}}");
-            File.WriteAllText(Path.Combine(source, "configs"), Configs);
-            string hash = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(Path.Combine(source, "configs"))));
-            File.WriteAllText(Path.Combine(source, "1.0_checksum"), "{\"database\": [{\"fileName\": \"configs\", \"hash\": \"" + hash + "\"}]}");
-        }
-
-        private static AssetPath Asset(string name)
-        {
-            return JsonUtility.FromJson<AssetPath>("{\"assetBundle\": \"configs\", \"assetName\": \"" + name + "\"}");
-        }
-
-        private static void Run(object routine)
-        {
-            bool done = false;
-            GameObject host = new GameObject("Wait");
-            host.AddComponent<CoroutineComponent>().StartCoroutine(Wait(routine, () => done = true));
-            Assert.True(EngineLoop.RunUntil(() => done, 200));
-        }
-
-        private static IEnumerator Wait(object routine, Action done)
-        {
-            yield return routine;
-            done();
+            SignIn();
         }
 
         /// <summary>
@@ -149,25 +98,20 @@ namespace Tests.Armory
         /// </summary>
         private void StartGame()
         {
-            WriteBundles();
-            engineType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(null);
-            CoroutineRunner runner = (CoroutineRunner)engineType.GetProperty("CoroutineRunner").GetValue(null);
-            AppConfig config = new AppConfig("version=1.0");
-            bundles = new AssetBundleModule(a => runner.Invoke(a), config.AssetBundleSource, config.AssetBundleVersion);
-            engineType.GetProperty("AssetBundleModule").SetValue(null, bundles);
-            Run(bundles.Initialize());
+            WriteSource(Configs);
+            StartEngine();
+            Run(GameEngine.AssetBundleModule.Initialize());
 
-            var modules = (Dictionary<Type, IBaseModule>)engineType.GetField("modules", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
             SaveModule saveModule = new SaveModule(Asset("SaveModuleConfig"));
             ScreenModule screenModule = new ScreenModule(Asset("ScreenModuleConfig"));
             InventoryModule inventoryModule = new InventoryModule(Asset("InventoryModuleConfig"));
             SoundModule soundModule = new SoundModule(Asset("SoundModuleConfig"));
             ArmoryModule armoryModule = new ArmoryModule(Asset("ArmoryModuleConfig"));
-            modules.Add(typeof(ISaveModule), saveModule);
-            modules.Add(typeof(IScreenModule), screenModule);
-            modules.Add(typeof(ISoundModule), soundModule);
-            modules.Add(typeof(IInventoryModule), inventoryModule);
-            modules.Add(typeof(IArmoryModule), armoryModule);
+            Register<ISaveModule>(saveModule);
+            Register<IScreenModule>(screenModule);
+            Register<ISoundModule>(soundModule);
+            Register<IInventoryModule>(inventoryModule);
+            Register<IArmoryModule>(armoryModule);
 
             Run(saveModule.Initialize());
             Run(screenModule.Initialize());
@@ -191,7 +135,7 @@ namespace Tests.Armory
         /// </summary>
         private void OpenMainWeaponTab()
         {
-            IAssetRequest<GameObject> screen = bundles.GetAsset<GameObject>(Asset("ArmoryScreen"));
+            IAssetRequest<GameObject> screen = GameEngine.AssetBundleModule.GetAsset<GameObject>(Asset("ArmoryScreen"));
             Assert.True(EngineLoop.RunUntil(() => screen.Complete, 10));
             GameObject armoryScreen = UnityEngine.Object.Instantiate(screen.Asset);
             armoryScreen.name = "Armory";

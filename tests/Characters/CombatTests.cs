@@ -1,9 +1,5 @@
-using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using Core.Config;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
@@ -17,20 +13,16 @@ using Modules.GameSession;
 using Modules.Progression;
 using Modules.Save;
 using Modules.Screen;
-using Torrotor.Framework.AssetBundle;
-using UnityEngine;
+using Xunit;
 
 namespace Tests.Characters
 {
-    // Inside the namespace, so that Xunit.Assert wins over the game's own internal Assert.
-    using Xunit;
-
     /// <summary>
     /// A hero's attack spell on a monster, through the modules a character's Awake and damage path
     /// read: the entities come from the entity module, the spell and the status from the
     /// databases, the damage shows as HUD floating text through the camera.
     /// </summary>
-    public class CombatTests : IDisposable
+    public class CombatTests : TestGame
     {
         private const string Bundle = @"{""$bundle"": {
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig""},
@@ -93,45 +85,29 @@ namespace Tests.Characters
       ""killReward"": {""exp"": 0, ""gold"": 0}}]}
 }}";
 
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "combat-" + Guid.NewGuid().ToString("N"));
-        private readonly GameEngine engine;
-        private readonly Dictionary<Type, IBaseModule> modules;
-
-        public CombatTests()
+        public CombatTests() : base("combat")
         {
-            EngineLoop.Reset();
             ForgetEntityModule();
-            Application.SetPersistentDataPath(folder);
-            string bundleFolder = Directory.CreateDirectory(Path.Combine(folder, "AssetBundles", "StandaloneLinux64")).FullName;
-            File.WriteAllText(Path.Combine(bundleFolder, "combat"), Bundle);
+            WriteLocalCopy(Bundle);
+            StartEngine();
 
-            // The engine gets its bundles and modules as its Initialize gives them; the bundle is
-            // already in the local copy.
-            engine = new GameEngine();
-            typeof(GameEngine).GetProperty("AssetBundleModule").SetValue(null, new AssetBundleModule(a => GameEngine.CoroutineRunner(a), new ServerUrl("file://" + folder), new AssetBundleVersion(new Core.GameVersion("1.0"))));
-            modules = (Dictionary<Type, IBaseModule>)typeof(GameEngine).GetField("modules", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-            Add<ISaveModule>(new SaveModule(AssetAt("SaveModuleConfig")));
-            Add<IEntityModule>(new EntityModule(AssetAt("EntityModuleConfig")));
-            Add<IProgressionModule>(new ProgressionModule(AssetAt("ProgressionModuleConfig")));
-            Add<IDatabasesHolder>(new DatabasesHolder(AssetAt("DatabasesHolderConfig")));
-            Add<IScreenModule>(new ScreenModule(AssetAt("ScreenModuleConfig")));
-            Add<ICameraModule>(new CameraModule(AssetAt("CameraModuleConfig")));
+            Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
+            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
+            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
+            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
+            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
+            Add<ICameraModule>(new CameraModule(Asset("CameraModuleConfig")));
             // A board game's own modules, out of a quest: the session keeps its default difficulty
             // and the achievements only look at a natural 20, which no roll here gives.
-            modules.Add(typeof(IGameSessionModule), new GameSessionModule(AssetAt("GameSessionModuleConfig")));
-            modules.Add(typeof(IAchievementModule), new AchievementModule(AssetAt("AchievementModuleConfig")));
-            Wait(GameEngine.Module<IScreenModule>().LoadScreen(EScreen.Hud));
+            Register<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
+            Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
+            Run(GameEngine.Module<IScreenModule>().LoadScreen(EScreen.Hud));
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            // Never initialized, it has no handlers to take off the game phases.
-            modules.Remove(typeof(IAchievementModule));
-            engine.Dispose();
-            EngineLoop.Reset();
+            base.Dispose();
             ForgetEntityModule();
-            Directory.Delete(folder, true);
         }
 
         /// <summary>
@@ -143,44 +119,10 @@ namespace Tests.Characters
             typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
-        private void Add<TInterface>(IBaseModule module)
-        {
-            modules.Add(typeof(TInterface), module);
-            Wait(module.Initialize());
-        }
-
-        private static AssetPath AssetAt(string asset)
-        {
-            return JsonUtility.FromJson<AssetPath>("{\"assetBundle\": \"combat\", \"assetName\": \"" + asset + "\"}");
-        }
-
-        private static void Wait(Coroutine routine)
-        {
-            Wait(WaitFor(routine));
-        }
-
-        private static void Wait(IEnumerator routine)
-        {
-            bool done = false;
-            GameEngine.CoroutineRunner(Then(routine, () => done = true));
-            Assert.True(EngineLoop.RunUntil(() => done, 200));
-        }
-
-        private static IEnumerator WaitFor(Coroutine routine)
-        {
-            yield return routine;
-        }
-
-        private static IEnumerator Then(IEnumerator routine, Action onDone)
-        {
-            yield return routine;
-            onDone();
-        }
-
         private static T Spawn<T>(string id) where T : BaseCharacter
         {
             IEntityRequest request = GameEngine.Module<IEntityModule>().GetEntityRequest(id);
-            Wait(request);
+            Run(request);
             return (T)request.entity;
         }
 
@@ -190,7 +132,7 @@ namespace Tests.Characters
             BaseHero hero = Spawn<BaseHero>("Squire");
             BaseMonster goblin = Spawn<BaseMonster>("Goblin");
             IAttackSpellRequest slash = GameEngine.Module<IDatabasesHolder>().GetAttackSpellRequest("Slash");
-            Wait(slash);
+            Run(slash);
 
             var results = new List<EHitResult>();
             hero.OnAfterSpellUsed += (spell, result) => results.Add(result);
@@ -199,17 +141,17 @@ namespace Tests.Characters
             IEntity killer = null;
             goblin.OnDie += (dead, source) => killer = source;
 
-            Wait(goblin.ReceiveStatus(new StatusDataId("ShieldWall"), goblin));
+            Run(goblin.ReceiveStatus(new StatusDataId("ShieldWall"), goblin));
             // This seed rolls 6, then 14 and 18 against the goblin's armour of 10.
             UnityEngine.Random.InitState(3);
-            Wait(slash.attackSpell.UseAttackSpell(hero, new List<IEntity> { goblin }));
-            Wait(slash.attackSpell.UseAttackSpell(hero, new List<IEntity> { goblin }));
+            Run(slash.attackSpell.UseAttackSpell(hero, new List<IEntity> { goblin }));
+            Run(slash.attackSpell.UseAttackSpell(hero, new List<IEntity> { goblin }));
             Assert.Equal(new[] { EHitResult.Miss, EHitResult.Hit }, results);
             Assert.Equal(new[] { 0 }, damages);
             Assert.Null(killer);
 
             goblin.RemoveStatus(new StatusDataId("ShieldWall"));
-            Wait(slash.attackSpell.UseAttackSpell(hero, new List<IEntity> { goblin }));
+            Run(slash.attackSpell.UseAttackSpell(hero, new List<IEntity> { goblin }));
 
             Assert.Equal(new[] { 0, 6 }, damages);
             Assert.True(goblin.IsDead());

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Core.DataTypes;
 using Modules.Quest;
@@ -15,10 +13,8 @@ namespace Tests.Characters
     /// The spawner as GamePhasesModule builds it: a weight system over the adventure's monsters, with
     /// the adventure's draw rule (an Orc forced on the first draw, once) and its spawning ruleset.
     /// </summary>
-    public class MonsterSpawnerTests : IDisposable
+    public class MonsterSpawnerTests : TestGame
     {
-        private readonly string assets = Path.Combine(Path.GetTempPath(), "characters-" + Guid.NewGuid().ToString("N"));
-
         private const string Adventure = @"{""$type"": ""GameObject"", ""name"": ""Adventure"",
   ""components"": [
     {""$type"": ""MonsterSpawnRulePerDifficulty"", ""difficulty"": ""Normal"", ""affectedId"": {""id"": ""Orc""},
@@ -29,10 +25,7 @@ namespace Tests.Characters
 
         public MonsterSpawnerTests()
         {
-            EngineLoop.Reset();
-            Directory.CreateDirectory(Path.Combine(assets, "Resources"));
-            File.WriteAllText(Path.Combine(assets, "Resources", "Adventure.json"), Adventure);
-            Application.SetDataPath(assets);
+            WriteResource("Adventure", Adventure);
 
             GameObject adventure = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Adventure"));
             var weights = new WeightSystem<EntityId>(1f, 0f, false);
@@ -43,13 +36,6 @@ namespace Tests.Characters
                 new WeightSystem<EntityId>.WeightData(new EntityId("Orc"), 0f)
             }, adventure.GetComponents<RulePerDifficulty>().OfType<IDrawRule<EntityId>>().ToList());
             spawner = new MonsterSpawner(adventure.GetComponent<SpawningRuleset>(), weights.Clone());
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Application.SetDataPath(null);
-            Directory.Delete(assets, true);
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using Core.DataTypes;
 using Core.Enum;
 using Modules.AlbeTiaStats;
@@ -12,10 +10,8 @@ namespace Tests.Characters
     /// A character prefab's StatsSystem, built from its DefaultStatsSet asset: modifiers applied and
     /// removed change the stat, and listeners hear of it.
     /// </summary>
-    public class StatsTests : IDisposable
+    public class StatsTests : TestGame
     {
-        private readonly string assets = Path.Combine(Path.GetTempPath(), "characters-" + Guid.NewGuid().ToString("N"));
-
         private const string Prefab = @"{""$type"": ""GameObject"", ""name"": ""Knight"",
   ""components"": [{""$type"": ""StatsSystem"", ""defaultStatsSets"": [""KnightStats""]}]}";
 
@@ -27,22 +23,12 @@ namespace Tests.Characters
 
         public StatsTests()
         {
-            EngineLoop.Reset();
-            Directory.CreateDirectory(Path.Combine(assets, "Resources"));
-            File.WriteAllText(Path.Combine(assets, "Resources", "Knight.json"), Prefab);
-            File.WriteAllText(Path.Combine(assets, "Resources", "KnightStats.json"), Set);
-            Application.SetDataPath(assets);
+            WriteResource("Knight", Prefab);
+            WriteResource("KnightStats", Set);
 
             GameObject knight = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Knight"));
             stats = knight.GetComponent<IStatsSystem>();
             stats.Init();
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Application.SetDataPath(null);
-            Directory.Delete(assets, true);
         }
 
         private static StatModifier Modifier(string id, float value, bool stackable, StatModifier.EModifierType type, StatModifier.EModifierTarget target)

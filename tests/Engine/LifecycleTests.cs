@@ -7,18 +7,8 @@ namespace Tests.Engine
     /// <summary>
     /// MonoBehaviour messages, coroutines and scenes as the game's scripts rely on them.
     /// </summary>
-    public class LifecycleTests : System.IDisposable
+    public class LifecycleTests : TestGame
     {
-        public LifecycleTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void CursorLockInScreen_StartKeepsItThroughASceneLoad()
         {

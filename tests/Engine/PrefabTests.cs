@@ -10,18 +10,11 @@ namespace Tests.Engine
     /// references inside its tree: its Awake subscribes to the copy's TriggerAnimationEvent, whose
     /// animator sends OutroDone when the Outro state's clip ends, and Hide calls back then.
     /// </summary>
-    public class PrefabTests : System.IDisposable
+    public class PrefabTests : TestGame
     {
         public PrefabTests()
         {
-            EngineLoop.Reset();
             Application.SetDataPath(AssetsFolder());
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Application.SetDataPath(null);
         }
 
         [Fact]

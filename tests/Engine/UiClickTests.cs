@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +7,8 @@ namespace Tests.Engine
     /// A click from the device reaches a save slot's GameSlotButton through the inspector listener of
     /// its Button (a persistent call in the prefab), and no longer once the Button is locked.
     /// </summary>
-    public class UiClickTests : IDisposable
+    public class UiClickTests : TestGame
     {
-        private readonly string assets = Path.Combine(Path.GetTempPath(), "engineui-" + Guid.NewGuid().ToString("N"));
-
         private const string Prefab = @"{
   ""$type"": ""GameObject"", ""name"": ""Menu"", ""components"": [{""$type"": ""Canvas""}],
   ""children"": [{""name"": ""Slot"", ""components"": [{""$type"": ""RectTransform""},
@@ -23,17 +19,7 @@ namespace Tests.Engine
 
         public UiClickTests()
         {
-            EngineLoop.Reset();
-            Directory.CreateDirectory(Path.Combine(assets, "Resources"));
-            File.WriteAllText(Path.Combine(assets, "Resources", "Menu.json"), Prefab);
-            Application.SetDataPath(assets);
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-            Application.SetDataPath(null);
-            Directory.Delete(assets, true);
+            WriteResource("Menu", Prefab);
         }
 
         [Fact]

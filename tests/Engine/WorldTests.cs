@@ -7,18 +7,8 @@ namespace Tests.Engine
     /// <summary>
     /// The world math (rotations, projection, ray tests) as the game's scripts rely on it.
     /// </summary>
-    public class WorldTests : System.IDisposable
+    public class WorldTests : TestGame
     {
-        public WorldTests()
-        {
-            EngineLoop.Reset();
-        }
-
-        public void Dispose()
-        {
-            EngineLoop.Reset();
-        }
-
         [Fact]
         public void CharacterRotator_TurnsTowardTargetAndStopsWithinFiveDegrees()
         {

@@ -1,10 +1,3 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Security.Cryptography;
-using Core.Config;
 using Core.DataTypes;
 using Core.Interface;
 using Modules.AlbeTiaInput;
@@ -12,18 +5,16 @@ using Modules.Camera;
 using Modules.Pool;
 using Modules.Sound;
 using Modules.Vfx;
-using Torrotor.Framework.AssetBundle;
 using UnityEngine;
+using Xunit;
 
 namespace Tests.Modules
 {
-    using Xunit;
-
     /// <summary>
     /// The sound, vfx, camera and input modules, loading their configs from a bundle written to a
     /// temp StreamingAssets, as GameEngine builds and initializes them.
     /// </summary>
-    public class ModulesTests : IDisposable
+    public class ModulesTests : TestGame
     {
         private const string Bundle = @"{""$bundle"": {
   ""SoundConfig"": {""$type"": ""SoundModuleConfig"", ""sounds"": [
@@ -43,62 +34,11 @@ namespace Tests.Modules
   ""InputTranslations"": {""$type"": ""InputTranslationsConfig"", ""translations"": [{""id"": ""MoveCameraUp"", ""qwertyKey"": ""W"", ""azertyKey"": ""Z""}]}
 }}";
 
-        private readonly string root;
-        private readonly CoroutineComponent runner;
-        private readonly GameEngine engine;
-
-        public ModulesTests()
+        public ModulesTests() : base("modules")
         {
-            EngineLoop.Reset();
-            root = Path.Combine(Path.GetTempPath(), "modules-" + Guid.NewGuid().ToString("N"));
-            Application.SetStreamingAssetsPath(Path.Combine(root, "StreamingAssets"));
-            Application.SetPersistentDataPath(Path.Combine(root, "persistent"));
-            string source = Directory.CreateDirectory(Path.Combine(root, "StreamingAssets", "StandaloneLinux64")).FullName;
-            File.WriteAllText(Path.Combine(source, "versioning.ab"), "1.0");
-            File.WriteAllText(Path.Combine(source, "1.0"), "{\"$bundle\": {\"AssetBundleManifest\": {\"$type\": \"AssetBundleManifest\", \"bundles\": [\"modules\"]}}}");
-            File.WriteAllText(Path.Combine(source, "modules"), Bundle);
-            string hash = Convert.ToHexString(MD5.HashData(File.ReadAllBytes(Path.Combine(source, "modules"))));
-            File.WriteAllText(Path.Combine(source, "1.0_checksum"), "{\"database\": [{\"fileName\": \"modules\", \"hash\": \"" + hash + "\"}]}");
-
-            AppConfig config = new AppConfig("version=1.0");
-            engine = new GameEngine();
-            runner = GameObject.Find("GameEngine").GetComponent<CoroutineComponent>();
-            var assetBundleModule = new AssetBundleModule(a => GameEngine.CoroutineRunner(a), config.AssetBundleSource, config.AssetBundleVersion);
-            Run(assetBundleModule.Initialize());
-            typeof(GameEngine).GetProperty("AssetBundleModule").SetValue(null, assetBundleModule);
-        }
-
-        public void Dispose()
-        {
-            engine.Dispose();
-            EngineLoop.Reset();
-            Directory.Delete(root, true);
-        }
-
-        private static AssetPath Asset(string asset)
-        {
-            return JsonUtility.FromJson<AssetPath>("{\"assetBundle\": \"modules\", \"assetName\": \"" + asset + "\"}");
-        }
-
-        private T Add<T>(T module) where T : IBaseModule
-        {
-            var modules = (Dictionary<Type, IBaseModule>)typeof(GameEngine).GetField("modules", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            modules.Add(typeof(T), module);
-            Run(module.Initialize());
-            return module;
-        }
-
-        private void Run(object routine)
-        {
-            bool done = false;
-            runner.StartCoroutine(Wrap(routine, () => done = true));
-            Assert.True(EngineLoop.RunUntil(() => done, 300));
-        }
-
-        private static IEnumerator Wrap(object routine, Action done)
-        {
-            yield return routine;
-            done();
+            WriteSource(Bundle);
+            StartEngine();
+            Run(GameEngine.AssetBundleModule.Initialize());
         }
 
         [Fact]

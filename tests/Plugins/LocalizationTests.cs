@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -13,29 +11,24 @@ using Xunit;
 
 namespace Tests.Plugins
 {
-    using Assert = Xunit.Assert;
-
-    public class LocalizationTests : IDisposable
+    public class LocalizationTests : TestGame
     {
         public LocalizationTests()
         {
-            EngineLoop.Reset();
             Application.SetDataPath(AssetsFolder());
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             LocalizationManager.CurrentLanguage = "English";
-            EngineLoop.Reset();
+            base.Dispose();
         }
 
         [Fact]
         public void ObjectivePanelShowsTheQuestTitleInTheCurrentLanguage()
         {
-            Type engineType = typeof(BaseModule).Assembly.GetType("GameEngine");
-            Activator.CreateInstance(engineType, true);
-            var modules = (Dictionary<Type, IBaseModule>)engineType.GetField("modules", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            modules.Add(typeof(IGameSessionModule), new GameSessionModule(new AssetPath()));
+            StartEngine();
+            Register<IGameSessionModule>(new GameSessionModule(new AssetPath()));
             var title = new GameObject("Title", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(Localize));
             var panel = new GameObject("Objectives", typeof(RectTransform)).AddComponent<ObjectivePanel>();
             typeof(ObjectivePanel).GetField("title", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, title.GetComponent<TextMeshProUGUI>());

@@ -6,6 +6,10 @@ using Xunit;
 
 namespace Tests.Start
 {
+    /// <summary>
+    /// The start behind the Steam check, on the shipped Assets: every module initializes on the
+    /// bundles' data, the game save is written, the loading screen goes and the main menu shows.
+    /// </summary>
     public class MainMenuTests : IDisposable
     {
         private readonly TextWriter console = Console.Out;

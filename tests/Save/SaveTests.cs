@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Core.DataTypes;
+using Core.Interface;
+using Modules.Save;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Save
+{
+    /// <summary>
+    /// The game started as the Player starts it, with a Steam user signed in, over the shipped
+    /// resources and bundles; the save folder is the temp one beside the data folder.
+    /// </summary>
+    public class SaveTests : TestGame
+    {
+        private readonly TextWriter console = Console.Out;
+        private readonly StringWriter log = new StringWriter();
+        private readonly string saveFolder;
+
+        public SaveTests()
+        {
+            SignIn();
+            Directory.CreateSymbolicLink(Path.Combine(Application.dataPath, "Resources"), Path.Combine(Assets(), "Resources"));
+            Application.SetStreamingAssetsPath(Path.Combine(Assets(), "StreamingAssets"));
+            saveFolder = Directory.CreateDirectory(Path.Combine(Root, "Save")).FullName;
+            Console.SetOut(log);
+        }
+
+        public override void Dispose()
+        {
+            Console.SetOut(console);
+            base.Dispose();
+        }
+
+        private static string Assets([CallerFilePath] string here = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
+        }
+
+        private void Write(string file, string json)
+        {
+            File.WriteAllText(Path.Combine(saveFolder, file), EncryptorDecryptor.EncryptDecrypt(json));
+        }
+
+        private string Read(string file)
+        {
+            return EncryptorDecryptor.EncryptDecrypt(File.ReadAllText(Path.Combine(saveFolder, file)));
+        }
+
+        private void StartToMainMenu()
+        {
+            Program.BuildFirstScene();
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("MainMenu(Clone)/Menu/MainMenuPanel") != null, 3000), log.ToString());
+            EngineLoop.RunFrames(30);
+        }
+
+        private void Click(string path)
+        {
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/" + path);
+            EngineLoop.RunFrames(30);
+        }
+
+        private bool Interactable(string path)
+        {
+            return GameObject.Find("MainMenu(Clone)/Menu/" + path).GetComponent<UnityEngine.UI.Button>().interactable;
+        }
+
+        [Fact]
+        public void NewGameInAFreeSlotCreatesItsSaveSelectsItAndShowsTheIntroduction()
+        {
+            StartToMainMenu();
+
+            Click("MainMenuPanel/NewGameButton");
+            Click("NewGamePanel/Slot1/Empty/NewButton");
+
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), log.ToString());
+            Assert.True(File.Exists(Path.Combine(saveFolder, "slot_SLOT_1.save")));
+            Assert.Contains("\"lastSelectedSlot\": 2", Read("main.save"));
+            Assert.Equal(ESlots.SLOT_1, GameEngine.Module<ISaveModule>().SelectedSlot);
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
+        [Fact]
+        public void DeletingAUsedSlotAfterConfirmingRemovesItsFileAndFreesIt()
+        {
+            Write("main.save", "{\"steamId\": " + SteamId + ", \"lastSelectedSlot\": 1, \"slotsUsed\": 1}");
+            Write("slot_SLOT_0.save", "{\"steamId\": " + SteamId + "}");
+            StartToMainMenu();
+
+            Click("MainMenuPanel/NewGameButton");
+            Click("NewGamePanel/Slot0/Used/DeleteButton");
+            Click("NewGamePanel/Slot0/Delete/ConfirmButton");
+
+            Assert.False(File.Exists(Path.Combine(saveFolder, "slot_SLOT_0.save")));
+            Assert.True(GameObject.Find("MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty").activeSelf);
+            Assert.Contains("\"slotsUsed\": 0", Read("main.save"));
+            Assert.Contains("\"lastSelectedSlot\": 0", Read("main.save"));
+        }
+
+        [Theory]
+        [InlineData("MainMenuPanel/ResumeButton", null)]
+        [InlineData("MainMenuPanel/LoadGameButton", "LoadGamePanel/Slot2/Used/LoadButton")]
+        public void ResumingOrLoadingAUsedSlotReloadsTheModulesFromItsSave(string button, string slot)
+        {
+            Write("main.save", "{\"steamId\": " + SteamId + ", \"lastSelectedSlot\": 4, \"slotsUsed\": 5}");
+            Write("slot_SLOT_0.save", "{\"steamId\": " + SteamId + "}");
+            Write("slot_SLOT_2.save", "{\"steamId\": " + SteamId + ", \"playerProgressionSave\": {\"level\": 7}}");
+            StartToMainMenu();
+
+            Click(button);
+            if (slot != null)
+            {
+                Click(slot);
+            }
+
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), log.ToString());
+            Assert.Equal(ESlots.SLOT_2, GameEngine.Module<ISaveModule>().SelectedSlot);
+            Assert.Equal(7, GameEngine.Module<IProgressionModule>().PlayerProgression.Level);
+        }
+
+        /// <summary>
+        /// A game save under another Steam id is reset; a slot save under another id than its game
+        /// save is refused and its slot freed. Either way nothing can be resumed or loaded.
+        /// </summary>
+        [Theory]
+        [InlineData(76561198000000002, 76561198000000002)]
+        [InlineData(SteamId, 76561198000000002)]
+        public void ASaveOfAnotherSteamUserIsNotLoaded(ulong gameSaveId, ulong slotSaveId)
+        {
+            Write("main.save", "{\"steamId\": " + gameSaveId + ", \"lastSelectedSlot\": 1, \"slotsUsed\": 1}");
+            Write("slot_SLOT_0.save", "{\"steamId\": " + slotSaveId + "}");
+            StartToMainMenu();
+
+            Assert.False(Interactable("MainMenuPanel/ResumeButton"));
+            Assert.False(Interactable("MainMenuPanel/LoadGameButton"));
+            Assert.Contains("\"steamId\": " + SteamId, Read("main.save"));
+            Assert.Contains("\"slotsUsed\": 0", Read("main.save"));
+        }
+
+        [Fact]
+        public void ASaveHandleReadsItsMainFileFromItsIdsFolderAndDeleteRemovesTheFolder()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Root, "persistent", "Save", "game")).FullName;
+            File.WriteAllText(Path.Combine(folder, "main"), "{\"dummyBoolSave\": true}");
+            StartToMainMenu();
+            ISaveModule save = GameEngine.Module<ISaveModule>();
+
+            ISaveHandle<MCASave> handle = save.GetMCASaveHandle();
+            ISaveHandle<MCASave> other = save.GetSaveHandle<MCASave>(new SaveId("other"));
+
+            Assert.True(handle.Main.DummyBoolSave);
+            Assert.Same(handle, save.GetSaveHandle<MCASave>(new SaveId("game")));
+            Assert.True(other.Exists("main"));
+            save.Delete(new SaveId("game"));
+            Assert.False(Directory.Exists(folder));
+        }
+    }
+}
