@@ -30,6 +30,7 @@ namespace Tests
         {
             this.bundle = bundle;
             EngineLoop.Reset();
+            ForgetEntityModule();
             Application.SetPersistentDataPath(Path.Combine(Root, "persistent"));
             Application.SetStreamingAssetsPath(Path.Combine(Root, "StreamingAssets"));
         }
@@ -56,11 +57,18 @@ namespace Tests
             }
             SteamManager.SignOut();
             EngineLoop.Reset();
+            ForgetEntityModule();
             Application.SetDataPath(null);
             if (Directory.Exists(Root))
             {
                 Directory.Delete(Root, true);
             }
+        }
+
+        /// <summary>HeroUtil keeps the first entity module it finds for the whole run, as the game has one engine.</summary>
+        public static void ForgetEntityModule()
+        {
+            typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         protected AssetPath Asset(string name)

@@ -3,10 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using Core.Config;
 using Core.Enum;
 using Core.Interface;
+using Modules.Armory;
 using Modules.Database;
 using Modules.Entity;
 using Modules.GameSession;
@@ -55,6 +57,7 @@ namespace Tests.Map
   ""Icons"": {""$type"": ""IconDatabase"", ""icons"": [{""id"": ""Hero"", ""iconPath"": {""assetBundle"": ""map"", ""assetName"": ""HeroSprite""}}]},
   ""HeroSprite"": {""$type"": ""Sprite""},
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []}, ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
+  ""ArmoryModuleConfig"": {""$type"": ""ArmoryModuleConfig"", ""heroConfig"": []},
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig"", ""endlessQuest"": {""id"": ""EndlessDungeon""}},
   ""TutorialModuleConfig"": {""$type"": ""TutorialModuleConfig"", ""tutorialQuestId"": {""id"": ""Tutorial""}, ""tutorialQuestSteps"": [], ""tutorialStepOccurences"": [
     {""tutorialStep"": ""SkipProposed"", ""occurenceNeeded"": 1}, {""tutorialStep"": ""TutorialQuestComplete"", ""occurenceNeeded"": 1},
@@ -86,8 +89,8 @@ namespace Tests.Map
     ""components"": [{""$type"": ""Canvas""}, {""$type"": ""Animator"", ""runtimeAnimatorController"": ""ScreenAnimator""}, {""$type"": ""TriggerAnimationEvent""},
       {""$type"": ""IntroductionScreen"", ""animator"": {""$ref"": """"}, ""animationTrigger"": {""$ref"": """"}, ""button"": {""$ref"": ""Continue""}}],
     ""children"": [{""name"": ""Continue"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""IntroductionScreen""}, ""m_MethodName"": ""CloseClick""}]}}]}]},
-  ""Line"": {""$type"": ""GameObject"", ""name"": ""Line"", ""components"": [{""$type"": ""LineRenderer""}, {""$type"": ""MapPathLine"", ""animWaitDuration"": 0.1}]},
-  ""LineLocked"": {""$type"": ""GameObject"", ""name"": ""LineLocked"", ""components"": [{""$type"": ""LineRenderer""}, {""$type"": ""MapPathLine""}]},
+  ""Line"": {""$type"": ""GameObject"", ""name"": ""Line"", ""components"": [{""$type"": ""LineRenderer"", ""widthMultiplier"": 100, ""material"": {""$type"": ""Material""}}, {""$type"": ""MapPathLine"", ""animWaitDuration"": 0.1}]},
+  ""LineLocked"": {""$type"": ""GameObject"", ""name"": ""LineLocked"", ""components"": [{""$type"": ""LineRenderer"", ""material"": {""$type"": ""Material""}}, {""$type"": ""MapPathLine""}]},
   ""TutorialQuest"": $QUEST(Tutorial),
   ""Quest1"": $QUEST(Q1),
   ""EndlessQuest"": $QUEST(EndlessDungeon),";
@@ -138,9 +141,6 @@ namespace Tests.Map
                 ""slotIcons"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}],
                 ""tooltipDisplayers"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}]}],
                 ""children"": [$POWERSLOTS]}]}]},
-      {""name"": ""LevelButton"", ""components"": [{""$type"": ""XpBarFull"", ""fillXp"": {""$ref"": ""LevelButton""}, ""xpText"": {""$ref"": ""LevelButton/Xp""}, ""levelText"": {""$ref"": ""LevelButton/Level""}, ""xpMarker"": {""$ref"": ""LevelButton/Marker""}},
-        {""$type"": ""Image""}],
-        ""children"": [{""name"": ""Xp"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Level"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Marker"", ""components"": [{""$type"": ""RectTransform""}]}]},
       {""name"": ""LevelPopup"", ""components"": [{""$type"": ""LevelProgressionPopup"", ""nextLevelItem"": {""$ref"": ""LevelPopup/Next""}, ""nextSignificativeLevelItem"": {""$ref"": ""LevelPopup/Significant""}}],
         ""children"": [$LEVELITEMS]},
       $HINTS]},
@@ -169,7 +169,8 @@ namespace Tests.Map
       {""name"": ""Team"", ""components"": [{""$type"": ""TeamDisplayer"", ""heroPortraits"": [{""$ref"": ""Team/P0""}, {""$ref"": ""Team/P1""}, {""$ref"": ""Team/P2""}],
         ""slotUnlockedToolTip"": [{""$ref"": ""Team/Tip""}]}],
         ""children"": [$PORTRAITS, {""name"": ""Tip"", ""components"": [{""$type"": ""TutorialToolTipDisplayer"", ""tutorialStep"": ""ShowTeamSlot"", ""toolTip"": {""$ref"": ""Team/Tip/Text""},
-          ""title"": {""$ref"": ""Team/Tip/Text""}, ""text"": {""$ref"": ""Team/Tip/Text""}}], ""children"": [{""name"": ""Text"", ""active"": false, ""components"": [{""$type"": ""TextMeshProUGUI""}]}]}]},
+          ""title"": {""$ref"": ""Team/Tip/Text""}, ""text"": {""$ref"": ""Team/Tip/Text""},
+          ""titleLocId"": ""IntroductionScreen/Continue_ID"", ""textLocId"": ""IntroductionScreen/Continue_ID""}], ""children"": [{""name"": ""Text"", ""active"": false, ""components"": [{""$type"": ""TextMeshProUGUI""}]}]}]},
       $SELECTORS]},
   ""SpellItem"": {""$type"": ""GameObject"", ""name"": ""SpellItem"",
     ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""AttackSpellItem"", ""BoundButton"": {""$ref"": ""Bound""}, ""SelectedButton"": {""$ref"": ""Selected""}, ""SelectButton"": {""$ref"": ""Select""},
@@ -192,6 +193,8 @@ namespace Tests.Map
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [$SPELLDB]},$SPELLPREFABS";
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "mapsel-" + Guid.NewGuid().ToString("N"));
+        private static readonly StringWriter log = new StringWriter();
+        private readonly TextWriter console = Console.Out;
         private readonly GameEngine engine;
         private readonly Dictionary<Type, IBaseModule> modules;
 
@@ -199,9 +202,13 @@ namespace Tests.Map
         {
             EngineLoop.Reset();
             ForgetEntityModule();
+            log.GetStringBuilder().Clear();
+            Console.SetOut(log);
             Application.SetPersistentDataPath(folder);
-            // With Steam the save folder is found beside the data folder.
-            Application.SetDataPath(Path.Combine(folder, "Assets"));
+            // With Steam the save folder is found beside the data folder, which sees the shipped Resources.
+            string data = Directory.CreateDirectory(Path.Combine(folder, "Assets")).FullName;
+            Directory.CreateSymbolicLink(Path.Combine(data, "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            Application.SetDataPath(data);
             SteamManager.SignIn(76561198000000000, "Tester");
             string bundleFolder = Directory.CreateDirectory(Path.Combine(folder, "AssetBundles", "StandaloneLinux64")).FullName;
             File.WriteAllText(Path.Combine(bundleFolder, "map"), Bundle());
@@ -218,6 +225,7 @@ namespace Tests.Map
             var screen = new ScreenModule(AssetAt("ScreenModuleConfig"));
             Add<IScreenModule>(screen);
             Add<IInventoryModule>(new InventoryModule(AssetAt("InventoryModuleConfig")));
+            Add<IArmoryModule>(new ArmoryModule(AssetAt("ArmoryModuleConfig")));
             Add<IIconModule>(new IconModule(AssetAt("IconModuleConfig")));
             Add<IGameSessionModule>(new GameSessionModule(AssetAt("GameSessionModuleConfig")));
             Add<ITutorialModule>(new TutorialModule(AssetAt("TutorialModuleConfig")));
@@ -233,10 +241,16 @@ namespace Tests.Map
         public void Dispose()
         {
             engine.Dispose();
+            Console.SetOut(console);
             SteamManager.SignOut();
             EngineLoop.Reset();
             ForgetEntityModule();
             Directory.Delete(folder, true);
+        }
+
+        private static string ShippedAssets([CallerFilePath] string here = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
         }
 
         public static T Module<T>() where T : IBaseModule
@@ -258,7 +272,13 @@ namespace Tests.Map
         /// <summary>Runs frames until done, as the player waits.</summary>
         public static void Until(Func<bool> done, int frames = 300)
         {
-            Assert.True(EngineLoop.RunUntil(done, frames), Screen());
+            Assert.True(EngineLoop.RunUntil(done, frames), Screen() + log);
+        }
+
+        /// <summary>Nothing went wrong on the way: no error or exception was logged.</summary>
+        public static void NoErrors()
+        {
+            Assert.False(log.ToString().Contains("Error") || log.ToString().Contains("Exception"), log.ToString());
         }
 
         /// <summary>The tutorial as a slot that has skipped it and seen the map's reveal has it.</summary>
@@ -276,6 +296,13 @@ namespace Tests.Map
             Until(() => Module<IScreenModule>().IsShown(EScreen.Map));
             EngineLoop.RunFrames(15);
             return Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map);
+        }
+
+        /// <summary>Leaves the map for a screenless state, as a return from a quest does, and enters it again.</summary>
+        public static MapScreen ReturnToMap()
+        {
+            Wait(Module<IScreenModule>().EnterState(EScreenState.No_Screen));
+            return EnterMap();
         }
 
         /// <summary>
@@ -322,7 +349,7 @@ namespace Tests.Map
                 graph.Append(sep).Append("{\"quest\": {\"id\": \"" + Quests[i] + "\"}, \"requisites\": [" + (i == 0 ? "" : "{\"id\": {\"id\": \"" + Quests[i - 1] + "\"}}") + "]}");
                 string node = "Scroll/Content/Nodes/Node" + i;
                 nodeRefs.Append(sep).Append("{\"$ref\": \"" + node + "\"}");
-                nodes.Append(sep).Append("{\"name\": \"Node" + i + "\", \"components\": [{\"$type\": \"RectTransform\", \"anchoredPosition\": [" + (i * 250) + ", 0]}, {\"$type\": \"QuestNode\", \"questId\": {\"id\": \"" + Quests[i] + "\"},"
+                nodes.Append(sep).Append("{\"name\": \"Node" + i + "\", \"components\": [{\"$type\": \"RectTransform\", \"localPosition\": [" + (i * 250) + ", 0, 0]}, {\"$type\": \"QuestNode\", \"questId\": {\"id\": \"" + Quests[i] + "\"},"
                     + " \"questButton\": {\"$ref\": \"" + node + "/Button\"}, \"supportImage\": {\"$ref\": \"" + node + "/Button\"}, \"iconImage\": {\"$ref\": \"" + node + "/Button\"},"
                     + " \"selectedNodeWrapper\": " + Wrapper(node + "/Selected") + ", \"completedNodeWrapper\": " + Wrapper(node + "/Completed") + "}],"
                     + " \"children\": [{\"name\": \"Button\", \"components\": [{\"$type\": \"Image\"}, {\"$type\": \"Button\"}]}, " + WrapperObject("Selected") + ", " + WrapperObject("Completed") + "]}");
@@ -422,7 +449,7 @@ namespace Tests.Map
         {
             string path = "LevelPopup/" + name;
             return "{\"name\": \"" + name + "\", \"components\": [{\"$type\": \"LevelProgressionPopupItem\", \"levelTitle\": {\"$ref\": \"" + path + "/Title\"}, \"layout\": {\"$ref\": \"" + path + "/Layout\"},"
-                + " \"heroSlotPrefab\": \"HeroSlotReward\", \"chestPrefab\": \"HeroSlotReward\", \"titleLocId\": \"Level [LEVEL_NUMBER]\"}],"
+                + " \"heroSlotPrefab\": \"HeroSlotReward\", \"chestPrefab\": \"HeroSlotReward\", \"titleLocId\": \"MainMenuScreen/Slot/Level_Title_ID\"}],"
                 + " \"children\": [{\"name\": \"Title\", \"components\": [{\"$type\": \"TextMeshProUGUI\"}]}, {\"name\": \"Layout\"}]}";
         }
 
@@ -430,7 +457,7 @@ namespace Tests.Map
         {
             string step = name == "ArmoryHint" ? "ArmoryHint" : "XpBarHint";
             return "{\"name\": \"" + name + "\", \"components\": [{\"$type\": \"TutorialToolTipDisplayer\", \"tutorialStep\": \"" + step + "\", \"toolTip\": {\"$ref\": \"" + name + "/Tip\"},"
-                + " \"title\": {\"$ref\": \"" + name + "/Tip\"}, \"text\": {\"$ref\": \"" + name + "/Tip\"}, \"titleLocId\": \"" + name + "\", \"textLocId\": \"" + name + "\"}],"
+                + " \"title\": {\"$ref\": \"" + name + "/Tip\"}, \"text\": {\"$ref\": \"" + name + "/Tip\"}, \"titleLocId\": \"IntroductionScreen/Continue_ID\", \"textLocId\": \"IntroductionScreen/Continue_ID\"}],"
                 + " \"children\": [{\"name\": \"Tip\", \"active\": false, \"components\": [{\"$type\": \"TextMeshProUGUI\"}]}]}";
         }
 
@@ -452,7 +479,7 @@ namespace Tests.Map
                 children.Append(sep).Append("{\"name\": \"Recommendation" + i + "\", \"components\": [{\"$type\": \"Recommendation\", \"difficulty\": \"" + difficulties[i] + "\", \"numberOfHeroes\": " + (i + 2) + ", \"descriptionLocId\": \"{0} heroes\"}]}, ");
                 children.Append("{\"name\": \"Reward" + i + "\", \"components\": [{\"$type\": \"QuestReward\", \"difficulty\": \"" + difficulties[i] + "\", \"gold\": " + gold + ", \"exp\": " + gold + ", \"chestCount\": " + (i + 1) + "}]}");
             }
-            return "{\"$type\": \"GameObject\", \"name\": \"" + id + "\", \"components\": [{\"$type\": \"QuestData\", \"questId\": {\"id\": \"" + id + "\"}, \"titleLocId\": \"" + id + " title\", \"descriptionLocId\": \"" + id + " lore\","
+            return "{\"$type\": \"GameObject\", \"name\": \"" + id + "\", \"components\": [{\"$type\": \"QuestData\", \"questId\": {\"id\": \"" + id + "\"}, \"titleLocId\": \"" + (id == "Tutorial" ? "MapScreen/Quest/Tutorial/Title_ID" : id + " title") + "\", \"descriptionLocId\": \"" + id + " lore\","
                 + " \"objectivesLoc\": [" + objectives + "], \"recommendations\": [" + recommendations + "], \"rewards\": [" + rewards + "],"
                 + " \"prerequisites\": [], \"objectives\": [], \"narratives\": [], \"victoryConditions\": [], \"defeatConditions\": []}],"
                 + " \"children\": [" + children + "]}";

@@ -20,6 +20,7 @@ namespace Tests.Start
             Console.SetOut(console);
             SteamManager.SignOut();
             EngineLoop.Reset();
+            TestGame.ForgetEntityModule();
             Directory.Delete(root, true);
         }
 
@@ -32,6 +33,7 @@ namespace Tests.Start
         public void WithSteamTheLauncherInitializesEveryModuleWritesTheSaveAndShowsTheMainMenu()
         {
             EngineLoop.Reset();
+            TestGame.ForgetEntityModule();
             // With Steam the save goes next to the game's data folder: a temp one that sees the Resources.
             string data = Directory.CreateDirectory(Path.Combine(root, "Game_Data")).FullName;
             Directory.CreateSymbolicLink(Path.Combine(data, "Resources"), Path.Combine(Assets(), "Resources"));

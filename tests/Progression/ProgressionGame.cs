@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Core.Interface;
+using Modules.Entity;
+using Modules.Save;
+using Modules.Screen;
+using Modules.Tutorial;
+using UnityEngine;
+
+namespace Tests.Progression
+{
+    /// <summary>
+    /// A game with a selected slot, over one local bundle: the save, screen, entity and tutorial
+    /// modules (with the save spinner loaded, as every save shows it), then the test's modules,
+    /// added in AddModules. Restart quits and starts the game again over the same save folder, as
+    /// a new session does.
+    /// </summary>
+    public abstract class ProgressionGame : TestGame
+    {
+        /// <summary>
+        /// The assets every game here needs; a test's bundle adds its own after these.
+        /// </summary>
+        private const string BaseAssets = @"
+  ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig"", ""rateGameConfig"": ""RateGameConfig""},
+  ""RateGameConfig"": {""$type"": ""RateGameConfig"", ""rateAppUrl"": ""https://store.example/app/[STEAM_APP_ID]/review"", ""steamAppID"": ""4242""},
+  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},
+  ""TutorialModuleConfig"": {""$type"": ""TutorialModuleConfig""},
+  ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [], ""entityDatabase"": {""assetBundle"": ""game"", ""assetName"": ""Entities""},
+    ""heroConfigs"": [{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""unlockedByDefault"": true, ""heroSpells"": ""NoSpells""},
+      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
+      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""},
+      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""unlockedByDefault"": true, ""heroSpells"": ""NoSpells""}]},
+  ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
+  ""Entities"": {""$type"": ""EntityDatabase"", ""database"": []},
+";
+
+        private readonly List<Type> registeredOnly = new List<Type>();
+
+        /// <param name="assets">The test's own assets, as entries of the bundle's object.</param>
+        protected ProgressionGame(string assets) : base("game")
+        {
+            SignIn();
+            // The data folder sees the shipped Resources, the localization's term table among them.
+            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            WriteLocalCopy("{\"$bundle\": {" + BaseAssets + assets + "}}");
+        }
+
+        private static string ShippedAssets([CallerFilePath] string here = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
+        }
+
+        /// <summary>
+        /// Adds (or only registers) the test's modules, after the base ones; called each session.
+        /// </summary>
+        protected abstract void AddModules();
+
+        protected ISaveModule Save => GameEngine.Module<ISaveModule>();
+
+        protected IScreenModule Screens => GameEngine.Module<IScreenModule>();
+
+        /// <summary>
+        /// Builds the engine and its modules, loads the game save and selects slot 0, made on the
+        /// first session.
+        /// </summary>
+        protected void Start()
+        {
+            // HeroUtil keeps the first entity module it finds, as the game has one engine.
+            typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            StartEngine();
+            SaveModule save = Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig"))) as SaveModule;
+            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
+            Run(Screens.LoadScreen(Core.Enum.EScreen.SaveSpinner));
+            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
+            Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
+            AddModules();
+
+            save.LoadGameSaveOrInit();
+            save.CreateSlotSave(ESlots.SLOT_0);
+            save.SelectedSlot = ESlots.SLOT_0;
+        }
+
+        /// <summary>Registers a module that is only looked up, never started.</summary>
+        protected void RegisterOnly<TInterface>(IBaseModule module)
+        {
+            Register<TInterface>(module);
+            registeredOnly.Add(typeof(TInterface));
+        }
+
+        /// <summary>
+        /// Disposes the started modules while those they unhook from are still registered.
+        /// </summary>
+        private void DisposeModules()
+        {
+            foreach (var pair in Modules)
+            {
+                if (!registeredOnly.Contains(pair.Key))
+                    pair.Value.Dispose();
+            }
+            Modules.Clear();
+        }
+
+        public override void Dispose()
+        {
+            DisposeModules();
+            base.Dispose();
+        }
+
+        /// <summary>
+        /// Quits the game (its started modules disposed, its bundles unloaded) and starts it again.
+        /// </summary>
+        protected void Restart()
+        {
+            DisposeModules();
+            GameEngine.AssetBundleModule.Dispose();
+            EngineLoop.Reset();
+            Start();
+        }
+    }
+}
