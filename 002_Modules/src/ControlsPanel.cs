@@ -74,9 +74,8 @@ public class ControlsPanel : MonoBehaviour
 
     public void SaveChanges()
     {
-        // This only sets the flag on the save object. Unlike AudioPanel, it does not call
-        // SaveGameSave.
         saveModule.GameSave.SettingsSave.IsQwerty = isQwerty;
+        saveModule.SaveGameSave();
 
         AnalyticsManager.SaveControlsSettings(isQwerty);
     }

@@ -20,7 +20,8 @@ namespace Tests.Inventory
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig"", ""gameSaveId"": {""id"": ""Game""}},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"",
     ""screens"": [{""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""configs"", ""assetName"": ""SaveSpinner""}}], ""states"": []},
-  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},
+  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner"", ""spinner"": {""$ref"": ""Spinner""}}],
+    ""children"": [{""name"": ""Spinner"", ""active"": false}]},
   ""Stack"": {""$type"": ""GameObject"", ""name"": ""Stack"", ""components"": [{""$type"": ""Stackable""}]},
   ""Gold"": {""$type"": ""ItemData"", ""id"": {""id"": ""Gold""}, ""type"": ""Currency"", ""inventoryDestination"": ""PLAYER"", ""isStackable"": true, ""itemPrefab"": ""Stack""},
   ""Key"": {""$type"": ""ItemData"", ""id"": {""id"": ""Key""}, ""type"": ""Quest"", ""inventoryDestination"": ""QUEST"", ""itemPrefab"": {""$type"": ""GameObject"", ""name"": ""Key""}},
@@ -45,7 +46,9 @@ namespace Tests.Inventory
             Run(GameEngine.AssetBundleModule.Initialize());
             save = Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
             IScreenModule screens = Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
+            // The save spinner is a permanent screen: loaded and shown before any save.
             Run(screens.LoadScreen(EScreen.SaveSpinner));
+            Run(screens.ShowScreen(EScreen.SaveSpinner));
             inventory = Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
         }
 

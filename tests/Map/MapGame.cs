@@ -8,9 +8,12 @@ using System.Text;
 using Core.Config;
 using Core.Enum;
 using Core.Interface;
+using I2.Loc;
 using Modules.Armory;
 using Modules.Database;
+using Modules.Board;
 using Modules.Entity;
+using Modules.GamePhases;
 using Modules.GameSession;
 using Modules.Icons;
 using Modules.Inventory;
@@ -18,6 +21,7 @@ using Modules.Progression;
 using Modules.Save;
 using Modules.Screen;
 using Modules.Tutorial;
+using TMPro;
 using Torrotor.Framework.AssetBundle;
 using UnityEngine;
 
@@ -31,7 +35,7 @@ namespace Tests.Map
     /// bundle holds the map, character selection, the popups and the introduction screen, each with
     /// just what its script binds, and the quests, heroes and spells they show.
     /// </summary>
-    internal sealed class MapGame : IDisposable
+    internal sealed class MapGame : TestGame
     {
         /// <summary>Quest ids of the map's twelve nodes, each unlocked by the one before.</summary>
         public static readonly string[] Quests = { "Tutorial", "Q1", "Q2", "Q3", "Q4", "Q5", "Q6", "Q7", "Q8", "Q9", "Q10", "Q11" };
@@ -57,6 +61,7 @@ namespace Tests.Map
   ""Icons"": {""$type"": ""IconDatabase"", ""icons"": [{""id"": ""Hero"", ""iconPath"": {""assetBundle"": ""map"", ""assetName"": ""HeroSprite""}}]},
   ""HeroSprite"": {""$type"": ""Sprite""},
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []}, ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
+  ""GamePhasesModuleConfig"": {""$type"": ""GamePhasesModuleConfig""},
   ""ArmoryModuleConfig"": {""$type"": ""ArmoryModuleConfig"", ""heroConfig"": []},
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig"", ""endlessQuest"": {""id"": ""EndlessDungeon""}},
   ""TutorialModuleConfig"": {""$type"": ""TutorialModuleConfig"", ""tutorialQuestId"": {""id"": ""Tutorial""}, ""tutorialQuestSteps"": [], ""tutorialStepOccurences"": [
@@ -64,18 +69,23 @@ namespace Tests.Map
     {""tutorialStep"": ""MapRevealed"", ""occurenceNeeded"": 1}, {""tutorialStep"": ""ArmoryHint"", ""occurenceNeeded"": 2}, {""tutorialStep"": ""XpBarHint"", ""occurenceNeeded"": 2}]},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""baseState"": ""No_Screen"", ""permanentScreens"": [""SaveSpinner""],
     ""fontSwitchingConfig"": {""$type"": ""FontSwitchingConfig"", ""fontConfigs"": []},
+    ""toolTipConfig"": {""$type"": ""ToolTipConfig"", ""toolTips"": [{""type"": ""GenericToolTip"", ""prefab"": ""ToolTip""}]},
     ""screens"": [
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""SaveSpinner""}},
       {""screen"": ""Map"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""Map""}},
       {""screen"": ""TwoButtonPopup"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""TwoButtonPopup""}},
       {""screen"": ""IntroductionScreen"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""IntroductionScreen""}},
-      {""screen"": ""CharacterSelection"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""CharacterSelection""}}],
-    ""states"": [{""state"": ""Map"", ""screens"": [""Map""]}, {""state"": ""CharacterSelection"", ""screens"": [""CharacterSelection""]}]},
+      {""screen"": ""CharacterSelection"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""CharacterSelection""}},
+      {""screen"": ""GameLoading"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""GameLoading""}}],
+    ""states"": [{""state"": ""Map"", ""screens"": [""Map""]}, {""state"": ""CharacterSelection"", ""screens"": [""CharacterSelection""]}, {""state"": ""GameLoading"", ""screens"": [""GameLoading""]}]},
+  ""GameLoading"": {""$type"": ""GameObject"", ""name"": ""GameLoading"", ""components"": [{""$type"": ""GameLoadingScreen""}]},
   ""ScreenAnimator"": {""$type"": ""RuntimeAnimatorController"", ""defaultState"": ""Hidden"", ""states"": [{""name"": ""Hidden"", ""length"": 1, ""loop"": true},
     {""name"": ""Intro"", ""length"": 0.3, ""next"": ""Idle"", ""events"": [{""time"": 0.3, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""IntroDone""}]},
     {""name"": ""Idle"", ""length"": 1, ""loop"": true},
     {""name"": ""Outro"", ""length"": 0.3, ""next"": ""Hidden"", ""events"": [{""time"": 0.3, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OutroDone""}]}],
     ""transitions"": [{""trigger"": ""Intro"", ""to"": ""Intro""}, {""trigger"": ""Outro"", ""to"": ""Outro""}]},
+  ""ToolTip"": {""$type"": ""GameObject"", ""name"": ""ToolTip"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""Canvas""}, {""$type"": ""ToolTipView"", ""title"": {""$ref"": ""Title""}, ""description"": {""$ref"": ""Title""}}],
+    ""children"": [{""name"": ""Title"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},
   ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner"", ""spinner"": {""$ref"": ""Spinner""}}],
     ""children"": [{""name"": ""Spinner"", ""active"": false}]},
   ""TwoButtonPopup"": {""$type"": ""GameObject"", ""name"": ""TwoButtonPopup"",
@@ -133,10 +143,11 @@ namespace Tests.Map
           ""heroClasses"": [{""hero"": ""ArtusCimber"", ""classSprite"": ""HeroSprite""}]}],
         ""children"": [{""name"": ""Class"", ""components"": [{""$type"": ""Image""}]}, {""name"": ""Name"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
           {""name"": ""ClassName"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Blocker"", ""active"": false},
-          {""name"": ""Preview"", ""components"": [{""$type"": ""RawImage""}, {""$type"": ""HeroDisplayer"", ""renderImage"": {""$ref"": ""HeroPanel/Preview""}, ""displayPrefab"": ""HeroRenderer"", ""rotationSpeed"": 1}]},
-          {""name"": ""Infos"", ""components"": [{""$type"": ""MapHeroInfoPanel"", ""heroStats"": [], ""powerInfoBar"": {""$ref"": ""HeroPanel/Infos/Powers""},
+          {""name"": ""Preview"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""RawImage""}, {""$type"": ""HeroDisplayer"", ""renderImage"": {""$ref"": ""HeroPanel/Preview""}, ""displayPrefab"": ""HeroRenderer"", ""rotationSpeed"": 1}]},
+          {""name"": ""Infos"", ""components"": [{""$type"": ""MapHeroInfoPanel"", ""heroStats"": [{""$ref"": ""HeroPanel/Infos/HitPoints""}], ""powerInfoBar"": {""$ref"": ""HeroPanel/Infos/Powers""},
             ""abilityTitle"": {""$ref"": ""HeroPanel/Infos/Ability""}, ""abilitydescription"": {""$ref"": ""HeroPanel/Infos/Ability""}}],
             ""children"": [{""name"": ""Ability"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
+              {""name"": ""HitPoints"", ""components"": [{""$type"": ""TextMeshProUGUI""}, {""$type"": ""HeroStatDisplayer"", ""stat"": ""HitPoints"", ""valueText"": {""$ref"": ""HeroPanel/Infos/HitPoints""}}]},
               {""name"": ""Powers"", ""components"": [{""$type"": ""HeroPowerInfoBar"", ""slots"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}],
                 ""slotIcons"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}],
                 ""tooltipDisplayers"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}]}],
@@ -154,7 +165,7 @@ namespace Tests.Map
   ""CharacterSelection"": {""$type"": ""GameObject"", ""name"": ""CharacterSelection"",
     ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""Canvas""}, {""$type"": ""Animator"", ""runtimeAnimatorController"": ""ScreenAnimator""}, {""$type"": ""TriggerAnimationEvent""},
       {""$type"": ""CharacterSelectionScreen"", ""animator"": {""$ref"": """"}, ""animationTrigger"": {""$ref"": """"}, ""heroDisplayer"": {""$ref"": ""Preview""}, ""heroPowerSelector"": {""$ref"": ""Powers""},
-        ""startButton"": {""$ref"": ""Start""}, ""questName"": {""$ref"": ""QuestName""}, ""teamDisplayer"": {""$ref"": ""Team""}, ""statsDisplayer"": [],
+        ""startButton"": {""$ref"": ""Start""}, ""questName"": {""$ref"": ""QuestName""}, ""teamDisplayer"": {""$ref"": ""Team""}, ""statsDisplayer"": [{""$ref"": ""HitPoints""}],
         ""heroIds"": [""ArtusCimber"", ""Asharra"", ""Birdsong"", ""Dragonbait""], ""heroSelectors"": [{""$ref"": ""Hero0""}, {""$ref"": ""Hero1""}, {""$ref"": ""Hero2""}, {""$ref"": ""Hero3""}]}],
     ""children"": [
       {""name"": ""Preview"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""RawImage""}, {""$type"": ""HeroDisplayer"", ""renderImage"": {""$ref"": ""Preview""}, ""displayPrefab"": ""HeroRenderer"", ""rotationSpeed"": 1}]},
@@ -164,6 +175,7 @@ namespace Tests.Map
         ""sectionCorrespondingPower"": [], ""sectionLayout"": [], ""sectionTitles"": []}],
         ""children"": [$SLOTS, {""name"": ""List"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""ContentSizeFitter""}]}]},
       {""name"": ""QuestName"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
+      {""name"": ""HitPoints"", ""components"": [{""$type"": ""TextMeshProUGUI""}, {""$type"": ""HeroStatDisplayer"", ""stat"": ""HitPoints"", ""valueText"": {""$ref"": ""HitPoints""}}]},
       {""name"": ""Start"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""CharacterSelectionScreen""}, ""m_MethodName"": ""OnStartClick""}]}}]},
       {""name"": ""Back"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""CharacterSelectionScreen""}, ""m_MethodName"": ""OnBackClick""}]}}]},
       {""name"": ""Team"", ""components"": [{""$type"": ""TeamDisplayer"", ""heroPortraits"": [{""$ref"": ""Team/P0""}, {""$ref"": ""Team/P1""}, {""$ref"": ""Team/P2""}],
@@ -192,45 +204,41 @@ namespace Tests.Map
     ""spellSlots"": [{""powerType"": ""AtWill"", ""powerSubType"": ""None"", ""defaultSpell"": {""id"": ""Strike""}}, {""powerType"": ""Daily"", ""powerSubType"": ""None"", ""defaultSpell"": {""id"": ""Smite""}}]},
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [$SPELLDB]},$SPELLPREFABS";
 
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "mapsel-" + Guid.NewGuid().ToString("N"));
         private static readonly StringWriter log = new StringWriter();
         private readonly TextWriter console = Console.Out;
-        private readonly GameEngine engine;
-        private readonly Dictionary<Type, IBaseModule> modules;
 
-        public MapGame()
+        public MapGame() : base("map")
         {
-            EngineLoop.Reset();
-            ForgetEntityModule();
             log.GetStringBuilder().Clear();
             Console.SetOut(log);
-            Application.SetPersistentDataPath(folder);
+            // A session's counts of the rating popup start at zero.
+            RateGameManager.ResetConsecutiveQuestCount();
+            RateGameManager.ResetCraftingCount();
             // With Steam the save folder is found beside the data folder, which sees the shipped Resources.
-            string data = Directory.CreateDirectory(Path.Combine(folder, "Assets")).FullName;
-            Directory.CreateSymbolicLink(Path.Combine(data, "Resources"), Path.Combine(ShippedAssets(), "Resources"));
-            Application.SetDataPath(data);
-            SteamManager.SignIn(76561198000000000, "Tester");
-            string bundleFolder = Directory.CreateDirectory(Path.Combine(folder, "AssetBundles", "StandaloneLinux64")).FullName;
-            File.WriteAllText(Path.Combine(bundleFolder, "map"), Bundle());
+            SignIn();
+            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            WriteLocalCopy(Bundle());
+            StartEngine();
 
-            engine = new GameEngine();
-            typeof(GameEngine).GetProperty("AssetBundleModule").SetValue(null, new AssetBundleModule(a => GameEngine.CoroutineRunner(a), new ServerUrl("file://" + folder), new AssetBundleVersion(new Core.GameVersion("1.0"))));
-            modules = (Dictionary<Type, IBaseModule>)typeof(GameEngine).GetField("modules", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-            var save = new SaveModule(AssetAt("SaveModuleConfig"));
+            var save = new SaveModule(Asset("SaveModuleConfig"));
             Add<ISaveModule>(save);
-            Add<IEntityModule>(new EntityModule(AssetAt("EntityModuleConfig")));
-            Add<IProgressionModule>(new ProgressionModule(AssetAt("ProgressionModuleConfig")));
-            Add<IDatabasesHolder>(new DatabasesHolder(AssetAt("DatabasesHolderConfig")));
-            var screen = new ScreenModule(AssetAt("ScreenModuleConfig"));
+            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
+            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
+            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
+            var screen = new ScreenModule(Asset("ScreenModuleConfig"));
             Add<IScreenModule>(screen);
-            Add<IInventoryModule>(new InventoryModule(AssetAt("InventoryModuleConfig")));
-            Add<IArmoryModule>(new ArmoryModule(AssetAt("ArmoryModuleConfig")));
-            Add<IIconModule>(new IconModule(AssetAt("IconModuleConfig")));
-            Add<IGameSessionModule>(new GameSessionModule(AssetAt("GameSessionModuleConfig")));
-            Add<ITutorialModule>(new TutorialModule(AssetAt("TutorialModuleConfig")));
+            Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
+            Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
+            Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
+            Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
+            // The stat displayers follow the game phases, which only look the board module up here.
+            Register<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
+            Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
+            Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
             save.LoadGameSaveOrInit();
             save.SaveGameSave();
+            // As the engine restores the player's language; the texts checked are in English.
+            LocalizationManager.CurrentLanguage = "English";
             Wait(screen.InitBaseState());
 
             // As a click on an empty slot of the new-game panel does.
@@ -238,14 +246,10 @@ namespace Tests.Map
             save.SelectedSlot = ESlots.SLOT_0;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            engine.Dispose();
+            base.Dispose();
             Console.SetOut(console);
-            SteamManager.SignOut();
-            EngineLoop.Reset();
-            ForgetEntityModule();
-            Directory.Delete(folder, true);
         }
 
         private static string ShippedAssets([CallerFilePath] string here = "")
@@ -298,6 +302,18 @@ namespace Tests.Map
             return Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map);
         }
 
+        /// <summary>Picks the Endless Dungeon on the map (already entered) at Hard and starts it, which opens character selection.</summary>
+        public static CharacterSelectionScreen OpenCharacterSelection()
+        {
+            Click("Screens/Map(Clone)/Endless");
+            Until(() => GameObject.Find("Screens/Map(Clone)/QuestInfo/Xp") != null && GameObject.Find("Screens/Map(Clone)/QuestInfo/Xp").GetComponent<TextMeshProUGUI>().text == "100xp");
+            Click("Screens/Map(Clone)/QuestInfo/Hard");
+            Click("Screens/Map(Clone)/QuestInfo/Start");
+            Until(() => Module<IScreenModule>().IsShown(EScreen.CharacterSelection) && !Module<IScreenModule>().IsShown(EScreen.Map));
+            EngineLoop.RunFrames(15);
+            return Module<IScreenModule>().GetScreen<CharacterSelectionScreen>(EScreen.CharacterSelection);
+        }
+
         /// <summary>Leaves the map for a screenless state, as a return from a quest does, and enters it again.</summary>
         public static MapScreen ReturnToMap()
         {
@@ -305,37 +321,9 @@ namespace Tests.Map
             return EnterMap();
         }
 
-        /// <summary>
-        /// HeroUtil keeps the first entity module it finds for the whole run, as the game has one;
-        /// each test's engine has its own.
-        /// </summary>
-        private static void ForgetEntityModule()
-        {
-            typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        }
-
-        private void Add<T>(IBaseModule module) where T : IBaseModule
-        {
-            modules.Add(typeof(T), module);
-            Wait(module.Initialize());
-        }
-
-        private static AssetPath AssetAt(string asset)
-        {
-            return JsonUtility.FromJson<AssetPath>("{\"assetBundle\": \"map\", \"assetName\": \"" + asset + "\"}");
-        }
-
         public static void Wait(Coroutine routine)
         {
-            bool done = false;
-            GameEngine.CoroutineRunner(Then(routine, () => done = true));
-            Assert.True(EngineLoop.RunUntil(() => done, 300));
-        }
-
-        private static IEnumerator Then(object routine, Action onDone)
-        {
-            yield return routine;
-            onDone();
+            Run(routine);
         }
 
         private static string Bundle()
@@ -397,7 +385,8 @@ namespace Tests.Map
         private static string Spell(string id, string powerType)
         {
             return "\n  \"" + id + "\": {\"$type\": \"GameObject\", \"name\": \"" + id + "\", \"components\": [{\"$type\": \"AttackSpell\", \"id\": {\"id\": \"" + id + "\"}, \"icon\": {\"id\": \"Hero\"},"
-                + " \"powerType\": \"" + powerType + "\", \"powerSubType\": \"None\", \"title\": \"" + id + "\", \"autoHit\": true,"
+                + " \"powerType\": \"" + powerType + "\", \"powerSubType\": \"None\", \"autoHit\": true,"
+                + " \"title\": \"IntroductionScreen/Continue_ID\", \"description\": \"IntroductionScreen/Continue_ID\", \"targetDescription\": \"IntroductionScreen/Continue_ID\", \"specialEffectDescription\": \"IntroductionScreen/Continue_ID\","
                 + " \"targetValidation\": [], \"baseEffects\": [], \"missEffects\": [], \"hitEffects\": [], \"critEffects\": []}]},";
         }
 

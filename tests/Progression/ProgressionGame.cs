@@ -34,18 +34,18 @@ namespace Tests.Progression
       {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""},
       {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""unlockedByDefault"": true, ""heroSpells"": ""NoSpells""}]},
   ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
-  ""Entities"": {""$type"": ""EntityDatabase"", ""database"": []},
 ";
 
         private readonly List<Type> registeredOnly = new List<Type>();
 
         /// <param name="assets">The test's own assets, as entries of the bundle's object.</param>
-        protected ProgressionGame(string assets) : base("game")
+        /// <param name="entities">The entity database's entries.</param>
+        protected ProgressionGame(string assets, string entities = "[]") : base("game")
         {
             SignIn();
             // The data folder sees the shipped Resources, the localization's term table among them.
             Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
-            WriteLocalCopy("{\"$bundle\": {" + BaseAssets + assets + "}}");
+            WriteLocalCopy("{\"$bundle\": {" + BaseAssets + "\"Entities\": {\"$type\": \"EntityDatabase\", \"database\": " + entities + "}," + assets + "}}");
         }
 
         private static string ShippedAssets([CallerFilePath] string here = "")
@@ -91,10 +91,12 @@ namespace Tests.Progression
         }
 
         /// <summary>
-        /// Disposes the started modules while those they unhook from are still registered.
+        /// Destroys the game's objects, whose OnDestroy still finds the modules, then disposes the
+        /// started modules while those they unhook from are still registered.
         /// </summary>
         private void DisposeModules()
         {
+            EngineLoop.Reset();
             foreach (var pair in Modules)
             {
                 if (!registeredOnly.Contains(pair.Key))
@@ -116,7 +118,6 @@ namespace Tests.Progression
         {
             DisposeModules();
             GameEngine.AssetBundleModule.Dispose();
-            EngineLoop.Reset();
             Start();
         }
     }

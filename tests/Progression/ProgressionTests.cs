@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;

@@ -68,14 +68,16 @@ namespace Tests.Save
         }
 
         [Fact]
-        public void NewGameInAFreeSlotCreatesItsSaveSelectsItAndShowsTheIntroduction()
+        public void NewGameInAFreeSlotCreatesItsSaveUnderTheSpinnerSelectsItAndShowsTheIntroduction()
         {
             StartToMainMenu();
 
             Click("MainMenuPanel/NewGameButton");
-            Click("NewGamePanel/Slot1/Empty/NewButton");
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/NewGamePanel/Slot1/Empty/NewButton");
 
+            Assert.NotNull(GameObject.Find("SaveSpinner(Clone)/Spinner"));
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), log.ToString());
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("SaveSpinner(Clone)/Spinner") == null, 60));
             Assert.True(File.Exists(Path.Combine(saveFolder, "slot_SLOT_1.save")));
             Assert.Contains("\"lastSelectedSlot\": 2", Read("main.save"));
             Assert.Equal(ESlots.SLOT_1, GameEngine.Module<ISaveModule>().SelectedSlot);

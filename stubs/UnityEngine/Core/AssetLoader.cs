@@ -260,6 +260,10 @@ namespace UnityEngine
                 object current = f.GetValue(target);
                 f.SetValue(target, ReadValue(f.FieldType, value, current, ctx, 0));
             }
+            if (!ctx.Quiet)
+            {
+                SerializationRules.FillEmpty(target, 0);
+            }
             foreach (JProperty p in json.Properties())
             {
                 if (used.Contains(p.Name))

@@ -153,6 +153,50 @@ namespace UnityEngine
             return RuntimeHelpers.GetUninitializedObject(t);
         }
 
+        /// <summary>
+        /// As Unity's serializer leaves them in an asset: a serialized string, array, list or
+        /// [Serializable] class field is never null (object references may be), down to depth 10.
+        /// </summary>
+        internal static void FillEmpty(object target, int depth)
+        {
+            if (depth > 10)
+            {
+                return;
+            }
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (typeof(Object).IsAssignableFrom(t) || t.IsPrimitive || t.IsEnum)
+                {
+                    continue;
+                }
+                object value = f.GetValue(target);
+                if (value == null)
+                {
+                    value = t == typeof(string) ? "" : t.IsArray ? Array.CreateInstance(t.GetElementType(), 0) : Create(t);
+                    f.SetValue(target, value);
+                }
+                if (value is IList)
+                {
+                    foreach (object item in (IList)value)
+                    {
+                        if (item != null && !(item is Object) && !(item is string) && !item.GetType().IsPrimitive)
+                        {
+                            FillEmpty(item, depth + 1);
+                        }
+                    }
+                }
+                else if (!(value is string))
+                {
+                    FillEmpty(value, depth + 1);
+                    if (t.IsValueType)
+                    {
+                        f.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
         /// <summary>Deep copy of a serialized value; UnityEngine.Object references are re-pointed through map.</summary>
         internal static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {

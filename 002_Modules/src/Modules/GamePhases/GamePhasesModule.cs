@@ -1210,7 +1210,7 @@ namespace Modules.GamePhases
 			}
 		}
 
-		public bool IsPaused { get; private set; }
+		public bool IsPaused { get { return isPaused; } }
 
 		bool canConfirm = false;
 		public bool CanConfirm

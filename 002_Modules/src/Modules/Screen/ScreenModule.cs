@@ -420,9 +420,13 @@ namespace Modules.Screen
             handle.isShown = false;
             yield return handle.screen.Hide();
 
-            // The screen may have been shown again or unloaded while its hide was playing.
+            // The screen may have been shown again or unloaded while its hide was playing. The
+            // instance is disposed; the prefab stays loaded for the next show.
             if (!handle.isShown && handle.screen != null)
+            {
                 handle.screen.GameObject.SetActive(false);
+                DestroyScreen(handle);
+            }
         }
 
         /// <summary>

@@ -1,0 +1,171 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using Core.DataTypes;
+using Core.Enum;
+using Core.Interface;
+using Modules.Achievement;
+using Modules.Armory;
+using Modules.Board;
+using Modules.Camera;
+using Modules.Character;
+using Modules.Database;
+using Modules.Entity;
+using Modules.GamePhases;
+using Modules.GameSession;
+using Modules.Inventory;
+using Modules.Pool;
+using Modules.Progression;
+using Modules.Quest;
+using Modules.Save;
+using Modules.Screen;
+using Modules.Sound;
+using Modules.Vfx;
+using Torrotor.Framework.AssetBundle;
+using UnityEngine;
+
+namespace Tests.Phases
+{
+    /// <summary>
+    /// The modules a board game's phases call, built as GameEngine builds them, over one
+    /// adventure's board whose starting tile is laid as GamePhasesModule.InitGame lays it. Each
+    /// test adds its job's assets to the bundle.
+    /// </summary>
+    public abstract class PhasesGame : TestGame
+    {
+        private const string Common = @"
+  ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig"", ""gameSaveId"": {""id"": ""Game""}},
+  ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
+    ""screens"": [{""screen"": ""Hud"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""Hud""}},
+      {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""SaveSpinner""}}]},
+  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner"", ""spinner"": {""$ref"": ""Spinner""}}],
+    ""children"": [{""name"": ""Spinner"", ""active"": false}]},
+  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""}}],
+    ""children"": [{""name"": ""Texts"", ""components"": [{""$type"": ""FloatingTextSystem"", ""itemPrefab"": ""FloatingText""}]},
+      {""name"": ""Powers"", ""components"": [{""$type"": ""PowerSelector""}]}]},
+  ""FloatingText"": {""$type"": ""GameObject"", ""name"": ""FloatingText"",
+    ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""FloatingTextItem"", ""defaultText"": {""$ref"": ""Text""}, ""textLinks"": [], ""speed"": 1, ""duration"": 1}],
+    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}]}]},
+  ""CameraModuleConfig"": {""$type"": ""CameraModuleConfig"", ""cameraPrefab"": {""assetBundle"": ""phases"", ""assetName"": ""GameCamera""}, ""planeConfig"": {}, ""shakes"": []},
+  ""GameCamera"": {""$type"": ""GameObject"", ""name"": ""GameCamera"",
+    ""components"": [{""$type"": ""GameCamera"", ""holder"": {""$ref"": ""Holder""}, ""support"": {""$ref"": ""Holder/Support""}, ""gameCamera"": {""$ref"": ""Holder/Support/Camera""}}],
+    ""children"": [{""name"": ""Holder"", ""children"": [{""name"": ""Support"", ""children"": [{""name"": ""Camera"", ""components"": [{""$type"": ""Camera""}]}]}]}]},
+  ""DatabasesHolderConfig"": {""$type"": ""DatabasesHolderConfig"",
+    ""attackSpellDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""AttackSpells""},
+    ""statusDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Statuses""},
+    ""questDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Quests""},
+    ""spellCardDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""SpellCards""}},
+  ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},
+  ""Statuses"": {""$type"": ""StatusDatabase"", ""database"": []},
+  ""SoundModuleConfig"": {""$type"": ""SoundModuleConfig"", ""sounds"": []},
+  ""VfxModuleConfig"": {""$type"": ""VfxModuleConfig"", ""vfxDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Vfxs""}, ""autoPool"": false},
+  ""Vfxs"": {""$type"": ""VfxDatabase"", ""vfxdatas"": [
+    {""id"": ""FX_Border"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""FX""}, ""duration"": 0},
+    {""id"": ""FX_Explore"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""FX""}, ""duration"": 0}]},
+  ""FX"": {""$type"": ""GameObject"", ""name"": ""FX""},
+  ""BoardModuleConfig"": {""$type"": ""BoardModuleConfig"", ""tilesDatabase"": ""Tiles"", ""tileLength"": 4, ""squareLength"": 1,
+    ""tileWeightRefreshRate"": 0, ""tileWeightOnDrawReduceWeight"": 0,
+    ""safetyTileEntry"": [], ""tileSeparationVfx"": {""id"": ""FX_Border""}, ""tileExplorationVfx"": {""id"": ""FX_Explore""}},
+  ""Tiles"": {""$type"": ""TileDatabase"", ""tiles"": [{""id"": {""id"": ""Start""}, ""data"": ""StartTile""}]},
+  ""StartTile"": {""$type"": ""TileData"", ""tileEnvironment"": ""Dungeon"", ""type"": ""Special"", ""dimension"": {""xValue"": 4, ""yValue"": 4},
+    ""encounters"": [], ""visual"": [], ""squares"": [
+    {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []},
+    {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}]},
+  ""Adventure"": {""$type"": ""GameObject"", ""name"": ""Adventure"", ""components"": [
+    {""$type"": ""AdventureSetup"", ""environment"": ""Dungeon"", ""startingTile"": {""id"": ""Start""}, ""rulesPerDifficulty"": [], ""requiredTiles"": []}]},
+  ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [],
+    ""heroConfigs"": [{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
+      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""heroSpells"": ""NoSpells""}],
+    ""entityDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Entities""}},
+  ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
+  ""AchievementModuleConfig"": {""$type"": ""AchievementModuleConfig""},
+  ""ArmoryModuleConfig"": {""$type"": ""ArmoryModuleConfig"", ""heroConfig"": [], ""craftingConfig"": {""autoSuccesPercent"": 100, ""rarityCosts"": []}},
+  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"", ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 1], ""chestUnlockLevel"": []}, ""difficulties"": [], ""leaderboards"": [],
+    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []}},
+  ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig""},
+  ""GamePhasesModuleConfig"": {""$type"": ""GamePhasesModuleConfig""},
+  ""HeroStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
+    {""stat"": ""HitPoints"", ""value"": 10, ""min"": 0, ""max"": 10}, {""stat"": ""AttackMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000},
+    {""stat"": ""DamageMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000}]},
+  ""ArtusCimber"": {""$type"": ""GameObject"", ""name"": ""ArtusCimber"", ""components"": [
+    {""$type"": ""StatsSystem"", ""defaultStatsSets"": [""HeroStats""]},
+    {""$type"": ""BaseHero"", ""id"": {""id"": ""ArtusCimber""}, ""teamId"": {""id"": ""Heroes""}, ""type"": ""Hero"", ""occupySquare"": true, ""blockMovement"": ""Enemy"", ""genericToolTipInfos"": {}}]},
+";
+
+        protected readonly BoardModule board;
+        protected readonly GamePhasesModule phases;
+
+        /// <param name="assets">The job's own assets, JSON members of the bundle: the Entities,
+        /// AttackSpells, SpellCards and InventoryModuleConfig assets and what they name.</param>
+        protected PhasesGame(string assets) : base("phases")
+        {
+            SignIn();
+            WriteLocalCopy("{\"$bundle\": {" + Common + assets + "}}");
+            StartEngine();
+
+            // In GameEngine's order, the modules the phases call; a new game in the first slot
+            // gives each hero an inventory, before the modules that would reload their progress.
+            var save = (SaveModule)Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
+            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
+            Run(GameEngine.Module<IScreenModule>().LoadScreen(EScreen.SaveSpinner));
+            Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
+            Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
+            save.LoadGameSaveOrInit();
+            save.CreateSlotSave(ESlots.SLOT_0);
+            save.SelectedSlot = ESlots.SLOT_0;
+            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
+            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
+            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
+            Add<IPoolModule>(new PoolModule());
+            Add<ISoundModule>(new SoundModule(Asset("SoundModuleConfig")));
+            Add<IVfxModule>(new VfxModule(Asset("VfxModuleConfig")));
+            board = (BoardModule)Add<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
+            Register<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
+            phases = (GamePhasesModule)Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
+            Add<ICameraModule>(new CameraModule(Asset("CameraModuleConfig")));
+            // Achievements only look at a natural 20, which no roll here gives.
+            Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
+            Run(GameEngine.Module<IScreenModule>().LoadScreen(EScreen.Hud));
+
+            // As GamePhasesModule.InitGame sets the board up.
+            IAssetRequest<GameObject> adventure = GameEngine.AssetBundleModule.GetAsset<GameObject>(Asset("Adventure"));
+            Run(adventure);
+            board.SetupBoard(Object.Instantiate(adventure.Asset).GetComponent<AdventureSetup>());
+            GameEngine.Module<IEntityModule>().SetupEntityContainer();
+            board.OnTileCreation += tiles => Run(tiles.CreateEntitiesOnTile());
+            board.CreateStartingTile();
+        }
+
+        /// <summary>Spawns the entity on the square, as GamePhasesModule.SpawnEntity places it.</summary>
+        protected T Spawn<T>(string id, SquareId square) where T : class, IEntity
+        {
+            IEntityRequest request = GameEngine.Module<IEntityModule>().GetEntityRequest(new EntityId(id));
+            Run(request);
+            IEntity entity = request.entity;
+            entity.Position = board.GetPositionFromSquareId(square);
+            System.Func<IEnumerator> entered = board.SpawnEntityOnSquare(square, entity);
+            if (entered != null)
+                Run(entered());
+            return entity as T;
+        }
+
+        /// <summary>
+        /// The party of one hero in play with its turn, as CreateHeroesWithInitiative and
+        /// SelectNextHero leave the module.
+        /// </summary>
+        protected BaseHero PlayHero(SquareId square)
+        {
+            BaseHero hero = Spawn<BaseHero>("ArtusCimber", square);
+            typeof(GamePhasesModule).GetField("heroes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, new List<BaseHero> { hero });
+            typeof(GamePhasesModule).GetField("heroIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, 0);
+            ((Dictionary<BaseHero, List<IEntity>>)typeof(GamePhasesModule).GetField("monsterPerHero", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(phases))[hero] = new List<IEntity>();
+            return hero;
+        }
+
+        /// <summary>Makes the phase the module's current one, as SetPhase leaves it once entered.</summary>
+        protected void SetCurrentPhase(IPhase phase)
+        {
+            typeof(GamePhasesModule).GetField("currentPhase", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, phase);
+        }
+    }
+}
