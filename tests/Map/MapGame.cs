@@ -1,17 +1,13 @@
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
-using Core.Config;
 using Core.Enum;
 using Core.Interface;
 using I2.Loc;
 using Modules.Armory;
-using Modules.Database;
 using Modules.Board;
+using Modules.Database;
 using Modules.Entity;
 using Modules.GamePhases;
 using Modules.GameSession;
@@ -19,10 +15,10 @@ using Modules.Icons;
 using Modules.Inventory;
 using Modules.Progression;
 using Modules.Save;
+using Modules.Sound;
 using Modules.Screen;
 using Modules.Tutorial;
 using TMPro;
-using Torrotor.Framework.AssetBundle;
 using UnityEngine;
 
 namespace Tests.Map
@@ -61,6 +57,8 @@ namespace Tests.Map
   ""Icons"": {""$type"": ""IconDatabase"", ""icons"": [{""id"": ""Hero"", ""iconPath"": {""assetBundle"": ""map"", ""assetName"": ""HeroSprite""}}]},
   ""HeroSprite"": {""$type"": ""Sprite""},
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []}, ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
+  ""SoundModuleConfig"": {""$type"": ""SoundModuleConfig"", ""sounds"": [{""id"": ""MUSIC_Menu_Loop"", ""type"": ""Music"", ""clip"": {""assetBundle"": ""map"", ""assetName"": ""MenuLoop""}}]},
+  ""MenuLoop"": {""$type"": ""AudioClip"", ""length"": 60.0},
   ""GamePhasesModuleConfig"": {""$type"": ""GamePhasesModuleConfig""},
   ""ArmoryModuleConfig"": {""$type"": ""ArmoryModuleConfig"", ""heroConfig"": []},
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig"", ""endlessQuest"": {""id"": ""EndlessDungeon""}},
@@ -227,6 +225,7 @@ namespace Tests.Map
             Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
             var screen = new ScreenModule(Asset("ScreenModuleConfig"));
             Add<IScreenModule>(screen);
+            Add<ISoundModule>(new SoundModule(Asset("SoundModuleConfig")));
             Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
             Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
             Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
@@ -314,11 +313,13 @@ namespace Tests.Map
             return Module<IScreenModule>().GetScreen<CharacterSelectionScreen>(EScreen.CharacterSelection);
         }
 
-        /// <summary>Leaves the map for a screenless state, as a return from a quest does, and enters it again.</summary>
+        /// <summary>Goes back to the map as the end of a quest does, and waits until it is shown and done with its entry.</summary>
         public static MapScreen ReturnToMap()
         {
-            Wait(Module<IScreenModule>().EnterState(EScreenState.No_Screen));
-            return EnterMap();
+            Module<IGameSessionModule>().ReturnToMap();
+            Until(() => Module<IScreenModule>().CurrentState == EScreenState.Map && Module<IScreenModule>().IsShown(EScreen.Map));
+            EngineLoop.RunFrames(15);
+            return Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map);
         }
 
         public static void Wait(Coroutine routine)
@@ -447,7 +448,8 @@ namespace Tests.Map
             string step = name == "ArmoryHint" ? "ArmoryHint" : "XpBarHint";
             return "{\"name\": \"" + name + "\", \"components\": [{\"$type\": \"TutorialToolTipDisplayer\", \"tutorialStep\": \"" + step + "\", \"toolTip\": {\"$ref\": \"" + name + "/Tip\"},"
                 + " \"title\": {\"$ref\": \"" + name + "/Tip\"}, \"text\": {\"$ref\": \"" + name + "/Tip\"}, \"titleLocId\": \"IntroductionScreen/Continue_ID\", \"textLocId\": \"IntroductionScreen/Continue_ID\"}],"
-                + " \"children\": [{\"name\": \"Tip\", \"active\": false, \"components\": [{\"$type\": \"TextMeshProUGUI\"}]}]}";
+                + " \"children\": [{\"name\": \"Tip\", \"active\": false, \"components\": [{\"$type\": \"TextMeshProUGUI\"}], \"children\": [{\"name\": \"Close\", \"components\": [{\"$type\": \"Button\","
+                + " \"onClick\": {\"m_PersistentCalls\": [{\"m_Target\": {\"$ref\": \"" + name + "\", \"$component\": \"TutorialToolTipDisplayer\"}, \"m_MethodName\": \"OnCloseClick\"}]}}]}]}]}";
         }
 
         /// <summary>A quest's data prefab: per difficulty its objective text, recommendation and reward (gold = xp = base x difficulty).</summary>

@@ -19,7 +19,8 @@ namespace Tests.Misc
 {
     /// <summary>
     /// The game over phase's next screen after a won quest: the outro for the finale, the first
-    /// time at a difficulty, closed by a key once its intro is done; the chest screen otherwise.
+    /// time at a difficulty (kept in the slot), closed by a key once its intro is done; the chest
+    /// screen otherwise.
     /// </summary>
     public class OutroTests : ProgressionGame
     {
@@ -46,7 +47,8 @@ namespace Tests.Misc
     {""name"": ""Idle"", ""length"": 1, ""loop"": true},
     {""name"": ""Outro"", ""length"": 0.3, ""next"": ""Hidden"", ""events"": [{""time"": 0.3, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OutroDone""}]}],
     ""transitions"": [{""trigger"": ""Intro"", ""to"": ""Intro""}, {""trigger"": ""Outro"", ""to"": ""Outro""}]},
-  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""CanvasGroup""}, {""$type"": ""HudScreen""}]},
+  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""CanvasGroup""}, {""$type"": ""HudScreen"", ""powerSelector"": {""$ref"": ""Powers""}}],
+    ""children"": [{""name"": ""Powers"", ""components"": [{""$type"": ""PowerSelector""}]}]},
   ""Outro"": {""$type"": ""GameObject"", ""name"": ""Outro"",
     ""components"": [{""$type"": ""Canvas""}, {""$type"": ""Animator"", ""runtimeAnimatorController"": ""ScreenAnimator""}, {""$type"": ""TriggerAnimationEvent""},
       {""$type"": ""OutroScreen"", ""animator"": {""$ref"": """"}, ""animationTrigger"": {""$ref"": """"}}]},
@@ -101,11 +103,11 @@ namespace Tests.Misc
             DeviceEvents.Handle("key Space");
             Assert.True(EngineLoop.RunUntil(() => !Screens.IsScreenLoaded(EScreen.OutroScreen), 30));
             Assert.True(Screens.IsShown(EScreen.OpenChestScreen));
+
+            Restart();
             IQuestProgression quests = GameEngine.Module<IProgressionModule>().QuestProgression;
             Assert.True(quests.IsOutroScreenShown(EDifficulty.Hard));
             Assert.False(quests.IsOutroScreenShown(EDifficulty.Normal));
-
-            Screens.UnloadScreen(EScreen.OpenChestScreen);
             WinTheFinale();
             Assert.False(Screens.IsScreenLoaded(EScreen.OutroScreen));
             Assert.True(Screens.IsShown(EScreen.OpenChestScreen));

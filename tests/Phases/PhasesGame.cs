@@ -40,9 +40,21 @@ namespace Tests.Phases
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""SaveSpinner""}}]},
   ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner"", ""spinner"": {""$ref"": ""Spinner""}}],
     ""children"": [{""name"": ""Spinner"", ""active"": false}]},
-  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""}}],
+  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""},
+      ""lootPanel"": {""$ref"": ""Loot""}}],
     ""children"": [{""name"": ""Texts"", ""components"": [{""$type"": ""FloatingTextSystem"", ""itemPrefab"": ""FloatingText""}]},
-      {""name"": ""Powers"", ""components"": [{""$type"": ""PowerSelector""}]}]},
+      {""name"": ""Powers"", ""components"": [{""$type"": ""PowerSelector""}]},
+      {""name"": ""Loot"", ""active"": false, ""components"": [{""$type"": ""Animator"", ""runtimeAnimatorController"": ""LootAnimator""}, {""$type"": ""TriggerAnimationEvent""},
+        {""$type"": ""LootPanel"", ""animator"": {""$ref"": ""Loot""}, ""itemContainer"": {""$ref"": ""Loot/Item""}, ""itemIcon"": {""$ref"": ""Loot/Item""},
+          ""itemTxt"": {""$ref"": ""Loot/Item/Name""}, ""itemQntTxt"": {""$ref"": ""Loot/Item/Quantity""}, ""goldContainer"": {""$ref"": ""Loot/Gold""}, ""goldQntTxt"": {""$ref"": ""Loot/Gold""}}],
+        ""children"": [{""name"": ""Item"", ""components"": [{""$type"": ""IconItem""}], ""children"": [
+            {""name"": ""Name"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Quantity"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},
+          {""name"": ""Gold"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]}]},
+  ""LootAnimator"": {""$type"": ""RuntimeAnimatorController"", ""name"": ""LootAnimator"", ""states"": [
+      {""name"": ""Hidden"", ""length"": 1, ""loop"": true},
+      {""name"": ""Show"", ""length"": 0.5, ""next"": ""Hidden"", ""events"": [{""time"": 0.5, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OnLootAppearDone""}]},
+      {""name"": ""Close"", ""length"": 0.5, ""next"": ""Hidden"", ""events"": [{""time"": 0.5, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OnLootClose""}]}],
+    ""transitions"": [{""trigger"": ""ShowLoot"", ""to"": ""Show""}, {""trigger"": ""CloseLoot"", ""to"": ""Close""}]},
   ""FloatingText"": {""$type"": ""GameObject"", ""name"": ""FloatingText"",
     ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""FloatingTextItem"", ""defaultText"": {""$ref"": ""Text""}, ""textLinks"": [], ""speed"": 1, ""duration"": 1}],
     ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}]}]},
@@ -72,7 +84,9 @@ namespace Tests.Phases
     {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []},
     {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}]},
   ""Adventure"": {""$type"": ""GameObject"", ""name"": ""Adventure"", ""components"": [
-    {""$type"": ""AdventureSetup"", ""environment"": ""Dungeon"", ""startingTile"": {""id"": ""Start""}, ""rulesPerDifficulty"": [], ""requiredTiles"": []}]},
+    {""$type"": ""AdventureSetup"", ""environment"": ""Dungeon"", ""startingTile"": {""id"": ""Start""}, ""rulesPerDifficulty"": [], ""requiredTiles"": [],
+      ""encounterProbabilityTable"": {""$type"": ""EncounterProbabilityTable"", ""encountersTables"": [{""difficulty"": ""Normal"",
+        ""encountersProbability"": [{""encounterId"": {""id"": ""Collapse""}, ""drawProbability"": 1, ""occurenceCount"": 1}]}]}}]},
   ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [],
     ""heroConfigs"": [{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
       {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""heroSpells"": ""NoSpells""}],
@@ -94,6 +108,8 @@ namespace Tests.Phases
 
         protected readonly BoardModule board;
         protected readonly GamePhasesModule phases;
+
+        protected AdventureSetup Adventure { get; }
 
         /// <param name="assets">The job's own assets, JSON members of the bundle: the Entities,
         /// AttackSpells, SpellCards and InventoryModuleConfig assets and what they name.</param>
@@ -130,7 +146,8 @@ namespace Tests.Phases
             // As GamePhasesModule.InitGame sets the board up.
             IAssetRequest<GameObject> adventure = GameEngine.AssetBundleModule.GetAsset<GameObject>(Asset("Adventure"));
             Run(adventure);
-            board.SetupBoard(Object.Instantiate(adventure.Asset).GetComponent<AdventureSetup>());
+            Adventure = Object.Instantiate(adventure.Asset).GetComponent<AdventureSetup>();
+            board.SetupBoard(Adventure);
             GameEngine.Module<IEntityModule>().SetupEntityContainer();
             board.OnTileCreation += tiles => Run(tiles.CreateEntitiesOnTile());
             board.CreateStartingTile();
@@ -158,7 +175,6 @@ namespace Tests.Phases
             BaseHero hero = Spawn<BaseHero>("ArtusCimber", square);
             typeof(GamePhasesModule).GetField("heroes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, new List<BaseHero> { hero });
             typeof(GamePhasesModule).GetField("heroIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, 0);
-            ((Dictionary<BaseHero, List<IEntity>>)typeof(GamePhasesModule).GetField("monsterPerHero", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(phases))[hero] = new List<IEntity>();
             return hero;
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using Core.Interface;
 using Modules.Entity;
@@ -68,8 +67,7 @@ namespace Tests.Progression
         /// </summary>
         protected void Start()
         {
-            // HeroUtil keeps the first entity module it finds, as the game has one engine.
-            typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetEntityModule();
             StartEngine();
             SaveModule save = Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig"))) as SaveModule;
             Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));

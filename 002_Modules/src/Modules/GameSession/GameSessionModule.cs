@@ -61,6 +61,7 @@ namespace Modules.GameSession
             inventoryModule = GameEngine.Module<IInventoryModule>();
             playerInventory = inventoryModule.GetPlayerInventoryId();
             inventoryModule.RegisterAddItemListener(playerInventory, OnItemAdded);
+            GameEngine.Module<ISaveModule>().OnSlotLoadedEvent += (slot, slotSave) => inventoryModule.RegisterAddItemListener(playerInventory, OnItemAdded);
 
         }
 
