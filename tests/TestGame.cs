@@ -48,6 +48,8 @@ namespace Tests
 
         public virtual void Dispose()
         {
+            // The objects go first, while the modules their OnDestroy looks up are still there.
+            EngineLoop.Reset();
             if (engine != null)
             {
                 // A module registered without Add may never have been initialized, and its Dispose

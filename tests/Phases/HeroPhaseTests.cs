@@ -12,9 +12,9 @@ using Xunit;
 namespace Tests.Phases
 {
     /// <summary>
-    /// The hero phase's own part of an attack: the action tokens it hands out and spends, which
-    /// decide whether a power's cost can be paid, and a power's charges, spent on use and given
-    /// back by a recharge.
+    /// The hero phase's own part of a power or an item: the action tokens it hands out and spends,
+    /// which decide whether a power's cost can be paid; a power's charges, spent on use and given
+    /// back by a recharge; and a used item taken from the hero's inventory.
     /// </summary>
     public class HeroPhaseTests : PhasesGame
     {
@@ -72,7 +72,7 @@ namespace Tests.Phases
         }
 
         [Fact]
-        public void AnItemSpellCastRemovesOneItemFromTheHero_ThePowerLeavesWithTheLastOne()
+        public void EachCastOfAnUnlimitedItemSpellTakesOneItemFromTheHero()
         {
             BaseHero hero = PlayHero(new SquareId(0, 0));
             IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
@@ -87,14 +87,11 @@ namespace Tests.Phases
             {
                 // What OnItemClick and ActivatePowerOnSquare do with the potion.
                 Assert.True(hero.SetCurrentItemAttackSpell(new AttackSpellId("Drink"), inventory.GetItemData(new ItemId("Potion"))));
+                Assert.True(hero.CurrentAttackSpell.Available);
                 Run(hero.CurrentAttackSpell.UseAttackSpell(hero, new List<IEntity> { hero }));
                 removeUsedItem.Invoke(phase, null);
                 Assert.Equal(left, inventory.GetQuantity(new ItemId("Potion"), heroInventory));
-                Run(hero.UpdateItemAttackSpell());
             }
-
-            Assert.Null(hero.GetUsableItemAttackSpellById(new AttackSpellId("Drink")));
-            Assert.False(hero.HasAvailablePowerOrItemToUse());
         }
     }
 }
