@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
@@ -52,6 +54,7 @@ namespace Tests.Board
       {""cursorType"": ""Movement"", ""cursorTexture"": {""$type"": ""Texture2D""}}, {""cursorType"": ""DblMovement"", ""cursorTexture"": {""$type"": ""Texture2D""}},
       {""cursorType"": ""Interract"", ""cursorTexture"": {""$type"": ""Texture2D""}}, {""cursorType"": ""Attack"", ""cursorTexture"": {""$type"": ""Texture2D""}}]},
     ""screens"": [{""screen"": ""Hud"", ""prefab"": {""assetBundle"": ""board"", ""assetName"": ""Hud""}},
+      {""screen"": ""Narrative"", ""prefab"": {""assetBundle"": ""board"", ""assetName"": ""Narrative""}},
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""board"", ""assetName"": ""SaveSpinner""}}]},
   ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},
   ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""Canvas""}, {""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""},
@@ -93,6 +96,18 @@ namespace Tests.Board
             {""$type"": ""VillainPhasePanelSection"", ""animator"": {""$ref"": ""Phases/Villain""}, ""animationEvent"": {""$ref"": ""Phases/Villain""}}]}]},
       {""name"": ""Texts"", ""components"": [{""$type"": ""FloatingTextSystem"", ""itemPrefab"": ""FloatingText""}]},
       {""name"": ""Powers"", ""components"": [{""$type"": ""ContentSizeFitter""}, {""$type"": ""PowerSelector"", ""sizeFitter"": {""$ref"": ""Powers""}, ""slots"": [], ""powerSlots"": [], ""toolTipDisplayers"": []}]}]},
+  ""Narrative"": {""$type"": ""GameObject"", ""name"": ""Narrative"", ""components"": [{""$type"": ""Canvas""},
+      {""$type"": ""Animator"", ""runtimeAnimatorController"": ""NarrativeAnimator"", ""updateMode"": ""UnscaledTime""}, {""$type"": ""TriggerAnimationEvent""},
+      {""$type"": ""NarrativeScreen"", ""mainAnimator"": {""$ref"": """"}, ""narrativeText"": {""$ref"": ""Text""}, ""blocker"": {""$ref"": ""Blocker""}, ""tellerImage"": {""$ref"": ""Teller""},
+        ""paperImage"": {""$ref"": ""Paper""}, ""centeredNarrativeText"": {""$ref"": ""Centered""}, ""tellerNameText"": {""$ref"": ""TellerName""}, ""tellers"": []}],
+    ""children"": [{""name"": ""Blocker""}, {""name"": ""Teller"", ""components"": [{""$type"": ""Image""}]}, {""name"": ""Paper"", ""components"": [{""$type"": ""Image""}]},
+      {""name"": ""Text"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Centered"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
+      {""name"": ""TellerName"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},
+  ""NarrativeAnimator"": {""$type"": ""RuntimeAnimatorController"", ""defaultState"": ""Hidden"", ""states"": [{""name"": ""Hidden"", ""length"": 1, ""loop"": true},
+    {""name"": ""Intro"", ""length"": 0.3, ""next"": ""Idle"", ""events"": [{""time"": 0.3, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""IntroEnd""}]},
+    {""name"": ""Idle"", ""length"": 1, ""loop"": true},
+    {""name"": ""Outro"", ""length"": 0.3, ""next"": ""Hidden"", ""events"": [{""time"": 0.3, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OutroEnd""}]}],
+    ""transitions"": [{""trigger"": ""Intro"", ""to"": ""Intro""}, {""trigger"": ""Outro"", ""to"": ""Outro""}]},
   ""Token"": {""$type"": ""GameObject"", ""name"": ""Token"", ""components"": [{""$type"": ""Image""}, {""$type"": ""Animator""}, {""$type"": ""PhaseIcon"", ""icon"": {""$ref"": """"}, ""animator"": {""$ref"": """"}}]},
   ""IconModuleConfig"": {""$type"": ""IconModuleConfig"", ""iconDatabase"": {""assetBundle"": ""board"", ""assetName"": ""Icons""}},
   ""Icons"": {""$type"": ""IconDatabase"", ""icons"": [{""id"": ""Hero"", ""iconPath"": {""assetBundle"": ""board"", ""assetName"": ""HeroSprite""}}]},
@@ -193,11 +208,12 @@ namespace Tests.Board
     {""$type"": ""ArmoryHeroConfig"", ""hero"": ""ArtusCimber"", ""defaultEquipped"": [], ""equipment"": []},
     {""$type"": ""ArmoryHeroConfig"", ""hero"": ""Dragonbait"", ""defaultEquipped"": [], ""equipment"": []}], ""craftingConfig"": {""rarityCosts"": []}},
   ""Quest"": {""$type"": ""GameObject"", ""name"": ""Quest"", ""components"": [{""$type"": ""QuestData"", ""questId"": {""id"": ""Quest_Cellar""}, ""analyticId"": ""cellar"",
-      ""objectives"": [{""$ref"": ""Goblin""}, {""$ref"": ""Any""}], ""narratives"": [], ""victoryConditions"": [], ""defeatConditions"": [], ""rewards"": []}],
+      ""objectives"": [{""$ref"": ""Goblin""}, {""$ref"": ""Any""}], ""narratives"": [{""$ref"": ""Goblin"", ""$component"": ""ObjectiveCompleteNarrative""}], ""victoryConditions"": [], ""defeatConditions"": [], ""rewards"": []}],
     ""children"": [
       {""name"": ""Goblin"", ""components"": [{""$type"": ""Objective"", ""id"": {""id"": ""KillAGoblin""}, ""objectivesPerDifficulty"": [{""$ref"": ""Goblin"", ""$component"": ""DefeatEnemyObjective""}]},
         {""$type"": ""DefeatEnemyObjective"", ""difficulty"": ""Normal, Hard, Horrific"", ""monsterType"": {""id"": ""Goblin""}, ""enemyId"": [], ""maxProgression"": 1,
-          ""ruleToActivateAtCompletion"": [], ""eventToActivateAtCompletion"": []}]},
+          ""ruleToActivateAtCompletion"": [], ""eventToActivateAtCompletion"": []},
+        {""$type"": ""ObjectiveCompleteNarrative"", ""narrativeTextLocId"": ""IntroductionScreen/Text_ID"", ""objective"": {""$ref"": ""Goblin""}}]},
       {""name"": ""Any"", ""components"": [{""$type"": ""Objective"", ""id"": {""id"": ""KillAnother""}, ""objectivesPerDifficulty"": [{""$ref"": ""Any"", ""$component"": ""DefeatEnemyObjective""}]},
         {""$type"": ""DefeatEnemyObjective"", ""difficulty"": ""Normal, Hard, Horrific"", ""anyMonsterType"": true, ""monsterType"": {""id"": """"}, ""enemyId"": [], ""maxProgression"": 1,
           ""ruleToActivateAtCompletion"": [], ""eventToActivateAtCompletion"": []}]}]},
@@ -257,6 +273,8 @@ namespace Tests.Board
         public BoardTests() : base("board")
         {
             SignIn();
+            // The data folder sees the shipped Resources, the localization's term table among them.
+            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
             WriteLocalCopy(Bundle);
             StartEngine();
 
@@ -302,9 +320,15 @@ namespace Tests.Board
             Run(phases.InitGame(UnityEngine.Object.Instantiate(adventure.Asset).GetComponent<AdventureSetup>()));
         }
 
+        /// <summary>The repo's Assets folder, which ships the Resources.</summary>
+        private static string ShippedAssets([CallerFilePath] string here = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
+        }
+
         /// <summary>
-        /// The quest under way, as GameSessionModule.EnterQuest leaves it, with the objective
-        /// listener its HideLoadingScreen starts once the board is shown.
+        /// The quest under way, as GameSessionModule.EnterQuest leaves it, with the narrative and
+        /// objective listeners its HideLoadingScreen starts once the board is shown.
         /// </summary>
         private QuestData PlayQuest()
         {
@@ -313,6 +337,7 @@ namespace Tests.Board
             var data = UnityEngine.Object.Instantiate(quest.Asset).GetComponent<QuestData>();
             IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
             typeof(GameSessionModule).GetField("currentQuestData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session, data);
+            typeof(GameSessionModule).GetMethod("AddNarrativeListeners", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(session, null);
             typeof(GameSessionModule).GetMethod("ListenForObjective", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(session, null);
             return data;
         }
@@ -537,7 +562,7 @@ namespace Tests.Board
         }
 
         [Fact]
-        public void EachKillCountsForTheCurrentObjectiveOnly_TheLastOneDoneWinsTheQuest()
+        public void EachKillCountsForTheCurrentObjectiveOnly_ItsNarrativeTellsOfIt_TheLastOneDoneWinsTheQuest()
         {
             QuestData quest = PlayQuest();
             var done = new List<Objective>();
@@ -549,6 +574,13 @@ namespace Tests.Board
             Assert.Equal(new[] { quest.Objectives[0] }, done);
             Assert.False(phases.Win);
             Assert.False(phases.GameOver);
+            // The first objective's narrative pauses the game until a key closes it.
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Narrative(Clone)") != null, 30));
+            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation("IntroductionScreen/Text_ID"), GameObject.Find("Narrative(Clone)/Centered").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.True(phases.IsPaused);
+            EngineLoop.RunFrames(15);
+            DeviceEvents.Handle("key Space");
+            Assert.True(EngineLoop.RunUntil(() => !phases.IsPaused, 30));
 
             goblins[1].Die(phases.Heroes[0]);
             Assert.Equal(quest.Objectives, done);

@@ -279,7 +279,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void DestroyComponent(Component c, bool active)
+        /// <param name="mark">False while a whole tree goes: its components all read as live until every OnDestroy has run.</param>
+        internal static void DestroyComponent(Component c, bool active, bool mark = true)
         {
             Behaviour b = c as Behaviour;
             if (b != null && active)
@@ -296,7 +297,7 @@ namespace UnityEngine
             {
                 Messages.Call(b, "OnDestroy");
             }
-            c.destroyed = true;
+            c.destroyed = mark;
             if (b != null)
             {
                 Behaviours.Remove(b);
@@ -316,7 +317,7 @@ namespace UnityEngine
             {
                 if (!c.destroyed)
                 {
-                    DestroyComponent(c, selfActive);
+                    DestroyComponent(c, selfActive, false);
                 }
             }
             foreach (Transform child in new List<Transform>(go.transform.ChildList))
