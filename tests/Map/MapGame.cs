@@ -14,6 +14,7 @@ using Modules.GameSession;
 using Modules.Icons;
 using Modules.Inventory;
 using Modules.Progression;
+using Modules.Reward;
 using Modules.Save;
 using Modules.Sound;
 using Modules.Screen;
@@ -59,6 +60,7 @@ namespace Tests.Map
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []}, ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
   ""SoundModuleConfig"": {""$type"": ""SoundModuleConfig"", ""sounds"": [{""id"": ""MUSIC_Menu_Loop"", ""type"": ""Music"", ""clip"": {""assetBundle"": ""map"", ""assetName"": ""MenuLoop""}}]},
   ""MenuLoop"": {""$type"": ""AudioClip"", ""length"": 60.0},
+  ""RewardModuleConfig"": {""$type"": ""RewardModuleConfig"", ""chestVisualConfig"": {""$type"": ""ChestVisualConfig"", ""chestConfig"": [{""rarity"": ""Common"", ""highResSprite"": ""HeroSprite""}]}},
   ""GamePhasesModuleConfig"": {""$type"": ""GamePhasesModuleConfig""},
   ""ArmoryModuleConfig"": {""$type"": ""ArmoryModuleConfig"", ""heroConfig"": []},
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig"", ""endlessQuest"": {""id"": ""EndlessDungeon""}},
@@ -150,10 +152,14 @@ namespace Tests.Map
                 ""slotIcons"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}],
                 ""tooltipDisplayers"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}]}],
                 ""children"": [$POWERSLOTS]}]}]},
+      {""name"": ""LevelButton"", ""components"": [{""$type"": ""Image""}, {""$type"": ""XpBarFull"", ""fillXp"": {""$ref"": ""LevelButton""}, ""xpText"": {""$ref"": ""LevelButton/Xp""}, ""levelText"": {""$ref"": ""LevelButton/Level""}, ""xpMarker"": {""$ref"": ""LevelButton/Marker""}}],
+        ""children"": [{""name"": ""Xp"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Level"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Marker"", ""components"": [{""$type"": ""RectTransform""}]}]},
       {""name"": ""LevelPopup"", ""components"": [{""$type"": ""LevelProgressionPopup"", ""nextLevelItem"": {""$ref"": ""LevelPopup/Next""}, ""nextSignificativeLevelItem"": {""$ref"": ""LevelPopup/Significant""}}],
         ""children"": [$LEVELITEMS]},
       $HINTS]},
-  ""HeroSlotReward"": {""$type"": ""GameObject"", ""name"": ""HeroSlotReward"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""LevelHeroSlotItem""}]},";
+  ""HeroSlotReward"": {""$type"": ""GameObject"", ""name"": ""HeroSlotReward"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}, {""$type"": ""LevelHeroSlotItem"", ""slotDescription"": {""$ref"": """"}}]},
+  ""ChestReward"": {""$type"": ""GameObject"", ""name"": ""ChestReward"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""Image""}, {""$type"": ""LevelChestItem"", ""chestImage"": {""$ref"": """"}, ""chestDescription"": {""$ref"": ""Text""}}],
+    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},";
 
         /// <summary>
         /// Character selection: a selector per hero, the team's three portraits (the third locked
@@ -230,6 +236,7 @@ namespace Tests.Map
             Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
             Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
             Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
+            Add<IRewardModule>(new RewardModule(Asset("RewardModuleConfig")));
             // The stat displayers follow the game phases, which only look the board module up here.
             Register<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
             Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
@@ -439,7 +446,7 @@ namespace Tests.Map
         {
             string path = "LevelPopup/" + name;
             return "{\"name\": \"" + name + "\", \"components\": [{\"$type\": \"LevelProgressionPopupItem\", \"levelTitle\": {\"$ref\": \"" + path + "/Title\"}, \"layout\": {\"$ref\": \"" + path + "/Layout\"},"
-                + " \"heroSlotPrefab\": \"HeroSlotReward\", \"chestPrefab\": \"HeroSlotReward\", \"titleLocId\": \"MainMenuScreen/Slot/Level_Title_ID\"}],"
+                + " \"heroSlotPrefab\": \"HeroSlotReward\", \"chestPrefab\": \"ChestReward\", \"titleLocId\": \"MainMenuScreen/Slot/Level_Title_ID\"}],"
                 + " \"children\": [{\"name\": \"Title\", \"components\": [{\"$type\": \"TextMeshProUGUI\"}]}, {\"name\": \"Layout\"}]}";
         }
 

@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Core.DataTypes;
+using Core.Enum;
+using Core.Interface;
+using Modules.Inventory;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Start
@@ -29,8 +34,8 @@ namespace Tests.Start
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
         }
 
-        [Fact]
-        public void WithSteamTheLauncherInitializesEveryModuleWritesTheSaveAndShowsTheMainMenu()
+        /// <summary>Starts the game as GameLauncher does, with Steam signed in, and waits for the main menu.</summary>
+        private StringWriter StartToTheMainMenu()
         {
             EngineLoop.Reset();
             TestGame.ForgetEntityModule();
@@ -48,8 +53,64 @@ namespace Tests.Start
 
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("LoadingScreen(Clone)") == null, 3000), log.ToString());
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("MainMenu(Clone)/Menu/MainMenuPanel") != null, 600), log.ToString());
+            return log;
+        }
+
+        [Fact]
+        public void WithSteamTheLauncherInitializesEveryModuleWritesTheSaveAndShowsTheMainMenu()
+        {
+            StringWriter log = StartToTheMainMenu();
+
             Assert.Contains("New Game", DeviceEvents.Screen());
             Assert.True(File.Exists(Path.Combine(root, "Save", "main.save")));
+            Assert.False(log.ToString().Contains("Error") || log.ToString().Contains("Exception"), log.ToString());
+        }
+
+        [Fact]
+        public void ScratchData2()
+        {
+            StringWriter log = StartToTheMainMenu();
+            GameEngine.Module<ISaveModule>().CreateSlotSave(ESlots.SLOT_1);
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/MainMenuPanel/LoadGameButton");
+            EngineLoop.RunFrames(60);
+            File.WriteAllText("/tmp/data2/screen_load.txt", DeviceEvents.Screen() + log);
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/LoadGamePanel/BackButton");
+            EngineLoop.RunFrames(30);
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
+            EngineLoop.RunFrames(30);
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton");
+            EngineLoop.RunFrames(60);
+            DeviceEvents.Handle("click IntroductionScreen(Clone)/ContinueButton");
+            EngineLoop.RunFrames(60);
+            File.WriteAllText("/tmp/data2/screen_map1.txt", DeviceEvents.Screen());
+            DeviceEvents.Handle("click TwoButtonPopup(Clone)/FirstButton");
+            EngineLoop.RunFrames(60);
+            DeviceEvents.Handle("click Map(Clone)/Scroll/Content/Nodes/Node0/Button");
+            EngineLoop.RunFrames(60);
+            File.WriteAllText("/tmp/data2/screen_map2.txt", DeviceEvents.Screen() + log);
+        }
+
+        [Fact]
+        public void NewGameOnAFreeSlotGivesTheDefaultItemsShowsTheIntroductionAndContinueShowsTheMap()
+        {
+            StringWriter log = StartToTheMainMenu();
+
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton") != null, 100), log.ToString());
+            DeviceEvents.Handle("click MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton");
+            IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
+            Assert.Equal(1, inventory.GetQuantity(new ItemId("HealingPotion"), inventory.GetHeroInventoryId(EHero.ArtusCimber)));
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)/ContinueButton") != null
+                && GameObject.Find("IntroductionScreen(Clone)/ContinueButton").GetComponent<Button>().interactable, 300), DeviceEvents.Screen() + log);
+            DeviceEvents.Handle("click IntroductionScreen(Clone)/ContinueButton");
+            Assert.True(EngineLoop.RunUntil(() => GameEngine.Module<IScreenModule>().IsShown(EScreen.Map), 300), DeviceEvents.Screen() + log);
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("TwoButtonPopup(Clone)/FirstButton") != null, 300), DeviceEvents.Screen() + log);
+            Assert.Contains("Skip the tutorial?", DeviceEvents.Screen());
+
+            // Skipping the tutorial reveals the quest nodes, the tutorial's first.
+            DeviceEvents.Handle("click TwoButtonPopup(Clone)/FirstButton");
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("Map(Clone)/Scroll/Content/Nodes/Node0/Button/Label") != null, 100), DeviceEvents.Screen() + log);
+            Assert.Contains("Tutorial", DeviceEvents.Screen());
             Assert.False(log.ToString().Contains("Error") || log.ToString().Contains("Exception"), log.ToString());
         }
     }
