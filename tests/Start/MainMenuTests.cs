@@ -71,6 +71,15 @@ namespace Tests.Start
         {
             StringWriter log = StartToTheMainMenu();
             GameEngine.Module<ISaveModule>().CreateSlotSave(ESlots.SLOT_1);
+            GameEngine.Module<ISaveModule>().SelectedSlot = ESlots.SLOT_1;
+            GameEngine.Module<ISaveModule>().SaveSelectedSlotSave();
+            GameEngine.Module<ISaveModule>().SaveGameSave();
+            EngineLoop.RunFrames(10);
+            EngineLoop.Reset();
+            TestGame.ForgetEntityModule();
+            Program.BuildFirstScene();
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("MainMenu(Clone)/Menu/MainMenuPanel") != null, 3000), log.ToString());
+            EngineLoop.RunFrames(30);
             DeviceEvents.Handle("click MainMenu(Clone)/Menu/MainMenuPanel/LoadGameButton");
             EngineLoop.RunFrames(60);
             File.WriteAllText("/tmp/data2/screen_load.txt", DeviceEvents.Screen() + log);
