@@ -123,7 +123,6 @@ namespace Tests.Characters
 
         public CombatTests() : base("combat")
         {
-            ForgetEntityModule();
             // The data folder sees the shipped Resources, the localization's term table among them.
             Application.SetDataPath(Directory.CreateDirectory(Path.Combine(Root, "Assets")).FullName);
             Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
@@ -158,21 +157,6 @@ namespace Tests.Characters
         private static string ShippedAssets([CallerFilePath] string here = "")
         {
             return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
-        }
-
-        public override void Dispose()
-        {
-            base.Dispose();
-            ForgetEntityModule();
-        }
-
-        /// <summary>
-        /// HeroUtil keeps the first entity module it finds for the whole run, as the game has one;
-        /// each test's engine has its own.
-        /// </summary>
-        private static void ForgetEntityModule()
-        {
-            typeof(HeroUtil).GetField("entityModule", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         private static T Spawn<T>(string id) where T : BaseCharacter

@@ -13,7 +13,8 @@ namespace Tests.Start
 {
     /// <summary>
     /// The start behind the Steam check, on the shipped Assets: every module initializes on the
-    /// bundles' data, the game save is written, the loading screen goes and the main menu shows.
+    /// bundles' data, the game save is written, the loading screen goes and the main menu shows;
+    /// from there a new game goes through the introduction to the map.
     /// </summary>
     public class MainMenuTests : IDisposable
     {
@@ -64,39 +65,6 @@ namespace Tests.Start
             Assert.Contains("New Game", DeviceEvents.Screen());
             Assert.True(File.Exists(Path.Combine(root, "Save", "main.save")));
             Assert.False(log.ToString().Contains("Error") || log.ToString().Contains("Exception"), log.ToString());
-        }
-
-        [Fact]
-        public void ScratchData2()
-        {
-            StringWriter log = StartToTheMainMenu();
-            GameEngine.Module<ISaveModule>().CreateSlotSave(ESlots.SLOT_1);
-            GameEngine.Module<ISaveModule>().SelectedSlot = ESlots.SLOT_1;
-            GameEngine.Module<ISaveModule>().SaveSelectedSlotSave();
-            GameEngine.Module<ISaveModule>().SaveGameSave();
-            EngineLoop.RunFrames(10);
-            EngineLoop.Reset();
-            TestGame.ForgetEntityModule();
-            Program.BuildFirstScene();
-            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("MainMenu(Clone)/Menu/MainMenuPanel") != null, 3000), log.ToString());
-            EngineLoop.RunFrames(30);
-            DeviceEvents.Handle("click MainMenu(Clone)/Menu/MainMenuPanel/LoadGameButton");
-            EngineLoop.RunFrames(60);
-            File.WriteAllText("/tmp/data2/screen_load.txt", DeviceEvents.Screen() + log);
-            DeviceEvents.Handle("click MainMenu(Clone)/Menu/LoadGamePanel/BackButton");
-            EngineLoop.RunFrames(30);
-            DeviceEvents.Handle("click MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
-            EngineLoop.RunFrames(30);
-            DeviceEvents.Handle("click MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton");
-            EngineLoop.RunFrames(60);
-            DeviceEvents.Handle("click IntroductionScreen(Clone)/ContinueButton");
-            EngineLoop.RunFrames(60);
-            File.WriteAllText("/tmp/data2/screen_map1.txt", DeviceEvents.Screen());
-            DeviceEvents.Handle("click TwoButtonPopup(Clone)/FirstButton");
-            EngineLoop.RunFrames(60);
-            DeviceEvents.Handle("click Map(Clone)/Scroll/Content/Nodes/Node0/Button");
-            EngineLoop.RunFrames(60);
-            File.WriteAllText("/tmp/data2/screen_map2.txt", DeviceEvents.Screen() + log);
         }
 
         [Fact]

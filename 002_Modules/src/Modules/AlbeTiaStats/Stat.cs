@@ -78,19 +78,18 @@ namespace Modules.AlbeTiaStats
 		}
 
 		/// <summary>
-		/// Returns false when this stat holds no modifier with that id.
+		/// Does nothing when this stat holds no modifier with that id.
 		/// </summary>
-		public bool RemoveModifier(StatModifierId id)
+		public void RemoveModifier(StatModifierId id)
 		{
 			int index = modifiers.FindIndex(m => m.Key == id);
 			if (index < 0)
 			{
-				return false;
+				return;
 			}
 
 			modifiers.RemoveAt(index);
 			Recalculate();
-			return true;
 		}
 
 		/// <summary>

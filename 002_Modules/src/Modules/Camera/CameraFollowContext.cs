@@ -10,46 +10,23 @@ namespace Modules.Camera
     /// </summary>
     public class CameraFollowContext : ICameraPositionContext
     {
-        private readonly bool instant;
-        private readonly Vector3 startPosition;
-        private readonly float speed;
         private readonly Func<Vector3> getPosition;
 
         /// <summary>
-        /// position is followed while getPosition is null.
+        /// position is where the followed one starts; getPosition gives it every frame after.
         /// </summary>
         public CameraFollowContext(bool instant, Vector3 position, float speed, Func<Vector3> getPosition)
         {
-            this.instant = instant;
-            startPosition = position;
-            this.speed = speed;
+            Instant = instant;
+            Speed = speed;
             this.getPosition = getPosition;
         }
 
-        public bool Completed
-        {
-            get { return false; }
-        }
-
-        public bool Instant
-        {
-            get { return instant; }
-        }
-
-        public Vector3 Position
-        {
-            get { return getPosition != null ? getPosition() : startPosition; }
-        }
-
-        public float Speed
-        {
-            get { return speed; }
-        }
-
-        public Vector3 Aim
-        {
-            get { return Position; }
-        }
+        public bool Completed => false;
+        public bool Instant { get; }
+        public Vector3 Position => getPosition();
+        public float Speed { get; }
+        public Vector3 Aim => Position;
 
         public bool DestinationReached(Vector3 currentPosition, float epsillon)
         {

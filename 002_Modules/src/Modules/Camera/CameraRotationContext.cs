@@ -9,45 +9,25 @@ namespace Modules.Camera
     /// </summary>
     public class CameraRotationContext : ICameraRotationContext
     {
-        private readonly bool instant;
-        private readonly Quaternion angle;
-        private readonly float speed;
-        private bool completed;
-
         public CameraRotationContext(bool instant, float direction, float speed)
         {
-            this.instant = instant;
-            angle = Quaternion.Euler(0f, direction, 0f);
-            this.speed = speed;
+            Instant = instant;
+            Angle = Quaternion.Euler(0f, direction, 0f);
+            Speed = speed;
         }
 
-        public bool Completed
-        {
-            get { return completed; }
-        }
-
-        public bool Instant
-        {
-            get { return instant; }
-        }
-
-        public Quaternion Angle
-        {
-            get { return angle; }
-        }
-
-        public float Speed
-        {
-            get { return speed; }
-        }
+        public bool Completed { get; private set; }
+        public bool Instant { get; }
+        public Quaternion Angle { get; }
+        public float Speed { get; }
 
         /// <summary>
         /// Marks the context completed when the angle is reached.
         /// </summary>
         public bool AngleReached(Quaternion currentAngle, float epsillon)
         {
-            completed = Quaternion.Angle(currentAngle, angle) <= epsillon;
-            return completed;
+            Completed = Quaternion.Angle(currentAngle, Angle) <= epsillon;
+            return Completed;
         }
     }
 }

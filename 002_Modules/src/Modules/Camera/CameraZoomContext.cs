@@ -9,45 +9,25 @@ namespace Modules.Camera
     /// </summary>
     public class CameraZoomContext : ICameraZoomContext
     {
-        private readonly bool instant;
-        private readonly float zoom;
-        private readonly float speed;
-        private bool completed;
-
         public CameraZoomContext(bool instant, float zoom, float speed)
         {
-            this.instant = instant;
-            this.zoom = zoom;
-            this.speed = speed;
+            Instant = instant;
+            Zoom = zoom;
+            Speed = speed;
         }
 
-        public bool Completed
-        {
-            get { return completed; }
-        }
-
-        public bool Instant
-        {
-            get { return instant; }
-        }
-
-        public float Zoom
-        {
-            get { return zoom; }
-        }
-
-        public float Speed
-        {
-            get { return speed; }
-        }
+        public bool Completed { get; private set; }
+        public bool Instant { get; }
+        public float Zoom { get; }
+        public float Speed { get; }
 
         /// <summary>
         /// Marks the context completed when the height is reached.
         /// </summary>
         public bool ZoomReached(Vector3 currentPosition, Vector3 target, float epsillon)
         {
-            completed = Mathf.Abs(currentPosition.y - target.y) <= epsillon;
-            return completed;
+            Completed = Mathf.Abs(currentPosition.y - target.y) <= epsillon;
+            return Completed;
         }
     }
 }
