@@ -16,9 +16,9 @@ namespace Modules.GamePhases
         /// The default teams: heroes and monsters are enemies, and the neutral team (chests,
         /// quest items) is neutral to both.
         /// </summary>
-        public static readonly TeamId Heroes = new TeamId("Heroes");
-        public static readonly TeamId Monsters = new TeamId("Monsters");
-        public static readonly TeamId Neutral = new TeamId("Neutral");
+        private static readonly TeamId Heroes = new TeamId("Heroes");
+        private static readonly TeamId Monsters = new TeamId("Monsters");
+        private static readonly TeamId Neutral = new TeamId("Neutral");
 
         private Dictionary<TeamId, ITeam> teams = new Dictionary<TeamId, ITeam>();
 

@@ -14,7 +14,6 @@ namespace Modules.Inventory
     public class HeroPackSystem : IHeroPackSystem
     {
         private HeroPackSystemConfig config;
-        private InventoryModule inventoryModule;
         private ISaveModule saveModule;
         private HeroPackSave heroPackSave;
 
@@ -24,7 +23,6 @@ namespace Modules.Inventory
         public HeroPackSystem(HeroPackSystemConfig config, InventoryModule inventoryModule)
         {
             this.config = config;
-            this.inventoryModule = inventoryModule;
             saveModule = GameEngine.Module<ISaveModule>();
             saveModule.OnSlotLoadedEvent += OnSlotSaveLoaded;
         }

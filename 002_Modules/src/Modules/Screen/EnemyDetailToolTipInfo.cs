@@ -10,15 +10,15 @@ namespace Modules.Screen
     /// </summary>
     public class EnemyDetailToolTipInfo : ToolTipInfo
     {
+        private readonly BaseMonster monster;
+
         public EnemyDetailToolTipInfo(BaseMonster monster, Transform anchor, EDirection direction, Vector2 offset)
             : base(anchor, direction, offset)
         {
-            Monster = monster;
+            this.monster = monster;
         }
 
-        public BaseMonster Monster { get; private set; }
-
-        public override string Title => LocalizationManager.GetTermTranslation(Monster.NameLocId);
-        public override string Description => LocalizationManager.GetTermTranslation(Monster.DescriptionLocId);
+        public override string Title => LocalizationManager.GetTermTranslation(monster.NameLocId);
+        public override string Description => LocalizationManager.GetTermTranslation(monster.DescriptionLocId);
     }
 }

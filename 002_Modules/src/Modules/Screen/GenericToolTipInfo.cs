@@ -6,7 +6,7 @@ using UnityEngine;
 namespace Modules.Screen
 {
     /// <summary>
-    /// A tooltip built from a title and a description localization id.
+    /// A tooltip built from a title and a description localization id. The icon is not shown.
     /// </summary>
     public class GenericToolTipInfo : ToolTipInfo
     {
@@ -18,10 +18,7 @@ namespace Modules.Screen
         {
             this.titleId = titleId;
             this.descriptionId = descriptionId;
-            Icon = icon;
         }
-
-        public IconId Icon { get; private set; }
 
         public override string Title => LocalizationManager.GetTermTranslation(titleId);
         public override string Description => LocalizationManager.GetTermTranslation(descriptionId);

@@ -10,15 +10,15 @@ namespace Modules.Screen
     /// </summary>
     public class TrapToolTipInfo : ToolTipInfo
     {
+        private readonly ComplexTrapEntity trap;
+
         public TrapToolTipInfo(ComplexTrapEntity trap, Transform anchor, EDirection direction, Vector2 offset)
             : base(anchor, direction, offset)
         {
-            Trap = trap;
+            this.trap = trap;
         }
 
-        public ComplexTrapEntity Trap { get; private set; }
-
-        public override string Title => LocalizationManager.GetTermTranslation(Trap.TrapName);
-        public override string Description => LocalizationManager.GetTermTranslation(Trap.TrapDescription);
+        public override string Title => LocalizationManager.GetTermTranslation(trap.TrapName);
+        public override string Description => LocalizationManager.GetTermTranslation(trap.TrapDescription);
     }
 }
