@@ -8,7 +8,7 @@ using UnityEngine;
 namespace Modules.Tutorial
 {
     /// <summary>
-    /// A hint shown by the TutorialHint screen; steps can wait for its display duration.
+    /// A hint shown by the TutorialHint screen for its display duration; steps can wait for it.
     /// </summary>
     [Serializable]
     public class TutorialHintInfo
@@ -16,9 +16,12 @@ namespace Modules.Tutorial
         #region Editor Serialized Variables
         [SerializeField]
         private float displayDuration;
+        [SerializeField, LocId]
+        private string textLocId;
         #endregion
         #region Accessors
         public float DisplayDuration => displayDuration;
+        public string TextLocId => textLocId;
         #endregion
     }
 }

@@ -1,6 +1,7 @@
 #region Usings
 
 using System;
+using UnityEngine;
 #endregion
 
 
@@ -12,7 +13,12 @@ namespace Modules.Tutorial
     [Serializable]
     public class TutorialPopupInfo
     {
+        #region Editor Serialized Variables
+        [SerializeField, LocId]
+        private string textLocId;
+        #endregion
         #region Accessors
+        public string TextLocId => textLocId;
         public Action OnConfirm { get; set; }
         #endregion
     }
