@@ -47,7 +47,7 @@ namespace Tests.Board
     /// </summary>
     public class BoardTests : TestGame
     {
-        private const string Bundle = @"{""$bundle"": {
+        internal const string Bundle = @"{""$bundle"": {
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig""},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
     ""cursorSwitchSystemConfig"": {""$type"": ""CursorSwitchSystemConfig"", ""actions"": [{""cursorType"": ""Default"", ""cursorTexture"": {""$type"": ""Texture2D""}},
