@@ -3,8 +3,33 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using Core.Config;
+using Core.DataTypes;
+using Core.Interface;
+using Modules.Achievement;
+using Modules.Adrenaline;
+using Modules.AlbeTiaInput;
+using Modules.Ambience;
+using Modules.Armory;
+using Modules.Board;
+using Modules.Camera;
+using Modules.Database;
+using Modules.Encounter;
+using Modules.Entity;
+using Modules.GamePhases;
+using Modules.GameSession;
+using Modules.Icons;
+using Modules.Inventory;
+using Modules.Pool;
+using Modules.Progression;
+using Modules.Reward;
+using Modules.Save;
+using Modules.Screen;
+using Modules.Sound;
+using Modules.Tutorial;
+using Modules.Vfx;
 using Torrotor.Framework.AssetBundle;
 using UnityEngine;
 
@@ -43,6 +68,50 @@ namespace Tests
 
         /// <summary>The bundle module's local copy.</summary>
         protected string LocalCopy => Path.Combine(Root, "persistent", "AssetBundles", Platform);
+
+        /// <summary>The floating text the HUD's FloatingTextSystem spawns, as an entry of a bundle's object.</summary>
+        protected const string FloatingTextAsset = @"""FloatingText"": {""$type"": ""GameObject"", ""name"": ""FloatingText"",
+    ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""FloatingTextItem"", ""defaultText"": {""$ref"": ""Text""}, ""textLinks"": [], ""speed"": 1, ""duration"": 1}],
+    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}]}]},";
+
+        /// <summary>The save spinner every save shows, as an entry of a bundle's object.</summary>
+        protected const string SaveSpinnerAsset = @"""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},";
+
+        /// <summary>A hero's empty spell database, as an entry of a bundle's object.</summary>
+        protected const string NoSpellsAsset = @"""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},";
+
+        /// <summary>The entity module's configs of the four heroes, none unlocked by default, each with no spells.</summary>
+        protected const string HeroConfigs = @"[{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
+      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""heroSpells"": ""NoSpells""}]";
+
+        /// <summary>A hero's stats with 10 hit points and plain attack and damage, as an entry of a bundle's object.</summary>
+        protected const string HeroStatsAsset = @"""HeroStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
+    {""stat"": ""HitPoints"", ""value"": 10, ""min"": 0, ""max"": 10}, {""stat"": ""AttackMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000},
+    {""stat"": ""DamageMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000}]},";
+
+        /// <summary>A progression with two slots at level 1 and no quest graph, as an entry of a bundle's object.</summary>
+        protected const string ProgressionAsset = @"""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"", ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 1], ""chestUnlockLevel"": []}, ""difficulties"": [], ""leaderboards"": [],
+    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []}},";
+
+        /// <summary>The databases holder's config, naming the bundle's databases, and an empty quest database.</summary>
+        protected static string DatabasesAssets(string bundle)
+        {
+            return @"""DatabasesHolderConfig"": {""$type"": ""DatabasesHolderConfig"",
+    ""attackSpellDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""AttackSpells""},
+    ""statusDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""Statuses""},
+    ""questDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""Quests""},
+    ""spellCardDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""SpellCards""}},
+  ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},".Replace("$BUNDLE", bundle);
+        }
+
+        /// <summary>The camera module's config and the camera prefab it names in the bundle.</summary>
+        protected static string CameraAssets(string bundle)
+        {
+            return @"""CameraModuleConfig"": {""$type"": ""CameraModuleConfig"", ""cameraPrefab"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""GameCamera""}, ""planeConfig"": {}, ""shakes"": []},
+  ""GameCamera"": {""$type"": ""GameObject"", ""name"": ""GameCamera"",
+    ""components"": [{""$type"": ""GameCamera"", ""holder"": {""$ref"": ""Holder""}, ""support"": {""$ref"": ""Holder/Support""}, ""gameCamera"": {""$ref"": ""Holder/Support/Camera""}}],
+    ""children"": [{""name"": ""Holder"", ""children"": [{""name"": ""Support"", ""children"": [{""name"": ""Camera"", ""components"": [{""$type"": ""Camera""}]}]}]}]},".Replace("$BUNDLE", bundle);
+        }
 
         protected static Dictionary<Type, IBaseModule> Modules => (Dictionary<Type, IBaseModule>)typeof(GameEngine).GetField("modules", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
@@ -132,6 +201,87 @@ namespace Tests
         }
 
         /// <summary>
+        /// Points the data path at the temp folder's Assets, whose Resources are the shipped ones,
+        /// the localization's term table among them.
+        /// </summary>
+        protected void LinkShippedResources()
+        {
+            string assets = Directory.CreateDirectory(Path.Combine(Root, "Assets")).FullName;
+            Application.SetDataPath(assets);
+            Directory.CreateSymbolicLink(Path.Combine(assets, "Resources"), ShippedResources());
+        }
+
+        /// <summary>The repo's Assets/Resources folder.</summary>
+        private static string ShippedResources([CallerFilePath] string here = "")
+        {
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "Assets", "Resources"));
+        }
+
+        /// <summary>Loads the game save, or makes it, and starts a new game in the first slot, made then.</summary>
+        protected static void SelectNewSlot(SaveModule save)
+        {
+            save.LoadGameSaveOrInit();
+            save.CreateSlotSave(ESlots.SLOT_0);
+            save.SelectedSlot = ESlots.SLOT_0;
+        }
+
+        /// <summary>
+        /// Adds, in GameEngine's order, the modules a quest's board game calls, each from its config
+        /// in the test's bundle, the reward module if asked; out of a quest's end the achievements
+        /// only look at a natural 20, so they are only registered.
+        /// </summary>
+        protected SaveModule AddBoardGameModules(bool reward)
+        {
+            var save = (SaveModule)Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
+            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
+            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
+            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
+            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
+            Add<IPoolModule>(new PoolModule());
+            Add<ISoundModule>(new SoundModule(Asset("SoundModuleConfig")));
+            Add<IVfxModule>(new VfxModule(Asset("VfxModuleConfig")));
+            Add<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
+            Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
+            Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
+            Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
+            Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
+            Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
+            Add<ICameraModule>(new CameraModule(Asset("CameraModuleConfig")));
+            Add<IEncounterModule>(new EncounterModule(Asset("EncounterModuleConfig")));
+            Add<IInputModule>(new InputModule(Asset("InputModuleConfig"), Asset("InputTranslations")));
+            if (reward)
+            {
+                Add<IRewardModule>(new RewardModule(Asset("RewardModuleConfig")));
+            }
+            Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
+            Add<IAmbienceModule>(new AmbienceModule(Asset("AmbienceModuleConfig")));
+            Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
+            return save;
+        }
+
+        /// <summary>Selects the heroes for the quest, as the character selection screen does.</summary>
+        protected static void SelectParty(params string[] heroes)
+        {
+            IHeroesProgression party = GameEngine.Module<IProgressionModule>().HeroesProgression;
+            foreach (string hero in heroes)
+            {
+                party.GetHeroProgression(new EntityId(hero)).ToggleHeroSelection(true);
+            }
+        }
+
+        /// <summary>
+        /// Gives the session the adrenaline gauge its config names, as the private
+        /// GameSessionModule.InitGame sets it for a quest.
+        /// </summary>
+        protected void StartAdrenaline()
+        {
+            IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
+            IAssetRequest<GameSessionModuleConfig> config = GameEngine.AssetBundleModule.GetAsset<GameSessionModuleConfig>(Asset("GameSessionModuleConfig"));
+            Run(config);
+            typeof(GameSessionModule).GetField("adrenaline", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session, new AdrenalineSystem(config.Asset.AdrenalineConfig, session.Difficulty));
+        }
+
+        /// <summary>
         /// Builds the engine and gives it the bundle module its Initialize builds, over
         /// StreamingAssets at version 1.0; the module is not initialized.
         /// </summary>
@@ -165,7 +315,8 @@ namespace Tests
             Assert.True(EngineLoop.RunUntil(() => done, 300));
         }
 
-        private static IEnumerator Then(object routine, Action done)
+        /// <summary>The routine, then the action.</summary>
+        protected static IEnumerator Then(object routine, Action done)
         {
             yield return routine;
             done();

@@ -1,36 +1,22 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.Achievement;
-using Modules.Adrenaline;
-using Modules.AlbeTiaInput;
-using Modules.Ambience;
-using Modules.Armory;
 using Modules.Board;
 using Modules.Camera;
 using Modules.Character;
 using Modules.Database;
-using Modules.Encounter;
 using Modules.Entity;
 using Modules.GamePhases;
 using Modules.GameSession;
-using Modules.Icons;
 using Modules.Inventory;
-using Modules.Pool;
-using Modules.Progression;
 using Modules.Quest;
 using Modules.Save;
 using Modules.Screen;
-using Modules.Sound;
 using Modules.Traps;
-using Modules.Tutorial;
-using Modules.Vfx;
 using Torrotor.Framework.AssetBundle;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -47,7 +33,7 @@ namespace Tests.Board
     /// </summary>
     public class BoardTests : TestGame
     {
-        internal const string Bundle = @"{""$bundle"": {
+        internal static readonly string Bundle = @"{""$bundle"": {
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig""},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
     ""cursorSwitchSystemConfig"": {""$type"": ""CursorSwitchSystemConfig"", ""actions"": [{""cursorType"": ""Default"", ""cursorTexture"": {""$type"": ""Texture2D""}},
@@ -56,7 +42,7 @@ namespace Tests.Board
     ""screens"": [{""screen"": ""Hud"", ""prefab"": {""assetBundle"": ""board"", ""assetName"": ""Hud""}},
       {""screen"": ""Narrative"", ""prefab"": {""assetBundle"": ""board"", ""assetName"": ""Narrative""}},
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""board"", ""assetName"": ""SaveSpinner""}}]},
-  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},
+  " + SaveSpinnerAsset + @"
   ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""Canvas""}, {""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""},
       ""gameOverVictory"": {""$ref"": ""Victory""}, ""gameOverDefeat"": {""$ref"": ""Defeat""}, ""generalHud"": {""$ref"": ""General""}, ""playerHud"": {""$ref"": ""Player""}, ""characterHud"": {""$ref"": ""Character""},
       ""phasePanel"": {""$ref"": ""Phases""}, ""phaseBannerText"": {""$ref"": ""Banner""}, ""heroIcon"": {""$ref"": ""HeroIcon""}, ""inventoryPanel"": {""$ref"": ""Inventory""},
@@ -117,19 +103,12 @@ namespace Tests.Board
     {""id"": ""CancelSpell"", ""linkedInput"": [{""entryType"": ""keyboardMouse"", ""keyCode"": ""Mouse1""}]},
     {""id"": ""Pause"", ""linkedInput"": [{""entryType"": ""keyboardMouse"", ""keyCode"": ""Escape""}]}]},
   ""InputTranslations"": {""$type"": ""InputTranslationsConfig"", ""translations"": []},
-  ""FloatingText"": {""$type"": ""GameObject"", ""name"": ""FloatingText"",
-    ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""FloatingTextItem"", ""defaultText"": {""$ref"": ""Text""}, ""textLinks"": [], ""speed"": 1, ""duration"": 1}],
-    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}]}]},
+  " + FloatingTextAsset + @"
   ""CameraModuleConfig"": {""$type"": ""CameraModuleConfig"", ""cameraPrefab"": {""assetBundle"": ""board"", ""assetName"": ""GameCamera""}, ""planeConfig"": {}, ""shakes"": []},
   ""GameCamera"": {""$type"": ""GameObject"", ""name"": ""GameCamera"",
     ""components"": [{""$type"": ""GameCamera"", ""holder"": {""$ref"": ""Holder""}, ""support"": {""$ref"": ""Holder/Support""}, ""gameCamera"": {""$ref"": ""Holder/Support/Camera""}}],
     ""children"": [{""name"": ""Holder"", ""children"": [{""name"": ""Support"", ""children"": [{""name"": ""Camera"", ""tag"": ""MainCamera"", ""components"": [{""$type"": ""Camera""}]}]}]}]},
-  ""DatabasesHolderConfig"": {""$type"": ""DatabasesHolderConfig"",
-    ""attackSpellDatabase"": {""assetBundle"": ""board"", ""assetName"": ""AttackSpells""},
-    ""statusDatabase"": {""assetBundle"": ""board"", ""assetName"": ""Statuses""},
-    ""questDatabase"": {""assetBundle"": ""board"", ""assetName"": ""Quests""},
-    ""spellCardDatabase"": {""assetBundle"": ""board"", ""assetName"": ""SpellCards""}},
-  ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},
+  " + DatabasesAssets("board") + @"
   ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": []},
   ""Statuses"": {""$type"": ""StatusDatabase"", ""database"": [
@@ -220,9 +199,8 @@ namespace Tests.Board
   ""AchievementModuleConfig"": {""$type"": ""AchievementModuleConfig""},
   ""TutorialModuleConfig"": {""$type"": ""TutorialModuleConfig""},
   ""AmbienceModuleConfig"": {""$type"": ""AmbienceModuleConfig"", ""ambiences"": [{""$type"": ""AmbienceInfo"", ""id"": ""Default""}]},
-  ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
-  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"", ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 1], ""chestUnlockLevel"": []}, ""difficulties"": [], ""leaderboards"": [],
-    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []}},
+  " + NoSpellsAsset + @"
+  " + ProgressionAsset + @"
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig"", ""adrenalineConfig"": ""Adrenaline"",
     ""monsterProbability"": {""$type"": ""EntityProbabilityTable"", ""entitiesProbability"": [{""entityId"": {""id"": ""Goblin""}, ""drawProbability"": 1}]}},
   ""EncounterModuleConfig"": {""$type"": ""EncounterModuleConfig"", ""encounterDatabase"": {""assetBundle"": ""board"", ""assetName"": ""Encounters""}, ""fakeEntity"": {""id"": ""Fake""}},
@@ -273,41 +251,17 @@ namespace Tests.Board
         public BoardTests() : base("board")
         {
             SignIn();
-            // The data folder sees the shipped Resources, the localization's term table among them.
-            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            LinkShippedResources();
             WriteLocalCopy(Bundle);
             StartEngine();
 
             // In GameEngine's order, the modules a board game calls.
-            var save = (SaveModule)Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
-            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
-            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
-            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
-            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
-            Add<IPoolModule>(new PoolModule());
-            Add<ISoundModule>(new SoundModule(Asset("SoundModuleConfig")));
-            Add<IVfxModule>(new VfxModule(Asset("VfxModuleConfig")));
-            board = (BoardModule)Add<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
-            Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
-            Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
-            Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
-            Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
-            phases = (GamePhasesModule)Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
-            Add<ICameraModule>(new CameraModule(Asset("CameraModuleConfig")));
-            Add<IEncounterModule>(new EncounterModule(Asset("EncounterModuleConfig")));
-            Add<IInputModule>(new InputModule(Asset("InputModuleConfig"), Asset("InputTranslations")));
-            // Out of a quest's end, the achievements only look at a natural 20.
-            Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
-            Add<IAmbienceModule>(new AmbienceModule(Asset("AmbienceModuleConfig")));
-            Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
+            SaveModule save = AddBoardGameModules(false);
+            board = (BoardModule)GameEngine.Module<IBoardModule>();
+            phases = (GamePhasesModule)GameEngine.Module<IGamePhasesModule>();
             Run(GameEngine.Module<IScreenModule>().LoadScreen(EScreen.SaveSpinner));
-            save.LoadGameSaveOrInit();
-            save.CreateSlotSave(ESlots.SLOT_0);
-            save.SelectedSlot = ESlots.SLOT_0;
-            // The party picked on the character selection screen.
-            IHeroesProgression party = GameEngine.Module<IProgressionModule>().HeroesProgression;
-            party.GetHeroProgression(new EntityId("ArtusCimber")).ToggleHeroSelection(true);
-            party.GetHeroProgression(new EntityId("Dragonbait")).ToggleHeroSelection(true);
+            SelectNewSlot(save);
+            SelectParty("ArtusCimber", "Dragonbait");
 
             // As GameSessionModule.InitGame starts the quest's board.
             IAssetRequest<GameObject> adventure = GameEngine.AssetBundleModule.GetAsset<GameObject>(Asset("Adventure"));
@@ -318,12 +272,6 @@ namespace Tests.Board
             // One draw of the dice for every test: the heroes' initiative rolls differ.
             UnityEngine.Random.InitState(7);
             Run(phases.InitGame(UnityEngine.Object.Instantiate(adventure.Asset).GetComponent<AdventureSetup>()));
-        }
-
-        /// <summary>The repo's Assets folder, which ships the Resources.</summary>
-        private static string ShippedAssets([CallerFilePath] string here = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
         }
 
         /// <summary>
@@ -348,10 +296,7 @@ namespace Tests.Board
         /// </summary>
         private void ShowBoard()
         {
-            IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
-            IAssetRequest<GameSessionModuleConfig> config = GameEngine.AssetBundleModule.GetAsset<GameSessionModuleConfig>(Asset("GameSessionModuleConfig"));
-            Run(config);
-            typeof(GameSessionModule).GetField("adrenaline", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session, new AdrenalineSystem(config.Asset.AdrenalineConfig, session.Difficulty));
+            StartAdrenaline();
             // The board scene's event system.
             new GameObject("EventSystem").AddComponent<EventSystem>();
             GameEngine.Module<IScreenModule>().ShowScreen(EScreen.Hud);

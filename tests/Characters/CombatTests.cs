@@ -1,12 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
-using System.Runtime.CompilerServices;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
 using Modules.Achievement;
-using Modules.Adrenaline;
 using Modules.AlbeTiaInput;
 using Modules.AttackSpell;
 using Modules.Camera;
@@ -33,12 +29,12 @@ namespace Tests.Characters
     /// </summary>
     public class CombatTests : TestGame
     {
-        private const string Bundle = @"{""$bundle"": {
+        private static readonly string Bundle = @"{""$bundle"": {
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig""},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
     ""screens"": [{""screen"": ""Hud"", ""prefab"": {""assetBundle"": ""combat"", ""assetName"": ""Hud""}},
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""combat"", ""assetName"": ""SaveSpinner""}}]},
-  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},
+  " + SaveSpinnerAsset + @"
   ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""},
       ""inventoryPanel"": {""$ref"": ""Inventory""}, ""adrenalinePanel"": {""$ref"": ""Adrenaline""}, ""lifeBarContainer"": {""$ref"": ""LifeBars""}, ""playerHud"": {""$ref"": ""Player""}, ""characterHud"": {""$ref"": ""Character""},
       ""phasePanel"": {""$ref"": ""Phases""}}],
@@ -60,23 +56,16 @@ namespace Tests.Characters
       {""name"": ""Adrenaline"", ""components"": [{""$type"": ""AdrenalinePanel"", ""toolTip"": {""$ref"": ""Adrenaline/ToolTip""}, ""activeFilledBar"": {""$ref"": ""Adrenaline/Active""}, ""filledBar"": {""$ref"": ""Adrenaline/Filled""},
           ""barBackgrounds"": [], ""enabledBar"": [], ""disabledBar"": [], ""focusAnim"": {""$ref"": ""Adrenaline/Focus""}}],
         ""children"": [{""name"": ""ToolTip""}, {""name"": ""Focus""}, {""name"": ""Active"", ""components"": [{""$type"": ""Image""}]}, {""name"": ""Filled"", ""components"": [{""$type"": ""Image""}]}]}]},
-  ""FloatingText"": {""$type"": ""GameObject"", ""name"": ""FloatingText"",
-    ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""FloatingTextItem"", ""defaultText"": {""$ref"": ""Text""}, ""textLinks"": [], ""speed"": 1, ""duration"": 1}],
-    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}]}]},
-  ""CameraModuleConfig"": {""$type"": ""CameraModuleConfig"", ""cameraPrefab"": {""assetBundle"": ""combat"", ""assetName"": ""GameCamera""}, ""planeConfig"": {}, ""shakes"": []},
-  ""GameCamera"": {""$type"": ""GameObject"", ""name"": ""GameCamera"",
-    ""components"": [{""$type"": ""GameCamera"", ""holder"": {""$ref"": ""Holder""}, ""support"": {""$ref"": ""Holder/Support""}, ""gameCamera"": {""$ref"": ""Holder/Support/Camera""}}],
-    ""children"": [{""name"": ""Holder"", ""children"": [{""name"": ""Support"", ""children"": [{""name"": ""Camera"", ""components"": [{""$type"": ""Camera""}]}]}]}]},
+  " + FloatingTextAsset + @"
+  " + CameraAssets("combat") + @"
   ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [],
     ""entityDatabase"": {""assetBundle"": ""combat"", ""assetName"": ""Entities""},
-    ""heroConfigs"": [{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
-      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""heroSpells"": ""NoSpells""}]},
-  ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
+    ""heroConfigs"": " + HeroConfigs + @"},
+  " + NoSpellsAsset + @"
   ""Entities"": {""$type"": ""EntityDatabase"", ""database"": [
     {""id"": {""id"": ""Squire""}, ""assetPath"": {""assetBundle"": ""combat"", ""assetName"": ""Squire""}},
     {""id"": {""id"": ""Goblin""}, ""assetPath"": {""assetBundle"": ""combat"", ""assetName"": ""Goblin""}}]},
-  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"", ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 1], ""chestUnlockLevel"": []}, ""difficulties"": [], ""leaderboards"": [],
-    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []}},
+  " + ProgressionAsset + @"
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig"", ""adrenalineConfig"": ""Adrenaline""},
   ""Adrenaline"": {""$type"": ""AdrenalineConfig"", ""xpPerGauge"": 10, ""adrenalineStatus"": [],
     ""adrenalineSteps"": [{""gaugeCount"": 1, ""adrenalineDuration"": 1}, {""gaugeCount"": 2, ""adrenalineDuration"": 3}],
@@ -86,12 +75,7 @@ namespace Tests.Characters
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": ""ItemDatabase"",
     ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
   ""AchievementModuleConfig"": {""$type"": ""AchievementModuleConfig""},
-  ""DatabasesHolderConfig"": {""$type"": ""DatabasesHolderConfig"",
-    ""attackSpellDatabase"": {""assetBundle"": ""combat"", ""assetName"": ""AttackSpells""},
-    ""statusDatabase"": {""assetBundle"": ""combat"", ""assetName"": ""Statuses""},
-    ""questDatabase"": {""assetBundle"": ""combat"", ""assetName"": ""Quests""},
-    ""spellCardDatabase"": {""assetBundle"": ""combat"", ""assetName"": ""SpellCards""}},
-  ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},
+  " + DatabasesAssets("combat") + @"
   ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [
     {""id"": {""id"": ""Slash""}, ""assetPath"": {""assetBundle"": ""combat"", ""assetName"": ""Slash""}}]},
@@ -105,10 +89,7 @@ namespace Tests.Characters
     {""$type"": ""StatusData"", ""id"": {""id"": ""ShieldWall""}, ""duration"": 3, ""hideStatus"": true},
     {""$type"": ""CompositeStatus""},
     {""$type"": ""BlockDamageStatusEffect"", ""attackTagsToMatch"": ""Melee""}]},
-  ""HeroStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
-    {""stat"": ""HitPoints"", ""value"": 10, ""min"": 0, ""max"": 10},
-    {""stat"": ""AttackMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000},
-    {""stat"": ""DamageMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000}]},
+  " + HeroStatsAsset + @"
   ""GoblinStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
     {""stat"": ""HitPoints"", ""value"": 6, ""min"": 0, ""max"": 6},
     {""stat"": ""ArmorClass"", ""value"": 10, ""min"": 0, ""max"": 100}]},
@@ -123,9 +104,7 @@ namespace Tests.Characters
 
         public CombatTests() : base("combat")
         {
-            // The data folder sees the shipped Resources, the localization's term table among them.
-            Application.SetDataPath(Directory.CreateDirectory(Path.Combine(Root, "Assets")).FullName);
-            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            LinkShippedResources();
             WriteLocalCopy(Bundle);
             StartEngine();
 
@@ -140,7 +119,7 @@ namespace Tests.Characters
             // A board game's own modules, out of a quest: the session keeps its default difficulty,
             // the phases have no party, and the achievements only look at a natural 20, which no
             // roll here gives.
-            IGameSessionModule session = Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
+            Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
             Register<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
             Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
             Register<IInputModule>(new InputModule(null, null));
@@ -148,15 +127,8 @@ namespace Tests.Characters
             // As GameSessionModule.InitGame and HideLoadingScreen leave a board game: the quest's
             // adrenaline gauge (set in the private InitGame, whose other steps load the board),
             // then the HUD shown.
-            IAssetRequest<GameSessionModuleConfig> config = GameEngine.AssetBundleModule.GetAsset<GameSessionModuleConfig>(Asset("GameSessionModuleConfig"));
-            Run(config);
-            typeof(GameSessionModule).GetField("adrenaline", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session, new AdrenalineSystem(config.Asset.AdrenalineConfig, session.Difficulty));
+            StartAdrenaline();
             Run(GameEngine.Module<IScreenModule>().ShowScreen(EScreen.Hud));
-        }
-
-        private static string ShippedAssets([CallerFilePath] string here = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
         }
 
         private static T Spawn<T>(string id) where T : BaseCharacter

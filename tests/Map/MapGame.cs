@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.CompilerServices;
 using System.Text;
 using Core.Enum;
 using Core.Interface;
@@ -220,7 +219,7 @@ namespace Tests.Map
             RateGameManager.ResetCraftingCount();
             // With Steam the save folder is found beside the data folder, which sees the shipped Resources.
             SignIn();
-            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            LinkShippedResources();
             WriteLocalCopy(Bundle());
             StartEngine();
 
@@ -256,11 +255,6 @@ namespace Tests.Map
         {
             base.Dispose();
             Console.SetOut(console);
-        }
-
-        private static string ShippedAssets([CallerFilePath] string here = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
         }
 
         public static T Module<T>() where T : IBaseModule

@@ -33,7 +33,7 @@ namespace Tests.Phases
     /// </summary>
     public abstract class PhasesGame : TestGame
     {
-        private const string Common = @"
+        private static readonly string Common = @"
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig"", ""gameSaveId"": {""id"": ""Game""}},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
     ""screens"": [{""screen"": ""Hud"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""Hud""}},
@@ -55,19 +55,9 @@ namespace Tests.Phases
       {""name"": ""Show"", ""length"": 0.5, ""next"": ""Hidden"", ""events"": [{""time"": 0.5, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OnLootAppearDone""}]},
       {""name"": ""Close"", ""length"": 0.5, ""next"": ""Hidden"", ""events"": [{""time"": 0.5, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OnLootClose""}]}],
     ""transitions"": [{""trigger"": ""ShowLoot"", ""to"": ""Show""}, {""trigger"": ""CloseLoot"", ""to"": ""Close""}]},
-  ""FloatingText"": {""$type"": ""GameObject"", ""name"": ""FloatingText"",
-    ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""FloatingTextItem"", ""defaultText"": {""$ref"": ""Text""}, ""textLinks"": [], ""speed"": 1, ""duration"": 1}],
-    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}]}]},
-  ""CameraModuleConfig"": {""$type"": ""CameraModuleConfig"", ""cameraPrefab"": {""assetBundle"": ""phases"", ""assetName"": ""GameCamera""}, ""planeConfig"": {}, ""shakes"": []},
-  ""GameCamera"": {""$type"": ""GameObject"", ""name"": ""GameCamera"",
-    ""components"": [{""$type"": ""GameCamera"", ""holder"": {""$ref"": ""Holder""}, ""support"": {""$ref"": ""Holder/Support""}, ""gameCamera"": {""$ref"": ""Holder/Support/Camera""}}],
-    ""children"": [{""name"": ""Holder"", ""children"": [{""name"": ""Support"", ""children"": [{""name"": ""Camera"", ""components"": [{""$type"": ""Camera""}]}]}]}]},
-  ""DatabasesHolderConfig"": {""$type"": ""DatabasesHolderConfig"",
-    ""attackSpellDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""AttackSpells""},
-    ""statusDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Statuses""},
-    ""questDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Quests""},
-    ""spellCardDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""SpellCards""}},
-  ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},
+  " + FloatingTextAsset + @"
+  " + CameraAssets("phases") + @"
+  " + DatabasesAssets("phases") + @"
   ""Statuses"": {""$type"": ""StatusDatabase"", ""database"": []},
   ""SoundModuleConfig"": {""$type"": ""SoundModuleConfig"", ""sounds"": []},
   ""VfxModuleConfig"": {""$type"": ""VfxModuleConfig"", ""vfxDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Vfxs""}, ""autoPool"": false},
@@ -88,19 +78,15 @@ namespace Tests.Phases
       ""encounterProbabilityTable"": {""$type"": ""EncounterProbabilityTable"", ""encountersTables"": [{""difficulty"": ""Normal"",
         ""encountersProbability"": [{""encounterId"": {""id"": ""Collapse""}, ""drawProbability"": 1, ""occurenceCount"": 1}]}]}}]},
   ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [],
-    ""heroConfigs"": [{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
-      {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""}, {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""heroSpells"": ""NoSpells""}],
+    ""heroConfigs"": " + HeroConfigs + @",
     ""entityDatabase"": {""assetBundle"": ""phases"", ""assetName"": ""Entities""}},
-  ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
+  " + NoSpellsAsset + @"
   ""AchievementModuleConfig"": {""$type"": ""AchievementModuleConfig""},
   ""ArmoryModuleConfig"": {""$type"": ""ArmoryModuleConfig"", ""heroConfig"": [], ""craftingConfig"": {""autoSuccesPercent"": 100, ""rarityCosts"": []}},
-  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"", ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 1], ""chestUnlockLevel"": []}, ""difficulties"": [], ""leaderboards"": [],
-    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []}},
+  " + ProgressionAsset + @"
   ""GameSessionModuleConfig"": {""$type"": ""GameSessionModuleConfig""},
   ""GamePhasesModuleConfig"": {""$type"": ""GamePhasesModuleConfig""},
-  ""HeroStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
-    {""stat"": ""HitPoints"", ""value"": 10, ""min"": 0, ""max"": 10}, {""stat"": ""AttackMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000},
-    {""stat"": ""DamageMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000}]},
+  " + HeroStatsAsset + @"
   ""ArtusCimber"": {""$type"": ""GameObject"", ""name"": ""ArtusCimber"", ""components"": [
     {""$type"": ""StatsSystem"", ""defaultStatsSets"": [""HeroStats""]},
     {""$type"": ""BaseHero"", ""id"": {""id"": ""ArtusCimber""}, ""teamId"": {""id"": ""Heroes""}, ""type"": ""Hero"", ""occupySquare"": true, ""blockMovement"": ""Enemy"", ""genericToolTipInfos"": {}}]},
@@ -126,9 +112,7 @@ namespace Tests.Phases
             Run(GameEngine.Module<IScreenModule>().LoadScreen(EScreen.SaveSpinner));
             Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
             Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
-            save.LoadGameSaveOrInit();
-            save.CreateSlotSave(ESlots.SLOT_0);
-            save.SelectedSlot = ESlots.SLOT_0;
+            SelectNewSlot(save);
             Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
             Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
             Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using Core.Interface;
 using Modules.Entity;
 using Modules.Save;
@@ -25,14 +23,14 @@ namespace Tests.Progression
         private const string BaseAssets = @"
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig"", ""rateGameConfig"": ""RateGameConfig""},
   ""RateGameConfig"": {""$type"": ""RateGameConfig"", ""rateAppUrl"": ""https://store.example/app/[STEAM_APP_ID]/review"", ""steamAppID"": ""4242""},
-  ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner""}]},
+  " + SaveSpinnerAsset + @"
   ""TutorialModuleConfig"": {""$type"": ""TutorialModuleConfig""},
   ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [], ""entityDatabase"": {""assetBundle"": ""game"", ""assetName"": ""Entities""},
     ""heroConfigs"": [{""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""ArtusCimber""}, ""hero"": ""ArtusCimber"", ""unlockedByDefault"": true, ""heroSpells"": ""NoSpells""},
       {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Asharra""}, ""hero"": ""Asharra"", ""heroSpells"": ""NoSpells""},
       {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Birdsong""}, ""hero"": ""Birdsong"", ""heroSpells"": ""NoSpells""},
       {""$type"": ""HeroConfigEntry"", ""heroId"": {""id"": ""Dragonbait""}, ""hero"": ""Dragonbait"", ""unlockedByDefault"": true, ""heroSpells"": ""NoSpells""}]},
-  ""NoSpells"": {""$type"": ""HeroAttackSpellDatabase"", ""spellSlots"": [], ""spells"": []},
+  " + NoSpellsAsset + @"
 ";
 
         private readonly List<Type> registeredOnly = new List<Type>();
@@ -42,14 +40,8 @@ namespace Tests.Progression
         protected ProgressionGame(string assets, string entities = "[]") : base("game")
         {
             SignIn();
-            // The data folder sees the shipped Resources, the localization's term table among them.
-            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            LinkShippedResources();
             WriteLocalCopy("{\"$bundle\": {" + BaseAssets + "\"Entities\": {\"$type\": \"EntityDatabase\", \"database\": " + entities + "}," + assets + "}}");
-        }
-
-        private static string ShippedAssets([CallerFilePath] string here = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
         }
 
         /// <summary>
@@ -67,7 +59,6 @@ namespace Tests.Progression
         /// </summary>
         protected void Start()
         {
-            ForgetEntityModule();
             StartEngine();
             SaveModule save = Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig"))) as SaveModule;
             Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
@@ -76,9 +67,7 @@ namespace Tests.Progression
             Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
             AddModules();
 
-            save.LoadGameSaveOrInit();
-            save.CreateSlotSave(ESlots.SLOT_0);
-            save.SelectedSlot = ESlots.SLOT_0;
+            SelectNewSlot(save);
         }
 
         /// <summary>Registers a module that is only looked up, never started.</summary>
@@ -116,6 +105,7 @@ namespace Tests.Progression
         {
             DisposeModules();
             GameEngine.AssetBundleModule.Dispose();
+            ForgetEntityModule();
             Start();
         }
     }

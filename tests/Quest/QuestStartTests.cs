@@ -1,34 +1,20 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.Achievement;
-using Modules.AlbeTiaInput;
-using Modules.Ambience;
-using Modules.Armory;
 using Modules.Board;
 using Modules.Camera;
 using Modules.Character;
 using Modules.Database;
-using Modules.Encounter;
 using Modules.Entity;
 using Modules.GamePhases;
 using Modules.GameSession;
-using Modules.Icons;
 using Modules.Inventory;
-using Modules.Pool;
-using Modules.Progression;
 using Modules.Quest;
-using Modules.Reward;
 using Modules.Save;
 using Modules.Screen;
-using Modules.Sound;
-using Modules.Tutorial;
-using Modules.Vfx;
 using Newtonsoft.Json.Linq;
 using Tests.Board;
 using Torrotor.Framework.AssetBundle;
@@ -95,44 +81,14 @@ namespace Tests.Quest
         public QuestStartTests() : base("board")
         {
             SignIn();
-            // The data folder sees the shipped Resources, the localization's term table among them.
-            Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), Path.Combine(ShippedAssets(), "Resources"));
+            LinkShippedResources();
             WriteLocalCopy(QuestBundle());
             StartEngine();
 
-            var save = (SaveModule)Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
-            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
-            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
-            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
-            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
-            Add<IPoolModule>(new PoolModule());
-            Add<ISoundModule>(new SoundModule(Asset("SoundModuleConfig")));
-            Add<IVfxModule>(new VfxModule(Asset("VfxModuleConfig")));
-            Add<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
-            Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
-            Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
-            Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
-            Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
-            Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
-            Add<ICameraModule>(new CameraModule(Asset("CameraModuleConfig")));
-            Add<IEncounterModule>(new EncounterModule(Asset("EncounterModuleConfig")));
-            Add<IInputModule>(new InputModule(Asset("InputModuleConfig"), Asset("InputTranslations")));
-            Add<IRewardModule>(new RewardModule(Asset("RewardModuleConfig")));
-            Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
-            Add<IAmbienceModule>(new AmbienceModule(Asset("AmbienceModuleConfig")));
-            Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
+            SaveModule save = AddBoardGameModules(true);
             Run(GameEngine.Module<IScreenModule>().InitBaseState());
-            save.LoadGameSaveOrInit();
-            save.CreateSlotSave(ESlots.SLOT_0);
-            save.SelectedSlot = ESlots.SLOT_0;
-            IHeroesProgression party = GameEngine.Module<IProgressionModule>().HeroesProgression;
-            party.GetHeroProgression(new EntityId("ArtusCimber")).ToggleHeroSelection(true);
-            party.GetHeroProgression(new EntityId("Dragonbait")).ToggleHeroSelection(true);
-        }
-
-        private static string ShippedAssets([CallerFilePath] string here = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
+            SelectNewSlot(save);
+            SelectParty("ArtusCimber", "Dragonbait");
         }
 
         /// <summary>BoardTests' bundle, with what the loading path shows besides the board.</summary>
@@ -235,12 +191,6 @@ namespace Tests.Quest
             IInventoryModule inventories = GameEngine.Module<IInventoryModule>();
             Assert.Equal(1, inventories.GetQuantity(picked, hero.InventoryId));
             Assert.Equal(1, new[] { "Potion", "Dagger" }.Sum(id => inventories.GetQuantity(new ItemId(id), hero.InventoryId)));
-        }
-
-        private static IEnumerator Then(IEnumerator routine, System.Action done)
-        {
-            yield return routine;
-            done();
         }
     }
 }
