@@ -165,11 +165,5 @@ namespace Tests.Inventory
             Assert.Equal(4, inventory.GetItemsInInventory(hero.InventoryId).FindAll(x => x.ItemData.Id == Potion).Count);
             Assert.Null(GameObject.Find("FullInventoryPopup(Clone)"));
         }
-
-        private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, System.Action done)
-        {
-            yield return routine;
-            done();
-        }
     }
 }

@@ -69,11 +69,5 @@ namespace Tests.Misc
             Assert.False(Screens.IsScreenLoaded(EScreen.HeroPackUnlockPopup));
             Assert.Empty(GameEngine.Module<IInventoryModule>().PackSystem.GetPackToUnlock());
         }
-
-        private static IEnumerator Then(IEnumerator routine, System.Action done)
-        {
-            yield return routine;
-            done();
-        }
     }
 }

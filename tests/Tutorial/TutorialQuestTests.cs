@@ -108,11 +108,5 @@ namespace Tests.Tutorial
             Assert.False(tutorial.IsTutorialInProgress());
             Assert.True(EndPhasePressed());
         }
-
-        private static IEnumerator Then(IEnumerator routine, System.Action done)
-        {
-            yield return routine;
-            done();
-        }
     }
 }
