@@ -14,13 +14,12 @@ namespace Modules.AlbeTiaStatus
     {
         /// <summary>
         /// Which entity an effect reads its bonus from: the owner of the status or the entity that
-        /// applied it. OWNER is the same value as Owner.
+        /// applied it.
         /// </summary>
         public enum EEffectSource
         {
             Owner,
-            StatusCaster,
-            OWNER = Owner
+            StatusCaster
         }
 
         private BaseStatusEffect[] effects;
