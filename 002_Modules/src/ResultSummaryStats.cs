@@ -58,9 +58,11 @@ public class ResultSummaryStats : MonoBehaviour
 
         //set progression references
         newProgression = progression.CurrentQuestProgression;
-        // Stored records are looked up by the quest id of the current session, so they must belong
-        // to the same quest as the current counters.
-        oldProgression = progression.QuestProgression.GetProgression(session.CurrentQuestData.QuestId);
+        // The win is registered before the results show, so they compare with the records as they
+        // stood before it. An endless run is registered apart and compares with its quest's records.
+        oldProgression = session.IsEndlessMode
+            ? progression.QuestProgression.GetProgression(session.CurrentQuestData.QuestId)
+            : progression.QuestProgression.PreviousProgression;
 
         //init visual
         InitDifficulty();

@@ -10,6 +10,11 @@ namespace Modules.Progression
 
 		QuestProgressionInfo GetProgression(QuestId id);
 
+		/// <summary>
+		/// The best results of the last registered quest as they stood before that registration.
+		/// </summary>
+		QuestProgressionInfo PreviousProgression { get; }
+
 		bool IsQuestUnlocked(QuestId id);
 
 		void SaveProgression();

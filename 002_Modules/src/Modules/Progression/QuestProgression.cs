@@ -109,6 +109,7 @@ namespace Modules.Progression
         public void RegisterNewProgression(QuestId id, QuestProgressionInfo info)
         {
             CheckIfEntryExist(id);
+            PreviousProgression = questProgressions[id].GetInfo();
             // This check has to run before the merge below, because the merge raises
             // BestDifficulty above None.
             if (questProgressions[id].BestDifficulty == EDifficulty.None)
@@ -163,6 +164,8 @@ namespace Modules.Progression
             }
             return false;
         }
+
+        public QuestProgressionInfo PreviousProgression { get; private set; }
 
         public QuestProgressionInfo GetProgression(QuestId id)
         {
