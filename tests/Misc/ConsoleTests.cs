@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -8,10 +5,52 @@ using Xunit;
 namespace Tests.Misc
 {
     /// <summary>
-    /// The debug console's key chord, and the dev console and server URL panel that the launcher's
-    /// debug UI would make from their prefabs.
+    /// The debug console of the first scene, opened with its key chord from the Player's start
+    /// behind Steam.
     /// </summary>
-    public class ConsoleTests : TestGame
+    public class ConsoleTests : ShippedGame
+    {
+        private const string Console = "DebugConsole/Console";
+
+        [Fact]
+        public void ShiftDShowsTheConsoleWithTheLogsLastLines_NotClosedAgainWithinASecond()
+        {
+            StartToTheMainMenu();
+            DeviceEvents.Handle("key D");
+            EngineLoop.RunFrame();
+            Assert.Null(GameObject.Find(Console));
+
+            DeviceEvents.Handle("key LeftShift+D");
+            EngineLoop.RunFrame();
+            string screen = DeviceEvents.Screen();
+            Assert.Contains("Console\n  Log \"", screen);
+            Assert.Contains("Profile Name : Tester", screen);
+            // Lines logged while it is open show at once; past twenty lines the oldest go.
+            for (int i = 0; i < 20; i++)
+            {
+                Debug.LogWarning("line " + i);
+            }
+            screen = DeviceEvents.Screen();
+            Assert.Contains("Log \"Warning: line 0\n", screen);
+            Assert.Contains("Warning: line 19\"", screen);
+            Assert.DoesNotContain("Profile Name", screen);
+
+            DeviceEvents.Handle("key LeftShift+D");
+            EngineLoop.RunFrame();
+            Assert.NotNull(GameObject.Find(Console));
+            EngineLoop.RunFrames(30);
+            DeviceEvents.Handle("key LeftShift+D");
+            EngineLoop.RunFrame();
+            Assert.Null(GameObject.Find(Console));
+            AssertNoError();
+        }
+    }
+
+    /// <summary>
+    /// The dev console and server URL panel that the launcher's debug UI would make from their
+    /// prefabs.
+    /// </summary>
+    public class DevConsoleTests : TestGame
     {
         private const string DevConsolePrefab = @"{""$type"": ""GameObject"", ""name"": ""DevConsole"",
   ""components"": [{""$type"": ""Canvas""}, {""$type"": ""DevConsole"", ""mainContainer"": {""$ref"": ""Main""}, ""deleteSaveGameText"": {""$ref"": ""Main/Delete""}}],
@@ -19,46 +58,6 @@ namespace Tests.Misc
     {""name"": ""Server"", ""components"": [{""$type"": ""DevConsoleServerUrl"", ""dropDown"": {""$ref"": ""Main/Server/Environment""}, ""textUrl"": {""$ref"": ""Main/Server/Url""}}],
      ""children"": [{""name"": ""Environment"", ""components"": [{""$type"": ""Dropdown"", ""m_Options"": [{""m_Text"": """"}, {""m_Text"": ""dev""}, {""m_Text"": ""qa""}]}]},
        {""name"": ""Url"", ""components"": [{""$type"": ""Text""}]}]}]}]}";
-
-        private readonly TextWriter console = Console.Out;
-        private readonly StringWriter log = new StringWriter();
-
-        public override void Dispose()
-        {
-            Console.SetOut(console);
-            base.Dispose();
-        }
-
-        private int Activations()
-        {
-            return Regex.Matches(log.ToString(), "DebugConsole: activated").Count;
-        }
-
-        private static void PressShiftD()
-        {
-            Input.SimulateKeyDown(KeyCode.LeftShift);
-            Input.SimulateKeyDown(KeyCode.D);
-            EngineLoop.RunFrame();
-        }
-
-        [Fact]
-        public void ShiftDOpensTheDebugConsole_NotAgainWithinASecond()
-        {
-            new GameObject("DebugConsole").AddComponent<GameDebugConsole>();
-            Console.SetOut(log);
-
-            Input.SimulateKeyDown(KeyCode.D);
-            EngineLoop.RunFrame();
-            Assert.Equal(0, Activations());
-            PressShiftD();
-            Assert.Equal(1, Activations());
-            PressShiftD();
-            Assert.Equal(1, Activations());
-
-            EngineLoop.RunFrames(30);
-            PressShiftD();
-            Assert.Equal(2, Activations());
-        }
 
         [Fact]
         public void TheDevConsoleStartsTheEngineAtOnce_ItsServerPanelShowsTheEnvironmentsUrl()

@@ -1,14 +1,10 @@
 using System.IO;
 using System.Runtime.CompilerServices;
-using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
 using I2.Loc;
-using Modules.Achievement;
 using Modules.AlbeTiaInput;
-using Modules.Armory;
 using Modules.Board;
-using Modules.Cheat;
 using Modules.Entity;
 using Modules.GamePhases;
 using Modules.GameSession;
@@ -28,14 +24,241 @@ using Xunit;
 namespace Tests.Options
 {
     /// <summary>
-    /// The options screen opened from the main menu or the pause menu as the game opens them, and
-    /// the cheat panel, over one bundle holding the configs of the modules they read and their
-    /// prefabs; a Steam user is signed in and the term table is the shipped one.
+    /// The shipped options screen opened from the main menu, driven with slides and clicks, and the
+    /// cheat panel opened with its keys, from the Player's start behind Steam.
     /// </summary>
-    public class OptionsTests : TestGame
+    public class OptionsTests : ShippedGame
+    {
+        private const string Option = "Option(Clone)/";
+        private const string Audio = "Panels/AudioPanel/";
+        private const string Video = "Panels/VideoPanel/";
+        private const string Controls = "Panels/ControlsPanel/";
+
+        public override void Dispose()
+        {
+            LocalizationManager.CurrentLanguage = "English";
+            base.Dispose();
+        }
+
+        private void OpenOptions()
+        {
+            StartToTheMainMenu();
+            Click("MainMenu(Clone)/Menu/MainMenuPanel/OptionsButton");
+            WaitUntil(() => GameEngine.Module<IScreenModule>().IsShown(EScreen.Option));
+        }
+
+        /// <summary>Clicks one of the options screen's buttons, then waits for the screen to close.</summary>
+        private void CloseWith(string button)
+        {
+            Click(Option + button);
+            WaitUntil(() => !GameEngine.Module<IScreenModule>().IsScreenLoaded(EScreen.Option));
+        }
+
+        /// <summary>The settings as the save file holds them.</summary>
+        private static SettingsSave SavedSettings()
+        {
+            SaveModule save = (SaveModule)GameEngine.Module<ISaveModule>();
+            save.LoadGameSaveOrInit();
+            return save.GameSave.SettingsSave;
+        }
+
+        private static T Find<T>(string path) where T : Component
+        {
+            return GameObject.Find(Option + path).GetComponent<T>();
+        }
+
+        private static bool KeyMovesTheCamera(KeyCode key)
+        {
+            DeviceEvents.Handle("key " + key);
+            EngineLoop.RunFrame();
+            return GameEngine.Module<IInputModule>().IsInputUsed(InputRef.MoveCameraUp);
+        }
+
+        /// <summary>Clicks the cheat panel's row of that name (the rows share one name).</summary>
+        private static void ClickCheat(string name)
+        {
+            foreach (TextMeshProUGUI row in GameObject.Find("CheatPanel(Clone)/Content").GetComponentsInChildren<TextMeshProUGUI>())
+            {
+                if (row.text == name)
+                {
+                    ExecuteEvents.Execute(row.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheMusicSliderShowsItsVolume_ApplyKeepsItInTheSave()
+        {
+            OpenOptions();
+            DeviceEvents.Handle("slide " + Option + Audio + "MusicSlider 40");
+            DeviceEvents.Handle("show");
+            Assert.Contains("MusicVolume \"40\"", Log.ToString());
+            Assert.Equal(40, GameEngine.Module<ISoundModule>().GetVolumeModifier(ESoundType.Music));
+
+            CloseWith("ConfirmButton");
+            Assert.Equal(40, SavedSettings().MusicVolume);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void BackKeepsTheNewVolumesAndRollsBackQualityAndLayout()
+        {
+            OpenOptions();
+            DeviceEvents.Handle("slide " + Option + Audio + "SfxSlider 50");
+            DeviceEvents.Handle("slide " + Option + Video + "GraphicPresetSlider 1");
+            Click(Option + Controls + "RightArrow");
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
+            Assert.Contains("GraphicPreset \"Low\"", DeviceEvents.Screen());
+            Assert.True(KeyMovesTheCamera(KeyCode.Z));
+
+            CloseWith("BackButton");
+            SettingsSave saved = SavedSettings();
+            Assert.Equal(50, saved.SfxVolume);
+            Assert.Equal(100, saved.MusicVolume);
+            Assert.Equal(3, QualitySettings.GetQualityLevel());
+            Assert.True(saved.IsQwerty);
+            Assert.True(KeyMovesTheCamera(KeyCode.W));
+        }
+
+        [Fact]
+        public void TheRightArrowSwitchesToAzerty_ConfirmSavesIt()
+        {
+            OpenOptions();
+            Assert.Contains("Move camera: W A S D", DeviceEvents.Screen());
+
+            Click(Option + Controls + "RightArrow");
+            Assert.Contains("Move camera: Z Q S D", DeviceEvents.Screen());
+            Assert.NotNull(GameObject.Find(Option + Controls + "LeftArrow"));
+            Assert.Null(GameObject.Find(Option + Controls + "RightArrow"));
+
+            CloseWith("ConfirmButton");
+            Assert.False(SavedSettings().IsQwerty);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void ANewResolutionRevertsAfterFifteenSecondsUnlessKept_ConfirmHandsItToTheLauncher()
+        {
+            OpenOptions();
+            string resolution = Option + Video + "ResolutionSlider";
+            Assert.Equal("1920x1080", Find<TextMeshProUGUI>(Video + "Resolution").text);
+            DeviceEvents.Handle("slide " + resolution + " " + Find<Slider>(Video + "ResolutionSlider").value);
+            Assert.Null(GameObject.Find(Option + Video + "ResolutionPopup/Popup"));
+
+            DeviceEvents.Handle("slide " + resolution + " 0");
+            Assert.Equal(1280, UnityEngine.Screen.width);
+            Assert.Contains("Countdown \"Reverting in 15 seconds\"", DeviceEvents.Screen());
+            EngineLoop.RunFrames(14 * 30);
+            Assert.Equal(1280, UnityEngine.Screen.width);
+            EngineLoop.RunFrames(2 * 30);
+            Assert.Equal(1920, UnityEngine.Screen.width);
+            Assert.Equal("1920x1080", Find<TextMeshProUGUI>(Video + "Resolution").text);
+            Assert.Null(GameObject.Find(Option + Video + "ResolutionPopup/Popup"));
+
+            DeviceEvents.Handle("slide " + resolution + " 0");
+            Click(Option + Video + "ResolutionPopup/Popup/KeepButton");
+            DeviceEvents.Handle("slide " + Option + Video + "DisplayModeSlider 0");
+            Assert.False(UnityEngine.Screen.fullScreen);
+            Assert.Contains("DisplayMode \"Windowed\"", DeviceEvents.Screen());
+            EngineLoop.RunFrames(16 * 30);
+            Assert.Equal(1280, UnityEngine.Screen.width);
+
+            CloseWith("ConfirmButton");
+            Assert.Equal(1280, PlayerPrefs.GetInt(ResolutionUtil.SAVE_RESOLUTION_WIDTH));
+            Assert.Equal(720, PlayerPrefs.GetInt(ResolutionUtil.SAVE_RESOLUTION_HEIGHT));
+            Assert.Equal(0, PlayerPrefs.GetInt(ResolutionUtil.SAVE_RESOLUTION_FULLSCREEN));
+            AssertNoError();
+        }
+
+        [Fact]
+        public void TheLanguageSliderSwitchesTheFontsThenTheLanguage_ConfirmSavesIt()
+        {
+            OpenOptions();
+            Slider language = Find<Slider>(Video + "Language/LanguageSlider");
+            Assert.Equal("Main SDF", Find<TextMeshProUGUI>("Version").font.name);
+
+            DeviceEvents.Handle("slide " + Option + Video + "Language/LanguageSlider " + LocalizationManager.GetAllLanguages().IndexOf("French"));
+            Assert.False(language.interactable);
+            WaitUntil(() => language.interactable);
+            Assert.Equal("French", LocalizationManager.CurrentLanguage);
+            Assert.Equal("Main SDF French", Find<TextMeshProUGUI>("Version").font.name);
+            Assert.Equal("Main SDF French", Find<TextMeshProUGUI>(Audio + "MusicVolume").font.name);
+            string screen = DeviceEvents.Screen();
+            Assert.Contains("Music \"Musique\"", screen);
+            Assert.Contains("Label \"Appliquer\"", screen);
+
+            CloseWith("ConfirmButton");
+            Assert.Equal("French", SavedSettings().Language);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void ANewKeyHeldByAnotherActionIsRefused_AFreeOneReplacesTheShortcut()
+        {
+            StartToTheMainMenu();
+            IInputModule input = GameEngine.Module<IInputModule>();
+            string answer = null;
+            GameEngine.CoroutineRunner(input.WaitForNewKey(InputRef.EndPhase, (free, key, action) => answer = free + " " + key + " " + action));
+            DeviceEvents.Handle("key Escape");
+            WaitUntil(() => answer != null, 5);
+            Assert.Equal("False Escape Pause", answer);
+
+            answer = null;
+            GameEngine.CoroutineRunner(input.WaitForNewKey(InputRef.EndPhase, (free, key, action) => answer = free + " " + key + " " + action));
+            DeviceEvents.Handle("key X");
+            WaitUntil(() => answer != null, 5);
+            Assert.Equal("True X EndPhase", answer);
+
+            input.ChangeShortcut(InputRef.EndPhase, KeyCode.X);
+            DeviceEvents.Handle("key X");
+            EngineLoop.RunFrame();
+            Assert.True(input.IsInputUsed(InputRef.EndPhase));
+            DeviceEvents.Handle("key Space");
+            EngineLoop.RunFrame();
+            Assert.False(input.IsInputUsed(InputRef.EndPhase));
+        }
+
+        [Fact]
+        public void LeftAltAndCOpenTheCheatPanel_ItsCheatsApply_ItsNextCategoryResetsTheAchievements()
+        {
+            StartToTheMainMenu();
+            GameEngine.Module<ISaveModule>().GameSave.RateGameDone = true;
+            SteamUserStats.SetAchievement("ACH_NATURAL_20");
+            DeviceEvents.Handle("key C");
+            EngineLoop.RunFrames(2);
+            Assert.Null(GameObject.Find("CheatPanel(Clone)"));
+
+            DeviceEvents.Handle("key LeftAlt+C");
+            WaitFor("CheatPanel(Clone)/Content/CheatRow(Clone)");
+            Assert.Contains("Category \"General\"", DeviceEvents.Screen());
+            ClickCheat("SpeedMode");
+            Assert.Equal(5f, Time.timeScale);
+            ClickCheat("SpeedMode");
+            Assert.Equal(1f, Time.timeScale);
+            ClickCheat("Reset Rate game popup apparition");
+            Assert.False(GameEngine.Module<ISaveModule>().GameSave.RateGameDone);
+
+            Click("CheatPanel(Clone)/Next");
+            EngineLoop.RunFrame();
+            Assert.Contains("Category \"Achievements\"", DeviceEvents.Screen());
+            ClickCheat("Reset All Achievements");
+            bool achieved;
+            SteamUserStats.GetAchievement("ACH_NATURAL_20", out achieved);
+            Assert.False(achieved);
+
+            DeviceEvents.Handle("key LeftAlt+C");
+            WaitUntil(() => GameObject.Find("CheatPanel(Clone)") == null);
+            AssertNoError();
+        }
+    }
+
+    /// <summary>
+    /// The options screen opened over the pause menu, over a bundle of its own holding the configs
+    /// of the modules they read and their prefabs.
+    /// </summary>
+    public class PauseOptionsTests : TestGame
     {
         private const string Option = "Screens/Option(Clone)/";
-        private static readonly GenericId Explorer = new GenericId("ExplorerPack");
 
         private const string Bundle = @"{""$bundle"": {
   ""SaveModuleConfig"": {""$type"": ""SaveModuleConfig"", ""gameSaveId"": {""id"": ""Game""}},
@@ -62,24 +285,12 @@ namespace Tests.Options
   ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"", ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 2], ""chestUnlockLevel"": []},
     ""difficulties"": [], ""leaderboards"": [], ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []}},
   ""GamePhasesModuleConfig"": {""$type"": ""GamePhasesModuleConfig""},
-  ""CheatModuleConfig"": {""$type"": ""CheatModuleConfig"", ""cheatPanelPrefab"": ""CheatPanel""},
-  ""CheatPanel"": {""$type"": ""GameObject"", ""name"": ""CheatPanel"",
-    ""components"": [{""$type"": ""Canvas""}, {""$type"": ""CheatViewPanel"", ""category"": {""$ref"": ""Category""}, ""cheatContentCallMethodPrefab"": ""CheatRow"", ""cheatContent"": {""$ref"": ""Content""}}],
-    ""children"": [{""name"": ""Category"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Content"", ""components"": [{""$type"": ""RectTransform""}]},
-      {""name"": ""Next"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""CheatViewPanel""}, ""m_MethodName"": ""SwitchCategory"", ""m_Mode"": ""Int"", ""m_IntArgument"": 1}]}}]}]},
-  ""AchievementModuleConfig"": {""$type"": ""AchievementModuleConfig""},
-  ""CheatRow"": {""$type"": ""GameObject"", ""name"": ""CheatRow"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""},
-    {""$type"": ""CheatCallMethodContent"", ""cheatNameText"": {""$ref"": """"}},
-    {""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""CheatCallMethodContent""}, ""m_MethodName"": ""ActivateCheat""}]}}]},
   ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""baseState"": ""MainMenu"", ""permanentScreens"": [], ""fontSwitchingConfig"": ""Fonts"",
     ""screens"": [{""screen"": ""MainMenu"", ""prefab"": {""assetBundle"": ""screens"", ""assetName"": ""MainMenu""}},
       {""screen"": ""PauseMenu"", ""prefab"": {""assetBundle"": ""screens"", ""assetName"": ""PauseMenu""}},
       {""screen"": ""Option"", ""prefab"": {""assetBundle"": ""screens"", ""assetName"": ""Option""}}],
     ""states"": [{""state"": ""MainMenu"", ""screens"": [""MainMenu""]}]},
-  ""Fonts"": {""$type"": ""FontSwitchingConfig"", ""fontConfigs"": [{""defaultFontName"": ""Default"",
-    ""overrides"": [{""language"": ""French"", ""fontAssetPath"": {""assetBundle"": ""screens"", ""assetName"": ""FrenchFont""}, ""fontMaterials"": []}]}]},
-  ""DefaultFont"": {""$type"": ""TMP_FontAsset"", ""name"": ""Default""},
-  ""FrenchFont"": {""$type"": ""TMP_FontAsset"", ""name"": ""French""},
+  ""Fonts"": {""$type"": ""FontSwitchingConfig"", ""fontConfigs"": []},
   ""GraphicSettingsConfig"": {""$type"": ""GraphicSettingsConfig"", ""qualityLevels"": [
     {""id"": ""VeryLow"", ""indexInQualitySettings"": 0, ""levelLocId"": ""OptionsScreen/Video/Quality/VeryLow_ID""},
     {""id"": ""Low"", ""indexInQualitySettings"": 1, ""levelLocId"": ""OptionsScreen/Video/Quality/Low_ID""},
@@ -111,7 +322,7 @@ namespace Tests.Options
   ""Option"": {""$type"": ""GameObject"", ""name"": ""Option"",
     ""components"": [{""$type"": ""Canvas""}, {""$type"": ""Animator"", ""runtimeAnimatorController"": ""ScreenAnimator"", ""updateMode"": ""UnscaledTime""}, {""$type"": ""TriggerAnimationEvent""},
       {""$type"": ""OptionScreen"", ""animator"": {""$ref"": """"}, ""animationTrigger"": {""$ref"": """"}, ""audioPanel"": {""$ref"": ""Audio""}, ""videoPanel"": {""$ref"": ""Video""},
-        ""heroPackPanel"": {""$ref"": ""Packs""}, ""controlsPanel"": {""$ref"": ""Controls""}, ""termOfUsesPanel"": {""$ref"": ""Terms""}, ""versionTxt"": {""$ref"": ""Version""}}],
+        ""controlsPanel"": {""$ref"": ""Controls""}, ""termOfUsesPanel"": {""$ref"": ""Terms""}, ""versionTxt"": {""$ref"": ""Version""}}],
     ""children"": [
       {""name"": ""Audio"", ""components"": [{""$type"": ""AudioPanel"", ""musicSlider"": {""$ref"": ""Audio/Music""}, ""ambianceSlider"": {""$ref"": ""Audio/Ambiance""}, ""sfxSlider"": {""$ref"": ""Audio/Sfx""},
         ""musicVolumeLabel"": {""$ref"": ""Audio/Music""}, ""ambianceVolumeLabel"": {""$ref"": ""Audio/Ambiance""}, ""sfxVolumeLabel"": {""$ref"": ""Audio/Sfx""}}],
@@ -139,14 +350,6 @@ namespace Tests.Options
           {""name"": ""Keep"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": ""Video/ResolutionPopup"", ""$component"": ""ResolutionConfirmationPopup""}, ""m_MethodName"": ""OnKeepButtonClick""}]}}]},
           {""name"": ""Revert"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": ""Video/ResolutionPopup"", ""$component"": ""ResolutionConfirmationPopup""}, ""m_MethodName"": ""OnRevertButtonClick""}]}}]}]}]},
         {""name"": ""Language"", ""components"": [{""$type"": ""Slider"", ""m_WholeNumbers"": true}]}]},
-      {""name"": ""Packs"", ""components"": [{""$type"": ""HeroPackPanel"", ""deactivatedColor"": [0.5, 0.5, 0.5, 1], ""heroPackBonus"": [
-        {""layout"": {""$ref"": ""Packs/Explorer""}, ""label"": {""$ref"": ""Packs/Explorer""}, ""checkmark"": {""$ref"": ""Packs/Explorer""}, ""toggle"": {""$ref"": ""Packs/Explorer""}, ""packId"": {""id"": ""ExplorerPack""}},
-        {""layout"": {""$ref"": ""Packs/Warrior""}, ""label"": {""$ref"": ""Packs/Warrior""}, ""checkmark"": {""$ref"": ""Packs/Warrior""}, ""toggle"": {""$ref"": ""Packs/Warrior""}, ""packId"": {""id"": ""WarriorPack""}}]}],
-       ""children"": [
-        {""name"": ""Explorer"", ""components"": [{""$type"": ""TextMeshProUGUI"", ""text"": ""Explorer""}, {""$type"": ""Image""}, {""$type"": ""Toggle"",
-          ""m_OnValueChanged"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": ""Packs"", ""$component"": ""HeroPackPanel""}, ""m_MethodName"": ""TogglePackActivation"", ""m_Mode"": ""Int"", ""m_IntArgument"": 0}]}}]},
-        {""name"": ""Warrior"", ""components"": [{""$type"": ""TextMeshProUGUI"", ""text"": ""Warrior""}, {""$type"": ""Image""}, {""$type"": ""Toggle"",
-          ""m_OnValueChanged"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": ""Packs"", ""$component"": ""HeroPackPanel""}, ""m_MethodName"": ""TogglePackActivation"", ""m_Mode"": ""Int"", ""m_IntArgument"": 1}]}}]}]},
       {""name"": ""Controls"", ""components"": [{""$type"": ""ControlsPanel"", ""qwerty"": {""$ref"": ""Controls/Qwerty""}, ""azerty"": {""$ref"": ""Controls/Azerty""},
         ""leftArrow"": {""$ref"": ""Controls/Left""}, ""rightArrow"": {""$ref"": ""Controls/Right""}, ""cameraViewShortcut"": {""$ref"": ""Controls/View""}, ""cameraMoveShortcut"": {""$ref"": ""Controls/Move""}}],
        ""children"": [
@@ -156,23 +359,18 @@ namespace Tests.Options
         {""name"": ""Azerty"", ""components"": [{""$type"": ""Text"", ""text"": ""AZERTY""}]},
         {""name"": ""View"", ""components"": [{""$type"": ""Text""}, {""$type"": ""Localize""}]},
         {""name"": ""Move"", ""components"": [{""$type"": ""Text""}, {""$type"": ""Localize""}]}]},
-      {""name"": ""Version"", ""components"": [{""$type"": ""TextMeshProUGUI"", ""font"": ""DefaultFont"", ""fontMaterial"": {""$type"": ""Material"", ""name"": ""DefaultMaterial""}}, {""$type"": ""FontSwitcher""}]},
-      {""name"": ""Apply"", ""components"": [{""$type"": ""Text""}, {""$type"": ""Localize"", ""mTerm"": ""OptionsScreen/Apply_ID""}]},
+      {""name"": ""Version"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
       {""name"": ""TermsOfUse"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""OptionScreen""}, ""m_MethodName"": ""TermOfUseClick""}]}}]},
       {""name"": ""Back"", ""components"": [{""$type"": ""ButtonSfx""}, {""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""OptionScreen""}, ""m_MethodName"": ""OnBackClick""}]}}]},
-      {""name"": ""Confirm"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""OptionScreen""}, ""m_MethodName"": ""OnConfirmClick""}]}}]},
       {""name"": ""Terms"", ""components"": [{""$type"": ""Animator"", ""runtimeAnimatorController"": ""ScreenAnimator""}, {""$type"": ""TriggerAnimationEvent""},
         {""$type"": ""TermOfUsesPanel"", ""animator"": {""$ref"": ""Terms""}, ""animationEvent"": {""$ref"": ""Terms""}}]}]}
 }}";
 
-        private SaveModule save;
+
         private ScreenModule screens;
-        private ISoundModule sound;
-        private IInputModule input;
-        private IInventoryModule inventory;
         private IGamePhasesModule phases;
 
-        public OptionsTests() : base("screens")
+        public PauseOptionsTests() : base("screens")
         {
             SignIn();
             Directory.CreateSymbolicLink(Path.Combine(Root, "Assets", "Resources"), ShippedResources());
@@ -180,7 +378,6 @@ namespace Tests.Options
 
         public override void Dispose()
         {
-            LocalizationManager.CurrentLanguage = "English";
             // The screens go first, while the modules their OnDestroy reads are registered.
             EngineLoop.Reset();
             base.Dispose();
@@ -202,7 +399,7 @@ namespace Tests.Options
             StartEngine();
             Run(GameEngine.AssetBundleModule.Initialize());
 
-            save = new SaveModule(Asset("SaveModuleConfig"));
+            var save = new SaveModule(Asset("SaveModuleConfig"));
             screens = new ScreenModule(Asset("ScreenModuleConfig"));
             var soundModule = new SoundModule(Asset("SoundModuleConfig"));
             var inventoryModule = new InventoryModule(Asset("InventoryModuleConfig"));
@@ -228,23 +425,12 @@ namespace Tests.Options
             Run(inventoryModule.Initialize());
             Run(gamePhasesModule.Initialize());
             Run(inputModule.Initialize());
-            sound = soundModule;
-            inventory = inventoryModule;
-            input = inputModule;
             phases = gamePhasesModule;
 
             save.LoadGameSaveOrInit();
             save.SaveGameSave();
-            sound.InitializeFromSaveGame(save.GameSave.SettingsSave);
+            soundModule.InitializeFromSaveGame(save.GameSave.SettingsSave);
             Run(screens.InitBaseState());
-        }
-
-        /// <summary>Starts the game and clicks the main menu's options button.</summary>
-        private void OpenOptions()
-        {
-            StartGame();
-            DeviceEvents.Handle("click Screens/MainMenu(Clone)/Panel/Options");
-            Assert.True(EngineLoop.RunUntil(() => screens.IsShown(EScreen.Option), 100));
         }
 
         /// <summary>Clicks one of the options screen's buttons, then waits for the screen to close.</summary>
@@ -252,160 +438,6 @@ namespace Tests.Options
         {
             DeviceEvents.Handle("click " + Option + button);
             Assert.True(EngineLoop.RunUntil(() => !screens.IsScreenLoaded(EScreen.Option), 100));
-        }
-
-        private static T Find<T>(string path) where T : Component
-        {
-            return GameObject.Find(Option + path).GetComponent<T>();
-        }
-
-        private static void Drag(string slider, float value)
-        {
-            Find<Slider>(slider).value = value;
-            ExecuteEvents.Execute<IEndDragHandler>(GameObject.Find(Option + slider), new PointerEventData(EventSystem.current), (handler, data) => handler.OnEndDrag((PointerEventData)data));
-        }
-
-        private bool KeyMovesTheCamera(KeyCode key)
-        {
-            DeviceEvents.Handle("key " + key);
-            EngineLoop.RunFrame();
-            return input.IsInputUsed(InputRef.MoveCameraUp);
-        }
-
-        /// <summary>Clicks the cheat panel's row of that name.</summary>
-        private static void ClickCheat(string name)
-        {
-            foreach (TextMeshProUGUI row in GameObject.Find("CheatPanel(Clone)/Content").GetComponentsInChildren<TextMeshProUGUI>())
-            {
-                if (row.text == name)
-                {
-                    ExecuteEvents.Execute(row.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-                }
-            }
-        }
-
-        [Fact]
-        public void BackKeepsTheNewVolumesAndRollsBackQualityAndLayout()
-        {
-            OpenOptions();
-            Assert.Equal("100", Find<TextMeshProUGUI>("Audio/Music").text);
-            Assert.EndsWith("[r.0]", Find<TextMeshProUGUI>("Version").text);
-            DeviceEvents.Handle("click " + Option + "TermsOfUse");
-            EngineLoop.RunFrames(15);
-            Assert.True(Find<Animator>("Terms").GetCurrentAnimatorStateInfo(0).IsName("Idle"));
-
-            Find<Slider>("Audio/Music").value = 40;
-            Find<Slider>("Audio/Sfx").value = 50;
-            Find<Slider>("Video/Preset").value = 1;
-            DeviceEvents.Handle("click " + Option + "Controls/Right");
-            Assert.Equal(40, sound.GetVolumeModifier(ESoundType.Music));
-            Assert.Contains("Music \"40\"", DeviceEvents.Screen());
-            Assert.Equal(1, QualitySettings.GetQualityLevel());
-            Assert.Equal("Low", Find<Text>("Video/Preset").text);
-            Assert.True(KeyMovesTheCamera(KeyCode.Z));
-
-            CloseWith("Back");
-            Assert.Equal(0.5f, GameObject.Find("SFX_Button_Click").GetComponent<AudioSource>().volume);
-            save.LoadGameSaveOrInit();
-            Assert.Equal(40, save.GameSave.SettingsSave.MusicVolume);
-            Assert.Equal(50, save.GameSave.SettingsSave.SfxVolume);
-            Assert.Equal(100, save.GameSave.SettingsSave.AmbianceVolume);
-            Assert.Equal(3, QualitySettings.GetQualityLevel());
-            Assert.True(KeyMovesTheCamera(KeyCode.W));
-            Assert.True(save.GameSave.SettingsSave.IsQwerty);
-        }
-
-        [Fact]
-        public void ConfirmSavesTheAzertyLayoutAndTheBonusOfAnOwnedPack()
-        {
-            SteamManager.SetDlcOwned(new AppId_t(9001), true);
-            OpenOptions();
-            Assert.Null(GameObject.Find(Option + "Packs/Warrior"));
-            Assert.Contains("Move camera: W A S D", DeviceEvents.Screen());
-
-            DeviceEvents.Handle("click " + Option + "Packs/Explorer");
-            DeviceEvents.Handle("click " + Option + "Controls/Right");
-            Assert.Contains("Move camera: Z Q S D", DeviceEvents.Screen());
-            Assert.False(inventory.PackSystem.IsPackBonusActive(Explorer));
-
-            CloseWith("Confirm");
-            save.LoadGameSaveOrInit();
-            Assert.True(inventory.PackSystem.IsPackBonusActive(Explorer));
-            Assert.False(save.GameSave.SettingsSave.IsQwerty);
-        }
-
-        [Fact]
-        public void ANewResolutionRevertsAfterFifteenSecondsUnlessKept_ConfirmHandsItToTheLauncher()
-        {
-            OpenOptions();
-            Assert.Equal("1920x1080", Find<TextMeshProUGUI>("Video/Resolution").text);
-
-            Drag("Video/Resolution", 0);
-            Assert.Equal(1280, UnityEngine.Screen.width);
-            Assert.Equal("Reverting in 15 seconds", Find<TextMeshProUGUI>("Video/ResolutionPopup/Popup").text);
-            EngineLoop.RunFrames(14 * 30);
-            Assert.Equal(1280, UnityEngine.Screen.width);
-            EngineLoop.RunFrames(2 * 30);
-            Assert.Equal(1920, UnityEngine.Screen.width);
-            Assert.Equal("1920x1080", Find<TextMeshProUGUI>("Video/Resolution").text);
-            Assert.Null(GameObject.Find(Option + "Video/ResolutionPopup/Popup"));
-
-            Drag("Video/Resolution", 0);
-            DeviceEvents.Handle("click " + Option + "Video/ResolutionPopup/Popup/Keep");
-            Find<Slider>("Video/DisplayMode").value = 0;
-            Assert.False(UnityEngine.Screen.fullScreen);
-            Assert.Equal("Windowed", Find<Text>("Video/DisplayMode").text);
-            EngineLoop.RunFrames(16 * 30);
-            Assert.Equal(1280, UnityEngine.Screen.width);
-
-            CloseWith("Confirm");
-            Assert.Equal(1280, PlayerPrefs.GetInt(ResolutionUtil.SAVE_RESOLUTION_WIDTH));
-            Assert.Equal(720, PlayerPrefs.GetInt(ResolutionUtil.SAVE_RESOLUTION_HEIGHT));
-            Assert.Equal(0, PlayerPrefs.GetInt(ResolutionUtil.SAVE_RESOLUTION_FULLSCREEN));
-        }
-
-        [Fact]
-        public void TheLanguageSliderSwitchesTheFontsThenTheLanguage_ConfirmSavesIt()
-        {
-            OpenOptions();
-            Slider language = Find<Slider>("Video/Language");
-            Assert.Equal(0, language.value);
-
-            language.value = LocalizationManager.GetAllLanguages().IndexOf("French");
-            Assert.False(language.interactable);
-            Assert.True(EngineLoop.RunUntil(() => language.interactable, 100));
-            Assert.Equal("French", LocalizationManager.CurrentLanguage);
-            Assert.Equal("French", Find<TextMeshProUGUI>("Version").font.name);
-            Assert.Equal("Appliquer", Find<Text>("Apply").text);
-
-            CloseWith("Confirm");
-            save.LoadGameSaveOrInit();
-            Assert.Equal("French", save.GameSave.SettingsSave.Language);
-        }
-
-        [Fact]
-        public void ANewKeyHeldByAnotherActionIsRefused_AFreeOneReplacesTheShortcut()
-        {
-            StartGame();
-            string answer = null;
-            GameEngine.CoroutineRunner(input.WaitForNewKey(InputRef.EndPhase, (free, key, action) => answer = free + " " + key + " " + action));
-            DeviceEvents.Handle("key Escape");
-            Assert.True(EngineLoop.RunUntil(() => answer != null, 5));
-            Assert.Equal("False Escape Pause", answer);
-
-            answer = null;
-            GameEngine.CoroutineRunner(input.WaitForNewKey(InputRef.EndPhase, (free, key, action) => answer = free + " " + key + " " + action));
-            DeviceEvents.Handle("key X");
-            Assert.True(EngineLoop.RunUntil(() => answer != null, 5));
-            Assert.Equal("True X EndPhase", answer);
-
-            input.ChangeShortcut(InputRef.EndPhase, KeyCode.X);
-            DeviceEvents.Handle("key X");
-            EngineLoop.RunFrame();
-            Assert.True(input.IsInputUsed(InputRef.EndPhase));
-            DeviceEvents.Handle("key Space");
-            EngineLoop.RunFrame();
-            Assert.False(input.IsInputUsed(InputRef.EndPhase));
         }
 
         [Fact]
@@ -426,45 +458,6 @@ namespace Tests.Options
             Assert.True(EngineLoop.RunUntil(() => !screens.IsScreenLoaded(EScreen.PauseMenu), 100));
             Assert.Equal(1f, Time.timeScale);
             Assert.False(phases.IsPaused);
-        }
-
-        [Fact]
-        public void TheCheatPanelsCheatsApply_ItsNextCategoryResetsTheAchievements_CloseRemovesIt()
-        {
-            StartGame();
-            var cheats = new CheatModule(Asset("CheatModuleConfig"));
-            var achievements = new AchievementModule(Asset("AchievementModuleConfig"));
-            Register<ICheatModule>(cheats);
-            Register<IArmoryModule>(new ArmoryModule(new AssetPath()));
-            Register<IAchievementModule>(achievements);
-            Run(cheats.Initialize());
-            Run(achievements.Initialize());
-            save.GameSave.RateGameDone = true;
-            SteamUserStats.SetAchievement("ACH_NATURAL_20");
-
-            cheats.ToggleCheatPanel();
-            EngineLoop.RunFrame();
-            Assert.Contains("Category \"General\"", DeviceEvents.Screen());
-            ClickCheat("SpeedMode");
-            Assert.Equal(5f, Time.timeScale);
-            ClickCheat("SpeedMode");
-            Assert.Equal(1f, Time.timeScale);
-            ClickCheat("Reset Rate game popup apparition");
-            Assert.False(save.GameSave.RateGameDone);
-
-            DeviceEvents.Handle("click CheatPanel(Clone)/Next");
-            EngineLoop.RunFrame();
-            Assert.Contains("Category \"Achievements\"", DeviceEvents.Screen());
-            ClickCheat("Reset All Achievements");
-            bool achieved;
-            SteamUserStats.GetAchievement("ACH_NATURAL_20", out achieved);
-            Assert.False(achieved);
-            DeviceEvents.Handle("click CheatPanel(Clone)/Next");
-            EngineLoop.RunFrame();
-
-            ClickCheat("Close Cheat Panel");
-            EngineLoop.RunFrame();
-            Assert.Null(GameObject.Find("CheatPanel(Clone)"));
         }
     }
 }

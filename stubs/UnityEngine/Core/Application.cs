@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Application (paths settable by the Player and tests, the Linux player
-// platform, Quit ending the Player's loop), RuntimePlatform and SystemLanguage.
+// platform, Quit ending the Player's loop, the log message event), RuntimePlatform and SystemLanguage.
 using System;
 using System.IO;
 
@@ -127,6 +127,19 @@ namespace UnityEngine
         public static NetworkReachability internetReachability
         {
             get { return NetworkReachability.ReachableViaLocalAreaNetwork; }
+        }
+
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        /// <summary>Raised for each Debug log message (no stack trace is kept).</summary>
+        public static event LogCallback logMessageReceived;
+
+        internal static void CallLogMessageReceived(string condition, LogType type)
+        {
+            if (logMessageReceived != null)
+            {
+                logMessageReceived(condition, "", type);
+            }
         }
 
         public static void Quit()

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Debug: the log goes to standard output; drawing is a no-op.
+// Stand-in for Unity's UnityEngine.Debug: the log goes to standard output and to
+// Application.logMessageReceived; drawing is a no-op.
 using System;
 
 namespace UnityEngine
@@ -17,13 +18,13 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public static void Log(object message) { Console.WriteLine(message); }
+        public static void Log(object message) { Write("", message, LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
+        public static void LogWarning(object message) { Write("Warning: ", message, LogType.Warning); }
         public static void LogWarning(object message, Object context) { LogWarning(message); }
-        public static void LogError(object message) { Console.WriteLine("Error: " + message); }
+        public static void LogError(object message) { Write("Error: ", message, LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
+        public static void LogException(Exception exception) { Write("Exception: ", exception, LogType.Exception); }
         public static void LogException(Exception exception, Object context) { LogException(exception); }
         public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
@@ -43,6 +44,13 @@ namespace UnityEngine
             {
                 LogError("Assertion failed: " + message);
             }
+        }
+
+        /// <summary>Prints the message, then hands it to Application.logMessageReceived.</summary>
+        private static void Write(string prefix, object message, LogType type)
+        {
+            Console.WriteLine(prefix + message);
+            Application.CallLogMessageReceived(message == null ? "Null" : message.ToString(), type);
         }
 
         public static void DrawLine(Vector3 start, Vector3 end) { }

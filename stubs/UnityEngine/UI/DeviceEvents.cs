@@ -5,7 +5,13 @@
 //                  object changes, then a click on the first object up the hierarchy that handles it.
 //                  A world object has the mouse pressed at its screen point (Camera.main) for the next
 //                  frame, so that the game's own raycast selection finds it.
-//   key <KeyCode>  the key is down for the next frame.
+//   slide <path> <value>   a drag on the Slider at that path, as a mouse gives it: the pointer moves onto
+//                  it and goes down, the slider's value is set (onValueChanged raised) as the drag
+//                  moves it, then the pointer comes up (begin drag, drag, end drag). Nothing on a
+//                  slider that is not interactable.
+//   hover <path>   the pointer moves onto that UI object: pointer exit on the one it was over, pointer
+//                  enter on this one; no click.
+//   key <KeyCode>  the key is down for the next frame; key <KeyCode>+<KeyCode> holds both keys.
 //   frames <n>     runs n frames.
 //   show           prints Screen(): the active UI, each active GameObject under an enabled Canvas
 //                  indented by depth, with its texts and the state of its controls.
@@ -31,12 +37,35 @@ namespace UnityEngine
                 case "click":
                     Click(argument);
                     break;
-                case "key":
-                    KeyCode key;
-                    if (Enum.TryParse(argument, true, out key))
-                        Input.SimulateKeyDown(key);
+                case "slide":
+                    int space = argument.LastIndexOf(' ');
+                    float value;
+                    if (space > 0 && float.TryParse(argument.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+                        Slide(argument.Substring(0, space).Trim(), value);
                     else
-                        Console.WriteLine("unknown key: " + argument);
+                        Console.WriteLine("slide needs a path and a value: " + argument);
+                    break;
+                case "hover":
+                    GameObject over = GameObject.Find(argument);
+                    if (over != null)
+                        MovePointer(over, new PointerEventData(EventSystem.current));
+                    else
+                        Console.WriteLine("hover: no active GameObject at " + argument);
+                    break;
+                case "key":
+                    List<KeyCode> keys = new List<KeyCode>();
+                    foreach (string name in argument.Split('+'))
+                    {
+                        KeyCode key;
+                        if (!Enum.TryParse(name.Trim(), true, out key))
+                        {
+                            Console.WriteLine("unknown key: " + name);
+                            return;
+                        }
+                        keys.Add(key);
+                    }
+                    foreach (KeyCode key in keys)
+                        Input.SimulateKeyDown(key);
                     break;
                 case "frames":
                     int n;
@@ -49,7 +78,7 @@ namespace UnityEngine
                     Console.Write(Screen());
                     break;
                 default:
-                    Console.WriteLine("unknown device event: " + line + " (click <path>, key <KeyCode>, frames <n>, show)");
+                    Console.WriteLine("unknown device event: " + line + " (click <path>, slide <path> <value>, hover <path>, key <KeyCode>[+<KeyCode>], frames <n>, show)");
                     break;
             }
         }
@@ -83,6 +112,27 @@ namespace UnityEngine
                 point = collider.bounds.center;
             MovePointer(null, new PointerEventData(EventSystem.current));
             Input.SimulateMouseDown(0, camera.WorldToScreenPoint(point));
+        }
+
+        private static void Slide(string path, float value)
+        {
+            GameObject target = GameObject.Find(path);
+            Slider slider = target != null ? target.GetComponent<Slider>() : null;
+            if (slider == null)
+            {
+                Console.WriteLine("slide: no active Slider at " + path);
+                return;
+            }
+            PointerEventData data = new PointerEventData(EventSystem.current);
+            MovePointer(target, data);
+            if (!slider.IsActive() || !slider.IsInteractable())
+                return;
+            // The slider is the drag's handler, as Unity's Slider is: the drag events stop at its object.
+            data.pointerPress = target;
+            ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
+            slider.value = value;
+            ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Modules.Cheat
 
 			Config = moduleConfigRequest.Asset;
 
-			GameEngine.AddComponent<CheatPannelToggleListener>();
+			GameEngine.AddComponent<CheatPannelToggleListener>().Init(Config);
 
 			// Registered first, so "General" becomes category 0, the one the panel opens on.
 			CallMethodCheatInfo toggleCheat = new CallMethodCheatInfo("Close Cheat Panel", "General", ToggleCheatPanel);

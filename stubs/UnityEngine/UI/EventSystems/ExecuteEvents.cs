@@ -23,6 +23,21 @@ namespace UnityEngine.EventSystems
             get { return (handler, eventData) => handler.OnPointerClick((PointerEventData)eventData); }
         }
 
+        public static EventFunction<IBeginDragHandler> beginDragHandler
+        {
+            get { return (handler, eventData) => handler.OnBeginDrag((PointerEventData)eventData); }
+        }
+
+        public static EventFunction<IDragHandler> dragHandler
+        {
+            get { return (handler, eventData) => handler.OnDrag((PointerEventData)eventData); }
+        }
+
+        public static EventFunction<IEndDragHandler> endDragHandler
+        {
+            get { return (handler, eventData) => handler.OnEndDrag((PointerEventData)eventData); }
+        }
+
         public static EventFunction<ISubmitHandler> submitHandler
         {
             get { return (handler, eventData) => handler.OnSubmit(eventData); }
