@@ -212,26 +212,37 @@ namespace Modules.Screen
 
         /// <summary>
         /// The new state's screens are shown before the old state's are hidden, so there is no
-        /// frame without a screen. Screens of both states, and permanent ones, stay as they are.
+        /// frame without a screen; the old ones go as soon as the new ones are shown, not when
+        /// their Show routines end (the map's waits for the skip-tutorial answer). Screens of both
+        /// states, and permanent ones, stay as they are. Ends when every Show routine has ended.
         /// </summary>
         private IEnumerator SwitchState(EScreenState from, EScreenState to)
         {
             List<EScreen> toScreens = config.GetStateScreens(to);
+            List<Coroutine> showRoutines = new List<Coroutine>();
 
             foreach (EScreen screen in toScreens)
             {
-                if (!IsShown(screen))
-                    yield return ShowScreen(screen);
+                if (IsShown(screen))
+                    continue;
+
+                showRoutines.Add(ShowScreen(screen));
+                ScreenHandle handle = screens[screen];
+                while (handle.isShowPending)
+                    yield return null;
             }
 
-            if (from == EScreenState.None)
-                yield break;
-
-            foreach (EScreen screen in config.GetStateScreens(from))
+            if (from != EScreenState.None)
             {
-                if (!toScreens.Contains(screen) && !permanentScreens.ContainsKey(screen))
-                    yield return HideScreen(screen);
+                foreach (EScreen screen in config.GetStateScreens(from))
+                {
+                    if (!toScreens.Contains(screen) && !permanentScreens.ContainsKey(screen))
+                        yield return HideScreen(screen);
+                }
             }
+
+            foreach (Coroutine showRoutine in showRoutines)
+                yield return showRoutine;
         }
         #endregion
 
