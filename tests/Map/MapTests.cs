@@ -3,23 +3,25 @@ using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
 using Modules.Progression;
-using Modules.Tutorial;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Xunit;
 
 namespace Tests.Map
 {
-    using Xunit;
-
-    /// <summary>The world map, as a player enters it and clicks its nodes and buttons.</summary>
-    public class MapTests
+    /// <summary>
+    /// The world map from the Player's start on the shipped data: a new game on slot 0, the
+    /// skip-tutorial offer answered, then the map's nodes, heroes, XP bar and buttons clicked.
+    /// </summary>
+    public class MapTests : ShippedGame
     {
-        private const string Map = "Screens/Map(Clone)/";
+        private const string Map = "Map(Clone)/";
+        private const string Nodes = Map + "Scroll/Content/Nodes/";
 
         private static string Text(string path)
         {
-            return GameObject.Find(path).GetComponent<TextMeshProUGUI>().text;
+            return GameObject.Find(path).GetComponent<TMP_Text>().text;
         }
 
         private static bool Interactable(string path)
@@ -27,181 +29,165 @@ namespace Tests.Map
             return GameObject.Find(path).GetComponent<Button>().interactable;
         }
 
-        [Fact]
-        public void TheIntroductionScreenOpensTheMapOnceClosedAndIsRecordedAsShown()
+        /// <summary>A new game to the map, the skip offer answered and its popup gone.</summary>
+        private void ToTheMap(bool skipTutorial = true)
         {
-            using (new MapGame())
-            {
-                IQuestProgression quests = MapGame.Module<IProgressionModule>().QuestProgression;
-                Assert.False(quests.IsIntroScreenShown());
-                // As the main menu does for a slot whose introduction was never shown.
-                IScreenModule screens = MapGame.Module<IScreenModule>();
-                MapGame.Wait(screens.LoadScreen(EScreen.IntroductionScreen));
-                screens.ShowScreen(EScreen.IntroductionScreen);
-                EngineLoop.RunFrame();
-                Assert.False(Interactable("Screens/IntroductionScreen(Clone)/Continue"));
+            StartToTheMainMenu();
+            NewGameToTheMap(skipTutorial);
+            WaitUntil(() => GameObject.Find("TwoButtonPopup(Clone)") == null);
+            EngineLoop.RunFrames(30);
+        }
 
-                MapGame.Until(() => Interactable("Screens/IntroductionScreen(Clone)/Continue"));
-                MapGame.Click("Screens/IntroductionScreen(Clone)/Continue");
-                MapGame.Until(() => screens.IsShown(EScreen.Map));
-                Assert.False(screens.IsScreenLoaded(EScreen.IntroductionScreen));
-                Assert.True(quests.IsIntroScreenShown());
-                Assert.True(MapGame.Module<ISaveModule>().GetSelectedSlotSave().QuestProgressionSave.IntroScreenShown);
-                MapGame.NoErrors();
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void TheMapHidesTheMainMenuUnderTheSkipOffer_TheTutorialNodeIsOfferedEitherWay_SkippingRevealsTheRest(bool skip)
+        {
+            StartToTheMainMenu();
+            Click("MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
+            Click("MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton");
+            WaitUntil(() => GameObject.Find("IntroductionScreen(Clone)/ContinueButton") != null
+                && GameObject.Find("IntroductionScreen(Clone)/ContinueButton").GetComponent<Button>().interactable);
+            Click("IntroductionScreen(Clone)/ContinueButton");
+            WaitFor("TwoButtonPopup(Clone)/FirstButton");
+            Assert.Null(GameObject.Find("MainMenu(Clone)"));
+
+            Click(skip ? "TwoButtonPopup(Clone)/FirstButton" : "TwoButtonPopup(Clone)/SecondButton");
+            WaitUntil(() => GameObject.Find("TwoButtonPopup(Clone)") == null);
+            EngineLoop.RunFrames(30);
+
+            Assert.True(Interactable(Map + "Scroll/Content/Node0/Button"));
+            Assert.Equal(skip, GameObject.Find(Nodes + "Node1") != null);
+            Assert.Equal(skip, GameObject.Find(Nodes + "Endless") != null);
+            Assert.Equal(skip, GameObject.Find(Map + "Heroes/Hero3") != null);
+            if (skip)
+            {
+                Assert.False(Interactable(Nodes + "Node1/Button"));
             }
+            AssertNoError();
         }
 
         [Fact]
-        public void AFinishedQuestDrawsItsPathOnTheMapAndTheNextNodeOpensWhenTheLineArrives()
+        public void AWonTutorialDrawsItsPathAndOpensQuest1WhenTheLineArrives_LaterVisitsShowAHint()
         {
-            using (new MapGame())
-            {
-                MapGame.PastTutorial();
-                MapGame.EnterMap();
-                Assert.False(Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
-                // As the game-over phase records a won quest, then the result screen goes back to the map.
-                MapGame.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 0, 0));
-                MapGame.ReturnToMap();
-                Transform nodes = GameObject.Find(Map + "Scroll/Content/Nodes").transform;
-                var lines = new List<string>();
-                foreach (Transform child in nodes)
-                {
-                    if (child.name.StartsWith("Line"))
-                        lines.Add(child.name);
-                }
-                Assert.Equal(1, lines.FindAll(n => n == "Line(Clone)").Count);
-                Assert.Equal(10, lines.FindAll(n => n == "LineLocked(Clone)").Count);
-                // The view is centred on the frontier: the first node whose next quest is locked.
-                Assert.Equal(new Vector2(-250f, 0f), GameObject.Find(Map + "Scroll/Content").GetComponent<RectTransform>().anchoredPosition);
-                Assert.True(Interactable(Map + "Scroll/Content/Nodes/Node0/Button"));
-                Assert.False(Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
+            ToTheMap();
+            Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
 
-                MapGame.Until(() => Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
-                MapGame.Until(() => GameObject.Find(Map + "QuestInfo/Xp") != null && Text(Map + "QuestInfo/Xp") == "10xp");
-                Assert.NotNull(GameObject.Find(Map + "Scroll/Content/Nodes/Node1/Selected"));
-                Assert.False(Interactable(Map + "Scroll/Content/Nodes/Node2/Button"));
-                MapGame.NoErrors();
+            // As the game over phase records a won quest, then the result screen goes back to the map.
+            GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 0, 0));
+            GameEngine.Module<IGameSessionModule>().ReturnToMap();
+            WaitUntil(() => GameObject.Find(Nodes + "Line(Clone)") != null);
+            var lines = new List<string>();
+            foreach (Transform child in GameObject.Find(Map + "Scroll/Content/Nodes").transform)
+            {
+                if (child.name.StartsWith("Line"))
+                    lines.Add(child.name);
             }
+            Assert.Single(lines.FindAll(n => n == "Line(Clone)"));
+            Assert.Equal(10, lines.FindAll(n => n == "LineLocked(Clone)").Count);
+            Assert.False(Interactable(Nodes + "Node1/Button"));
+
+            WaitUntil(() => Interactable(Nodes + "Node1/Button"));
+            Assert.False(Interactable(Nodes + "Node2/Button"));
+            Assert.NotNull(GameObject.Find(Map + "ArmoryHint/Tip"));
+            AssertNoError();
         }
 
         [Fact]
-        public void TheFirstVisitOffersToSkipTheTutorial_SkippingRevealsTheMap_LaterVisitsAlternateTheHints()
+        public void AHeroIconOpensItsPanelWithPreviewAndPowers_AQuestClickClosesIt()
         {
-            using (new MapGame())
+            ToTheMap();
+
+            Click(Map + "Heroes/Hero1");
+            WaitUntil(() => GameObject.Find(Map + "HeroPanel/Preview").GetComponent<RawImage>().enabled);
+            Assert.Equal("Asharra", Text(Map + "HeroPanel/Name"));
+            Assert.Equal("Mage", Text(Map + "HeroPanel/ClassName"));
+            Assert.Equal("AsharraClass", GameObject.Find(Map + "HeroPanel/Class").GetComponent<Image>().sprite.name);
+            Assert.Equal("Arcane Focus", Text(Map + "HeroPanel/Infos/AbilityTitle"));
+            Assert.Equal("10", Text(Map + "HeroPanel/Infos/HitPoints"));
+            // The hero's visual is shown by the preview's camera rig, on the UI layer.
+            GameObject visual = GameObject.Find("HeroRenderer(Clone)/Anchor/HeroVisual(Clone)");
+            Assert.Equal(LayerMask.NameToLayer("UI"), visual.layer);
+            // The powers bar shows a slot for each of the hero's slots with a power, with its icon.
+            Assert.NotNull(GameObject.Find(Map + "HeroPanel/Infos/Powers"));
+            for (int i = 0; i < 4; i++)
             {
-                MapGame.EnterMap();
-                Assert.Contains("Skip the tutorial?", MapGame.Screen());
-                Assert.Null(GameObject.Find(Map + "Scroll/Content/Nodes"));
-                Assert.Null(GameObject.Find(Map + "HeroButton"));
-
-                MapGame.Click("Screens/TwoButtonPopup(Clone)/First");
-                MapGame.Until(() => GameObject.Find(Map + "Scroll/Content/Nodes") != null);
-                Assert.DoesNotContain("Skip the tutorial?", MapGame.Screen());
-                Assert.NotNull(GameObject.Find(Map + "HeroButton"));
-                ITutorialModule tutorial = MapGame.Module<ITutorialModule>();
-                Assert.True(tutorial.IsTutorialCompleted(ETutorialSteps.TutorialQuestComplete));
-                Assert.True(tutorial.IsTutorialCompleted(ETutorialSteps.MapRevealed));
-                Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
-
-                // Each later visit shows the hint seen fewer times, the armory's first.
-                MapGame.ReturnToMap();
-                Assert.NotNull(GameObject.Find(Map + "ArmoryHint/Tip"));
-                Assert.Null(GameObject.Find(Map + "XpHint/Tip"));
-                MapGame.Click(Map + "ArmoryHint/Tip/Close");
-                Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
-                MapGame.ReturnToMap();
-                Assert.NotNull(GameObject.Find(Map + "XpHint/Tip"));
-                Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
-                Assert.Equal(1, tutorial.GetTutorialCompleteOccurence(ETutorialSteps.ArmoryHint));
-                Assert.Equal(1, tutorial.GetTutorialCompleteOccurence(ETutorialSteps.XpBarHint));
-                MapGame.NoErrors();
+                string slot = Map + "HeroPanel/Infos/Powers/Slot" + i;
+                WaitUntil(() => GameObject.Find(slot) == null || GameObject.Find(slot).GetComponent<Image>().sprite != null);
             }
+
+            Click(Map + "Scroll/Content/Node0/Button");
+            Assert.Null(GameObject.Find(Map + "HeroPanel"));
+            WaitFor(Map + "QuestInfo");
+            EngineLoop.RunFrame();
+            Assert.Null(GameObject.Find("HeroRenderer(Clone)"));
+            AssertNoError();
         }
 
         [Fact]
-        public void AHeroClickedOnTheMapOpensItsPanelWithPreviewAndPowers_AQuestClickClosesIt()
+        public void TheXpBarShowsThePlayersExperience_TheLevelButtonTheComingRewards()
         {
-            using (new MapGame())
-            {
-                MapGame.PastTutorial();
-                MapGame.EnterMap();
+            ToTheMap();
+            Assert.Equal("0 / 102 XP", Text(Map + "XpBar/Xp"));
+            Assert.Equal("Level 1", Text(Map + "XpBar/LevelButton/Level"));
 
-                MapGame.Click(Map + "HeroButton");
-                MapGame.Until(() => GameObject.Find(Map + "HeroPanel/Preview").GetComponent<RawImage>().enabled);
-                Assert.NotNull(GameObject.Find(Map + "HeroPanel/Class").GetComponent<Image>().sprite);
-                Assert.Equal("10", Text(Map + "HeroPanel/Infos/HitPoints"));
-                // The hero's visual is shown by the preview's camera rig, on the UI layer.
-                GameObject visual = GameObject.Find("HeroRenderer(Clone)/Anchor/HeroVisual(Clone)");
-                Assert.NotNull(visual);
-                Assert.Equal(LayerMask.NameToLayer("UI"), visual.layer);
-                // The powers bar shows the hero's equipped power in each slot.
-                MapGame.Until(() => GameObject.Find(Map + "HeroPanel/Infos/Powers/Slot1").GetComponent<Image>().sprite != null);
-                Assert.NotNull(GameObject.Find(Map + "HeroPanel/Infos/Powers/Slot0").GetComponent<Image>().sprite);
+            IPlayerProgression player = GameEngine.Module<IProgressionModule>().PlayerProgression;
+            player.AddExperience(51);
+            Assert.Equal("51 / 102 XP", Text(Map + "XpBar/Xp"));
+            Assert.Equal(0.5f, GameObject.Find(Map + "XpBar/Fill").GetComponent<Image>().fillAmount, 3);
 
-                MapGame.Click(Map + "Scroll/Content/Nodes/Node0/Button");
-                Assert.Null(GameObject.Find(Map + "HeroPanel"));
-                MapGame.Until(() => GameObject.Find(Map + "QuestInfo") != null);
-                EngineLoop.RunFrame();
-                Assert.Null(GameObject.Find("HeroRenderer(Clone)"));
-                MapGame.NoErrors();
-            }
+            // The pointer on the level button shows the next level's rewards (level 2: a common
+            // chest) and the next significant ones (level 3: a hero slot and a chest).
+            Assert.Null(GameObject.Find(Map + "LevelPopup"));
+            Click(Map + "XpBar/LevelButton");
+            Assert.Equal("Level 2", Text(Map + "LevelPopup/Next/Title"));
+            Assert.Equal("Common chest", Text(Map + "LevelPopup/Next/Layout/ChestReward(Clone)/Description"));
+            Assert.Equal("At level 3", Text(Map + "LevelPopup/Significant/Title"));
+            Assert.Equal(2, GameObject.Find(Map + "LevelPopup/Significant/Layout").transform.childCount);
+            Assert.Equal("Next: new hero slot", Text(Map + "LevelPopup/Significant/Layout/HeroSlotReward(Clone)"));
+            Click(Map + "XpBar/Xp");
+            Assert.Null(GameObject.Find(Map + "LevelPopup"));
+            AssertNoError();
         }
 
         [Fact]
-        public void TheXpBarFollowsThePlayersExperience_TheLevelButtonShowsTheComingRewards()
+        public void AQuestNodeShowsItsRewardsPerDifficulty_TheTutorialOnlyNormal_EndlessOpensItsOwn()
         {
-            using (new MapGame())
-            {
-                MapGame.PastTutorial();
-                MapScreen map = MapGame.EnterMap();
-                Assert.Contains("Tester", Text(Map + "LevelButton/Level"));
-                IPlayerProgression player = MapGame.Module<IProgressionModule>().PlayerProgression;
-                player.AddExperience(50);
-                Assert.Equal(50f / player.GetRequiredExperience(2), GameObject.Find(Map + "LevelButton").GetComponent<Image>().fillAmount, 3);
+            ToTheMap();
 
-                Assert.Null(GameObject.Find(Map + "LevelPopup"));
-                // As the level button's pointer enter calls it.
-                map.OnPointerEnterLevelUpButton();
-                // Level 2 gives a chest; level 3, the next with more than a common chest, a hero slot too.
-                Assert.Equal(1, GameObject.Find(Map + "LevelPopup/Next/Layout").transform.childCount);
-                Assert.Equal(2, GameObject.Find(Map + "LevelPopup/Significant/Layout").transform.childCount);
-                Assert.Contains("chest", MapGame.Screen());
-                map.OnPointerExitLevelUpButton();
-                Assert.Null(GameObject.Find(Map + "LevelPopup"));
-                MapGame.NoErrors();
-            }
+            Click(Map + "Scroll/Content/Node0/Button");
+            WaitUntil(() => GameObject.Find(Map + "QuestInfo/Title") != null && Text(Map + "QuestInfo/Title") == "Tutorial");
+            Assert.Equal("100xp", Text(Map + "QuestInfo/Xp"));
+            Assert.False(Interactable(Map + "QuestInfo/Hard"));
+
+            Click(Nodes + "Endless");
+            WaitUntil(() => Text(Map + "QuestInfo/Title") == "Endless Dungeon");
+            Assert.Equal("700xp", Text(Map + "QuestInfo/Xp"));
+            Assert.True(Interactable(Map + "QuestInfo/Hard"));
+            Click(Map + "QuestInfo/Horrific");
+            Assert.Equal("1050", Text(Map + "QuestInfo/Gold"));
+            Assert.Equal("2100xp", Text(Map + "QuestInfo/Xp"));
+            Assert.Equal("3", Text(Map + "QuestInfo/Chests"));
+            Assert.Equal("Explore and defeat as many monsters as you can.", Text(Map + "QuestInfo/Objective"));
+            AssertNoError();
         }
 
         [Fact]
-        public void AQuestAndADifficultyPickedOnTheMapOpenCharacterSelectionForThem()
+        public void TheOptionsButtonOpensOptionsOverTheMap_TheMainMenuButtonGoesBackToTheMainMenu()
         {
-            using (new MapGame())
-            {
-                MapGame.PastTutorial();
-                MapGame.EnterMap();
+            ToTheMap();
 
-                MapGame.Click(Map + "Scroll/Content/Nodes/Node0/Button");
-                MapGame.Until(() => GameObject.Find(Map + "QuestInfo/Title") != null && Text(Map + "QuestInfo/Title") == "Tutorial");
-                Assert.Equal("1xp", Text(Map + "QuestInfo/Xp"));
-                Assert.True(Interactable(Map + "QuestInfo/Normal"));
-                Assert.False(Interactable(Map + "QuestInfo/Hard"));
+            Click(Map + "OptionsButton");
+            WaitFor("Option(Clone)/BackButton");
+            Assert.NotNull(GameObject.Find("Map(Clone)"));
+            Click("Option(Clone)/BackButton");
+            WaitUntil(() => GameObject.Find("Option(Clone)") == null);
 
-                MapGame.Click(Map + "Endless");
-                MapGame.Until(() => Text(Map + "QuestInfo/Xp") == "100xp");
-                Assert.True(Interactable(Map + "QuestInfo/Hard"));
-                MapGame.Click(Map + "QuestInfo/Hard");
-                Assert.Equal("200", Text(Map + "QuestInfo/Gold"));
-                Assert.Equal("200xp", Text(Map + "QuestInfo/Xp"));
-                Assert.Equal("2", Text(Map + "QuestInfo/Chests"));
-
-                MapGame.Click(Map + "QuestInfo/Start");
-                MapGame.Until(() => MapGame.Module<IScreenModule>().IsShown(EScreen.CharacterSelection) && !MapGame.Module<IScreenModule>().IsShown(EScreen.Map));
-                IGameSessionModule session = MapGame.Module<IGameSessionModule>();
-                Assert.Equal(new QuestId("EndlessDungeon"), session.CurrentQuestData.QuestId);
-                Assert.Equal(EDifficulty.Hard, session.Difficulty);
-                Assert.True(session.IsEndlessMode);
-                MapGame.NoErrors();
-            }
+            Click(Map + "MainMenuButton");
+            WaitFor("MainMenu(Clone)/Menu/MainMenuPanel/ResumeButton");
+            Assert.Null(GameObject.Find("Map(Clone)"));
+            Assert.True(GameObject.Find("MainMenu(Clone)/Menu/MainMenuPanel/ResumeButton").GetComponent<Button>().interactable);
+            AssertNoError();
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Tests.Start
 
             // Skipping the tutorial reveals the quest nodes, the tutorial's first.
             Click("TwoButtonPopup(Clone)/FirstButton");
-            WaitFor("Map(Clone)/Scroll/Content/Nodes/Node0/Button/Label");
+            WaitFor("Map(Clone)/Scroll/Content/Node0/Button/Label");
             Assert.Contains("Tutorial", DeviceEvents.Screen());
             AssertNoError();
         }
