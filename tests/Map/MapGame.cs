@@ -28,8 +28,8 @@ namespace Tests.Map
     /// <summary>
     /// The modules the map and the character selection read, built and initialized in GameEngine's
     /// order from one test bundle, with a new game in slot 0 as the new-game panel leaves it. The
-    /// bundle holds the map, character selection, the popups and the introduction screen, each with
-    /// just what its script binds, and the quests, heroes and spells they show.
+    /// bundle holds the map, character selection and the popups, each with just what its script
+    /// binds, and the quests, heroes and spells they show.
     /// </summary>
     internal sealed class MapGame : TestGame
     {
@@ -73,7 +73,6 @@ namespace Tests.Map
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""SaveSpinner""}},
       {""screen"": ""Map"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""Map""}},
       {""screen"": ""TwoButtonPopup"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""TwoButtonPopup""}},
-      {""screen"": ""IntroductionScreen"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""IntroductionScreen""}},
       {""screen"": ""CharacterSelection"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""CharacterSelection""}},
       {""screen"": ""GameLoading"", ""prefab"": {""assetBundle"": ""map"", ""assetName"": ""GameLoading""}}],
     ""states"": [{""state"": ""Map"", ""screens"": [""Map""]}, {""state"": ""CharacterSelection"", ""screens"": [""CharacterSelection""]}, {""state"": ""GameLoading"", ""screens"": [""GameLoading""]}]},
@@ -94,10 +93,6 @@ namespace Tests.Map
         ""children"": [{""name"": ""Label"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},
       {""name"": ""Second"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""TwoButtonsPopup""}, ""m_MethodName"": ""OnChoiceClick"", ""m_Mode"": ""Int"", ""m_IntArgument"": 1}]}}],
         ""children"": [{""name"": ""Label"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]}]},
-  ""IntroductionScreen"": {""$type"": ""GameObject"", ""name"": ""IntroductionScreen"",
-    ""components"": [{""$type"": ""Canvas""}, {""$type"": ""Animator"", ""runtimeAnimatorController"": ""ScreenAnimator""}, {""$type"": ""TriggerAnimationEvent""},
-      {""$type"": ""IntroductionScreen"", ""animator"": {""$ref"": """"}, ""animationTrigger"": {""$ref"": """"}, ""button"": {""$ref"": ""Continue""}}],
-    ""children"": [{""name"": ""Continue"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""IntroductionScreen""}, ""m_MethodName"": ""CloseClick""}]}}]}]},
   ""Line"": {""$type"": ""GameObject"", ""name"": ""Line"", ""components"": [{""$type"": ""LineRenderer"", ""widthMultiplier"": 100, ""material"": {""$type"": ""Material""}}, {""$type"": ""MapPathLine"", ""animWaitDuration"": 0.1}]},
   ""LineLocked"": {""$type"": ""GameObject"", ""name"": ""LineLocked"", ""components"": [{""$type"": ""LineRenderer"", ""material"": {""$type"": ""Material""}}, {""$type"": ""MapPathLine""}]},
   ""TutorialQuest"": $QUEST(Tutorial),
@@ -105,9 +100,9 @@ namespace Tests.Map
   ""EndlessQuest"": $QUEST(EndlessDungeon),";
 
         /// <summary>
-        /// The map: twelve nodes in a scrolled container, the quest panel with its three difficulty
-        /// buttons, the Endless button, a hero button, the hero panel (3D preview, infos, powers bar),
-        /// the level button's reward popup and the two map hints.
+        /// The map as character selection is reached from it: twelve nodes in a scrolled container,
+        /// the quest panel with its three difficulty buttons, the Endless button, an empty hero panel
+        /// and level popup, and the two map hints.
         /// </summary>
         private const string MapPrefab = @"
   ""NodeAnimator"": {""$type"": ""RuntimeAnimatorController"", ""defaultState"": ""Shown"", ""states"": [{""name"": ""Shown"", ""length"": 1, ""loop"": true}, {""name"": ""Reveal"", ""length"": 1, ""next"": ""Shown""}],
@@ -117,7 +112,7 @@ namespace Tests.Map
       {""$type"": ""MapScreen"", ""animator"": {""$ref"": """"}, ""animationTrigger"": {""$ref"": """"},
         ""scrollRect"": {""$ref"": ""Scroll""}, ""scrollContentPanel"": {""$ref"": ""Scroll/Content""}, ""gameNodeContainer"": {""$ref"": ""Scroll/Content/Nodes""},
         ""nodeAnimator"": {""$ref"": ""Scroll/Content/Nodes""}, ""questInfoDisplayer"": {""$ref"": ""QuestInfo""}, ""heroPanel"": {""$ref"": ""HeroPanel""},
-        ""heroIds"": [""ArtusCimber""], ""heroIcons"": [{""$ref"": ""HeroButton""}], ""armoryHints"": [], ""questNodes"": [$NODEREFS],
+        ""heroIds"": [], ""heroIcons"": [], ""armoryHints"": [], ""questNodes"": [$NODEREFS],
         ""lineCompletePrefab"": ""Line"", ""lineNotCompletePrefab"": ""LineLocked"", ""questNodeDifficultyInfos"": [], ""sideQuestNodeDifficultyInfos"": [],
         ""progressionPopup"": {""$ref"": ""LevelPopup""}, ""armoryTutoDisplayer"": {""$ref"": ""ArmoryHint""}, ""xpBarTutoDisplayer"": {""$ref"": ""XpHint""}}],
     ""children"": [
@@ -125,8 +120,6 @@ namespace Tests.Map
         {""name"": ""Content"", ""components"": [{""$type"": ""RectTransform"", ""sizeDelta"": [3000, 600]}], ""children"": [
           {""name"": ""Nodes"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""Animator"", ""runtimeAnimatorController"": ""NodeAnimator""}], ""children"": [$NODES]}]}]},
       {""name"": ""Endless"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""MapScreen""}, ""m_MethodName"": ""OnEndlessSelected""}]}}]},
-      {""name"": ""HeroButton"", ""components"": [{""$type"": ""Image""}, {""$type"": ""HeroIcon""},
-        {""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": """", ""$component"": ""MapScreen""}, ""m_MethodName"": ""OnCharacterClick"", ""m_Mode"": ""Int"", ""m_IntArgument"": 0}]}}]},
       {""name"": ""QuestInfo"", ""active"": false, ""components"": [{""$type"": ""Animator""},
         {""$type"": ""QuestInfoDisplayer"", ""difficultyButtons"": [{""$ref"": ""QuestInfo/Normal""}, {""$ref"": ""QuestInfo/Hard""}, {""$ref"": ""QuestInfo/Horrific""}],
           ""title"": {""$ref"": ""QuestInfo/Title""}, ""lore"": {""$ref"": ""QuestInfo/Lore""}, ""objectiveDescription"": {""$ref"": ""QuestInfo/Objective""},
@@ -136,29 +129,11 @@ namespace Tests.Map
           {""name"": ""Objective"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Recommendation"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
           {""name"": ""Chests"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Xp"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Gold"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
           {""name"": ""Start"", ""components"": [{""$type"": ""Button"", ""onClick"": {""m_PersistentCalls"": [{""m_Target"": {""$ref"": ""QuestInfo"", ""$component"": ""QuestInfoDisplayer""}, ""m_MethodName"": ""OnStartQuestClick""}]}}]}]},
-      {""name"": ""HeroPanel"", ""active"": false, ""components"": [{""$type"": ""Animator""},
-        {""$type"": ""MapHeroPanel"", ""heroClassImage"": {""$ref"": ""HeroPanel/Class""}, ""heroDisplayer"": {""$ref"": ""HeroPanel/Preview""}, ""heroInfos"": {""$ref"": ""HeroPanel/Infos""},
-          ""heroName"": {""$ref"": ""HeroPanel/Name""}, ""heroClass"": {""$ref"": ""HeroPanel/ClassName""}, ""heroPanelBlocker"": {""$ref"": ""HeroPanel/Blocker""},
-          ""heroClasses"": [{""hero"": ""ArtusCimber"", ""classSprite"": ""HeroSprite""}]}],
-        ""children"": [{""name"": ""Class"", ""components"": [{""$type"": ""Image""}]}, {""name"": ""Name"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
-          {""name"": ""ClassName"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Blocker"", ""active"": false},
-          {""name"": ""Preview"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""RawImage""}, {""$type"": ""HeroDisplayer"", ""renderImage"": {""$ref"": ""HeroPanel/Preview""}, ""displayPrefab"": ""HeroRenderer"", ""rotationSpeed"": 1}]},
-          {""name"": ""Infos"", ""components"": [{""$type"": ""MapHeroInfoPanel"", ""heroStats"": [{""$ref"": ""HeroPanel/Infos/HitPoints""}], ""powerInfoBar"": {""$ref"": ""HeroPanel/Infos/Powers""},
-            ""abilityTitle"": {""$ref"": ""HeroPanel/Infos/Ability""}, ""abilitydescription"": {""$ref"": ""HeroPanel/Infos/Ability""}}],
-            ""children"": [{""name"": ""Ability"", ""components"": [{""$type"": ""TextMeshProUGUI""}]},
-              {""name"": ""HitPoints"", ""components"": [{""$type"": ""TextMeshProUGUI""}, {""$type"": ""HeroStatDisplayer"", ""stat"": ""HitPoints"", ""valueText"": {""$ref"": ""HeroPanel/Infos/HitPoints""}}]},
-              {""name"": ""Powers"", ""components"": [{""$type"": ""HeroPowerInfoBar"", ""slots"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}],
-                ""slotIcons"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}],
-                ""tooltipDisplayers"": [{""$ref"": ""HeroPanel/Infos/Powers/Slot0""}, {""$ref"": ""HeroPanel/Infos/Powers/Slot1""}]}],
-                ""children"": [$POWERSLOTS]}]}]},
-      {""name"": ""LevelButton"", ""components"": [{""$type"": ""Image""}, {""$type"": ""XpBarFull"", ""fillXp"": {""$ref"": ""LevelButton""}, ""xpText"": {""$ref"": ""LevelButton/Xp""}, ""levelText"": {""$ref"": ""LevelButton/Level""}, ""xpMarker"": {""$ref"": ""LevelButton/Marker""}}],
-        ""children"": [{""name"": ""Xp"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Level"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Marker"", ""components"": [{""$type"": ""RectTransform""}]}]},
-      {""name"": ""LevelPopup"", ""components"": [{""$type"": ""LevelProgressionPopup"", ""nextLevelItem"": {""$ref"": ""LevelPopup/Next""}, ""nextSignificativeLevelItem"": {""$ref"": ""LevelPopup/Significant""}}],
-        ""children"": [$LEVELITEMS]},
-      $HINTS]},
-  ""HeroSlotReward"": {""$type"": ""GameObject"", ""name"": ""HeroSlotReward"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""TextMeshProUGUI""}, {""$type"": ""LevelHeroSlotItem"", ""slotDescription"": {""$ref"": """"}}]},
-  ""ChestReward"": {""$type"": ""GameObject"", ""name"": ""ChestReward"", ""components"": [{""$type"": ""RectTransform""}, {""$type"": ""Image""}, {""$type"": ""LevelChestItem"", ""chestImage"": {""$ref"": """"}, ""chestDescription"": {""$ref"": ""Text""}}],
-    ""children"": [{""name"": ""Text"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},";
+      {""name"": ""HeroPanel"", ""active"": false, ""components"": [{""$type"": ""MapHeroPanel"", ""heroDisplayer"": {""$ref"": ""HeroPanel/Preview""}, ""heroInfos"": {""$ref"": ""HeroPanel/Infos""}}],
+        ""children"": [{""name"": ""Preview"", ""components"": [{""$type"": ""RawImage""}, {""$type"": ""HeroDisplayer"", ""renderImage"": {""$ref"": ""HeroPanel/Preview""}}]},
+          {""name"": ""Infos"", ""components"": [{""$type"": ""MapHeroInfoPanel"", ""heroStats"": []}]}]},
+      {""name"": ""LevelPopup"", ""components"": [{""$type"": ""LevelProgressionPopup""}]},
+      $HINTS]},";
 
         /// <summary>
         /// Character selection: a selector per hero, the team's three portraits (the third locked
@@ -314,15 +289,6 @@ namespace Tests.Map
             return Module<IScreenModule>().GetScreen<CharacterSelectionScreen>(EScreen.CharacterSelection);
         }
 
-        /// <summary>Goes back to the map as the end of a quest does, and waits until it is shown and done with its entry.</summary>
-        public static MapScreen ReturnToMap()
-        {
-            Module<IGameSessionModule>().ReturnToMap();
-            Until(() => Module<IScreenModule>().CurrentState == EScreenState.Map && Module<IScreenModule>().IsShown(EScreen.Map));
-            EngineLoop.RunFrames(15);
-            return Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map);
-        }
-
         public static void Wait(Coroutine routine)
         {
             Run(routine);
@@ -350,13 +316,11 @@ namespace Tests.Map
             {
                 difficulties.Append("{\"name\": \"" + names[i] + "\", \"components\": [{\"$type\": \"Button\", \"onClick\": {\"m_PersistentCalls\": [{\"m_Target\": {\"$ref\": \"QuestInfo\", \"$component\": \"QuestInfoDisplayer\"}, \"m_MethodName\": \"OnDifficultyClick\", \"m_Mode\": \"Int\", \"m_IntArgument\": " + i + "}]}}]}, ");
             }
-            string powerSlots = PowerSlot("Slot0") + ", " + PowerSlot("Slot1");
-            string levelItems = LevelItem("Next") + ", " + LevelItem("Significant");
             string hints = Hint("ArmoryHint") + ", " + Hint("XpHint");
 
             string text = "{\"$bundle\": {" + Configs + MapPrefab + CharacterSelectionPrefab + Heroes().TrimEnd(',') + "\n}}";
             text = text.Replace("$GRAPH", graph.ToString()).Replace("$NODEREFS", nodeRefs.ToString()).Replace("$NODES", nodes.ToString())
-                .Replace("$DIFFICULTIES", difficulties.ToString()).Replace("$POWERSLOTS", powerSlots).Replace("$LEVELITEMS", levelItems).Replace("$HINTS", hints).Replace("$SPELLDB", SpellDatabase()).Replace("$SPELLPREFABS", Spell("Strike", "AtWill") + Spell("Cleave", "AtWill") + Spell("Smite", "Daily"))
+                .Replace("$DIFFICULTIES", difficulties.ToString()).Replace("$HINTS", hints).Replace("$SPELLDB", SpellDatabase()).Replace("$SPELLPREFABS", Spell("Strike", "AtWill") + Spell("Cleave", "AtWill") + Spell("Smite", "Daily"))
                 .Replace("$SLOTS", PowerSelectorSlot(0) + ", " + PowerSelectorSlot(1)).Replace("$PORTRAITS", Portrait(0) + ", " + Portrait(1) + ", " + Portrait(2))
                 .Replace("$SELECTORS", Selector(0) + ", " + Selector(1) + ", " + Selector(2) + ", " + Selector(3))
                 .Replace("$QUEST(Tutorial)", Quest("Tutorial", 1)).Replace("$QUEST(Q1)", Quest("Q1", 10)).Replace("$QUEST(EndlessDungeon)", Quest("EndlessDungeon", 100));
@@ -428,20 +392,6 @@ namespace Tests.Map
         private static string WrapperObject(string name)
         {
             return "{\"name\": \"" + name + "\", \"active\": false, \"children\": [{\"name\": \"Normal\"}, {\"name\": \"Hard\"}, {\"name\": \"Horrific\"}]}";
-        }
-
-        private static string PowerSlot(string name)
-        {
-            string path = "HeroPanel/Infos/Powers/" + name;
-            return "{\"name\": \"" + name + "\", \"components\": [{\"$type\": \"RectTransform\"}, {\"$type\": \"Image\"}, {\"$type\": \"IconItem\"}, {\"$type\": \"ToolTipDisplayer\"}]}";
-        }
-
-        private static string LevelItem(string name)
-        {
-            string path = "LevelPopup/" + name;
-            return "{\"name\": \"" + name + "\", \"components\": [{\"$type\": \"LevelProgressionPopupItem\", \"levelTitle\": {\"$ref\": \"" + path + "/Title\"}, \"layout\": {\"$ref\": \"" + path + "/Layout\"},"
-                + " \"heroSlotPrefab\": \"HeroSlotReward\", \"chestPrefab\": \"ChestReward\", \"titleLocId\": \"MainMenuScreen/Slot/Level_Title_ID\"}],"
-                + " \"children\": [{\"name\": \"Title\", \"components\": [{\"$type\": \"TextMeshProUGUI\"}]}, {\"name\": \"Layout\"}]}";
         }
 
         private static string Hint(string name)

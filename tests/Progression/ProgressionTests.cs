@@ -1,64 +1,63 @@
+using System.IO;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
 using Modules.Progression;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Progression
 {
     /// <summary>
-    /// The progression module over a two-quest graph (the crypt needs the cellar), in a game with
-    /// a selected slot, as the game over phase records a won quest.
+    /// The progression on the shipped quest graph (each quest needs the one before), as the game
+    /// over phase records won quests, kept with the slot into the next session.
     /// </summary>
-    public class ProgressionTests : ProgressionGame
+    public class ProgressionTests : ShippedGame
     {
-        private const string Assets = @"
-  ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
-    ""screens"": [{""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""game"", ""assetName"": ""SaveSpinner""}}]},
-  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"",
-    ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""xpPerLevelMultiplier"": 10, ""levelSoftCap"": 10,
-      ""slotUnlockLevel"": [1, 2, 4], ""chestUnlockLevel"": [{""levelMultiple"": 1, ""chestRarity"": ""Common""}, {""levelMultiple"": 2, ""chestRarity"": ""Rare""}]},
-    ""difficulties"": [], ""leaderboards"": [],
-    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""finalQuestId"": {""id"": ""Quest_Crypt""}, ""tutorialQuestId"": {""id"": ""Quest_Tutorial""},
-      ""questGraph"": [{""quest"": {""id"": ""Quest_Cellar""}, ""requisites"": []},
-        {""quest"": {""id"": ""Quest_Crypt""}, ""requisites"": [{""id"": {""id"": ""Quest_Cellar""}}]}]}}
-";
+        private static IQuestProgression Quests => GameEngine.Module<IProgressionModule>().QuestProgression;
 
-        private static readonly QuestId Cellar = new QuestId("Quest_Cellar");
-        private static readonly QuestId Crypt = new QuestId("Quest_Crypt");
-
-        public ProgressionTests() : base(Assets)
+        private static bool Interactable(string node)
         {
-            Start();
+            return GameObject.Find("Map(Clone)/Scroll/Content/Nodes/" + node + "/Button").GetComponent<Button>().interactable;
         }
-
-        protected override void AddModules()
-        {
-            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
-        }
-
-        private static IProgressionModule Progression => GameEngine.Module<IProgressionModule>();
 
         [Fact]
-        public void AWonQuestUnlocksTheNext_AndItsBestResultsComeBackWithTheSlot()
+        public void AWonQuestUnlocksTheNext_ItsBestResultsComeBackWithTheSlotAndOpenItsNodes()
         {
-            Assert.True(Progression.QuestProgression.IsQuestUnlocked(Cellar));
-            Assert.False(Progression.QuestProgression.IsQuestUnlocked(Crypt));
+            QuestId tutorial = new QuestId("Quest_Tutorial");
+            QuestId quest1 = new QuestId("Quest_01");
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            WaitUntil(() => GameObject.Find("TwoButtonPopup(Clone)") == null);
+            Assert.False(Quests.IsQuestUnlocked(quest1));
 
-            Progression.QuestProgression.RegisterNewProgression(Cellar, new QuestProgressionInfo(EDifficulty.Hard, 300f, 4, 12));
-            Progression.QuestProgression.RegisterNewProgression(Cellar, new QuestProgressionInfo(EDifficulty.Normal, 200f, 2, 15));
-            Progression.SaveProgression();
-            Restart();
+            Quests.RegisterNewProgression(tutorial, new QuestProgressionInfo(EDifficulty.Normal, 100f, 1, 5));
+            Assert.True(Quests.IsQuestUnlocked(quest1));
+            Assert.False(Quests.IsQuestUnlocked(new QuestId("Quest_02")));
+            Quests.RegisterNewProgression(quest1, new QuestProgressionInfo(EDifficulty.Hard, 300f, 4, 12));
+            Quests.RegisterNewProgression(quest1, new QuestProgressionInfo(EDifficulty.Normal, 200f, 2, 15));
+            GameEngine.Module<IProgressionModule>().SaveProgression();
 
-            Assert.True(Progression.QuestProgression.IsQuestUnlocked(Crypt));
-            QuestProgressionInfo best = Progression.QuestProgression.GetProgression(Cellar);
+            // The next session resumes the slot.
+            Directory.Delete(Path.Combine(Root, "Game_Data", "Resources"));
+            StartToTheMainMenu();
+            Click("MainMenu(Clone)/Menu/MainMenuPanel/ResumeButton");
+            WaitFor("Map(Clone)/Scroll/Content/Nodes/Node2");
+            EngineLoop.RunFrames(30);
+
+            QuestProgressionInfo best = Quests.GetProgression(quest1);
             Assert.Equal(EDifficulty.Hard, best.BestDifficulty);
             Assert.Equal(200f, best.BestTime);
             Assert.Equal(4, best.BestKillCount);
             Assert.Equal(15, best.BestTileExplored);
-            Assert.Equal(2, Progression.QuestProgression.NbQuestCompleted);
-            Assert.Equal(Cellar, Progression.QuestProgression.LastQuest);
-            Assert.Equal(2f / 6f, Progression.GetOverallProgression(ESlots.SLOT_0));
+            Assert.Equal(3, Quests.NbQuestCompleted);
+            Assert.Equal(quest1, Quests.LastQuest);
+            Assert.Equal(5f / 36f, GameEngine.Module<IProgressionModule>().GetOverallProgression(ESlots.SLOT_0));
+            Assert.True(Interactable("Node1"));
+            Assert.True(Interactable("Node2"));
+            Assert.False(Interactable("Node3"));
+            AssertNoError();
         }
     }
 }

@@ -84,21 +84,27 @@ namespace Tests.Save
             Assert.DoesNotContain("Exception", log.ToString());
         }
 
-        [Fact]
-        public void DeletingAUsedSlotAfterConfirmingRemovesItsFileAndFreesIt()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AUsedSlotsDeleteOnTheLoadPanelAsksFirst_ConfirmingRemovesItsFileAndFreesIt_CancellingKeepsIt(bool confirm)
         {
             Write("main.save", "{\"steamId\": " + SteamId + ", \"lastSelectedSlot\": 1, \"slotsUsed\": 1}");
             Write("slot_SLOT_0.save", "{\"steamId\": " + SteamId + "}");
             StartToMainMenu();
 
-            Click("MainMenuPanel/NewGameButton");
-            Click("NewGamePanel/Slot0/Used/DeleteButton");
-            Click("NewGamePanel/Slot0/Delete/ConfirmButton");
+            Click("MainMenuPanel/LoadGameButton");
+            Click("LoadGamePanel/Slot0/Used/DeleteButton");
+            Assert.Null(GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Used"));
+            Assert.True(File.Exists(Path.Combine(saveFolder, "slot_SLOT_0.save")));
+            Click(confirm ? "LoadGamePanel/Slot0/Delete/ConfirmButton" : "LoadGamePanel/Slot0/Delete/CancelButton");
 
-            Assert.False(File.Exists(Path.Combine(saveFolder, "slot_SLOT_0.save")));
-            Assert.True(GameObject.Find("MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty").activeSelf);
-            Assert.Contains("\"slotsUsed\": 0", Read("main.save"));
-            Assert.Contains("\"lastSelectedSlot\": 0", Read("main.save"));
+            Assert.Null(GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Delete"));
+            Assert.Equal(!confirm, File.Exists(Path.Combine(saveFolder, "slot_SLOT_0.save")));
+            Assert.Equal(confirm, GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Empty") != null);
+            Assert.Equal(!confirm, GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Used") != null);
+            Assert.Contains(confirm ? "\"slotsUsed\": 0" : "\"slotsUsed\": 1", Read("main.save"));
+            Assert.Contains(confirm ? "\"lastSelectedSlot\": 0" : "\"lastSelectedSlot\": 1", Read("main.save"));
         }
 
         [Theory]

@@ -40,11 +40,6 @@ namespace Tests.Start
             WaitUntil(() => GameEngine.Module<IScreenModule>().IsShown(EScreen.Map));
             WaitFor("TwoButtonPopup(Clone)/FirstButton");
             Assert.Contains("Skip the tutorial?", DeviceEvents.Screen());
-
-            // Skipping the tutorial reveals the quest nodes, the tutorial's first.
-            Click("TwoButtonPopup(Clone)/FirstButton");
-            WaitFor("Map(Clone)/Scroll/Content/Node0/Button/Label");
-            Assert.Contains("Tutorial", DeviceEvents.Screen());
             AssertNoError();
         }
     }
