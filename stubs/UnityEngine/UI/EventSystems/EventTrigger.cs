@@ -1,5 +1,6 @@
-// Stand-in for Unity's UnityEngine.EventSystems.EventTrigger: passes the pointer events its object gets
-// (enter, exit, click) to the entries set in the prefab, e.g. a screen's method called on pointer enter:
+// Stand-in for Unity's UnityEngine.EventSystems.EventTrigger: a component of a prefab whose entries
+// call their listeners (persistent calls set in the prefab) when its object gets the pointer event
+// of the entry's type. Only the pointer enter and exit events, the ones the game's prefabs use:
 //   {"$type": "EventTrigger", "m_Delegates": [{"eventID": "PointerEnter", "callback": {"m_PersistentCalls": [...]}}]}
 using System;
 using System.Collections.Generic;
@@ -11,25 +12,10 @@ namespace UnityEngine.EventSystems
     public enum EventTriggerType
     {
         PointerEnter = 0,
-        PointerExit = 1,
-        PointerDown = 2,
-        PointerUp = 3,
-        PointerClick = 4,
-        Drag = 5,
-        Drop = 6,
-        Scroll = 7,
-        UpdateSelected = 8,
-        Select = 9,
-        Deselect = 10,
-        Move = 11,
-        InitializePotentialDrag = 12,
-        BeginDrag = 13,
-        EndDrag = 14,
-        Submit = 15,
-        Cancel = 16
+        PointerExit = 1
     }
 
-    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerClickHandler
+    public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
         [Serializable]
         public class TriggerEvent : UnityEvent<BaseEventData>
@@ -39,7 +25,7 @@ namespace UnityEngine.EventSystems
         [Serializable]
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID = EventTriggerType.PointerEnter;
             public TriggerEvent callback = new TriggerEvent();
         }
 
@@ -53,7 +39,7 @@ namespace UnityEngine.EventSystems
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
         {
-            foreach (Entry entry in m_Delegates)
+            foreach (Entry entry in m_Delegates.ToArray())
             {
                 if (entry.eventID == id && entry.callback != null)
                     entry.callback.Invoke(eventData);
@@ -68,11 +54,6 @@ namespace UnityEngine.EventSystems
         public virtual void OnPointerExit(PointerEventData eventData)
         {
             Execute(EventTriggerType.PointerExit, eventData);
-        }
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            Execute(EventTriggerType.PointerClick, eventData);
         }
     }
 }
