@@ -139,13 +139,13 @@ namespace Tests.Map
             // The pointer on the level button shows the next level's rewards (level 2: a common
             // chest) and the next significant ones (level 3: a hero slot and a chest).
             Assert.Null(GameObject.Find(Map + "LevelPopup"));
-            Click(Map + "XpBar/LevelButton");
+            DeviceEvents.Handle("hover " + Map + "XpBar/LevelButton");
             Assert.Equal("Level 2", Text(Map + "LevelPopup/Next/Title"));
             Assert.Equal("Common chest", Text(Map + "LevelPopup/Next/Layout/ChestReward(Clone)/Description"));
             Assert.Equal("At level 3", Text(Map + "LevelPopup/Significant/Title"));
             Assert.Equal(2, GameObject.Find(Map + "LevelPopup/Significant/Layout").transform.childCount);
             Assert.Equal("Next: new hero slot", Text(Map + "LevelPopup/Significant/Layout/HeroSlotReward(Clone)"));
-            Click(Map + "XpBar/Xp");
+            DeviceEvents.Handle("hover " + Map + "XpBar/Xp");
             Assert.Null(GameObject.Find(Map + "LevelPopup"));
             AssertNoError();
         }
