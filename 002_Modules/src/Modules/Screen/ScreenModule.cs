@@ -90,6 +90,11 @@ namespace Modules.Screen
             toolTipSystem.Init(config.ToolTipConfig);
             fontSwitchingSystem = new FontSwitchingSystem(config.FontSwitchingConfig, AssetBundleModule);
             cursorSwitchSystem = new CursorSwitchSystem(config.CursorSwitchSystemConfig);
+
+            // Permanent screens stay shown whatever state is entered later. They are ready before
+            // the modules initialized after this one, whose first saves show the save spinner.
+            foreach (EScreen screen in config.PermanentScreens)
+                yield return MakePermanentActive(screen);
         }
 
         public override void Dispose()
@@ -186,11 +191,6 @@ namespace Modules.Screen
         {
             states.Clear();
             states.Add(baseState);
-
-            // Permanent screens stay shown whatever state is entered later, and are ready before
-            // the base state's screens.
-            foreach (EScreen screen in config.PermanentScreens)
-                yield return MakePermanentActive(screen);
 
             yield return SwitchState(EScreenState.None, baseState);
         }
