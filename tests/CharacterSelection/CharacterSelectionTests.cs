@@ -2,111 +2,98 @@ using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
 using Modules.Progression;
-using Tests.Map;
+using Modules.Save;
 using UnityEngine;
 using UnityEngine.UI;
+using Xunit;
 
 namespace Tests.CharacterSelection
 {
-    using Xunit;
-
-    /// <summary>Character selection, opened from the map for the Endless Dungeon and driven by clicks.</summary>
-    public class CharacterSelectionTests
+    /// <summary>
+    /// Character selection on the shipped data, from a new game's map: the Endless Dungeon's Start
+    /// opens it; the team, its cap, Back and Start are driven by clicks.
+    /// </summary>
+    public class CharacterSelectionTests : ShippedGame
     {
-        private const string Screen = "Screens/CharacterSelection(Clone)/";
+        private const string Screen = "CharacterSelection(Clone)/";
+
+        /// <summary>From the main menu to character selection for the Endless Dungeon at Hard.</summary>
+        private void OpenCharacterSelection()
+        {
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            WaitFor("Map(Clone)/Scroll/Content/Nodes/Node0/Button/Label");
+            // The map's Endless button (B)
+            GameEngine.Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map).OnEndlessSelected();
+            WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Xp").GetComponent<TMPro.TextMeshProUGUI>().text != "");
+            Click("Map(Clone)/QuestInfo/Hard");
+            Click("Map(Clone)/QuestInfo/Start");
+            WaitUntil(() => Shown(EScreen.CharacterSelection) && !Shown(EScreen.Map));
+            WaitFor(Screen + "Stats/HitPoints/Value");
+        }
+
+        private static bool Shown(EScreen screen)
+        {
+            return GameEngine.Module<IScreenModule>().IsShown(screen);
+        }
 
         private static bool Interactable(string path)
         {
             return GameObject.Find(Screen + path).GetComponent<Button>().interactable;
         }
 
-        private static EntityId Portrait(int index)
+        private static EntityId Portrait(int slot)
         {
-            return GameObject.Find(Screen + "Team/P" + index).GetComponent<TeamDisplayerItem>().CurrentId;
+            return GameObject.Find(Screen + "Team/Slot" + slot).GetComponent<TeamDisplayerItem>().CurrentId;
         }
 
         [Fact]
-        public void APowerPickedForASlotReplacesItsSpellAndIsSavedWithTheHero()
+        public void AQuestsStartOpensIt_TheTeamIsCappedByTheUnlockedSlots_BackSavesItAndReturnsToTheMap()
         {
-            using (new MapGame())
-            {
-                MapGame.PastTutorial();
-                MapGame.EnterMap();
-                MapGame.OpenCharacterSelection();
-                // The first hero is shown, with its second slot open: the daily power it has equipped.
-                MapGame.Until(() => GameObject.Find(Screen + "Powers/List/SpellItem(Clone)") != null);
-                Assert.Equal("10", GameObject.Find(Screen + "HitPoints").GetComponent<TMPro.TextMeshProUGUI>().text);
-                Assert.False(Interactable("Powers/Slot1"));
-                Assert.True(Interactable("Powers/Slot0"));
-                Assert.NotNull(GameObject.Find(Screen + "Powers/List/SpellItem(Clone)/Selected"));
-                Assert.Null(GameObject.Find(Screen + "Powers/List/SpellItem(Clone)/Select"));
+            OpenCharacterSelection();
+            Assert.Contains("Endless Dungeon", DeviceEvents.Screen());
+            Assert.False(Interactable("StartButton"));
+            // Level 1 unlocks two of the four slots; the others show their lock.
+            Assert.Null(GameObject.Find(Screen + "Team/Slot1/Lock"));
+            Assert.NotNull(GameObject.Find(Screen + "Team/Slot2/Lock"));
 
-                MapGame.Click(Screen + "Powers/Slot0");
-                EngineLoop.RunFrame();
-                Assert.Equal(2, GameObject.Find(Screen + "Powers/List").transform.childCount);
-                MapGame.Click(Screen + "Powers/List/SpellItem(Clone)/Select");
-                IHeroPowerConfiguration powers = MapGame.Module<IProgressionModule>().HeroesProgression.GetHeroPowerConfiguration(new EntityId("Artus"));
-                Assert.Equal(new[] { new AttackSpellId("Cleave"), new AttackSpellId("Smite") }, powers.GetSelectedSpellList());
-                Assert.Equal(new[] { "Select", "Selected" }, new[] { ShownChoice(0), ShownChoice(1) });
+            Click(Screen + "Heroes/Hero0/NotSelected");
+            Click(Screen + "Heroes/Hero3/NotSelected");
+            Assert.Equal(new[] { new EntityId("ArtusCimber"), new EntityId("Dragonbait") }, new[] { Portrait(0), Portrait(1) });
+            Assert.True(Interactable("StartButton"));
+            Assert.False(Interactable("Heroes/Hero1/NotSelected"));
+            DeviceEvents.Handle("click " + Screen + "Heroes/Hero1/NotSelected");
+            IHeroesProgression heroes = GameEngine.Module<IProgressionModule>().HeroesProgression;
+            Assert.Equal(new[] { EHero.ArtusCimber, EHero.Dragonbait }, heroes.GetSelectedHero());
 
-                MapGame.Click(Screen + "Back");
-                MapGame.Until(() => MapGame.Module<IScreenModule>().IsShown(EScreen.Map));
-                var saved = MapGame.Module<ISaveModule>().GetSelectedSlotSave().HeroesProgressionSave.GetHeroProgressionSave(new EntityId("Artus"));
-                Assert.Equal(new[] { new AttackSpellId("Cleave"), new AttackSpellId("Smite") }, saved.SelectedSpells);
-                MapGame.NoErrors();
-            }
-        }
+            // A hero leaving the team moves the next one up and frees a slot.
+            Click(Screen + "Heroes/Hero0/Selected");
+            Assert.Equal(new[] { new EntityId("Dragonbait"), EntityId.Invalid }, new[] { Portrait(0), Portrait(1) });
+            Assert.True(Interactable("Heroes/Hero1/NotSelected"));
 
-        /// <summary>Which of its select buttons the spell item at that place in the list shows.</summary>
-        private static string ShownChoice(int index)
-        {
-            Transform item = GameObject.Find(Screen + "Powers/List").transform.GetChild(index);
-            return item.Find("Select").gameObject.activeSelf ? "Select" : "Selected";
+            Click(Screen + "BackButton");
+            WaitUntil(() => Shown(EScreen.Map) && !Shown(EScreen.CharacterSelection));
+            SaveModule save = (SaveModule)GameEngine.Module<ISaveModule>();
+            SlotSave onDisk = save.LoadSlotSave(ESlots.SLOT_0, save.GameSave.SteamId);
+            Assert.True(onDisk.HeroesProgressionSave.GetHeroProgressionSave(new EntityId("Dragonbait")).Selected);
+            Assert.False(onDisk.HeroesProgressionSave.GetHeroProgressionSave(new EntityId("ArtusCimber")).Selected);
+            AssertNoError();
         }
 
         [Fact]
-        public void TheTeamIsCappedByTheUnlockedSlots_BackSavesItAndReturnsToTheMap_StartLoadsTheQuest()
+        public void StartEntersTheQuestWithTheSelectedParty()
         {
-            using (new MapGame())
-            {
-                MapGame.PastTutorial();
-                MapGame.EnterMap();
-                MapGame.OpenCharacterSelection();
-                Assert.False(Interactable("Start"));
-                Assert.NotNull(GameObject.Find(Screen + "Team/P2/Lock"));
+            OpenCharacterSelection();
+            Click(Screen + "Heroes/Hero2/NotSelected");
 
-                MapGame.Click(Screen + "Hero0/NotSelected");
-                Assert.True(Interactable("Start"));
-                MapGame.Click(Screen + "Hero3/NotSelected");
-                MapGame.Until(() => Portrait(1) == new EntityId("Dragonbait"));
-                Assert.Equal(new EntityId("Artus"), Portrait(0));
-                // Level 1 unlocks two slots: the team is full.
-                Assert.False(Interactable("Hero1/NotSelected"));
-                Assert.False(Interactable("Hero2/NotSelected"));
-
-                MapGame.Click(Screen + "Hero0/Selected");
-                Assert.Equal(new EntityId("Dragonbait"), Portrait(0));
-                Assert.Equal(EntityId.Invalid, Portrait(1));
-                Assert.True(Interactable("Hero1/NotSelected"));
-                Assert.Equal(new[] { EHero.Dragonbait }, MapGame.Module<IProgressionModule>().HeroesProgression.GetSelectedHero());
-
-                MapGame.Click(Screen + "Back");
-                MapGame.Until(() => MapGame.Module<IScreenModule>().IsShown(EScreen.Map) && !MapGame.Module<IScreenModule>().IsShown(EScreen.CharacterSelection));
-                Assert.True(MapGame.Module<ISaveModule>().GetSelectedSlotSave().HeroesProgressionSave.GetHeroProgressionSave(new EntityId("Dragonbait")).Selected);
-                MapGame.NoErrors();
-
-                MapGame.OpenCharacterSelection();
-                // The team is shown afresh: the saved hero once.
-                Assert.Equal(new EntityId("Dragonbait"), Portrait(0));
-                Assert.Equal(EntityId.Invalid, Portrait(1));
-                Assert.True(Interactable("Start"));
-                MapGame.Click(Screen + "Start");
-                MapGame.Until(() => MapGame.Module<IScreenModule>().CurrentState == EScreenState.GameLoading);
-                IGameSessionModule session = MapGame.Module<IGameSessionModule>();
-                Assert.Equal(new QuestId("EndlessDungeon"), session.CurrentQuestData.QuestId);
-                Assert.Equal(EDifficulty.Hard, session.Difficulty);
-                Assert.Equal("EndlessDungeon(Clone)", session.CurrentQuestData.name);
-            }
+            Click(Screen + "StartButton");
+            // The game-loading screen and the board are D's: the session's records are checked.
+            WaitUntil(() => GameEngine.Module<IScreenModule>().CurrentState == EScreenState.GameLoading);
+            IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
+            Assert.Equal(new QuestId("EndlessDungeon"), session.CurrentQuestData.QuestId);
+            Assert.Equal("QuestEndless(Clone)", session.CurrentQuestData.name);
+            Assert.Equal(EDifficulty.Hard, session.Difficulty);
+            Assert.Equal(new[] { EHero.Birdsong }, GameEngine.Module<IProgressionModule>().HeroesProgression.GetSelectedHero());
         }
     }
 }
