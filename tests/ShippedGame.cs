@@ -49,6 +49,9 @@ namespace Tests
         {
             EngineLoop.Reset();
             TestGame.ForgetEntityModule();
+            // A session's counts of the rating popup start at zero.
+            RateGameManager.ResetConsecutiveQuestCount();
+            RateGameManager.ResetCraftingCount();
             string data = Directory.CreateDirectory(Path.Combine(Root, "Game_Data")).FullName;
             Directory.CreateSymbolicLink(Path.Combine(data, "Resources"), Path.Combine(ShippedAssets(), "Resources"));
             Application.SetDataPath(data);
