@@ -62,7 +62,8 @@ namespace Tests.Map
             Assert.Equal(skip, GameObject.Find(Map + "Heroes/Hero3") != null);
             if (skip)
             {
-                Assert.False(Interactable(Nodes + "Node1/Button"));
+                Assert.True(Interactable(Nodes + "Node1/Button"));
+                Assert.False(Interactable(Nodes + "Node2/Button"));
             }
             AssertNoError();
         }
@@ -76,7 +77,7 @@ namespace Tests.Map
             // As the game over phase records a won quest, then the result screen goes back to the map.
             GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 0, 0));
             GameEngine.Module<IGameSessionModule>().ReturnToMap();
-            WaitUntil(() => GameObject.Find(Nodes + "Line(Clone)") != null);
+            WaitUntil(() => GameObject.Find(Nodes + "Node1/Button") != null && !Interactable(Nodes + "Node1/Button"));
             var lines = new List<string>();
             foreach (Transform child in GameObject.Find(Map + "Scroll/Content/Nodes").transform)
             {

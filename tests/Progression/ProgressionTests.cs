@@ -25,18 +25,18 @@ namespace Tests.Progression
         [Fact]
         public void AWonQuestUnlocksTheNext_ItsBestResultsComeBackWithTheSlotAndOpenItsNodes()
         {
-            QuestId tutorial = new QuestId("Quest_Tutorial");
             QuestId quest1 = new QuestId("Quest_01");
+            QuestId quest2 = new QuestId("Quest_02");
             StartToTheMainMenu();
             NewGameToTheMap();
             WaitUntil(() => GameObject.Find("TwoButtonPopup(Clone)") == null);
-            Assert.False(Quests.IsQuestUnlocked(quest1));
-
-            Quests.RegisterNewProgression(tutorial, new QuestProgressionInfo(EDifficulty.Normal, 100f, 1, 5));
             Assert.True(Quests.IsQuestUnlocked(quest1));
-            Assert.False(Quests.IsQuestUnlocked(new QuestId("Quest_02")));
+            Assert.False(Quests.IsQuestUnlocked(quest2));
+
             Quests.RegisterNewProgression(quest1, new QuestProgressionInfo(EDifficulty.Hard, 300f, 4, 12));
             Quests.RegisterNewProgression(quest1, new QuestProgressionInfo(EDifficulty.Normal, 200f, 2, 15));
+            Assert.True(Quests.IsQuestUnlocked(quest2));
+            Assert.False(Quests.IsQuestUnlocked(new QuestId("Quest_03")));
             GameEngine.Module<IProgressionModule>().SaveProgression();
 
             // The next session resumes the slot.
@@ -51,8 +51,9 @@ namespace Tests.Progression
             Assert.Equal(200f, best.BestTime);
             Assert.Equal(4, best.BestKillCount);
             Assert.Equal(15, best.BestTileExplored);
-            Assert.Equal(3, Quests.NbQuestCompleted);
+            Assert.Equal(2, Quests.NbQuestCompleted);
             Assert.Equal(quest1, Quests.LastQuest);
+            // Hard counts 2 of 3; the tutorial's entry, made when its node first reads it, counts in full.
             Assert.Equal(5f / 36f, GameEngine.Module<IProgressionModule>().GetOverallProgression(ESlots.SLOT_0));
             Assert.True(Interactable("Node1"));
             Assert.True(Interactable("Node2"));
