@@ -161,6 +161,9 @@ namespace Modules.GamePhases
 			progressionModule.CurrentQuestProgression.Reset();
 
 			cameraModule = GameEngine.Module<ICameraModule>();
+			// The board is seen through the game camera, which the menus and the last game's
+			// unload left disabled.
+			cameraModule.ToggleCamera(true);
 			currentPhase = null;
 			boardModule.SetupBoard(adventureSetup, root);
 			GameEngine.Module<IEntityModule>().SetupEntityContainer();

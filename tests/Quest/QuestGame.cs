@@ -1,0 +1,101 @@
+using System.Linq;
+using Core.DataTypes;
+using Core.Enum;
+using Core.Interface;
+using Modules.Board;
+using Modules.Character;
+using Modules.GamePhases;
+using Modules.Progression;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Tests.Quest
+{
+    /// <summary>
+    /// Quest_01 played from the Player's start on the shipped data: a new game on the map, the
+    /// quest's node and Start, two heroes, then the board as a user plays it with clicks on its
+    /// squares and the HUD's buttons.
+    /// </summary>
+    public abstract class QuestGame : ShippedGame
+    {
+        protected const string Hud = "Hud(Clone)/";
+        protected const string HeroSection = Hud + "General/Phases/Hero/";
+
+        protected static GamePhasesModule Phases => (GamePhasesModule)GameEngine.Module<IGamePhasesModule>();
+
+        protected static IBoardModule Board => GameEngine.Module<IBoardModule>();
+
+        /// <summary>
+        /// A new game whose tutorial was won, as its game-over records it, back on the map; then
+        /// Quest_01's node, Start, and the party; the dice are seeded before the board is set up.
+        /// Ends once the quest's opening narrative is closed and the first hero may play.
+        /// </summary>
+        protected void StartQuest01(int seed, params string[] heroes)
+        {
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            WaitFor("Map(Clone)/Scroll/Content/Nodes/Node1/Button");
+            GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 0, 0));
+            GameEngine.Module<IGameSessionModule>().ReturnToMap();
+            // The path to the unlocked node is drawn first, one dot each half second.
+            WaitUntil(() => GameObject.Find("Map(Clone)/Scroll/Content/Nodes/Node1/Button")?.GetComponent<Button>().interactable == true, 5000);
+            Click("Map(Clone)/Scroll/Content/Nodes/Node1/Button");
+            WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Quest 1: The Cellar");
+            Click("Map(Clone)/QuestInfo/Start");
+            WaitUntil(() => GameEngine.Module<IGameSessionModule>().CurrentQuestData != null);
+            UnityEngine.Random.InitState(seed);
+            SelectPartyAndStart(heroes);
+            WaitFor("Narrative(Clone)/Centered", 1500);
+            CloseNarrative();
+            WaitForHeroTurn();
+        }
+
+        // CharacterSelection's Start (C)
+        private static void SelectPartyAndStart(string[] heroes)
+        {
+            foreach (string hero in heroes)
+                GameEngine.Module<IProgressionModule>().HeroesProgression.GetHeroProgression(new EntityId(hero)).ToggleHeroSelection(true);
+            GameEngine.Module<IGameSessionModule>().EnterQuest();
+        }
+
+        /// <summary>A narrative shown, closed with a key once its intro is done.</summary>
+        protected void CloseNarrative()
+        {
+            WaitFor("Narrative(Clone)/Centered");
+            WaitUntil(() => Phases.IsPaused);
+            EngineLoop.RunFrames(15);
+            DeviceEvents.Handle("key Space");
+            WaitUntil(() => GameObject.Find("Narrative(Clone)") == null && !Phases.IsPaused);
+        }
+
+        /// <summary>Runs frames until a hero may act in the hero phase.</summary>
+        protected void WaitForHeroTurn(int frames = 1500)
+        {
+            WaitUntil(() => Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn, frames, "no hero turn");
+        }
+
+        /// <summary>A click on the board's square, as the mouse gives it to the square selector.</summary>
+        protected void ClickSquare(SquareId square)
+        {
+            TileId tile = Board.GetTileIdFromSquare(square);
+            Click(string.Format("Board/Tile_{0}x{1}/Square_{2}x{3}", tile.x, tile.y, square.x, square.y));
+        }
+
+        protected static SquareId SquareOf(IEntity entity)
+        {
+            return Board.GetSquareIdFromEntity(entity);
+        }
+
+        protected static int HitPoints(IEntity entity)
+        {
+            return ((BaseCharacter)entity).GetStat(EStat.HitPoints);
+        }
+
+        /// <summary>The log holds no error and no exception, but for the one of the screen a helper's branch ships.</summary>
+        protected void AssertNoErrorBut(params string[] allowed)
+        {
+            string log = string.Join("\n", Log.ToString().Split('\n').Where(l => !allowed.Any(l.Contains)));
+            Assert.False(log.Contains("Error") || log.Contains("Exception"), Log.ToString());
+        }
+    }
+}
