@@ -45,6 +45,7 @@ namespace Tests.Quest
             WaitUntil(() => GameEngine.Module<IGameSessionModule>().CurrentQuestData != null);
             UnityEngine.Random.InitState(seed);
             SelectPartyAndStart(heroes);
+            WaitFor("GameLoading(Clone)/Fill");
             WaitFor("Narrative(Clone)/Centered", 1500);
             CloseNarrative();
             WaitForHeroTurn();
@@ -79,6 +80,67 @@ namespace Tests.Quest
         {
             TileId tile = Board.GetTileIdFromSquare(square);
             Click(string.Format("Board/Tile_{0}x{1}/Square_{2}x{3}", tile.x, tile.y, square.x, square.y));
+        }
+
+        /// <summary>Clicks the square, then waits until the hero may act again, or its turn is over.</summary>
+        protected void Act(SquareId square)
+        {
+            BaseHero hero = Phases.CurrentHero;
+            ClickSquare(square);
+            WaitUntil(() => !Phases.CanEndTurn);
+            WaitUntil(() => Phases.CanEndTurn || Phases.CurrentHero != hero || !(Phases.CurrentPhase is HeroPhase), 1500);
+        }
+
+        /// <summary>
+        /// Ends the turn, then plays as a user does until the next hero's turn: the encounter's
+        /// Continue, the quiet popup's choice, the narratives and the level-ups on the way.
+        /// </summary>
+        protected void EndTurn()
+        {
+            Click(HeroSection + "EndTurn");
+            WaitUntil(() => !(Phases.CurrentPhase is HeroPhase));
+            PlayUntilAHeroTurn();
+        }
+
+        protected void PlayUntilAHeroTurn()
+        {
+            WaitUntil(() =>
+            {
+                if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn || Phases.CurrentPhase is GameOverPhase)
+                    return true;
+                Answer();
+                return false;
+            }, 3000, "no next turn");
+        }
+
+        private int answerFrames;
+
+        /// <summary>
+        /// What a user does with the screen the game waits on: Continue on the encounter, a choice
+        /// in the quiet popup, a key on a narrative, Skip and Continue on the level-up screen.
+        /// </summary>
+        protected void Answer()
+        {
+            // A click or key every few frames, once the screen's intro is done.
+            if (++answerFrames % 20 != 0)
+                return;
+            foreach (string button in new[] { Hud + "General/Phases/Encounter/Continue", "ItsQuietPopup(Clone)/Encounter",
+                "LevelUpScreen(Clone)/Panel/Phase1/Skip", "LevelUpScreen(Clone)/Panel/Phase2/Continue" })
+            {
+                if (GameObject.Find(button) != null)
+                    DeviceEvents.Handle("click " + button);
+            }
+            if (GameObject.Find("Narrative(Clone)/Centered") != null)
+                DeviceEvents.Handle("key Space");
+        }
+
+        /// <summary>Of the squares the hero can walk to this turn, the nearest to target.</summary>
+        protected static SquareId ReachableSquareNear(SquareId target)
+        {
+            BaseHero hero = Phases.CurrentHero;
+            var squares = Board.GetAvailableSquaresForMovement(hero, SquareOf(hero), hero.Speed);
+            squares.Add(SquareOf(hero));
+            return squares.OrderBy(s => System.Math.Abs(s.x - target.x) + System.Math.Abs(s.y - target.y)).First();
         }
 
         protected static SquareId SquareOf(IEntity entity)
