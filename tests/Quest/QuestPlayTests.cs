@@ -129,5 +129,38 @@ namespace Tests.Quest
             WaitFor(Hud + "Victory/Title");
             AssertNoError();
         }
+   
+        [Fact]
+        public void APartyThatKeepsExploringFalls_TheDefeatOffersTheMapAndARestart()
+        {
+            StartQuest01(2, "ArtusCimber", "Dragonbait");
+
+            for (int turn = 0; turn < 60 && !(Phases.CurrentPhase is GameOverPhase); turn++)
+            {
+                SquareId edge = Board.GetAvailableSquaresForMovement(Phases.CurrentHero, SquareOf(Phases.CurrentHero), Phases.CurrentHero.Speed)
+                    .FirstOrDefault(s => Board.GetExplorableDirection(s).Count > 0);
+                if (edge != null)
+                    Act(edge);
+                if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn)
+                    EndTurn();
+                else
+                    PlayUntilAHeroTurn();
+            }
+
+            Assert.IsType<GameOverPhase>(Phases.CurrentPhase);
+            Assert.False(Phases.Win);
+            Assert.Equal(0, Phases.HealingSurgeNb);
+            WaitFor(Hud + "Defeat/Map");
+            Assert.Contains("Defeat", DeviceEvents.Screen());
+            Assert.Contains("Restart", DeviceEvents.Screen());
+
+            // Restart plays the quest again from its loading screen, with the party whole.
+            Click(Hud + "Defeat/Restart");
+            WaitFor("GameLoading(Clone)/Fill", 600);
+            CloseNarrative();
+            WaitForHeroTurn();
+            Assert.All(Phases.Heroes, h => Assert.Equal(10, HitPoints(h)));
+            AssertNoError();
+        }
     }
 }

@@ -1091,6 +1091,9 @@ namespace Modules.GamePhases
 			}
 
 			heroes.Clear();
+			// No hero is selected until the next game's first hero phase, as SetEntityRotation
+			// expects while a restarted board is laid.
+			heroIndex = -1;
 			heroToPlace = null;
 			heroToPlaceInProgress = null;
 			UnregisterBoardModuleEvent();
