@@ -26,9 +26,9 @@ namespace Tests.Quest
     using Xunit;
 
     /// <summary>
-    /// A quest started as character selection's Start starts it: the game-loading screen, the board
-    /// loader and its scene, then the HUD and the first hero phase; then a kill's loot in that hero
-    /// phase. The bundle is BoardTests' board with the loading screen, the screens' animators, the
+    /// A kill's loot in a quest's hero phase when the hero draws more than it keeps, which the
+    /// shipped heroes (one drawn, one kept) never do; the quest's start from the map is
+    /// QuestPlayTests'. The bundle is BoardTests' board with the loading screen, the screens' animators, the
     /// HUD's objective and loot panels, the goblin's loot table and two items added.
     /// </summary>
     public class QuestStartTests : TestGame
@@ -128,32 +128,6 @@ namespace Tests.Quest
             session.EnterCharacterSelection(quest.Asset.GetComponent<QuestData>(), EDifficulty.Normal);
             // What character selection's Start calls once its screen is out.
             session.EnterQuest();
-        }
-
-        [Fact]
-        public void StartLoadsTheBoardSceneBehindTheLoadingScreen_ThenShowsTheHudAndPlaysTheFirstHero()
-        {
-            IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
-            IScreenModule screens = GameEngine.Module<IScreenModule>();
-            var phases = (GamePhasesModule)GameEngine.Module<IGamePhasesModule>();
-            EnterQuest();
-            Assert.True(EngineLoop.RunUntil(() => screens.IsShown(EScreen.GameLoading), 60));
-            Assert.False(session.IsGameActive);
-            var fill = screens.GetScreen<GameLoadingScreen>(EScreen.GameLoading).transform.Find("Fill").GetComponent<UnityEngine.UI.Image>();
-            Assert.True(EngineLoop.RunUntil(() => phases.CurrentPhase is HeroPhase && phases.CanEndTurn, 600));
-
-            Assert.Equal("BoardGame", SceneManager.GetActiveScene().name);
-            Assert.Equal("Quest(Clone)", session.CurrentQuestData.name);
-            Assert.True(session.IsGameActive);
-            Assert.Equal(1f, fill.fillAmount);
-            Assert.False(screens.IsScreenLoaded(EScreen.GameLoading));
-            Assert.True(screens.IsShown(EScreen.Hud));
-            Assert.NotNull(GameObject.Find("Board/Tile_0x0/Square_0x0"));
-            Assert.Same(phases.Heroes[0], phases.CurrentHero);
-            Assert.Equal(2, phases.Heroes.Count);
-            Assert.Equal(2, phases.HealingSurgeNb);
-            Transform objectives = screens.GetScreen<HudScreen>(EScreen.Hud).transform.Find("Objectives");
-            Assert.Equal(I2.Loc.LocalizationManager.GetTermTranslation(Objective), objectives.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
         }
 
         [Fact]
