@@ -162,5 +162,21 @@ namespace Tests.Quest
             Assert.All(Phases.Heroes, h => Assert.Equal(10, HitPoints(h)));
             AssertNoError();
         }
+
+        [Fact]
+        public void ALevelGainedInTheQuestPausesItUnderTheLevelUpScreenWithTheLevelsChest()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+
+            // As two kills' experience adds it.
+            GameEngine.Module<IProgressionModule>().PlayerProgression.AddExperience(120);
+
+            WaitFor("LevelUpScreen(Clone)/Panel/Phase1/Skip");
+            Assert.True(Phases.IsPaused);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("Level 2 reached!", DeviceEvents.Screen());
+            Assert.NotNull(GameObject.Find("LevelUpScreen(Clone)/Panel/Rewards/LevelUpChest(Clone)"));
+            AssertNoError();
+        }
     }
 }
