@@ -26,10 +26,11 @@ namespace Tests.Board
     using Xunit;
 
     /// <summary>
-    /// A quest's board game, from a small tile database and a party of two, as GameSessionModule
-    /// starts it (GamePhasesModule.InitGame, then the HUD shown): the positioning and initiative,
-    /// the hero phase driven by clicks on the board and the HUD, the exploration that follows,
-    /// the traps, the adrenaline gauge, the healing surges, the objectives and the defeat.
+    /// The rules of a quest's board game that Quest_01's shipped board can't show, from a small
+    /// tile database and a party of two, as GameSessionModule starts it (GamePhasesModule.InitGame,
+    /// then the HUD shown): a walk around enemies, the traps' rolls, the warning trap, the
+    /// adrenaline gauge, the healing surges and the current objective; the quest played from the
+    /// map is QuestPlayTests'.
     /// </summary>
     public class BoardTests : TestGame
     {
@@ -303,21 +304,6 @@ namespace Tests.Board
         }
 
         [Fact]
-        public void PositioningPlacesThePartyOnHeroSpawners_InTheOrderOfTheirInitiativeRolls()
-        {
-            Assert.IsType<HeroPositioningPhase>(phases.CurrentPhase);
-            Assert.Equal(2, initiative.Select(i => i.Initiative).Distinct().Count());
-            Assert.Equal(initiative.OrderByDescending(i => i.Initiative).Select(i => i.Entity), phases.Heroes);
-            foreach (BaseHero hero in phases.Heroes)
-            {
-                SquareId square = board.GetSquareIdFromEntity(hero);
-                Assert.Contains(board.GetEntityOnSquare(square), e => e.Type == EEntityType.HeroSpawner);
-                Assert.Contains(hero, board.GetEntityOnSquare(square));
-            }
-            Assert.NotEqual(board.GetSquareIdFromEntity(phases.Heroes[0]), board.GetSquareIdFromEntity(phases.Heroes[1]));
-        }
-
-        [Fact]
         public void AClickOnAReachableSquareWalksTheHeroAroundTheEnemies_SpendingItsMoveToken()
         {
             ShowBoard();
@@ -336,33 +322,6 @@ namespace Tests.Board
             Assert.Equal(new[] { ActionTokenType.Move }, spent);
             Assert.Equal(4, steps.Count);
             Assert.DoesNotContain(steps, q => q.x == 1 && q.y <= 1);
-        }
-
-        [Fact]
-        public void TheFirstHeroPlays_EndingTheTurnRevealsATileBesideIt_ItsSpawnerBringsAMonsterForThatHero()
-        {
-            ShowBoard();
-            var started = new List<IPhase>();
-            phases.OnPhaseStart += phase => started.Add(phase);
-
-            Run(phases.SetPhase(EPhase.Hero_Phase));
-            BaseHero hero = phases.Heroes[0];
-            Assert.Same(hero, phases.CurrentHero);
-            Assert.True(EngineLoop.RunUntil(() => phases.CanEndTurn, 100));
-
-            DeviceEvents.Handle("click Hud(Clone)/Phases/Hero/EndTurn");
-            Assert.True(EngineLoop.RunUntil(() => started.Count == 3, 300));
-            Assert.IsType<ExplorationPhase>(started[1]);
-            Assert.IsType<VilainPhase>(started[2]);
-            Assert.True(phases.TileFoundInExplorationPhase);
-            Assert.Equal("Crypt", phases.LastCreatedTiles.Id.ToString());
-            TileId crypt = phases.LastCreatedTiles.Tiles.Single();
-            TileId heroTile = board.GetTileIdFromSquare(board.GetSquareIdFromEntity(hero));
-            Assert.Equal(1, Math.Abs(crypt.x - heroTile.x) + Math.Abs(crypt.y - heroTile.y));
-            IEntity goblin = hero.Monsters.Single();
-            Assert.Equal("Goblin", goblin.Id.ToString());
-            Assert.Contains(board.GetEntityOnSquare(board.GetSquareIdFromEntity(goblin)), e => e.Type == EEntityType.MonsterSpawner);
-            Assert.True(GameObject.Find("Hud(Clone)/Phases/Exploration/Normal").activeSelf);
         }
 
         [Fact]
@@ -533,22 +492,5 @@ namespace Tests.Board
             Assert.True(phases.GameOver);
         }
 
-        [Fact]
-        public void ADefeatShowsItsPanelAndTellsItsListeners_NoOtherPhaseFollowsTheGameOver()
-        {
-            PlayQuest();
-            var results = new List<bool>();
-            phases.OnGameOverOccured += win => results.Add(win);
-            phases.GameOver = true;
-
-            Run(phases.SetPhase(EPhase.Game_Over));
-            Run(phases.SetPhase(EPhase.Hero_Phase));
-
-            Assert.IsType<GameOverPhase>(phases.CurrentPhase);
-            Assert.Equal(new[] { false }, results);
-            Transform hud = GameEngine.Module<IScreenModule>().GetScreen<HudScreen>(EScreen.Hud).transform;
-            Assert.True(hud.Find("Defeat").gameObject.activeSelf);
-            Assert.False(hud.Find("Victory").gameObject.activeSelf);
-        }
     }
 }

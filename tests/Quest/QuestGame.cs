@@ -32,6 +32,9 @@ namespace Tests.Quest
         /// </summary>
         protected void StartQuest01(int seed, params string[] heroes)
         {
+            // The rating popup's counts live for a session, as a new start has them.
+            RateGameManager.ResetConsecutiveQuestCount();
+            RateGameManager.ResetCraftingCount();
             StartToTheMainMenu();
             NewGameToTheMap();
             WaitFor("Map(Clone)/Scroll/Content/Nodes/Node1/Button");
