@@ -155,12 +155,5 @@ namespace Tests.Quest
         {
             return ((BaseCharacter)entity).GetStat(EStat.HitPoints);
         }
-
-        /// <summary>The log holds no error and no exception, but for the one of the screen a helper's branch ships.</summary>
-        protected void AssertNoErrorBut(params string[] allowed)
-        {
-            string log = string.Join("\n", Log.ToString().Split('\n').Where(l => !allowed.Any(l.Contains)));
-            Assert.False(log.Contains("Error") || log.Contains("Exception"), Log.ToString());
-        }
     }
 }
