@@ -46,7 +46,7 @@ namespace Tests.CharacterSelection
         }
 
         [Fact]
-        public void AQuestsStartOpensIt_TheTeamIsCappedByTheUnlockedSlots_BackSavesItAndReturnsToTheMap()
+        public void AQuestsStartOpensIt_TheTeamIsCappedByTheUnlockedSlots_APickedPowerAndTheTeamAreSavedOnBack()
         {
             OpenCharacterSelection();
             Assert.Contains("Quest 1: The Cellar", DeviceEvents.Screen());
@@ -69,29 +69,21 @@ namespace Tests.CharacterSelection
             Assert.Equal(new[] { new EntityId("Dragonbait"), EntityId.Invalid }, new[] { Portrait(0), Portrait(1) });
             Assert.True(Interactable("Heroes/Hero1/NotSelected"));
 
+            // The shown hero's at-will slot lists its at-will powers, the default one picked: the
+            // other one picked takes the slot.
+            Click(Screen + "Heroes/Hero0/Customize");
+            WaitFor(Screen + "Powers/List/SpellItem(Clone)");
+            Click(Screen + "Powers/Slot0");
+            Click(Screen + "Powers/List/SpellItem(Clone)/Select");
+
             Click(Screen + "BackButton");
             WaitUntil(() => Shown(EScreen.Map) && !Shown(EScreen.CharacterSelection));
             SaveModule save = (SaveModule)GameEngine.Module<ISaveModule>();
             SlotSave onDisk = save.LoadSlotSave(ESlots.SLOT_0, save.GameSave.SteamId);
             Assert.True(onDisk.HeroesProgressionSave.GetHeroProgressionSave(new EntityId("Dragonbait")).Selected);
             Assert.False(onDisk.HeroesProgressionSave.GetHeroProgressionSave(new EntityId("ArtusCimber")).Selected);
+            Assert.Equal(new[] { new AttackSpellId("ArtusLunge"), new AttackSpellId("ArtusSecondWind") }, onDisk.HeroesProgressionSave.GetHeroProgressionSave(new EntityId("ArtusCimber")).SelectedSpells);
             AssertNoError();
-        }
-
-        [Fact]
-        public void StartEntersTheQuestWithTheSelectedParty()
-        {
-            OpenCharacterSelection();
-            Click(Screen + "Heroes/Hero2/NotSelected");
-
-            Click(Screen + "StartButton");
-            // The game-loading screen and the board are D's: the session's records are checked.
-            WaitUntil(() => GameEngine.Module<IScreenModule>().CurrentState == EScreenState.GameLoading);
-            IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
-            Assert.Equal(new QuestId("Quest_01"), session.CurrentQuestData.QuestId);
-            Assert.Equal("Quest01(Clone)", session.CurrentQuestData.name);
-            Assert.Equal(EDifficulty.Hard, session.Difficulty);
-            Assert.Equal(new[] { EHero.Birdsong }, GameEngine.Module<IProgressionModule>().HeroesProgression.GetSelectedHero());
         }
     }
 }

@@ -1,0 +1,146 @@
+using System.Linq;
+using Core.DataTypes;
+using Core.Enum;
+using Core.Interface;
+using Modules.Board;
+using Modules.Character;
+using Modules.GamePhases;
+using Modules.Progression;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Tests.Quest
+{
+    /// <summary>
+    /// Quest_01 played from the Player's start on the shipped data: a new game on the map, the
+    /// quest's node and Start, two heroes, then the board as a user plays it with clicks on its
+    /// squares and the HUD's buttons.
+    /// </summary>
+    public abstract class QuestGame : ShippedGame
+    {
+        protected const string Hud = "Hud(Clone)/";
+        protected const string HeroSection = Hud + "General/Phases/Hero/";
+
+        protected static GamePhasesModule Phases => (GamePhasesModule)GameEngine.Module<IGamePhasesModule>();
+
+        protected static IBoardModule Board => GameEngine.Module<IBoardModule>();
+
+        /// <summary>
+        /// A new game on the map; then Quest_01's node, Start, the party picked on character
+        /// selection and its Start; the dice are seeded before the board is set up. Ends once the
+        /// quest's opening narrative is closed and the first hero may play.
+        /// </summary>
+        protected void StartQuest01(int seed, params string[] heroes)
+        {
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            Click("Map(Clone)/Scroll/Content/Nodes/Node1/Button");
+            WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Quest 1: The Cellar");
+            Click("Map(Clone)/QuestInfo/Start");
+            // Character selection's hero cards stand in the order of its heroIds.
+            string[] cards = { "ArtusCimber", "Asharra", "Birdsong", "Dragonbait" };
+            foreach (string hero in heroes)
+                Click("CharacterSelection(Clone)/Heroes/Hero" + System.Array.IndexOf(cards, hero) + "/NotSelected");
+            UnityEngine.Random.InitState(seed);
+            Click("CharacterSelection(Clone)/StartButton");
+            WaitFor("GameLoading(Clone)/Fill");
+            WaitFor("Narrative(Clone)/Centered", 1500);
+            CloseNarrative();
+            WaitForHeroTurn();
+        }
+
+        /// <summary>A narrative shown, closed with a key once its intro is done.</summary>
+        protected void CloseNarrative()
+        {
+            WaitFor("Narrative(Clone)/Centered");
+            WaitUntil(() => Phases.IsPaused);
+            EngineLoop.RunFrames(15);
+            DeviceEvents.Handle("key Space");
+            WaitUntil(() => GameObject.Find("Narrative(Clone)") == null && !Phases.IsPaused);
+        }
+
+        /// <summary>Runs frames until a hero may act in the hero phase.</summary>
+        protected void WaitForHeroTurn(int frames = 1500)
+        {
+            WaitUntil(() => Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn, frames, "no hero turn");
+        }
+
+        /// <summary>A click on the board's square, as the mouse gives it to the square selector.</summary>
+        protected void ClickSquare(SquareId square)
+        {
+            TileId tile = Board.GetTileIdFromSquare(square);
+            Click(string.Format("Board/Tile_{0}x{1}/Square_{2}x{3}", tile.x, tile.y, square.x, square.y));
+        }
+
+        /// <summary>Clicks the square, then waits until the hero may act again, or its turn is over.</summary>
+        protected void Act(SquareId square)
+        {
+            BaseHero hero = Phases.CurrentHero;
+            ClickSquare(square);
+            WaitUntil(() => !Phases.CanEndTurn);
+            WaitUntil(() => Phases.CanEndTurn || Phases.CurrentHero != hero || !(Phases.CurrentPhase is HeroPhase), 1500);
+        }
+
+        /// <summary>
+        /// Ends the turn, then plays as a user does until the next hero's turn: the encounter's
+        /// Continue, the quiet popup's choice, the narratives and the level-ups on the way.
+        /// </summary>
+        protected void EndTurn()
+        {
+            Click(HeroSection + "EndTurn");
+            WaitUntil(() => !(Phases.CurrentPhase is HeroPhase));
+            PlayUntilAHeroTurn();
+        }
+
+        protected void PlayUntilAHeroTurn()
+        {
+            WaitUntil(() =>
+            {
+                if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn || Phases.CurrentPhase is GameOverPhase)
+                    return true;
+                Answer();
+                return false;
+            }, 3000, "no next turn");
+        }
+
+        private int answerFrames;
+
+        /// <summary>
+        /// What a user does with the screen the game waits on: Continue on the encounter, a choice
+        /// in the quiet popup, a key on a narrative, Skip and Continue on the level-up screen.
+        /// </summary>
+        protected void Answer()
+        {
+            // A click or key every few frames, once the screen's intro is done.
+            if (++answerFrames % 20 != 0)
+                return;
+            foreach (string button in new[] { Hud + "General/Phases/Encounter/Continue", "ItsQuietPopup(Clone)/Encounter",
+                "LevelUpScreen(Clone)/Panel/Phase1/Skip", "LevelUpScreen(Clone)/Panel/Phase2/Continue" })
+            {
+                if (GameObject.Find(button) != null)
+                    DeviceEvents.Handle("click " + button);
+            }
+            if (GameObject.Find("Narrative(Clone)/Centered") != null)
+                DeviceEvents.Handle("key Space");
+        }
+
+        /// <summary>Of the squares the hero can walk to this turn, the nearest to target.</summary>
+        protected static SquareId ReachableSquareNear(SquareId target)
+        {
+            BaseHero hero = Phases.CurrentHero;
+            var squares = Board.GetAvailableSquaresForMovement(hero, SquareOf(hero), hero.Speed);
+            squares.Add(SquareOf(hero));
+            return squares.OrderBy(s => System.Math.Abs(s.x - target.x) + System.Math.Abs(s.y - target.y)).First();
+        }
+
+        protected static SquareId SquareOf(IEntity entity)
+        {
+            return Board.GetSquareIdFromEntity(entity);
+        }
+
+        protected static int HitPoints(IEntity entity)
+        {
+            return ((BaseCharacter)entity).GetStat(EStat.HitPoints);
+        }
+    }
+}
