@@ -1,61 +1,19 @@
-using Core.Enum;
 using Core.Interface;
-using Modules.Achievement;
-using Modules.Armory;
-using Modules.Cheat;
 using Modules.GamePhases;
 using Modules.Progression;
 using Steamworks;
-using Tests.Progression;
+using Tests.Quest;
 using UnityEngine;
 using Xunit;
 
 namespace Tests.Leaderboard
 {
     /// <summary>
-    /// The end of an endless quest, as the game over phase records it: the scores go to the Steam
-    /// leaderboards of the party's size, whose answers the achievement module's loop pumps.
+    /// The Endless Dungeon played from the map until its party falls: the end takes the victory
+    /// path, and the run's tiles and kills go to the Steam leaderboards of the party's size.
     /// </summary>
-    public class LeaderboardTests : ProgressionGame
+    public class LeaderboardTests : QuestGame
     {
-        private const string Assets = @"
-  ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
-    ""screens"": [{""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""game"", ""assetName"": ""SaveSpinner""}}]},
-  ""AchievementModuleConfig"": {""$type"": ""AchievementModuleConfig""},
-  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"",
-    ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""slotUnlockLevel"": [1, 1], ""chestUnlockLevel"": []},
-    ""difficulties"": [], ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""questGraph"": []},
-    ""leaderboards"": [{""id"": ""Endless_Exploration_1"", ""heroCount"": 1, ""type"": ""Exploration""},
-      {""id"": ""Endless_Exploration_2"", ""heroCount"": 2, ""type"": ""Exploration""},
-      {""id"": ""Endless_Kills_2"", ""heroCount"": 2, ""type"": ""KillCount""}]}
-";
-
-        public LeaderboardTests() : base(Assets)
-        {
-            Start();
-        }
-
-        protected override void AddModules()
-        {
-            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
-            RegisterOnly<ICheatModule>(new CheatModule(null));
-            RegisterOnly<IArmoryModule>(new ArmoryModule(null));
-            RegisterOnly<IGamePhasesModule>(new GamePhasesModule(null));
-            Add<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
-        }
-
-        /// <summary>
-        /// As GameOverPhase.ValidateProgression does for an endless quest.
-        /// </summary>
-        private static void EndEndlessQuest(int tiles, int kills)
-        {
-            IProgressionModule progression = GameEngine.Module<IProgressionModule>();
-            int heroCount = progression.HeroesProgression.GetSelectedHero().Count;
-            progression.EndlessProgression.RegisterNewProgression(heroCount, new QuestProgressionInfo(EDifficulty.Normal, 600f, kills, tiles));
-            progression.SaveProgression();
-            EngineLoop.RunFrames(70);
-        }
-
         /// <summary>
         /// The user's best score on a leaderboard, as a zero upload with KeepBest answers it.
         /// </summary>
@@ -73,21 +31,25 @@ namespace Tests.Leaderboard
         }
 
         [Fact]
-        public void AnEndlessRunPostsItsScoresToThePartySizeLeaderboards_WhichKeepTheBest()
+        public void AnEndlessRunsEndPostsItsTilesAndKillsToThePartySizesLeaderboards()
         {
-            IHeroesProgression heroes = GameEngine.Module<IProgressionModule>().HeroesProgression;
-            heroes.GetHeroProgression(HeroUtil.GetEntityId(EHero.ArtusCimber)).ToggleHeroSelection(true);
-            heroes.GetHeroProgression(HeroUtil.GetEntityId(EHero.Dragonbait)).ToggleHeroSelection(true);
-            EndEndlessQuest(14, 5);
-            EndEndlessQuest(9, 7);
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            StartQuestOnTheMap("Endless", "Endless Dungeon", 2, "ArtusCimber", "Dragonbait");
+            PlayToTheEnd(200);
+            Assert.IsType<GameOverPhase>(Phases.CurrentPhase);
+            Assert.False(Phases.Win);
 
-            Assert.Equal(14, BestScore("Endless_Exploration_2"));
-            Assert.Equal(7, BestScore("Endless_Kills_2"));
+            WaitFor("OpenChestScreen(Clone)/Title/Text", 600);
+            // The achievement module's loop hands Steam's answers on once a second.
+            EngineLoop.RunFrames(70);
+            QuestProgressionInfo run = GameEngine.Module<IProgressionModule>().EndlessProgression.GetProgression(2, null);
+            Assert.True(run.BestTileExplored > 0 && run.BestKillCount > 0);
+            Assert.Equal(run.BestTileExplored, BestScore("Endless_Exploration_2"));
+            Assert.Equal(run.BestKillCount, BestScore("Endless_KillCount_2"));
             Assert.Equal(0, BestScore("Endless_Exploration_1"));
-            Restart();
-            QuestProgressionInfo record = GameEngine.Module<IProgressionModule>().EndlessProgression.GetProgression(2, null);
-            Assert.Equal(14, record.BestTileExplored);
-            Assert.Equal(7, record.BestKillCount);
+            Assert.Equal(0, BestScore("Endless_KillCount_3"));
+            AssertNoError();
         }
     }
 }

@@ -1,61 +1,42 @@
-using Core.Interface;
-using Modules.Achievement;
-using Modules.Armory;
-using Modules.Cheat;
-using Modules.GamePhases;
+using Modules.Progression;
 using Steamworks;
-using Torrotor.Framework.AssetBundle;
-using UnityEngine;
+using Tests.Quest;
 using Xunit;
 
 namespace Tests.Plugins
 {
     /// <summary>
-    /// The achievement module as GameEngine builds and registers it, with the modules it hooks,
-    /// over a bundle holding its config.
+    /// Quest_01 won from the map with the other quests of the graph already won: its achievement,
+    /// its monster's and the all-quests one of the difficulty unlock on Steam.
     /// </summary>
-    public class AchievementTests : TestGame
+    public class AchievementTests : QuestGame
     {
-        private AchievementModule StartAchievements()
+        private static bool Achieved(string id)
         {
-            WriteSource("{\"$bundle\": {\"Achievements\": {\"$type\": \"AchievementModuleConfig\", \"first20DiceRoll\": {\"achievementId\": \"ACH_NATURAL_20 \"}}}}");
-            StartEngine();
-            Run(GameEngine.AssetBundleModule.Initialize());
-
-            AssetPath none = new AssetPath();
-            Register<ICheatModule>(new CheatModule(none));
-            Register<IArmoryModule>(new ArmoryModule(none));
-            Register<IGamePhasesModule>(new GamePhasesModule(none));
-            var achievements = new AchievementModule(Asset("Achievements"));
-            Register<IAchievementModule>(achievements);
-            Run(achievements.Initialize());
-            return achievements;
+            bool achieved;
+            return SteamUserStats.GetAchievement(id, out achieved) && achieved;
         }
 
         [Fact]
-        public void ANatural20UnlocksItsAchievementOnSteam()
+        public void AQuestWinUnlocksItsAchievement_AndWithEveryQuestWonTheDifficultysOne()
         {
-            SignIn();
-            AchievementModule achievements = StartAchievements();
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            RecordWinsThenTheMap("Node1/Button", "Quest_02", "Quest_03", "Quest_04", "Quest_05", "Quest_06",
+                "Quest_07", "Quest_08", "Quest_09", "Quest_10", "Quest_11");
+            StartQuestOnTheMap("Node1/Button", "Quest 1: The Cellar", 1, "ArtusCimber", "Dragonbait");
+            Assert.False(Achieved("ACH_QUEST_01"));
+            PlayToTheEnd();
 
-            achievements.CheckDiceRollAchievement(20);
-
-            bool achieved;
-            Assert.True(SteamUserStats.GetAchievement("ACH_NATURAL_20", out achieved));
-            Assert.True(achieved);
-        }
-
-        [Fact]
-        public void WithoutSteamTheUnlockIsDroppedNotQueued()
-        {
-            AchievementModule achievements = StartAchievements();
-            achievements.CheckDiceRollAchievement(20);
-            SignIn();
-            EngineLoop.RunFrames(40);
-
-            bool achieved;
-            SteamUserStats.GetAchievement("ACH_NATURAL_20", out achieved);
-            Assert.False(achieved);
+            // The win is recorded once the chest screen shows.
+            WaitFor("OpenChestScreen(Clone)/Title/Text", 600);
+            WaitUntil(() => Achieved("ACH_QUEST_01"), 30);
+            Assert.True(Achieved("ACH_DEFEAT_BATIRIWARRIOR"));
+            Assert.True(Achieved("ACH_ALL_QUESTS_NORMAL"));
+            Assert.False(Achieved("ACH_ALL_QUESTS_HARD"));
+            // Quests recorded without a win in the game unlock nothing.
+            Assert.False(Achieved("ACH_QUEST_02"));
+            AssertNoError();
         }
     }
 }

@@ -142,5 +142,113 @@ namespace Tests.Quest
         {
             return ((BaseCharacter)entity).GetStat(EStat.HitPoints);
         }
+
+        /// <summary>
+        /// On the map: the quest node at path (under the map's nodes), its Start once its title
+        /// shows, the party picked on character selection and its Start, as StartQuest01 does; ends
+        /// at the first hero turn.
+        /// </summary>
+        protected void StartQuestOnTheMap(string node, string title, int seed, params string[] heroes)
+        {
+            Click("Map(Clone)/Scroll/Content/Nodes/" + node);
+            WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == title);
+            Click("Map(Clone)/QuestInfo/Start");
+            string[] cards = { "ArtusCimber", "Asharra", "Birdsong", "Dragonbait" };
+            foreach (string hero in heroes)
+                Click("CharacterSelection(Clone)/Heroes/Hero" + System.Array.IndexOf(cards, hero) + "/NotSelected");
+            UnityEngine.Random.InitState(seed);
+            Click("CharacterSelection(Clone)/StartButton");
+            WaitFor("GameLoading(Clone)/Fill");
+            WaitFor("Narrative(Clone)/Centered", 1500);
+            CloseNarrative();
+            WaitForHeroTurn();
+        }
+
+        /// <summary>
+        /// Plays on as a user would until the game is over: a hero beside a living monster strikes
+        /// it with its first power when that is ready, one that sees a monster walks to it, the
+        /// others walk to an edge to explore; then the turn ends.
+        /// </summary>
+        protected void PlayToTheEnd(int turns = 60)
+        {
+            for (int turn = 0; turn < turns && !(Phases.CurrentPhase is GameOverPhase); turn++)
+            {
+                if (!(Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn))
+                {
+                    PlayUntilAHeroTurn();
+                    continue;
+                }
+                BaseHero hero = Phases.CurrentHero;
+                BaseMonster monster = Phases.Heroes.SelectMany(h => h.Monsters).OfType<BaseMonster>().Where(m => !m.IsDead())
+                    .OrderBy(m => Distance(hero, m)).FirstOrDefault();
+                if (monster == null)
+                {
+                    SquareId edge = Board.GetAvailableSquaresForMovement(hero, SquareOf(hero), hero.Speed)
+                        .FirstOrDefault(s => Board.GetExplorableDirection(s).Count > 0);
+                    if (edge != null)
+                        Act(edge);
+                }
+                else if (Distance(hero, monster) > 1)
+                    Act(ReachableSquareNear(SquareOf(monster)));
+                if (monster != null && Phases.CurrentHero == hero && Phases.CanEndTurn && Phases.HeroCanDoAction && Distance(hero, monster) == 1
+                    && GameObject.Find(Hud + "Player/Powers/Slot0")?.GetComponent<Button>().interactable == true)
+                {
+                    Click(Hud + "Player/Powers/Slot0");
+                    ClickSquare(SquareOf(monster));
+                    WaitUntil(() => !Phases.CanEndTurn);
+                    WaitUntil(() =>
+                    {
+                        Answer();
+                        return Phases.CanEndTurn || !(Phases.CurrentPhase is HeroPhase);
+                    }, 1500);
+                }
+                if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn && Phases.CurrentHero == hero)
+                    EndTurn();
+                else
+                    PlayUntilAHeroTurn();
+            }
+        }
+
+        private static int Distance(IEntity a, IEntity b)
+        {
+            SquareId p = SquareOf(a), q = SquareOf(b);
+            return System.Math.Max(System.Math.Abs(p.x - q.x), System.Math.Abs(p.y - q.y));
+        }
+
+        /// <summary>
+        /// The quests' wins at Normal, recorded as the game over phase records them; then the map,
+        /// built anew as the results' Back to map builds it, with the node's quest open.
+        /// </summary>
+        protected void RecordWinsThenTheMap(string node, params string[] quests)
+        {
+            IQuestProgression progression = GameEngine.Module<IProgressionModule>().QuestProgression;
+            foreach (string quest in quests)
+                progression.RegisterNewProgression(new QuestId(quest), new QuestProgressionInfo(EDifficulty.Normal, 600f, 1, 3));
+            GameEngine.Module<IGameSessionModule>().ReturnToMap();
+            WaitUntil(() => GameObject.Find("Map(Clone)/Scroll/Content/Nodes/" + node)?.GetComponent<Button>().interactable == true, 600);
+        }
+
+        /// <summary>
+        /// From the won quest's chest screen, once its chests are down: the button opens them, then,
+        /// once their loot is listed, leads to the results.
+        /// </summary>
+        protected void OpenTheChestsToTheResults()
+        {
+            Click("OpenChestScreen(Clone)/Button", 600);
+            WaitUntil(() => GameObject.Find("OpenChestScreen(Clone)/Button") == null);
+            Click("OpenChestScreen(Clone)/Button", 600);
+            WaitFor("Result(Clone)/BackToMap", 600);
+        }
+
+        /// <summary>The level-up screens the results' experience brings, each skipped and closed.</summary>
+        protected void CloseTheLevelUps()
+        {
+            WaitFor("LevelUpScreen(Clone)/Panel/Phase1/Skip");
+            WaitUntil(() =>
+            {
+                Answer();
+                return GameObject.Find("LevelUpScreen(Clone)") == null;
+            }, 1500);
+        }
     }
 }
