@@ -235,7 +235,6 @@ namespace Tests.Quest
         protected void OpenTheChestsToTheResults()
         {
             Click("OpenChestScreen(Clone)/Button", 600);
-            WaitUntil(() => GameObject.Find("OpenChestScreen(Clone)/Button") == null);
             Click("OpenChestScreen(Clone)/Button", 600);
             WaitFor("Result(Clone)/BackToMap", 600);
         }
