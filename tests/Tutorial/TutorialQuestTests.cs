@@ -1,112 +1,146 @@
-using System.Collections;
-using System.Collections.Generic;
+using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.AlbeTiaInput;
 using Modules.GamePhases;
 using Modules.Progression;
-using Modules.Tutorial;
-using Tests.Progression;
-using Torrotor.Framework.AssetBundle;
+using Tests.Quest;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Tutorial
 {
     /// <summary>
-    /// The tutorial quest's scripted steps, loaded from the bundle as the quest starts them: the
-    /// forced heroes, then two composite steps that force the dice, lock and unlock the input and
-    /// wait for tutorial events, the first event held until a later step releases it.
+    /// The tutorial quest played from the Player's start on the shipped data: "Play the tutorial" on
+    /// the skip offer, Start on the Tutorial node, then its steps as a user follows them: popups,
+    /// hints, the board arrow, the focused HUD buttons, input locked until each step's event and
+    /// the forced die; the win reveals the map.
     /// </summary>
-    public class TutorialQuestTests : ProgressionGame
+    public class TutorialQuestTests : QuestGame
     {
-        private const string Assets = @"
-  ""ScreenModuleConfig"": {""$type"": ""ScreenModuleConfig"", ""permanentScreens"": [], ""states"": [],
-    ""screens"": [{""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""game"", ""assetName"": ""SaveSpinner""}}]},
-  ""ProgressionModuleConfig"": {""$type"": ""ProgressionModuleConfig"",
-    ""playerConfig"": {""$type"": ""PlayerProgressionConfig"", ""baseXpPerLevel"": 100, ""xpPerLevelMultiplier"": 10, ""levelSoftCap"": 10, ""slotUnlockLevel"": [1, 2, 4], ""chestUnlockLevel"": []},
-    ""difficulties"": [], ""leaderboards"": [],
-    ""questGraphConfig"": {""$type"": ""QuestGraphConfig"", ""tutorialQuestId"": {""id"": ""Quest_Tutorial""}, ""questGraph"": []}},
-  ""InputConfig"": {""$type"": ""InputModuleConfig"", ""scrollWheelAxisName"": ""Mouse ScrollWheel"", ""inputLockImmunity"": [], ""groups"": [
-    {""id"": ""EndPhase"", ""linkedInput"": [{""entryType"": ""keyboardMouse"", ""keyCode"": ""Space""}]}]},
-  ""InputTranslations"": {""$type"": ""InputTranslationsConfig"", ""translations"": []},
-  ""TutorialModuleConfig"": {""$type"": ""TutorialModuleConfig"", ""tutorialQuestId"": {""id"": ""Quest_Tutorial""},
-    ""boardArrowIndicatorAsset"": {""assetBundle"": ""game"", ""assetName"": ""Arrow""},
-    ""tutorialQuestHeroes"": [{""id"": ""Asharra""}, {""id"": ""Birdsong""}], ""tutorialQuestFirstHero"": {""id"": ""Asharra""},
-    ""tutorialQuestSteps"": [{""assetBundle"": ""game"", ""assetName"": ""FirstSteps""}, {""assetBundle"": ""game"", ""assetName"": ""LastSteps""}],
-    ""tutorialStepOccurences"": []},
-  ""Arrow"": {""$type"": ""GameObject"", ""name"": ""Arrow"", ""components"": [{""$type"": ""RectTransform""}]},
-  ""FirstSteps"": {""$type"": ""GameObject"", ""name"": ""FirstSteps"",
-    ""components"": [{""$type"": ""CompositeTutorialStep"", ""steps"": [{""$ref"": ""Dice"", ""$component"": ""ForceDiceResultTutorialStep""},
-      {""$ref"": ""Lock"", ""$component"": ""ToggleInputTutorialStep""}, {""$ref"": ""Wait"", ""$component"": ""WaitForEventTutorialStep""}]}],
-    ""children"": [{""name"": ""Dice"", ""components"": [{""$type"": ""ForceDiceResultTutorialStep"", ""resultMode"": ""Critical""}]},
-      {""name"": ""Lock"", ""components"": [{""$type"": ""ToggleInputTutorialStep"", ""blockInput"": ""LockAll""}]},
-      {""name"": ""Wait"", ""components"": [{""$type"": ""WaitForEventTutorialStep"", ""eventType"": ""HeroPhaseStart"", ""waitForReleaseAfterEvent"": true}]}]},
-  ""LastSteps"": {""$type"": ""GameObject"", ""name"": ""LastSteps"",
-    ""components"": [{""$type"": ""CompositeTutorialStep"", ""steps"": [{""$ref"": ""Wait"", ""$component"": ""WaitForEventTutorialStep""},
-      {""$ref"": ""Release"", ""$component"": ""ReleaseEventWaiterTutorialStep""}, {""$ref"": ""Unlock"", ""$component"": ""ToggleInputTutorialStep""}]}],
-    ""children"": [{""name"": ""Wait"", ""components"": [{""$type"": ""WaitForEventTutorialStep"", ""eventType"": ""MovementDone""}]},
-      {""name"": ""Release"", ""components"": [{""$type"": ""ReleaseEventWaiterTutorialStep""}]},
-      {""name"": ""Unlock"", ""components"": [{""$type"": ""ToggleInputTutorialStep"", ""blockInput"": ""UnlockAll""}]}]}
-";
+        private const string Map = "Map(Clone)/";
+        private const string Popup = "TutorialPopup(Clone)/";
 
-        public TutorialQuestTests() : base(Assets)
+        private static bool Interactable(string path)
         {
-            Start();
+            return GameObject.Find(path).GetComponent<Button>().interactable;
         }
 
-        public override void Dispose()
+        private void WaitForPopup(string text)
         {
-            DiceRoller.diceHackActive = false;
-            base.Dispose();
+            WaitUntil(() => GameObject.Find(Popup + "Text")?.GetComponent<TMPro.TextMeshProUGUI>().text == text, 1500, text);
         }
 
-        protected override void AddModules()
+        /// <summary>Waits for the popup with its text, then confirms it.</summary>
+        private void ConfirmPopup(string text)
         {
-            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
-            Add<IInputModule>(new InputModule(Asset("InputConfig"), Asset("InputTranslations")));
-            RegisterOnly<IGamePhasesModule>(new GamePhasesModule(new AssetPath()));
+            WaitForPopup(text);
+            Click(Popup + "Confirm");
+            WaitUntil(() => GameObject.Find(Popup) == null);
+            EngineLoop.RunFrames(5);
         }
 
-        private static bool EndPhasePressed()
+        /// <summary>A key for the end of turn, a click on the square and one on the HUD's end of turn: the hero stays where it is, in its turn.</summary>
+        private void AssertLocked(SquareId square)
         {
-            Input.SimulateKeyDown(KeyCode.Space);
-            EngineLoop.RunFrame();
-            return GameEngine.Module<IInputModule>().IsInputUsed(InputRef.EndPhase);
-        }
-
-        /// <summary>Notifies the event as the game phases do; the result tells if the notifier went on.</summary>
-        private static System.Func<bool> Notify(ETutorialEvent type)
-        {
-            bool done = false;
-            GameEngine.CoroutineRunner(Then(GameEngine.Module<ITutorialModule>().NotifyTutorialEvent(type), () => done = true));
-            EngineLoop.RunFrames(3);
-            return () => done;
+            IEntity hero = Phases.CurrentHero;
+            SquareId at = SquareOf(hero);
+            DeviceEvents.Handle("key Space");
+            ClickSquare(square);
+            DeviceEvents.Handle("click " + HeroSection + "EndTurn");
+            EngineLoop.RunFrames(60);
+            Assert.True(Phases.CurrentPhase is HeroPhase && Phases.CurrentHero == hero && SquareOf(hero) == at, Phases.CurrentPhase + " " + Phases.CurrentHero.Id + " " + SquareOf(hero) + DeviceEvents.Screen());
         }
 
         [Fact]
-        public void TheQuestStepsForceTheHeroesAndDice_LockInputUntilTheirEvents()
+        public void PlayingTheTutorialFromTheMapTeachesEachStep_ItsWinRevealsTheMapAndOpensQuest1()
         {
-            ITutorialModule tutorial = GameEngine.Module<ITutorialModule>();
-            tutorial.PlayTutorialQuestSteps();
-            Assert.True(EngineLoop.RunUntil(() => DiceRoller.diceHackActive, 30));
+            StartToTheMainMenu();
+            NewGameToTheMap(false);
+            WaitUntil(() => GameObject.Find("TwoButtonPopup(Clone)") == null);
+            EngineLoop.RunFrames(30);
+            Assert.True(Interactable(Map + "Scroll/Content/Node0/Button"));
+            Assert.Null(GameObject.Find(Map + "Scroll/Content/Nodes"));
+            Assert.Null(GameObject.Find(Map + "Heroes/Hero0"));
 
-            Assert.True(tutorial.IsTutorialInProgress());
-            Assert.Equal(new List<EntityId> { new EntityId("Asharra"), new EntityId("Birdsong") }, GameEngine.Module<IProgressionModule>().HeroesProgression.GetSelectedHeroId());
+            // Start skips character selection and loads the board with the tutorial's heroes, its
+            // first hero playing first.
+            Click(Map + "Scroll/Content/Node0/Button");
+            WaitUntil(() => GameObject.Find(Map + "QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Tutorial");
+            Click(Map + "QuestInfo/Start");
+            WaitFor("GameLoading(Clone)", 600);
+            Assert.Null(GameObject.Find("CharacterSelection(Clone)"));
+            CloseNarrative();
+            ConfirmPopup("Welcome! Heroes play in turn: each one moves, then acts.");
+            Assert.Equal(new[] { "ArtusCimber", "Asharra" }, Phases.Heroes.Select(h => h.Id.ToString()));
+            Assert.Same(Phases.Heroes[0], Phases.CurrentHero);
+            Assert.Equal(new SquareId(1, 1), SquareOf(Phases.CurrentHero));
+
+            // The hint and the board's arrow show the one square a click moves the hero to.
+            WaitFor("TutorialHint(Clone)/Text");
+            Assert.Contains("Click the marked square to move there.", DeviceEvents.Screen());
+            Assert.NotNull(GameObject.Find(Hud + "Anchored/HudAnchoredItem(Clone)/TutorialArrow(Clone)"));
+            AssertLocked(new SquareId(2, 3));
+            Act(new SquareId(1, 3));
+            Assert.Equal(new SquareId(1, 3), SquareOf(Phases.CurrentHero));
+            Assert.Null(GameObject.Find(Hud + "Anchored/HudAnchoredItem(Clone)"));
+
+            // Then only the focused end of turn goes on: it explores the tile beyond, whose monster
+            // holds the game under its popup.
+            WaitForPopup("At the edge of a tile, end the turn to explore what lies beyond.");
+            AssertLocked(new SquareId(1, 2));
+            ConfirmPopup("At the edge of a tile, end the turn to explore what lies beyond.");
+            WaitFor("TutorialFocus(Clone)/Arrow");
+            Click(HeroSection + "EndTurn");
+            WaitUntil(() => GameObject.Find("TutorialFocus(Clone)") == null);
+            ConfirmPopup("A monster! It hunts the hero who found it, in the villain phase.");
+            IEntity monster = Phases.Heroes[0].Monsters.Single();
+            Assert.Equal(new SquareId(1, 6), SquareOf(monster));
+
+            // The second hero opens the chest beside it and ends its turn on the focused button;
+            // the encounter that follows waits for its Continue.
+            ConfirmPopup("Now the second hero. Click the chest beside it to open it.");
+            Assert.Same(Phases.Heroes[1], Phases.CurrentHero);
+            Act(new SquareId(3, 1));
+            Assert.Single(Phases.ChestOpened);
+            Click(HeroSection + "EndTurn");
+            ConfirmPopup("No new tile was found: an encounter strikes. Click Continue to face it.");
+            Click(Hud + "General/Phases/Encounter/Continue");
+
+            // The first hero steps beside the monster, picks its focused power and strikes the
+            // marked monster with the forced critical hit, which wins the quest.
+            ConfirmPopup("Step next to the monster, pick a power, then click the monster.");
+            Assert.Same(Phases.Heroes[0], Phases.CurrentHero);
+            Act(new SquareId(1, 5));
+            WaitFor("TutorialFocus(Clone)/Arrow");
+            Assert.True(DiceRoller.diceHackActive);
             Assert.Equal(EHitResult.CriticalHit, DiceRoller.hackResult);
-            Assert.False(EndPhasePressed());
+            Click(Hud + "Player/Powers/Slot0");
+            EngineLoop.RunFrames(5);
+            ClickSquare(new SquareId(1, 6));
+            WaitUntil(() => monster.IsDead());
+            Assert.Contains("CriticalHit from HACK", Log.ToString());
+            CloseNarrative();
+            WaitFor(Hud + "Victory/Title", 1500);
+            Assert.True(Phases.Win);
+            AssertNoError();
 
-            Assert.True(Notify(ETutorialEvent.MovementDone)());
-            System.Func<bool> heroPhaseStarted = Notify(ETutorialEvent.HeroPhaseStart);
-            Assert.False(heroPhaseStarted());
-            Assert.True(tutorial.IsTutorialInProgress());
-            Assert.False(EndPhasePressed());
+            // F's OpenChestScreen records the win (GameOverPhase.ValidateProgression).
+            GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 1, 1));
+            // The Result screen's Back to map (F)
+            GameEngine.Module<IGameSessionModule>().ReturnToMap();
 
-            Assert.True(Notify(ETutorialEvent.MovementDone)());
-            Assert.True(heroPhaseStarted());
-            Assert.False(tutorial.IsTutorialInProgress());
-            Assert.True(EndPhasePressed());
+            // Leaving the quest stops the steps: the die and the inputs are free again. The map is
+            // revealed once, and Quest_01 opens when the tutorial's path reaches it.
+            WaitUntil(() => GameObject.Find(Map + "Scroll/Content/Nodes/Node1/Button") != null, 1500);
+            Assert.False(GameEngine.Module<ITutorialModule>().IsTutorialInProgress());
+            Assert.False(DiceRoller.diceHackActive);
+            Assert.NotNull(GameObject.Find(Map + "Heroes/Hero0"));
+            Assert.True(GameEngine.Module<ITutorialModule>().IsTutorialCompleted(ETutorialSteps.MapRevealed));
+            Assert.False(Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
+            WaitUntil(() => Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
+            Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
         }
     }
 }
