@@ -2,6 +2,7 @@ using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
+using Modules.Character;
 using Modules.GamePhases;
 using Modules.Progression;
 using Tests.Quest;
@@ -141,6 +142,44 @@ namespace Tests.Tutorial
             Assert.False(Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
             WaitUntil(() => Interactable(Map + "Scroll/Content/Nodes/Node1/Button"));
             Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
+        }
+
+        [Fact]
+        public void LaterVisitsToTheRevealedMapShowTheArmoryAndXpHintsInTurn_TwiceEach()
+        {
+            StartToTheMainMenu();
+            NewGameToTheMap();
+            var shown = new System.Collections.Generic.List<string>();
+            for (int visit = 0; visit < 6; visit++)
+            {
+                WaitFor(Map + "MainMenuButton");
+                EngineLoop.RunFrames(30);
+                shown.Add(GameObject.Find(Map + "ArmoryHint/Tip") != null ? "armory" : GameObject.Find(Map + "XpHint/Tip") != null ? "xp" : "none");
+                Click(Map + "MainMenuButton");
+                Click("MainMenu(Clone)/Menu/MainMenuPanel/ResumeButton");
+            }
+            // The first visit reveals the map; each hint counts two showings.
+            Assert.Equal(new[] { "none", "armory", "xp", "armory", "xp", "none" }, shown);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void AHeroFallingWhileSurgesRemainShowsTheSurgeHint_CountedAsItsOwnStep()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            ITutorialModule tutorial = GameEngine.Module<ITutorialModule>();
+
+            // As a monster's blow takes its last hit points.
+            BaseHero hero = Phases.CurrentHero;
+            hero.ReceiveDamage(HitPoints(hero), new DiceRoller.DiceRollResult(), null, EAttackTags.Melee | EAttackTags.Physical);
+
+            WaitFor(Hud + "General/SurgeHint/ToolTip/Title");
+            Assert.Contains("Healing surge", DeviceEvents.Screen());
+            Assert.Equal(1, tutorial.GetTutorialCompleteOccurence(ETutorialSteps.HealingSurgeHint));
+            Assert.Equal(1, tutorial.GetTutorialCompleteOccurence(ETutorialSteps.TutorialQuestComplete));
+            Click(Hud + "General/SurgeHint/ToolTip/CloseButton");
+            Assert.Null(GameObject.Find(Hud + "General/SurgeHint/ToolTip"));
+            AssertNoError();
         }
     }
 }
