@@ -23,6 +23,12 @@ namespace Tests.Tutorial
         private const string Map = "Map(Clone)/";
         private const string Popup = "TutorialPopup(Clone)/";
 
+        public override void Dispose()
+        {
+            DiceRoller.diceHackActive = false;
+            base.Dispose();
+        }
+
         private static bool Interactable(string path)
         {
             return GameObject.Find(path).GetComponent<Button>().interactable;
@@ -95,6 +101,10 @@ namespace Tests.Tutorial
             WaitFor("TutorialFocus(Clone)/Arrow");
             Click(HeroSection + "EndTurn");
             WaitUntil(() => GameObject.Find("TutorialFocus(Clone)") == null);
+            // The monster's popup holds the exploration until it is confirmed.
+            WaitForPopup("A monster! It hunts the hero who found it, in the villain phase.");
+            EngineLoop.RunFrames(60);
+            Assert.IsType<ExplorationPhase>(Phases.CurrentPhase);
             ConfirmPopup("A monster! It hunts the hero who found it, in the villain phase.");
             IEntity monster = Phases.Heroes[0].Monsters.Single();
             Assert.Equal(new SquareId(1, 6), SquareOf(monster));
@@ -129,11 +139,11 @@ namespace Tests.Tutorial
 
             // F's OpenChestScreen records the win (GameOverPhase.ValidateProgression).
             GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 1, 1));
-            // The Result screen's Back to map (F)
+            // The Result screen's Back to map (F); the chest and result screens, absent here, are not waited for.
             GameEngine.Module<IGameSessionModule>().ReturnToMap();
 
-            // Leaving the quest stops the steps: the die and the inputs are free again. The map is
-            // revealed once, and Quest_01 opens when the tutorial's path reaches it.
+            // Leaving the quest stops the steps and frees the die. The map is revealed once, and
+            // Quest_01 opens when the tutorial's path reaches it.
             WaitUntil(() => GameObject.Find(Map + "Scroll/Content/Nodes/Node1/Button") != null, 1500);
             Assert.False(GameEngine.Module<ITutorialModule>().IsTutorialInProgress());
             Assert.False(DiceRoller.diceHackActive);
