@@ -33,7 +33,7 @@ namespace Tests.Start
             Click("MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
             Click("MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton");
             IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
-            Assert.Equal(1, inventory.GetQuantity(new ItemId("HealingPotion"), inventory.GetHeroInventoryId(EHero.ArtusCimber)));
+            Assert.Equal(1, inventory.GetQuantity(new ItemId("Item_PotionOfHealing"), inventory.GetHeroInventoryId(EHero.ArtusCimber)));
             WaitUntil(() => GameObject.Find("IntroductionScreen(Clone)/ContinueButton") != null
                 && GameObject.Find("IntroductionScreen(Clone)/ContinueButton").GetComponent<UnityEngine.UI.Button>().interactable);
             Click("IntroductionScreen(Clone)/ContinueButton");
