@@ -8,7 +8,7 @@ namespace Tests.Misc
 {
     /// <summary>
     /// The player's camera keys on the board of Quest_01, as the shipped input module binds
-    /// them: the rig's CameraController moves and rotates the view in the hero phase.
+    /// them: the rig's CameraController moves, rotates and zooms the view in the hero phase.
     /// </summary>
     public class CameraControlTests : QuestGame
     {
@@ -19,7 +19,7 @@ namespace Tests.Misc
         }
 
         [Fact]
-        public void InTheHeroPhaseTheKeysMoveTheCameraForwardAndRotateIt()
+        public void InTheHeroPhaseTheKeysMoveTheCameraForwardRotateItAndZoomInAndOut()
         {
             StartQuest01(1, "ArtusCimber", "Dragonbait");
             ICameraModule camera = GameEngine.Module<ICameraModule>();
@@ -34,6 +34,14 @@ namespace Tests.Misc
 
             Press(KeyCode.Q);
             Assert.NotEqual(angle, Object.FindObjectOfType<GameCamera>().Rotation.eulerAngles.y);
+
+            // The zoom keys beside the scroll wheel's two directions.
+            float zoom = camera.CurrentZoom;
+            Press(KeyCode.R);
+            Assert.True(camera.CurrentZoom > zoom);
+            zoom = camera.CurrentZoom;
+            Press(KeyCode.F);
+            Assert.True(camera.CurrentZoom < zoom);
             AssertNoError();
         }
     }
