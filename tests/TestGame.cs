@@ -6,30 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using Core.Config;
-using Core.DataTypes;
-using Core.Interface;
-using Modules.Achievement;
-using Modules.Adrenaline;
-using Modules.AlbeTiaInput;
-using Modules.Ambience;
-using Modules.Armory;
-using Modules.Board;
-using Modules.Camera;
-using Modules.Database;
-using Modules.Encounter;
-using Modules.Entity;
-using Modules.GamePhases;
-using Modules.GameSession;
-using Modules.Icons;
-using Modules.Inventory;
-using Modules.Pool;
-using Modules.Progression;
-using Modules.Reward;
 using Modules.Save;
-using Modules.Screen;
-using Modules.Sound;
-using Modules.Tutorial;
-using Modules.Vfx;
 using Torrotor.Framework.AssetBundle;
 using UnityEngine;
 
@@ -223,62 +200,6 @@ namespace Tests
             save.LoadGameSaveOrInit();
             save.CreateSlotSave(ESlots.SLOT_0);
             save.SelectedSlot = ESlots.SLOT_0;
-        }
-
-        /// <summary>
-        /// Adds, in GameEngine's order, the modules a quest's board game calls, each from its config
-        /// in the test's bundle, the reward module if asked; out of a quest's end the achievements
-        /// only look at a natural 20, so they are only registered.
-        /// </summary>
-        protected SaveModule AddBoardGameModules(bool reward)
-        {
-            var save = (SaveModule)Add<ISaveModule>(new SaveModule(Asset("SaveModuleConfig")));
-            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
-            Add<IProgressionModule>(new ProgressionModule(Asset("ProgressionModuleConfig")));
-            Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
-            Add<IScreenModule>(new ScreenModule(Asset("ScreenModuleConfig")));
-            Add<IPoolModule>(new PoolModule());
-            Add<ISoundModule>(new SoundModule(Asset("SoundModuleConfig")));
-            Add<IVfxModule>(new VfxModule(Asset("VfxModuleConfig")));
-            Add<IBoardModule>(new BoardModule(Asset("BoardModuleConfig")));
-            Add<IInventoryModule>(new InventoryModule(Asset("InventoryModuleConfig")));
-            Add<IArmoryModule>(new ArmoryModule(Asset("ArmoryModuleConfig")));
-            Add<IIconModule>(new IconModule(Asset("IconModuleConfig")));
-            Add<IGameSessionModule>(new GameSessionModule(Asset("GameSessionModuleConfig")));
-            Add<IGamePhasesModule>(new GamePhasesModule(Asset("GamePhasesModuleConfig")));
-            Add<ICameraModule>(new CameraModule(Asset("CameraModuleConfig")));
-            Add<IEncounterModule>(new EncounterModule(Asset("EncounterModuleConfig")));
-            Add<IInputModule>(new InputModule(Asset("InputModuleConfig"), Asset("InputTranslations")));
-            if (reward)
-            {
-                Add<IRewardModule>(new RewardModule(Asset("RewardModuleConfig")));
-            }
-            Register<IAchievementModule>(new AchievementModule(Asset("AchievementModuleConfig")));
-            Add<IAmbienceModule>(new AmbienceModule(Asset("AmbienceModuleConfig")));
-            Add<ITutorialModule>(new TutorialModule(Asset("TutorialModuleConfig")));
-            return save;
-        }
-
-        /// <summary>Selects the heroes for the quest, as the character selection screen does.</summary>
-        protected static void SelectParty(params string[] heroes)
-        {
-            IHeroesProgression party = GameEngine.Module<IProgressionModule>().HeroesProgression;
-            foreach (string hero in heroes)
-            {
-                party.GetHeroProgression(new EntityId(hero)).ToggleHeroSelection(true);
-            }
-        }
-
-        /// <summary>
-        /// Gives the session the adrenaline gauge its config names, as the private
-        /// GameSessionModule.InitGame sets it for a quest.
-        /// </summary>
-        protected void StartAdrenaline()
-        {
-            IGameSessionModule session = GameEngine.Module<IGameSessionModule>();
-            IAssetRequest<GameSessionModuleConfig> config = GameEngine.AssetBundleModule.GetAsset<GameSessionModuleConfig>(Asset("GameSessionModuleConfig"));
-            Run(config);
-            typeof(GameSessionModule).GetField("adrenaline", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(session, new AdrenalineSystem(config.Asset.AdrenalineConfig, session.Difficulty));
         }
 
         /// <summary>

@@ -13,9 +13,8 @@ using Xunit;
 namespace Tests.Phases
 {
     /// <summary>
-    /// The encounter the villain phase draws and plays: set up from the adventure's table for the
-    /// session's difficulty, drawn for the hero in play, its card's effects played on the hero;
-    /// and a quest's ambush event, which plays its encounter before each villain phase.
+    /// A quest's ambush event, which no shipped quest holds: it plays its encounter before each
+    /// villain phase until disposed. The encounter a villain phase draws is VillainPhaseTests'.
     /// </summary>
     public class EncounterPhaseTests : PhasesGame
     {
@@ -50,21 +49,6 @@ namespace Tests.Phases
         public EncounterPhaseTests() : base(Assets)
         {
             encounters = Add<IEncounterModule>(new EncounterModule(Asset("EncounterModuleConfig")));
-        }
-
-        [Fact]
-        public void TheDrawnEncounterIsPlayedOnTheHeroInPlay()
-        {
-            BaseHero hero = PlayHero(new SquareId(0, 0));
-            // As InitGame sets them up, for the session's difficulty.
-            Run(encounters.SetupEncounters(Adventure, GameEngine.Module<IGameSessionModule>().Difficulty));
-
-            IEncounterRequest request = encounters.DrawEncounter(hero);
-            Run(request);
-            Assert.Equal("Encounters/Collapse", ((BaseEncounter)request.encounter).EncounterName);
-            Run(request.encounter.PlayEncounter());
-
-            Assert.Equal(7, hero.GetStat(EStat.HitPoints));
         }
 
         [Fact]

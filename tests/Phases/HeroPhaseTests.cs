@@ -1,97 +1,111 @@
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Reflection;
+using System.Linq;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
-using Modules.Inventory;
+using Modules.AlbeTiaStats;
 using Modules.Character;
-using Modules.GamePhases;
+using Modules.Inventory;
+using Tests.Quest;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Phases
 {
     /// <summary>
-    /// The hero phase's own part of a power or an item: the action tokens it hands out and spends,
-    /// which decide whether a power's cost can be paid; a power's charges, spent on use and given
-    /// back by a recharge; and a used item taken from the hero's inventory.
+    /// The hero section of the HUD on Quest_01's shipped board: a kill's experience filling the
+    /// adrenaline gauge that Rush spends, the healing potion in the item bar, and a kill that
+    /// draws more loot than the hero keeps.
     /// </summary>
-    public class HeroPhaseTests : PhasesGame
+    public class HeroPhaseTests : QuestGame
     {
-        private const string Assets = @"
-  ""Entities"": {""$type"": ""EntityDatabase"", ""database"": [
-    {""id"": {""id"": ""ArtusCimber""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""ArtusCimber""}}]},
-  ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
-  ""Potion"": {""$type"": ""ItemData"", ""id"": {""id"": ""Potion""}, ""attackSpellId"": {""id"": ""Drink""}, ""isConsumable"": true, ""inventoryDestination"": ""CURRENT_HERO"",
-    ""itemPrefab"": {""$type"": ""GameObject"", ""name"": ""Potion""}},
-  ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": [""Potion""]},
-    ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
-  ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [
-    {""id"": {""id"": ""Cleave""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Cleave""}},
-    {""id"": {""id"": ""Drink""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Drink""}}]},
-  ""Drink"": {""$type"": ""GameObject"", ""name"": ""Drink"",
-    ""components"": [{""$type"": ""HeroAttackSpell"", ""id"": {""id"": ""Drink""}, ""charges"": -1, ""autoHit"": true, ""autoCastOnSelf"": true, ""isItemSpell"": true,
-      ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [], ""hitEffects"": [], ""critEffects"": [], ""availability"": []}]},
-  ""Cleave"": {""$type"": ""GameObject"", ""name"": ""Cleave"",
-    ""components"": [{""$type"": ""HeroAttackSpell"", ""id"": {""id"": ""Cleave""}, ""charges"": 1, ""autoHit"": true, ""noTarget"": true,
-      ""cost"": [{""costType"": ""AttackAction"", ""costQuantity"": 1}],
-      ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [], ""hitEffects"": [], ""critEffects"": [], ""availability"": []}]}
-";
+        private static IGameSessionModule Session => GameEngine.Module<IGameSessionModule>();
 
-        public HeroPhaseTests() : base(Assets)
+        private static IInventoryModule Inventory => GameEngine.Module<IInventoryModule>();
+
+        /// <summary>The hero's items, or those of the id; a non-stackable item holds a slot each.</summary>
+        private static int Items(BaseHero hero, ItemId id = null)
         {
+            return Inventory.GetItemsInInventory(hero.InventoryId).Where(i => id == null || i.ItemData.Id == id).Sum(i => i.Quantity);
         }
 
         [Fact]
-        public void AMoveSpendsTheMoveTokenFirst_APowerCostsAnActionToken_ItsChargeComesBackOnARecharge()
+        public void AKillsExperienceFillsTheAdrenalineGauge_RushSpendsItOnTheHerosStatus_ASecondRushWaitsForItsEnd()
         {
-            BaseHero hero = PlayHero(new SquareId(0, 0));
-            Run(hero.LoadSpells(new ReadOnlyCollection<AttackSpellId>(new[] { new AttackSpellId("Cleave") })));
-            var phase = new HeroPhase(phases);
-            SetCurrentPhase(phase);
-            var used = new List<ActionTokenType>();
-            phase.OnActionTokenUsedEvent += (token, type) => used.Add(token.Type);
-            Assert.False(hero.CanUseSpell(new AttackSpellId("Cleave")));
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            BaseHero hero = Phases.CurrentHero;
+            BaseMonster monster = SpawnMonster(new SquareId(0, 1));
 
-            // The pair StartNextHeroPhase hands out.
-            phase.AddActions(1, ActionTokenType.Move);
-            phase.AddActions(1, ActionTokenType.MoveOrAction);
-            Assert.True(hero.CanUseSpell(new AttackSpellId("Cleave")));
-            phase.RemoveOneActionTokenOfType(new[] { ActionTokenType.Move, ActionTokenType.MoveOrAction }, 1);
-            Assert.True(hero.CanUseSpell(new AttackSpellId("Cleave")));
-            phase.RemoveOneActionTokenOfType(new[] { ActionTokenType.Action, ActionTokenType.MoveOrAction }, 1);
-            Assert.Equal(new[] { ActionTokenType.Move, ActionTokenType.MoveOrAction }, used);
-            Assert.False(hero.CanUseSpell(new AttackSpellId("Cleave")));
-
-            phase.AddActions(1, ActionTokenType.Action);
-            Run(hero.GetUsableAttackSpellById(new AttackSpellId("Cleave")).UseAttackSpell(hero, new List<IEntity>()));
-            Assert.False(hero.CanUseSpell(new AttackSpellId("Cleave")));
-            Assert.True(hero.RechargePower(new AttackSpellId("Cleave")));
-            Assert.True(hero.CanUseSpell(new AttackSpellId("Cleave")));
-            Assert.False(hero.RechargePower(new AttackSpellId("Cleave")));
-        }
-
-        [Fact]
-        public void EachCastOfAnUnlimitedItemSpellTakesOneItemFromTheHero()
-        {
-            BaseHero hero = PlayHero(new SquareId(0, 0));
-            IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
-            InventoryId heroInventory = inventory.GetHeroInventoryId(EHero.ArtusCimber);
-            inventory.AddItemToInventory(new ItemId("Potion"), heroInventory, 2);
-            Run(hero.LoadItemSpells(inventory.GetItemSpellsForHero(EHero.ArtusCimber)));
-            var phase = new HeroPhase(phases);
-            SetCurrentPhase(phase);
-            MethodInfo removeUsedItem = typeof(HeroPhase).GetMethod("RemoveUsedItemFromCurrentHero", BindingFlags.NonPublic | BindingFlags.Instance);
-
-            for (int left = 1; left >= 0; left--)
+            // This roll hits, and the power's 3 damage fell the warrior's 3 hit points.
+            Strike(monster, 2);
+            WaitUntil(() =>
             {
-                // What OnItemClick and ActivatePowerOnSquare do with the potion.
-                Assert.True(hero.SetCurrentItemAttackSpell(new AttackSpellId("Drink"), inventory.GetItemData(new ItemId("Potion"))));
-                Assert.True(hero.CurrentAttackSpell.Available);
-                Run(hero.CurrentAttackSpell.UseAttackSpell(hero, new List<IEntity> { hero }));
-                removeUsedItem.Invoke(phase, null);
-                Assert.Equal(left, inventory.GetQuantity(new ItemId("Potion"), heroInventory));
-            }
+                Answer();
+                return Phases.CanEndTurn;
+            }, 1500);
+            Assert.True(monster.IsDead());
+            Assert.Equal(60, Session.GetAdrenalineInfo().adrenaline);
+            Assert.Equal(1f, GameObject.Find(Hud + "General/Adrenaline/Filled").GetComponent<Image>().fillAmount);
+
+            // The full gauge is the third level: all of it for a rush of three turns.
+            Click(Hud + "General/Adrenaline/Activate");
+            WaitUntil(() => hero.HasStatus(new StatusDataId("AdrenalineRush")));
+            Assert.Equal(0, Session.GetAdrenalineInfo().adrenaline);
+            Assert.Equal(30, Session.GetReservedAdrenaline());
+
+            // The gauge keeps room for the rush under way, and a second rush waits for its end.
+            Session.AddAdrenaline(100);
+            Assert.Equal(30, Session.GetAdrenalineInfo().adrenaline);
+            Click(Hud + "General/Adrenaline/Activate");
+            EngineLoop.RunFrames(10);
+            Assert.Equal(30, Session.GetAdrenalineInfo().adrenaline);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void TheItemBarsHealingPotionHealsTheHeroForItsAction_AndIsUsedUp()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            // The first hero's walk explores a tile, whose monster hexes the party.
+            Act(new SquareId(SquareOf(Phases.CurrentHero).x, 3));
+            EndTurn();
+            BaseHero hero = Phases.CurrentHero;
+            Assert.Equal(9, HitPoints(hero));
+            var potion = new ItemId("HealingPotion");
+            Assert.Equal(1, Inventory.GetQuantity(potion, hero.InventoryId));
+
+            Click(Hud + "Player/Inventory/Item0");
+            WaitUntil(() => HitPoints(hero) == 10 && Phases.CanEndTurn);
+
+            Assert.Equal(0, Inventory.GetQuantity(potion, hero.InventoryId));
+            Assert.False(Phases.HeroCanDoAction);
+            Assert.True(Phases.HeroCanMove);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void AKillDrawingMoreLootThanTheHeroKeeps_ShowsTheDrawInTheHeroPanel_TheClickedItemIsKept()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            BaseHero hero = Phases.CurrentHero;
+            BaseMonster monster = SpawnMonster(new SquareId(0, 1));
+            // As a piece of gear drawing one loot more would.
+            hero.AddModifier(EStat.LootToDraw, new StatModifier(new GenericId("Gear"), 1, true, false, StatModifier.EModifierType.Flat, StatModifier.EModifierTarget.Value));
+            int items = Items(hero);
+
+            Strike(monster, 2);
+            Transform draw = WaitFor(HeroSection + "Loot/List").transform;
+            Assert.Equal(2, draw.childCount);
+            Assert.Null(GameObject.Find(HeroSection + "Actions"));
+            ItemId picked = draw.GetChild(0).GetComponent<SelectItemPopupItemSlot>().ItemData.Id;
+            int held = Items(hero, picked);
+
+            Click(HeroSection + "Loot/List/HudLootSlot(Clone)");
+            WaitUntil(() => GameObject.Find(HeroSection + "Loot") == null);
+            Assert.NotNull(GameObject.Find(HeroSection + "Actions"));
+            Assert.Equal(items + 1, Items(hero));
+            Assert.Equal(held + 1, Items(hero, picked));
+            AssertNoError();
         }
     }
 }

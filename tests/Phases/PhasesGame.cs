@@ -28,8 +28,8 @@ namespace Tests.Phases
 {
     /// <summary>
     /// The modules a board game's phases call, built as GameEngine builds them, over one
-    /// adventure's board whose starting tile is laid as GamePhasesModule.InitGame lays it. Each
-    /// test adds its job's assets to the bundle.
+    /// adventure's board whose starting tile is laid as GamePhasesModule.InitGame lays it, for the
+    /// rules that no shipped content holds. Each test adds its rule's assets to the bundle.
     /// </summary>
     public abstract class PhasesGame : TestGame
     {
@@ -40,21 +40,9 @@ namespace Tests.Phases
       {""screen"": ""SaveSpinner"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""SaveSpinner""}}]},
   ""SaveSpinner"": {""$type"": ""GameObject"", ""name"": ""SaveSpinner"", ""components"": [{""$type"": ""SaveSpinner"", ""spinner"": {""$ref"": ""Spinner""}}],
     ""children"": [{""name"": ""Spinner"", ""active"": false}]},
-  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""},
-      ""lootPanel"": {""$ref"": ""Loot""}}],
+  ""Hud"": {""$type"": ""GameObject"", ""name"": ""Hud"", ""components"": [{""$type"": ""HudScreen"", ""floatingTextSystem"": {""$ref"": ""Texts""}, ""powerSelector"": {""$ref"": ""Powers""}}],
     ""children"": [{""name"": ""Texts"", ""components"": [{""$type"": ""FloatingTextSystem"", ""itemPrefab"": ""FloatingText""}]},
-      {""name"": ""Powers"", ""components"": [{""$type"": ""PowerSelector""}]},
-      {""name"": ""Loot"", ""active"": false, ""components"": [{""$type"": ""Animator"", ""runtimeAnimatorController"": ""LootAnimator""}, {""$type"": ""TriggerAnimationEvent""},
-        {""$type"": ""LootPanel"", ""animator"": {""$ref"": ""Loot""}, ""itemContainer"": {""$ref"": ""Loot/Item""}, ""itemIcon"": {""$ref"": ""Loot/Item""},
-          ""itemTxt"": {""$ref"": ""Loot/Item/Name""}, ""itemQntTxt"": {""$ref"": ""Loot/Item/Quantity""}, ""goldContainer"": {""$ref"": ""Loot/Gold""}, ""goldQntTxt"": {""$ref"": ""Loot/Gold""}}],
-        ""children"": [{""name"": ""Item"", ""components"": [{""$type"": ""IconItem""}], ""children"": [
-            {""name"": ""Name"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}, {""name"": ""Quantity"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]},
-          {""name"": ""Gold"", ""components"": [{""$type"": ""TextMeshProUGUI""}]}]}]},
-  ""LootAnimator"": {""$type"": ""RuntimeAnimatorController"", ""name"": ""LootAnimator"", ""states"": [
-      {""name"": ""Hidden"", ""length"": 1, ""loop"": true},
-      {""name"": ""Show"", ""length"": 0.5, ""next"": ""Hidden"", ""events"": [{""time"": 0.5, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OnLootAppearDone""}]},
-      {""name"": ""Close"", ""length"": 0.5, ""next"": ""Hidden"", ""events"": [{""time"": 0.5, ""functionName"": ""TriggerEvent"", ""stringParameter"": ""OnLootClose""}]}],
-    ""transitions"": [{""trigger"": ""ShowLoot"", ""to"": ""Show""}, {""trigger"": ""CloseLoot"", ""to"": ""Close""}]},
+      {""name"": ""Powers"", ""components"": [{""$type"": ""PowerSelector""}]}]},
   " + FloatingTextAsset + @"
   " + CameraAssets("phases") + @"
   " + DatabasesAssets("phases") + @"
@@ -67,9 +55,13 @@ namespace Tests.Phases
   ""FX"": {""$type"": ""GameObject"", ""name"": ""FX""},
   ""BoardModuleConfig"": {""$type"": ""BoardModuleConfig"", ""tilesDatabase"": ""Tiles"", ""tileLength"": 4, ""squareLength"": 1,
     ""tileWeightRefreshRate"": 0, ""tileWeightOnDrawReduceWeight"": 0,
-    ""safetyTileEntry"": [], ""tileSeparationVfx"": {""id"": ""FX_Border""}, ""tileExplorationVfx"": {""id"": ""FX_Explore""}},
-  ""Tiles"": {""$type"": ""TileDatabase"", ""tiles"": [{""id"": {""id"": ""Start""}, ""data"": ""StartTile""}]},
+    ""safetyTileEntry"": [{""environment"": ""Dungeon"", ""safetyTile"": {""id"": ""Crypt""}}], ""tileSeparationVfx"": {""id"": ""FX_Border""}, ""tileExplorationVfx"": {""id"": ""FX_Explore""}},
+  ""Tiles"": {""$type"": ""TileDatabase"", ""tiles"": [{""id"": {""id"": ""Start""}, ""data"": ""StartTile""}, {""id"": {""id"": ""Crypt""}, ""data"": ""CryptTile""}]},
   ""StartTile"": {""$type"": ""TileData"", ""tileEnvironment"": ""Dungeon"", ""type"": ""Special"", ""dimension"": {""xValue"": 4, ""yValue"": 4},
+    ""encounters"": [], ""visual"": [], ""squares"": [
+    {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []},
+    {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}]},
+  ""CryptTile"": {""$type"": ""TileData"", ""tileEnvironment"": ""Dungeon"", ""type"": ""Classic"", ""difficulty"": ""Normal"", ""drawProbality"": 1, ""dimension"": {""xValue"": 4, ""yValue"": 4},
     ""encounters"": [], ""visual"": [], ""squares"": [
     {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []},
     {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}, {""entities"": []}]},
@@ -160,12 +152,6 @@ namespace Tests.Phases
             typeof(GamePhasesModule).GetField("heroes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, new List<BaseHero> { hero });
             typeof(GamePhasesModule).GetField("heroIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, 0);
             return hero;
-        }
-
-        /// <summary>Makes the phase the module's current one, as SetPhase leaves it once entered.</summary>
-        protected void SetCurrentPhase(IPhase phase)
-        {
-            typeof(GamePhasesModule).GetField("currentPhase", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, phase);
         }
     }
 }

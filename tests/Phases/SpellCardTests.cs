@@ -7,9 +7,9 @@ using Xunit;
 namespace Tests.Phases
 {
     /// <summary>
-    /// Villain spell cards: a monster's turn casts one drawn from its list, and a monster that
-    /// casts one when killed leaves it pending until the phases module plays the pending spells,
-    /// from the dead monster.
+    /// A monster that casts a spell card when killed, which no shipped monster does: its death
+    /// leaves the card pending until the phases module plays the pending spells. A monster's turn
+    /// casting its spell card is QuestPlayTests'.
     /// </summary>
     public class SpellCardTests : PhasesGame
     {
@@ -39,10 +39,8 @@ namespace Tests.Phases
   ""Shaman"": {""$type"": ""GameObject"", ""name"": ""Shaman"", ""components"": [{""$type"": ""StatsSystem"", ""defaultStatsSets"": [""ShamanStats""]},
     {""$type"": ""BaseMonster"", ""id"": {""id"": ""Shaman""}, ""teamId"": {""id"": ""Monsters""}, ""type"": ""Monster"", ""occupySquare"": true, ""canCastWhenDead"": true,
       ""genericToolTipInfos"": {}, ""killReward"": {""exp"": 0, ""gold"": 0},
-      ""preBehaviours"": [], ""behaviours"": [{""$ref"": ""Cast""}], ""postBehaviours"": []},
-    {""$type"": ""CastRandomSpellWhenKilled"", ""spells"": [{""id"": ""Hex""}], ""floatingTextLoc"": ""Spells/Ward"", ""vfxId"": {""id"": ""FX_Border""}}],
-    ""children"": [{""name"": ""Cast"", ""components"": [{""$type"": ""AllHeroes""}, {""$type"": ""PerformRandomSpellCard"", ""attackSpellIds"": [{""spellId"": {""id"": ""Hex""}}], ""randomAnimationTriggerToChooseFrom"": []},
-      {""$type"": ""ConditionalBehaviour"", ""conditions"": [{""$ref"": ""Cast""}], ""behaviours"": [{""$ref"": ""Cast""}]}]}]},
+      ""preBehaviours"": [], ""behaviours"": [], ""postBehaviours"": []},
+    {""$type"": ""CastRandomSpellWhenKilled"", ""spells"": [{""id"": ""Hex""}], ""floatingTextLoc"": ""Spells/Ward"", ""vfxId"": {""id"": ""FX_Border""}}]},
 ";
 
         public SpellCardTests() : base(Assets)
@@ -50,23 +48,20 @@ namespace Tests.Phases
         }
 
         [Fact]
-        public void AMonsterTurnCastsADrawnSpellCard_ItsDeathLeavesOnePendingThatThePhasesPlay()
+        public void AMonstersDeathLeavesItsSpellCardPending_ThePhasesPlayItFromTheDeadMonster()
         {
             BaseHero hero = PlayHero(new SquareId(0, 0));
             BaseMonster shaman = Spawn<BaseMonster>("Shaman", new SquareId(3, 3));
             var cast = new System.Collections.Generic.List<string>();
             phases.OnSpellCardCast += (pending, card) => cast.Add(card.SpellName);
 
-            Run(shaman.StartActionPhase());
-            Assert.Equal(8, hero.GetStat(EStat.HitPoints));
-
             shaman.ReceiveDamage(4, new DiceRoller.DiceRollResult(10, EHitResult.Hit), hero, EAttackTags.Melee);
             Assert.True(shaman.IsDead());
-            Assert.Equal(8, hero.GetStat(EStat.HitPoints));
+            Assert.Empty(cast);
             Run(phases.ActivatePendingSpells());
 
             Assert.Equal(new[] { "Spells/Hex" }, cast);
-            Assert.Equal(6, hero.GetStat(EStat.HitPoints));
+            Assert.Equal(8, hero.GetStat(EStat.HitPoints));
         }
     }
 }

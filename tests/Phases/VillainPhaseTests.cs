@@ -1,77 +1,86 @@
-using System.Collections;
+using System;
 using System.Collections.Generic;
 using Core.DataTypes;
-using Core.Enum;
-using Core.Interface;
 using Modules.Character;
+using Modules.GamePhases;
+using Tests.Quest;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Phases
 {
     /// <summary>
-    /// A monster's turn in the villain phase: the first of its conditional behaviours whose
-    /// conditions hold is played on the targets they found, and the turn's end is raised whether
-    /// it played or skipped.
+    /// The villain phase on Quest_01's shipped board: the encounter it draws for a hero whose turn
+    /// found no tile, played once its card's Continue is clicked; the quiet, where the hero picks
+    /// a monster; and a monster's turn, which plays the first of its behaviours whose conditions
+    /// hold.
     /// </summary>
-    public class VillainPhaseTests : PhasesGame
+    public class VillainPhaseTests : QuestGame
     {
-        private const string Assets = @"
-  ""Entities"": {""$type"": ""EntityDatabase"", ""database"": [
-    {""id"": {""id"": ""ArtusCimber""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""ArtusCimber""}},
-    {""id"": {""id"": ""Goblin""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Goblin""}}]},
-  ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
-  ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []},
-    ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
-  ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [
-    {""id"": {""id"": ""Claw""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Claw""}},
-    {""id"": {""id"": ""Spear""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Spear""}}]},
-  ""Claw"": {""$type"": ""GameObject"", ""name"": ""Claw"",
-    ""components"": [{""$type"": ""AttackSpell"", ""id"": {""id"": ""Claw""}, ""autoHit"": true, ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [],
-      ""hitEffects"": [{""$ref"": ""Damage""}], ""critEffects"": [{""$ref"": ""Damage""}]}],
-    ""children"": [{""name"": ""Damage"", ""components"": [{""$type"": ""ApplyDamage"", ""entity"": ""Target"", ""damage"": 2}]}]},
-  ""Spear"": {""$type"": ""GameObject"", ""name"": ""Spear"",
-    ""components"": [{""$type"": ""AttackSpell"", ""id"": {""id"": ""Spear""}, ""autoHit"": true, ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [],
-      ""hitEffects"": [{""$ref"": ""Damage""}], ""critEffects"": [{""$ref"": ""Damage""}]}],
-    ""children"": [{""name"": ""Damage"", ""components"": [{""$type"": ""ApplyDamage"", ""entity"": ""Target"", ""damage"": 1}]}]},
-  ""GoblinStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
-    {""stat"": ""HitPoints"", ""value"": 4, ""min"": 0, ""max"": 4}, {""stat"": ""DamageMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000}]},
-  ""Goblin"": {""$type"": ""GameObject"", ""name"": ""Goblin"", ""components"": [{""$type"": ""StatsSystem"", ""defaultStatsSets"": [""GoblinStats""]},
-    {""$type"": ""BaseMonster"", ""id"": {""id"": ""Goblin""}, ""teamId"": {""id"": ""Monsters""}, ""type"": ""Monster"", ""occupySquare"": true, ""blockMovement"": ""Enemy"",
-      ""genericToolTipInfos"": {}, ""killReward"": {""exp"": 0, ""gold"": 0},
-      ""preBehaviours"": [], ""behaviours"": [{""$ref"": ""Melee""}, {""$ref"": ""Throw""}], ""postBehaviours"": []}],
-    ""children"": [
-      {""name"": ""Melee"", ""components"": [{""$type"": ""IsTargetAdjacent""}, {""$type"": ""PerformAttackSpell"", ""attackSpellId"": {""id"": ""Claw""}},
-        {""$type"": ""ConditionalBehaviour"", ""conditions"": [{""$ref"": ""Melee""}], ""behaviours"": [{""$ref"": ""Melee""}]}]},
-      {""name"": ""Throw"", ""components"": [{""$type"": ""AllHeroes""}, {""$type"": ""PerformAttackSpell"", ""attackSpellId"": {""id"": ""Spear""}},
-        {""$type"": ""ConditionalBehaviour"", ""conditions"": [{""$ref"": ""Throw""}], ""behaviours"": [{""$ref"": ""Throw""}]}]}]},
-";
+        private const string Encounter = Hud + "General/Phases/Encounter/";
 
-        public VillainPhaseTests() : base(Assets)
+        /// <summary>Clicks the encounter card's Continue, once its intro is done, until done holds.</summary>
+        private void ContinueUntil(Func<bool> done)
         {
+            int frames = 0;
+            WaitUntil(() =>
+            {
+                if (++frames % 20 == 0 && GameObject.Find(Encounter + "Continue") != null)
+                    DeviceEvents.Handle("click " + Encounter + "Continue");
+                return done();
+            }, 1500);
         }
 
         [Fact]
-        public void AMonsterPlaysItsFirstBehaviourWhoseConditionsHold_ASkippedTurnStillEnds()
+        public void ATurnThatFindsNoTileDrawsAnEncounter_ItsCardShown_ContinuePlaysItOnTheHero()
         {
-            BaseHero hero = PlayHero(new SquareId(0, 0));
-            BaseMonster goblin = Spawn<BaseMonster>("Goblin", new SquareId(3, 0));
-            var turns = new List<IEntity>();
-            goblin.MonsterTurnOver += monster => turns.Add(monster);
+            StartQuest01(2, "ArtusCimber", "Dragonbait");
+            BaseHero hero = Phases.CurrentHero;
 
-            // Out of reach, it throws its spear.
-            Run(goblin.StartActionPhase());
-            Assert.Equal(9, hero.GetStat(EStat.HitPoints));
+            Click(HeroSection + "EndTurn");
+            WaitUntil(() => GameObject.Find(Encounter + "Name")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Falling rocks", 600);
+            Assert.Contains("The hero in play takes 1 damage.", DeviceEvents.Screen());
+            Assert.Equal(10, HitPoints(hero));
 
-            goblin.Position = board.GetPositionFromSquareId(new SquareId(1, 0));
-            System.Func<IEnumerator> entered = board.MoveEntityToSquare(new SquareId(3, 0), new SquareId(1, 0), goblin);
-            if (entered != null)
-                Run(entered());
-            Run(goblin.StartActionPhase());
-            Assert.Equal(7, hero.GetStat(EStat.HitPoints));
+            ContinueUntil(() => HitPoints(hero) == 9);
+            PlayUntilAHeroTurn();
+            Assert.NotSame(hero, Phases.CurrentHero);
+            AssertNoError();
+        }
 
-            Run(goblin.StartActionPhase(true));
-            Assert.Equal(7, hero.GetStat(EStat.HitPoints));
-            Assert.Equal(new IEntity[] { goblin, goblin, goblin }, turns);
+        [Fact]
+        public void InTheQuietTheHeroPicksAMonster_ItComesForThatHero()
+        {
+            StartQuest01(5, "ArtusCimber", "Dragonbait");
+            BaseHero hero = Phases.CurrentHero;
+
+            Click(HeroSection + "EndTurn");
+            ContinueUntil(() => GameObject.Find("ItsQuietPopup(Clone)/Monster") != null);
+            Assert.Contains("It's quiet... too quiet.", DeviceEvents.Screen());
+            Click("ItsQuietPopup(Clone)/Monster");
+
+            WaitUntil(() => hero.Monsters.Count == 1, 600);
+            SquareId square = SquareOf(hero.Monsters[0]), heroSquare = SquareOf(hero);
+            Assert.True(Math.Abs(square.x - heroSquare.x) <= 2 && Math.Abs(square.y - heroSquare.y) <= 2);
+            PlayUntilAHeroTurn();
+            AssertNoError();
+        }
+
+        [Fact]
+        public void AMonsterBesideItsHeroSpearsIt_WithoutCastingItsHex()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            BaseMonster monster = SpawnMonster(new SquareId(0, 1));
+            var used = new List<string>();
+            monster.OnAfterSpellUsed += (spell, result) => used.Add(spell.Id.ToString());
+            int hexes = 0;
+            Phases.OnSpellCardCast += (pending, card) => hexes++;
+
+            EndTurn();
+
+            Assert.Equal(new[] { "BatiriSpear" }, used);
+            Assert.Equal(0, hexes);
+            AssertNoError();
         }
     }
 }

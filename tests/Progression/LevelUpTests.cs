@@ -1,8 +1,5 @@
-using System.Linq;
-using Core.DataTypes;
 using Core.Interface;
 using Modules.GamePhases;
-using Modules.Inventory;
 using Modules.Progression;
 using Tests.Quest;
 using UnityEngine;
@@ -19,22 +16,16 @@ namespace Tests.Progression
     {
         private const string Panel = "LevelUpScreen(Clone)/Panel/";
 
-        private static int Materials()
-        {
-            IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
-            return new[] { "Metal", "Wood", "Leather", "Gem" }.Sum(id => inventory.GetQuantity(new ItemId(id), inventory.GetPlayerInventoryId()));
-        }
-
         /// <summary>The level's page shown, Skip once its intro is done, then Continue once the chest's loot is shown.</summary>
         private void LootTheLevelsChest(int level)
         {
             WaitUntil(() => GameObject.Find(Panel + "Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Level " + level + " reached!");
             Assert.NotNull(GameObject.Find(Panel + "Rewards/LevelUpChest(Clone)"));
-            int materials = Materials();
+            int materials = CraftingMaterials();
             EngineLoop.RunFrames(15);
             Click(Panel + "Phase1/Skip");
             Click(Panel + "Phase2/Continue");
-            Assert.True(Materials() > materials);
+            Assert.True(CraftingMaterials() > materials);
         }
 
         [Fact]

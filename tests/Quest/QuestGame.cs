@@ -142,5 +142,35 @@ namespace Tests.Quest
         {
             return ((BaseCharacter)entity).GetStat(EStat.HitPoints);
         }
+
+        /// <summary>
+        /// A Batiri warrior spawned on the square and set on the current hero, as an explored
+        /// tile's spawner brings one.
+        /// </summary>
+        protected BaseMonster SpawnMonster(SquareId square)
+        {
+            IEntity monster = null;
+            bool spawned = false;
+            GameEngine.CoroutineRunner(Phases.SpawnEntity(new EntityId("BatiriWarrior"), square, e => { monster = e; spawned = true; }));
+            WaitUntil(() => spawned);
+            Phases.AddMonsterToCurrentHero(new System.Collections.Generic.List<IEntity> { monster });
+            return (BaseMonster)monster;
+        }
+
+        /// <summary>The current hero's first power clicked, then the monster's square; dice seeds the rolls.</summary>
+        protected void Strike(IEntity monster, int dice)
+        {
+            UnityEngine.Random.InitState(dice);
+            Click(Hud + "Player/Powers/Slot0");
+            ClickSquare(SquareOf(monster));
+            WaitUntil(() => !Phases.CanEndTurn);
+        }
+
+        /// <summary>The crafting materials in the player's inventory.</summary>
+        protected static int CraftingMaterials()
+        {
+            var inventory = GameEngine.Module<global::Modules.Inventory.IInventoryModule>();
+            return new[] { "Metal", "Wood", "Leather", "Gem" }.Sum(id => inventory.GetQuantity(new ItemId(id), inventory.GetPlayerInventoryId()));
+        }
     }
 }
