@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core.DataTypes;
-using Core.Enum;
 using Modules.Board;
 using Modules.Character;
 using Modules.Traps;

@@ -1,6 +1,5 @@
 using Core.DataTypes;
 using Core.Enum;
-using Core.Interface;
 using Modules.Character;
 using Xunit;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Core.DataTypes;
 using Modules.Character;
-using Modules.GamePhases;
 using Tests.Quest;
 using UnityEngine;
 using Xunit;
