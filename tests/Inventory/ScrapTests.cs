@@ -13,7 +13,7 @@ namespace Tests.Inventory
     /// <summary>
     /// The start tile's chest opened on Quest_01's shipped board by a hero whose five slots are
     /// full: the full-inventory popup offers the held items, the one clicked is scrapped into
-    /// crafting materials, and the chest's loot takes its place.
+    /// crafting materials shown on the scrap loot screen, and the chest's loot takes its place.
     /// </summary>
     public class ScrapTests : QuestGame
     {
@@ -38,6 +38,8 @@ namespace Tests.Inventory
             Assert.Equal(5, choices.childCount);
             // The first is the potion.
             Click("FullInventoryPopup(Clone)/Choices/HudDynamicSlot(Clone)");
+            WaitFor("ScrapLootScreen(Clone)/Loot/Item");
+            Assert.Contains(GameObject.Find("ScrapLootScreen(Clone)/Loot/Item/Name").GetComponent<TMPro.TextMeshProUGUI>().text, new[] { "Metal", "Wood", "Leather", "Gem" });
             WaitUntil(() => loot != null, 900);
 
             Assert.Null(GameObject.Find("FullInventoryPopup(Clone)"));
