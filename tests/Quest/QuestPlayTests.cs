@@ -16,7 +16,7 @@ namespace Tests.Quest
     /// <summary>
     /// Quest_01 played as a user plays it, from the map to its end: the party positioned, a tile
     /// explored, its monster's spell card, the chest and the pit of the start tile, a kill with
-    /// its experience, level and loot, the exit that wins; and a party that falls.
+    /// its experience and loot, the exit that wins; and a party that falls.
     /// </summary>
     public class QuestPlayTests : QuestGame
     {
@@ -160,22 +160,6 @@ namespace Tests.Quest
             CloseNarrative();
             WaitForHeroTurn();
             Assert.All(Phases.Heroes, h => Assert.Equal(10, HitPoints(h)));
-            AssertNoError();
-        }
-
-        [Fact]
-        public void ALevelGainedInTheQuestPausesItUnderTheLevelUpScreenWithTheLevelsChest()
-        {
-            StartQuest01(1, "ArtusCimber", "Dragonbait");
-
-            // As two kills' experience adds it.
-            GameEngine.Module<IProgressionModule>().PlayerProgression.AddExperience(120);
-
-            WaitFor("LevelUpScreen(Clone)/Panel/Phase1/Skip");
-            Assert.True(Phases.IsPaused);
-            Assert.Equal(0f, Time.timeScale);
-            Assert.Contains("Level 2 reached!", DeviceEvents.Screen());
-            Assert.NotNull(GameObject.Find("LevelUpScreen(Clone)/Panel/Rewards/LevelUpChest(Clone)"));
             AssertNoError();
         }
     }

@@ -57,7 +57,7 @@ namespace Tests.Tutorial
             ClickSquare(square);
             DeviceEvents.Handle("click " + HeroSection + "EndTurn");
             EngineLoop.RunFrames(60);
-            Assert.True(Phases.CurrentPhase is HeroPhase && Phases.CurrentHero == hero && SquareOf(hero) == at, Phases.CurrentPhase + " " + Phases.CurrentHero.Id + " " + SquareOf(hero) + DeviceEvents.Screen());
+            Assert.True(Phases.CurrentPhase is HeroPhase && ReferenceEquals(Phases.CurrentHero, hero) && SquareOf(hero) == at, Phases.CurrentPhase + " " + Phases.CurrentHero.Id + " " + SquareOf(hero) + DeviceEvents.Screen());
         }
 
         [Fact]
