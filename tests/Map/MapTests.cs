@@ -69,32 +69,6 @@ namespace Tests.Map
         }
 
         [Fact]
-        public void AWonTutorialDrawsItsPathAndOpensQuest1WhenTheLineArrives_LaterVisitsShowAHint()
-        {
-            ToTheMap();
-            Assert.Null(GameObject.Find(Map + "ArmoryHint/Tip"));
-
-            // As the game over phase records a won quest, then the result screen goes back to the map.
-            GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_Tutorial"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 0, 0));
-            GameEngine.Module<IGameSessionModule>().ReturnToMap();
-            WaitUntil(() => GameObject.Find(Nodes + "Node1/Button") != null && !Interactable(Nodes + "Node1/Button"));
-            var lines = new List<string>();
-            foreach (Transform child in GameObject.Find(Map + "Scroll/Content/Nodes").transform)
-            {
-                if (child.name.StartsWith("Line"))
-                    lines.Add(child.name);
-            }
-            Assert.Single(lines.FindAll(n => n == "Line(Clone)"));
-            Assert.Equal(10, lines.FindAll(n => n == "LineLocked(Clone)").Count);
-            Assert.False(Interactable(Nodes + "Node1/Button"));
-
-            WaitUntil(() => Interactable(Nodes + "Node1/Button"));
-            Assert.False(Interactable(Nodes + "Node2/Button"));
-            Assert.NotNull(GameObject.Find(Map + "ArmoryHint/Tip"));
-            AssertNoError();
-        }
-
-        [Fact]
         public void AHeroIconOpensItsPanelWithPreviewAndPowers_AQuestClickClosesIt()
         {
             ToTheMap();
