@@ -14,6 +14,9 @@ namespace Tests
     /// </summary>
     public abstract class ShippedGame : IDisposable
     {
+        /// <summary>The Steam user the test signs in.</summary>
+        protected const ulong SteamId = 76561190000000001;
+
         private readonly TextWriter console = Console.Out;
 
         /// <summary>The temp folder: Game_Data (its Resources are the shipped ones), Save and persistent.</summary>
@@ -57,7 +60,7 @@ namespace Tests
             Application.SetDataPath(data);
             Application.SetStreamingAssetsPath(Path.Combine(ShippedAssets(), "StreamingAssets"));
             Application.SetPersistentDataPath(Path.Combine(Root, "persistent"));
-            SteamManager.SignIn(76561190000000001, "Tester");
+            SteamManager.SignIn(SteamId, "Tester");
             Console.SetOut(Log);
 
             Program.BuildFirstScene();

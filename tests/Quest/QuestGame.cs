@@ -34,19 +34,7 @@ namespace Tests.Quest
         {
             StartToTheMainMenu();
             NewGameToTheMap();
-            Click("Map(Clone)/Scroll/Content/Nodes/Node1/Button");
-            WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Quest 1: The Cellar");
-            Click("Map(Clone)/QuestInfo/Start");
-            // Character selection's hero cards stand in the order of its heroIds.
-            string[] cards = { "ArtusCimber", "Asharra", "Birdsong", "Dragonbait" };
-            foreach (string hero in heroes)
-                Click("CharacterSelection(Clone)/Heroes/Hero" + System.Array.IndexOf(cards, hero) + "/NotSelected");
-            UnityEngine.Random.InitState(seed);
-            Click("CharacterSelection(Clone)/StartButton");
-            WaitFor("GameLoading(Clone)/Fill");
-            WaitFor("Narrative(Clone)/Centered", 1500);
-            CloseNarrative();
-            WaitForHeroTurn();
+            StartQuestOnTheMap("Node1/Button", "Quest 1: The Cellar", seed, heroes);
         }
 
         /// <summary>A narrative shown, closed with a key once its intro is done.</summary>
@@ -57,6 +45,16 @@ namespace Tests.Quest
             EngineLoop.RunFrames(15);
             DeviceEvents.Handle("key Space");
             WaitUntil(() => GameObject.Find("Narrative(Clone)") == null && !Phases.IsPaused);
+        }
+
+        /// <summary>The current hero walks to a square it can explore beyond, where one is in reach.</summary>
+        protected void WalkToAnEdge()
+        {
+            BaseHero hero = Phases.CurrentHero;
+            SquareId edge = Board.GetAvailableSquaresForMovement(hero, SquareOf(hero), hero.Speed)
+                .FirstOrDefault(s => Board.GetExplorableDirection(s).Count > 0);
+            if (edge != null)
+                Act(edge);
         }
 
         /// <summary>Runs frames until a hero may act in the hero phase.</summary>
@@ -145,14 +143,15 @@ namespace Tests.Quest
 
         /// <summary>
         /// On the map: the quest node at path (under the map's nodes), its Start once its title
-        /// shows, the party picked on character selection and its Start, as StartQuest01 does; ends
-        /// at the first hero turn.
+        /// shows, the party picked on character selection and its Start; the dice are seeded before the board is set
+        /// up. Ends at the first hero turn.
         /// </summary>
         protected void StartQuestOnTheMap(string node, string title, int seed, params string[] heroes)
         {
             Click("Map(Clone)/Scroll/Content/Nodes/" + node);
             WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == title);
             Click("Map(Clone)/QuestInfo/Start");
+            // Character selection's hero cards stand in the order of its heroIds.
             string[] cards = { "ArtusCimber", "Asharra", "Birdsong", "Dragonbait" };
             foreach (string hero in heroes)
                 Click("CharacterSelection(Clone)/Heroes/Hero" + System.Array.IndexOf(cards, hero) + "/NotSelected");
@@ -182,12 +181,7 @@ namespace Tests.Quest
                 BaseMonster monster = Phases.Heroes.SelectMany(h => h.Monsters).OfType<BaseMonster>().Where(m => !m.IsDead())
                     .OrderBy(m => Distance(hero, m)).FirstOrDefault();
                 if (monster == null)
-                {
-                    SquareId edge = Board.GetAvailableSquaresForMovement(hero, SquareOf(hero), hero.Speed)
-                        .FirstOrDefault(s => Board.GetExplorableDirection(s).Count > 0);
-                    if (edge != null)
-                        Act(edge);
-                }
+                    WalkToAnEdge();
                 else if (Distance(hero, monster) > 1)
                     Act(ReachableSquareNear(SquareOf(monster)));
                 if (monster != null && Phases.CurrentHero == hero && Phases.CanEndTurn && Phases.HeroCanDoAction && Distance(hero, monster) == 1

@@ -115,10 +115,7 @@ namespace Tests.Quest
             {
                 if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn)
                 {
-                    SquareId edge = Board.GetAvailableSquaresForMovement(Phases.CurrentHero, SquareOf(Phases.CurrentHero), Phases.CurrentHero.Speed)
-                        .FirstOrDefault(s => Board.GetExplorableDirection(s).Count > 0);
-                    if (edge != null)
-                        Act(edge);
+                    WalkToAnEdge();
                     if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn)
                         EndTurn();
                 }
@@ -137,10 +134,7 @@ namespace Tests.Quest
 
             for (int turn = 0; turn < 60 && !(Phases.CurrentPhase is GameOverPhase); turn++)
             {
-                SquareId edge = Board.GetAvailableSquaresForMovement(Phases.CurrentHero, SquareOf(Phases.CurrentHero), Phases.CurrentHero.Speed)
-                    .FirstOrDefault(s => Board.GetExplorableDirection(s).Count > 0);
-                if (edge != null)
-                    Act(edge);
+                WalkToAnEdge();
                 if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn)
                     EndTurn();
                 else

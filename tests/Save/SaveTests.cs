@@ -1,6 +1,5 @@
-using System;
+using System.Collections.Generic;
 using System.IO;
-using System.Runtime.CompilerServices;
 using Core.DataTypes;
 using Core.Interface;
 using Modules.Save;
@@ -13,50 +12,25 @@ namespace Tests.Save
     /// The game started as the Player starts it, with a Steam user signed in, over the shipped
     /// resources and bundles; the save folder is the temp one beside the data folder.
     /// </summary>
-    public class SaveTests : TestGame
+    public class SaveTests : ShippedGame
     {
-        private readonly TextWriter console = Console.Out;
-        private readonly StringWriter log = new StringWriter();
-        private readonly string saveFolder;
-
-        public SaveTests()
-        {
-            SignIn();
-            Directory.CreateSymbolicLink(Path.Combine(Application.dataPath, "Resources"), Path.Combine(Assets(), "Resources"));
-            Application.SetStreamingAssetsPath(Path.Combine(Assets(), "StreamingAssets"));
-            saveFolder = Directory.CreateDirectory(Path.Combine(Root, "Save")).FullName;
-            Console.SetOut(log);
-        }
-
-        public override void Dispose()
-        {
-            Console.SetOut(console);
-            base.Dispose();
-        }
-
-        private static string Assets([CallerFilePath] string here = "")
-        {
-            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(here), "..", "..", "Assets"));
-        }
-
         private void Write(string file, string json)
         {
-            File.WriteAllText(Path.Combine(saveFolder, file), EncryptorDecryptor.EncryptDecrypt(json));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(SaveFolder).FullName, file), EncryptorDecryptor.EncryptDecrypt(json));
         }
 
         private string Read(string file)
         {
-            return EncryptorDecryptor.EncryptDecrypt(File.ReadAllText(Path.Combine(saveFolder, file)));
+            return EncryptorDecryptor.EncryptDecrypt(File.ReadAllText(Path.Combine(SaveFolder, file)));
         }
 
         private void StartToMainMenu()
         {
-            Program.BuildFirstScene();
-            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("MainMenu(Clone)/Menu/MainMenuPanel") != null, 3000), log.ToString());
+            StartToTheMainMenu();
             EngineLoop.RunFrames(30);
         }
 
-        private void Click(string path)
+        private void ClickMenu(string path)
         {
             DeviceEvents.Handle("click MainMenu(Clone)/Menu/" + path);
             EngineLoop.RunFrames(30);
@@ -72,16 +46,16 @@ namespace Tests.Save
         {
             StartToMainMenu();
 
-            Click("MainMenuPanel/NewGameButton");
+            ClickMenu("MainMenuPanel/NewGameButton");
             DeviceEvents.Handle("click MainMenu(Clone)/Menu/NewGamePanel/Slot1/Empty/NewButton");
 
             Assert.NotNull(GameObject.Find("SaveSpinner(Clone)/Spinner"));
-            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), log.ToString());
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), Log.ToString());
             Assert.True(EngineLoop.RunUntil(() => GameObject.Find("SaveSpinner(Clone)/Spinner") == null, 60));
-            Assert.True(File.Exists(Path.Combine(saveFolder, "slot_SLOT_1.save")));
+            Assert.True(File.Exists(Path.Combine(SaveFolder, "slot_SLOT_1.save")));
             Assert.Contains("\"lastSelectedSlot\": 2", Read("main.save"));
             Assert.Equal(ESlots.SLOT_1, GameEngine.Module<ISaveModule>().SelectedSlot);
-            Assert.DoesNotContain("Exception", log.ToString());
+            Assert.DoesNotContain("Exception", Log.ToString());
         }
 
         [Theory]
@@ -93,14 +67,14 @@ namespace Tests.Save
             Write("slot_SLOT_0.save", "{\"steamId\": " + SteamId + "}");
             StartToMainMenu();
 
-            Click("MainMenuPanel/LoadGameButton");
-            Click("LoadGamePanel/Slot0/Used/DeleteButton");
+            ClickMenu("MainMenuPanel/LoadGameButton");
+            ClickMenu("LoadGamePanel/Slot0/Used/DeleteButton");
             Assert.Null(GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Used"));
-            Assert.True(File.Exists(Path.Combine(saveFolder, "slot_SLOT_0.save")));
-            Click(confirm ? "LoadGamePanel/Slot0/Delete/ConfirmButton" : "LoadGamePanel/Slot0/Delete/CancelButton");
+            Assert.True(File.Exists(Path.Combine(SaveFolder, "slot_SLOT_0.save")));
+            ClickMenu(confirm ? "LoadGamePanel/Slot0/Delete/ConfirmButton" : "LoadGamePanel/Slot0/Delete/CancelButton");
 
             Assert.Null(GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Delete"));
-            Assert.Equal(!confirm, File.Exists(Path.Combine(saveFolder, "slot_SLOT_0.save")));
+            Assert.Equal(!confirm, File.Exists(Path.Combine(SaveFolder, "slot_SLOT_0.save")));
             Assert.Equal(confirm, GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Empty") != null);
             Assert.Equal(!confirm, GameObject.Find("MainMenu(Clone)/Menu/LoadGamePanel/Slot0/Used") != null);
             Assert.Contains(confirm ? "\"slotsUsed\": 0" : "\"slotsUsed\": 1", Read("main.save"));
@@ -117,13 +91,13 @@ namespace Tests.Save
             Write("slot_SLOT_2.save", "{\"steamId\": " + SteamId + ", \"playerProgressionSave\": {\"level\": 7}}");
             StartToMainMenu();
 
-            Click(button);
+            ClickMenu(button);
             if (slot != null)
             {
-                Click(slot);
+                ClickMenu(slot);
             }
 
-            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), log.ToString());
+            Assert.True(EngineLoop.RunUntil(() => GameObject.Find("IntroductionScreen(Clone)") != null, 300), Log.ToString());
             Assert.Equal(ESlots.SLOT_2, GameEngine.Module<ISaveModule>().SelectedSlot);
             Assert.Equal(7, GameEngine.Module<IProgressionModule>().PlayerProgression.Level);
         }
@@ -163,6 +137,22 @@ namespace Tests.Save
             Assert.True(other.Exists("main"));
             save.Delete(new SaveId("game"));
             Assert.False(Directory.Exists(folder));
+        }
+
+        [Fact]
+        public void AHandleWritesABinaryFileAndReadsTheSameDataBack()
+        {
+            StartToTheMainMenu();
+            ISaveHandle<MCASave> handle = GameEngine.Module<ISaveModule>().GetMCASaveHandle();
+            var quests = new List<QuestId> { new QuestId("Quest_Tutorial"), new QuestId("Quest_01") };
+            Assert.False(handle.Exists("quests"));
+
+            handle.SaveBinaryFile("quests", quests);
+            Assert.True(handle.Exists("quests"));
+            List<QuestId> read = handle.LoadBinaryFile<List<QuestId>>("quests");
+            Assert.NotSame(quests, read);
+            Assert.Equal(quests, read);
+            AssertNoError();
         }
     }
 }
