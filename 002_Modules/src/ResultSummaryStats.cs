@@ -59,9 +59,9 @@ public class ResultSummaryStats : MonoBehaviour
         //set progression references
         newProgression = progression.CurrentQuestProgression;
         // The win is registered before the results show, so they compare with the records as they
-        // stood before it. An endless run is registered apart and compares with its quest's records.
+        // stood before it. An endless run is registered apart, by hero count, and compares with those.
         oldProgression = session.IsEndlessMode
-            ? progression.QuestProgression.GetProgression(session.CurrentQuestData.QuestId)
+            ? progression.EndlessProgression.PreviousProgression
             : progression.QuestProgression.PreviousProgression;
 
         //init visual

@@ -105,7 +105,8 @@ namespace Tests.Quest
 
         /// <summary>
         /// What a user does with the screen the game waits on: Continue on the encounter, a choice
-        /// in the quiet popup, a key on a narrative, Skip and Continue on the level-up screen.
+        /// in the quiet popup, a key on a narrative, Skip and Continue on the level-up screen, the
+        /// first item to scrap when an inventory is full.
         /// </summary>
         protected void Answer()
         {
@@ -113,7 +114,7 @@ namespace Tests.Quest
             if (++answerFrames % 20 != 0)
                 return;
             foreach (string button in new[] { Hud + "General/Phases/Encounter/Continue", "ItsQuietPopup(Clone)/Encounter",
-                "LevelUpScreen(Clone)/Panel/Phase1/Skip", "LevelUpScreen(Clone)/Panel/Phase2/Continue" })
+                "LevelUpScreen(Clone)/Panel/Phase1/Skip", "LevelUpScreen(Clone)/Panel/Phase2/Continue", "FullInventoryPopup(Clone)/Choices/HudDynamicSlot(Clone)" })
             {
                 if (GameObject.Find(button) != null)
                     DeviceEvents.Handle("click " + button);
@@ -153,8 +154,14 @@ namespace Tests.Quest
             Click("Map(Clone)/QuestInfo/Start");
             // Character selection's hero cards stand in the order of its heroIds.
             string[] cards = { "ArtusCimber", "Asharra", "Birdsong", "Dragonbait" };
+            // The last party stays picked; only the heroes it lacks are clicked.
             foreach (string hero in heroes)
-                Click("CharacterSelection(Clone)/Heroes/Hero" + System.Array.IndexOf(cards, hero) + "/NotSelected");
+            {
+                string card = "CharacterSelection(Clone)/Heroes/Hero" + System.Array.IndexOf(cards, hero);
+                WaitUntil(() => GameObject.Find(card + "/Selected") != null || GameObject.Find(card + "/NotSelected") != null);
+                if (GameObject.Find(card + "/NotSelected") != null)
+                    Click(card + "/NotSelected");
+            }
             UnityEngine.Random.InitState(seed);
             Click("CharacterSelection(Clone)/StartButton");
             WaitFor("GameLoading(Clone)/Fill");
@@ -166,9 +173,10 @@ namespace Tests.Quest
         /// <summary>
         /// Plays on as a user would until the game is over: a hero beside a living monster strikes
         /// it with its first power when that is ready, one that sees a monster walks to it, the
-        /// others walk to an edge to explore; then the turn ends.
+        /// others walk to an edge to explore while the party has explored fewer than explore tiles;
+        /// then the turn ends.
         /// </summary>
-        protected void PlayToTheEnd(int turns = 60)
+        protected void PlayToTheEnd(int turns = 60, int explore = int.MaxValue)
         {
             for (int turn = 0; turn < turns && !(Phases.CurrentPhase is GameOverPhase); turn++)
             {
@@ -181,7 +189,10 @@ namespace Tests.Quest
                 BaseMonster monster = Phases.Heroes.SelectMany(h => h.Monsters).OfType<BaseMonster>().Where(m => !m.IsDead())
                     .OrderBy(m => Distance(hero, m)).FirstOrDefault();
                 if (monster == null)
-                    WalkToAnEdge();
+                {
+                    if (Explored() < explore)
+                        WalkToAnEdge();
+                }
                 else if (Distance(hero, monster) > 1)
                     Act(ReachableSquareNear(SquareOf(monster)));
                 if (monster != null && Phases.CurrentHero == hero && Phases.CanEndTurn && Phases.HeroCanDoAction && Distance(hero, monster) == 1
@@ -201,6 +212,14 @@ namespace Tests.Quest
                 else
                     PlayUntilAHeroTurn();
             }
+        }
+
+        /// <summary>The tiles the party has explored in this quest.</summary>
+        protected static int Explored()
+        {
+            IProgressionModule progression = GameEngine.Module<IProgressionModule>();
+            return progression.HeroesProgression.GetSelectedHeroId().Sum(hero =>
+                progression.CurrentQuestProgression.GetCounterValue(CurrentQuestProgression.ECounterType.ETileExplored, hero));
         }
 
         private static int Distance(IEntity a, IEntity b)

@@ -28,12 +28,15 @@ namespace Modules.Progression
         public void RegisterNewProgression(int heroCount, QuestProgressionInfo info)
         {
             CheckIfEntryExist(heroCount);
+            PreviousProgression = endlessProgression[heroCount].GetInfo();
 
             RegisterNewScore(heroCount, LeaderboardConfig.LeaderboardType.Exploration, info.BestTileExplored);
             RegisterNewScore(heroCount, LeaderboardConfig.LeaderboardType.KillCount, info.BestKillCount);
             
             endlessProgression[heroCount].RegisterNewProgression(info);
         }
+
+        public QuestProgressionInfo PreviousProgression { get; private set; }
 
         /// <summary>
         /// The quest id is not used; the result depends only on the hero count.

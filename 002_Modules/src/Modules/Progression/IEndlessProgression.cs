@@ -12,6 +12,12 @@ namespace Modules.Progression
         /// </summary>
         void RegisterNewProgression(int heroCount, QuestProgressionInfo info);
         QuestProgressionInfo GetProgression(int heroCount, QuestId id);
+
+        /// <summary>
+        /// The best results of the last registered run's hero count as they stood before that
+        /// registration.
+        /// </summary>
+        QuestProgressionInfo PreviousProgression { get; }
         void SaveProgression();
         void OnSlotSaveLoaded(ESlots slot, SlotSave slotSave);
     }
