@@ -17,7 +17,6 @@ using Steamworks;
 using TMPro;
 using Torrotor.Framework.AssetBundle;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -33,6 +32,7 @@ namespace Tests.Options
         private const string Audio = "Panels/AudioPanel/";
         private const string Video = "Panels/VideoPanel/";
         private const string Controls = "Panels/ControlsPanel/";
+        private const string CheatRow = "CheatPanel(Clone)/Content/CheatRow(Clone)";
 
         public override void Dispose()
         {
@@ -72,18 +72,6 @@ namespace Tests.Options
             DeviceEvents.Handle("key " + key);
             EngineLoop.RunFrame();
             return GameEngine.Module<IInputModule>().IsInputUsed(InputRef.MoveCameraUp);
-        }
-
-        /// <summary>Clicks the cheat panel's row of that name (the rows share one name).</summary>
-        private static void ClickCheat(string name)
-        {
-            foreach (TextMeshProUGUI row in GameObject.Find("CheatPanel(Clone)/Content").GetComponentsInChildren<TextMeshProUGUI>())
-            {
-                if (row.text == name)
-                {
-                    ExecuteEvents.Execute(row.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-                }
-            }
         }
 
         [Fact]
@@ -229,19 +217,21 @@ namespace Tests.Options
             Assert.Null(GameObject.Find("CheatPanel(Clone)"));
 
             DeviceEvents.Handle("key LeftAlt+C");
-            WaitFor("CheatPanel(Clone)/Content/CheatRow(Clone)");
+            WaitFor(CheatRow);
             Assert.Contains("Category \"General\"", DeviceEvents.Screen());
-            ClickCheat("SpeedMode");
+            Assert.Contains("CheatRow(Clone)#2 \"SpeedMode\" [button]", DeviceEvents.Screen());
+            DeviceEvents.Handle("click " + CheatRow + "#2");
             Assert.Equal(5f, Time.timeScale);
-            ClickCheat("SpeedMode");
+            DeviceEvents.Handle("click " + CheatRow + "#2");
             Assert.Equal(1f, Time.timeScale);
-            ClickCheat("Reset Rate game popup apparition");
+            DeviceEvents.Handle("click " + CheatRow + "#3");
             Assert.False(GameEngine.Module<ISaveModule>().GameSave.RateGameDone);
 
             Click("CheatPanel(Clone)/Next");
             EngineLoop.RunFrame();
             Assert.Contains("Category \"Achievements\"", DeviceEvents.Screen());
-            ClickCheat("Reset All Achievements");
+            Assert.Contains("CheatRow(Clone)#1 \"Reset All Achievements\"", DeviceEvents.Screen());
+            DeviceEvents.Handle("click " + CheatRow + "#1");
             bool achieved;
             SteamUserStats.GetAchievement("ACH_NATURAL_20", out achieved);
             Assert.False(achieved);

@@ -1,6 +1,7 @@
 // Stand-in for the player's devices and screen: the Player and tests hand it one device event a line.
 //   click <path>   a pointer click on the active GameObject at that path ("Canvas/Panel/Button", as
-//                  GameObject.Find). A UI object (with a RectTransform, or under a Canvas) gets it
+//                  GameObject.Find; a segment after the first may be "Name#n", the n-th active child
+//                  of that name, counted from 1 as show prints it; a plain Name is the first). A UI object (with a RectTransform, or under a Canvas) gets it
 //                  through the EventSystem as a mouse gives it: pointer exit/enter where the hovered
 //                  object changes, then a click on the first object up the hierarchy that handles it.
 //                  A world object has the mouse pressed at its screen point (Camera.main) for the next
@@ -14,7 +15,8 @@
 //   key <KeyCode>  the key is down for the next frame; key <KeyCode>+<KeyCode> holds both keys.
 //   frames <n>     runs n frames.
 //   show           prints Screen(): the active UI, each active GameObject under an enabled Canvas
-//                  indented by depth, with its texts and the state of its controls.
+//                  indented by depth, with its texts and the state of its controls; siblings that share
+//                  a name get their index "#n" (from 1) after it, as a path names them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,7 +48,7 @@ namespace UnityEngine
                         Console.WriteLine("slide needs a path and a value: " + argument);
                     break;
                 case "hover":
-                    GameObject over = GameObject.Find(argument);
+                    GameObject over = Find(argument);
                     if (over != null)
                         MovePointer(over, new PointerEventData(EventSystem.current));
                     else
@@ -83,9 +85,43 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// The active GameObject at path, as GameObject.Find; a segment after the first may be "Name#n",
+        /// the n-th active child of that name (from 1) under the object the segments before it name.
+        /// </summary>
+        public static GameObject Find(string path)
+        {
+            string[] parts = path.Split('/');
+            int i = 1;
+            while (i < parts.Length && parts[i].IndexOf('#') < 0)
+                i++;
+            GameObject go = GameObject.Find(string.Join("/", parts, 0, i));
+            for (; go != null && i < parts.Length; i++)
+            {
+                string name = parts[i];
+                int hash = name.LastIndexOf('#');
+                int n;
+                if (hash < 0 || !int.TryParse(name.Substring(hash + 1), out n))
+                    n = 1;
+                else
+                    name = name.Substring(0, hash);
+                Transform found = null;
+                foreach (Transform child in go.transform)
+                {
+                    if (child.gameObject.activeSelf && child.name == name && --n == 0)
+                    {
+                        found = child;
+                        break;
+                    }
+                }
+                go = found != null ? found.gameObject : null;
+            }
+            return go;
+        }
+
         private static void Click(string path)
         {
-            GameObject target = GameObject.Find(path);
+            GameObject target = Find(path);
             if (target == null)
             {
                 Console.WriteLine("click: no active GameObject at " + path);
@@ -116,7 +152,7 @@ namespace UnityEngine
 
         private static void Slide(string path, float value)
         {
-            GameObject target = GameObject.Find(path);
+            GameObject target = Find(path);
             Slider slider = target != null ? target.GetComponent<Slider>() : null;
             if (slider == null)
             {
@@ -174,15 +210,16 @@ namespace UnityEngine
             foreach (GameObject go in GameObject.AllLive())
             {
                 if (go.transform.parent == null && go.activeInHierarchy)
-                    Print(go, -1, screen);
+                    Print(go, -1, "", screen);
             }
             return screen.ToString();
         }
 
         /// <summary>
-        /// Prints go and its active children at depth; depth is -1 until the first Canvas.
+        /// Prints go, with its index among siblings of its name, and its active children at depth;
+        /// depth is -1 until the first Canvas.
         /// </summary>
-        private static void Print(GameObject go, int depth, StringBuilder screen)
+        private static void Print(GameObject go, int depth, string index, StringBuilder screen)
         {
             Canvas canvas = go.GetComponent<Canvas>();
             if (canvas != null && !canvas.enabled)
@@ -191,14 +228,33 @@ namespace UnityEngine
                 depth = 0;
             if (depth >= 0)
             {
-                screen.Append(' ', depth * 2).Append(go.name).Append(Describe(go)).Append('\n');
+                screen.Append(' ', depth * 2).Append(go.name).Append(index).Append(Describe(go)).Append('\n');
                 depth++;
             }
             foreach (Transform child in go.transform)
             {
                 if (child.gameObject.activeSelf)
-                    Print(child.gameObject, depth, screen);
+                    Print(child.gameObject, depth, Index(child), screen);
             }
+        }
+
+        /// <summary>
+        /// "#n" when the active child shares its name with other active siblings: it is the n-th of
+        /// them (from 1); else "".
+        /// </summary>
+        private static string Index(Transform child)
+        {
+            int n = 0, count = 0;
+            foreach (Transform sibling in child.parent)
+            {
+                if (sibling.gameObject.activeSelf && sibling.name == child.name)
+                {
+                    count++;
+                    if (sibling == child)
+                        n = count;
+                }
+            }
+            return count > 1 ? "#" + n : "";
         }
 
         private static string Describe(GameObject go)
