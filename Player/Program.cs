@@ -34,10 +34,11 @@ public static class Program
         return 0;
     }
 
-    /// <summary>The first scene: the video RawImage with its AudioSource, the GameDebugConsole and the GameLauncher.</summary>
+    /// <summary>The first scene: the video RawImage with its AudioSource, the GameDebugConsole, the CursorLockInScreen and the GameLauncher.</summary>
     public static GameLauncher BuildFirstScene()
     {
         new GameObject("DebugConsole").AddComponent<GameDebugConsole>();
+        new GameObject("CursorLock").AddComponent<CursorLockInScreen>();
 
         var canvas = new GameObject("Canvas", typeof(RectTransform), typeof(Canvas));
         var video = new GameObject("VideoImage", typeof(RectTransform), typeof(RawImage), typeof(AudioSource));

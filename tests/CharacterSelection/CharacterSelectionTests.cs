@@ -50,6 +50,8 @@ namespace Tests.CharacterSelection
         {
             OpenCharacterSelection();
             Assert.Contains("Quest 1: The Cellar", DeviceEvents.Screen());
+            // Beside hit points, armour and speed, the surge value: 10 max hit points / 4.
+            WaitUntil(() => GameObject.Find(Screen + "Stats/Surge/Value").GetComponent<TMPro.TextMeshProUGUI>().text == "2");
             Assert.False(Interactable("StartButton"));
             // Level 1 unlocks two of the four slots; the others show their lock.
             Assert.Null(GameObject.Find(Screen + "Team/Slot1/Lock"));

@@ -80,6 +80,8 @@ namespace Tests.Map
             Assert.Equal("AsharraClass", GameObject.Find(Map + "HeroPanel/Class").GetComponent<Image>().sprite.name);
             Assert.Equal("Arcane Focus", Text(Map + "HeroPanel/Infos/AbilityTitle"));
             Assert.Equal("10", Text(Map + "HeroPanel/Infos/HitPoints"));
+            // The surge value: 10 max hit points / surge value 4, plus no bonus, at 100%.
+            Assert.Equal("2", Text(Map + "HeroPanel/Infos/Surge"));
             // The hero's visual is shown by the preview's camera rig, on the UI layer.
             GameObject visual = GameObject.Find("HeroRenderer(Clone)/Anchor/HeroVisual(Clone)");
             Assert.Equal(LayerMask.NameToLayer("UI"), visual.layer);

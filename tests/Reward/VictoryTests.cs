@@ -56,7 +56,8 @@ namespace Tests.Reward
             Assert.Equal("Continue", GameObject.Find(Chests + "Button/Label").GetComponent<TextMeshProUGUI>().text);
 
             // The results: the quest's 75 gold and 150 XP (60 came from the kill), its chest, the
-            // party's best hero and the other one on the Heroes tab; a first win beats every record.
+            // XP bar after the level-ups, the party's best hero and the other one on the Heroes tab;
+            // a first win beats every record.
             IPlayerProgression player = GameEngine.Module<IProgressionModule>().PlayerProgression;
             int gold = Owned("Gold");
             Click(Chests + "Button");
@@ -64,6 +65,8 @@ namespace Tests.Reward
             WaitUntil(() => Owned("Gold") == gold + 75);
             Assert.Equal(3, player.Level);
             Assert.Equal(5, player.Experience);
+            Assert.Equal("Tester - Level 3", Text(Result + "XpBar/Level"));
+            Assert.Equal("5 / 104 XP", Text(Result + "XpBar/Xp"));
             Assert.Equal("+75", Text(Result + "Summary/Loot/Gold"));
             Assert.Equal("x1", Text(Result + "Summary/Loot/Chests/ResultChest(Clone)/Count"));
             Assert.Equal("Quest 1: The Cellar", Text(Result + "QuestName"));

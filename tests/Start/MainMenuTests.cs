@@ -22,6 +22,10 @@ namespace Tests.Start
 
             Assert.Contains("New Game", DeviceEvents.Screen());
             Assert.True(File.Exists(Path.Combine(SaveFolder, "main.save")));
+            // The game's version and the bundles' version; the first scene's cursor lock kept and the cursor confined.
+            WaitUntil(() => DeviceEvents.Screen().Contains("Version \"1.0.0(1.0.0)\""));
+            Assert.NotNull(GameObject.Find("CursorLock"));
+            Assert.Equal(CursorLockMode.Confined, Cursor.lockState);
             AssertNoError();
         }
 
@@ -30,7 +34,11 @@ namespace Tests.Start
         {
             StartToTheMainMenu();
 
+            // A main-menu button plays its hover and click sounds.
+            DeviceEvents.Handle("hover MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
+            Assert.NotNull(GameObject.Find("SoundModule/SFX_Button_Hover"));
             Click("MainMenu(Clone)/Menu/MainMenuPanel/NewGameButton");
+            Assert.NotNull(GameObject.Find("SoundModule/SFX_Button_Click"));
             Click("MainMenu(Clone)/Menu/NewGamePanel/Slot0/Empty/NewButton");
             IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
             Assert.Equal(1, inventory.GetQuantity(new ItemId("Item_PotionOfHealing"), inventory.GetHeroInventoryId(EHero.ArtusCimber)));
