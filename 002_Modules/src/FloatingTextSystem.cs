@@ -4,7 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Rising HUD texts over world positions. Texts play one after another: the next one starts when
-/// the previous has risen past its own height, and each is destroyed when its duration runs out.
+/// the previous has risen past its own height, or when its duration runs out before that; each is
+/// destroyed when its duration runs out.
 /// </summary>
 public class FloatingTextSystem : MonoBehaviour
 {
@@ -14,6 +15,7 @@ public class FloatingTextSystem : MonoBehaviour
     private readonly List<FloatingTextItem> items = new List<FloatingTextItem>();
     private readonly Queue<FloatingTextItem> waitingItems = new Queue<FloatingTextItem>();
     private bool isNextAllowed = true;
+    private FloatingTextItem playing;
 
     public void AddFloatingText(Vector3 origin, string textToDisplay, FloatingTextItem.FloatingTextType type)
     {
@@ -39,6 +41,7 @@ public class FloatingTextSystem : MonoBehaviour
 
         items.Clear();
         waitingItems.Clear();
+        playing = null;
         isNextAllowed = true;
     }
 
@@ -48,11 +51,13 @@ public class FloatingTextSystem : MonoBehaviour
             return;
 
         isNextAllowed = false;
-        waitingItems.Dequeue().Play();
+        playing = waitingItems.Dequeue();
+        playing.Play();
     }
 
     private void OnNextTextAllowed()
     {
+        playing = null;
         isNextAllowed = true;
         PlayNext();
     }
@@ -61,5 +66,7 @@ public class FloatingTextSystem : MonoBehaviour
     {
         items.Remove(item);
         item.Dispose();
+        if (item == playing)
+            OnNextTextAllowed();
     }
 }

@@ -196,17 +196,18 @@ namespace Modules.Character
 		}
 
 		/// <summary>
-		/// Adds a HUD life bar anchored on lifeBarAnchor; a character with no life bar asset gets
-		/// none.
+		/// Adds a HUD life bar anchored on lifeBarAnchor; a character with no life bar asset, or
+		/// shown while no HUD is loaded (a hero on a menu screen), gets none.
 		/// </summary>
 		protected virtual IEnumerator InstantiateHpBar()
 		{
-			if (lifeBarAsset == null || string.IsNullOrEmpty(lifeBarAsset.AssetBundle))
+			var screenModule = GameEngine.Module<IScreenModule>();
+			if (lifeBarAsset == null || string.IsNullOrEmpty(lifeBarAsset.AssetBundle) || !screenModule.IsScreenLoaded(EScreen.Hud))
 			{
 				yield break;
 			}
 
-			var hudScreen = GameEngine.Module<IScreenModule>().GetScreen<HudScreen>(EScreen.Hud);
+			var hudScreen = screenModule.GetScreen<HudScreen>(EScreen.Hud);
 			yield return hudScreen.AddLifeBar(this, lifeBarAsset, lifeBarAnchor, (bar) => { lifeBar = bar; });
 
 			var hp = GetStatInfo(EStat.HitPoints);
