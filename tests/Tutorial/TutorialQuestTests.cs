@@ -183,7 +183,7 @@ namespace Tests.Tutorial
 
             // As a monster's blow takes its last hit points.
             BaseHero hero = Phases.CurrentHero;
-            hero.ReceiveDamage(HitPoints(hero), new DiceRoller.DiceRollResult(), null, EAttackTags.Melee | EAttackTags.Physical);
+            hero.ReceiveDamage(HitPoints(hero), new DiceRoller.DiceRollResult(), SpawnMonster(new SquareId(0, 1)), EAttackTags.Melee | EAttackTags.Physical);
 
             WaitFor(Hud + "General/SurgeHint/ToolTip/Title");
             Assert.Contains("Healing surge", DeviceEvents.Screen());
