@@ -1,46 +1,132 @@
+using System.Linq;
 using Core.DataTypes;
-using Core.Enum;
 using Core.Interface;
-using Modules.Progression;
+using Modules.GamePhases;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests.Quest
 {
     /// <summary>
-    /// A quest past the first, opened on the map by Quest_01's recorded win, played from its
-    /// node on the shipped data as Quest_01 is.
+    /// A quest past the first, opened on the map by the recorded wins of the quests before it,
+    /// played from its node on the shipped data to its win, its objective's text and counter
+    /// following the heroes' play.
     /// </summary>
     public class LaterQuestTests : QuestGame
     {
-        [Fact]
-        public void Quest2OpenedByQuest1sWinStartsFromItsNodeWithItsIntroductionAndReachesItsFirstHeroTurn()
+        /// <summary>
+        /// A new game on the map, the quests before it won, then its node, Start and two heroes, to
+        /// the first hero turn.
+        /// </summary>
+        private void StartLaterQuest(int number, string title)
         {
             StartToTheMainMenu();
             NewGameToTheMap();
             WaitUntil(() => GameObject.Find("TwoButtonPopup(Clone)") == null);
-            // As the game over phase records a won quest, then the result screen goes back to the map.
-            GameEngine.Module<IProgressionModule>().QuestProgression.RegisterNewProgression(new QuestId("Quest_01"), new QuestProgressionInfo(EDifficulty.Normal, 0f, 0, 0));
-            GameEngine.Module<IGameSessionModule>().ReturnToMap();
-            string node = "Map(Clone)/Scroll/Content/Nodes/Node2/Button";
-            WaitUntil(() => GameObject.Find(node) != null && GameObject.Find(node).GetComponent<Button>().interactable, 600);
+            string node = "Node" + number + "/Button";
+            RecordWinsThenTheMap(node, Enumerable.Range(1, number - 1).Select(n => "Quest_" + n.ToString("00")).ToArray());
+            StartQuestOnTheMap(node, title, 1, "ArtusCimber", "Dragonbait");
+            Assert.Equal("Quest_" + number.ToString("00"), GameEngine.Module<IGameSessionModule>().CurrentQuestData.QuestId.ToString());
+        }
 
-            Click(node);
-            WaitUntil(() => GameObject.Find("Map(Clone)/QuestInfo/Title")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Quest 2: The Sewers");
-            Click("Map(Clone)/QuestInfo/Start");
-            Click("CharacterSelection(Clone)/Heroes/Hero0/NotSelected");
-            Click("CharacterSelection(Clone)/Heroes/Hero3/NotSelected");
-            Click("CharacterSelection(Clone)/StartButton");
-            WaitFor("Narrative(Clone)/Centered", 1500);
-            Assert.Contains("The sewers stink of rot.", DeviceEvents.Screen());
+        /// <summary>The start tile's item beside the current hero: left of the left spawner, right of the right one.</summary>
+        private static SquareId ItemBeside()
+        {
+            return new SquareId(SquareOf(Phases.CurrentHero).x == 1 ? 0 : 3, 1);
+        }
+
+        private static string Objective(string text, int count, int max)
+        {
+            return text + " (<color=#ffe390>" + count + "</color>/" + max + ")";
+        }
+
+        private static void AssertObjective(string text, int count, int max)
+        {
+            Assert.Contains(Objective(text, count, max), DeviceEvents.Screen());
+        }
+
+        /// <summary>A click on the start tile's item beside the current hero, until the objective counts it.</summary>
+        private void UseItemBeside(string objective, int count, int max = 2)
+        {
+            ClickSquare(ItemBeside());
+            WaitUntil(() => DeviceEvents.Screen().Contains(Objective(objective, count, max)), 600, "not counted");
+        }
+
+        private void AssertWon()
+        {
+            WaitUntil(() => Phases.Win, 600, "no win");
+            WaitFor(Hud + "Victory/Title", 600);
+            AssertNoError();
+        }
+
+        [Theory]
+        [InlineData(2, "Quest 2: The Sewers", "Collect 2 lost relics")]
+        [InlineData(3, "Quest 3: The Crypt", "Light 2 braziers")]
+        [InlineData(4, "Quest 4: The Forest Road", "Disarm 2 snares")]
+        public void EachHeroUsesTheStartTilesItemBesideIt_TheCounterFollowsToTheWin(int quest, string title, string objective)
+        {
+            StartLaterQuest(quest, title);
+            AssertObjective(objective, 0, 2);
+
+            UseItemBeside(objective, 1);
+            WaitForHeroTurn();
+            EndTurn();
+            UseItemBeside(objective, 2);
+            AssertWon();
+        }
+
+        [Fact]
+        public void Quest5_TheHeroesExploreUntilTheyFindTwoChambers()
+        {
+            StartLaterQuest(5, "Quest 5: The Old Mine");
+            AssertObjective("Find 2 chambers", 0, 2);
+
+            bool oneFound = false;
+            for (int turn = 0; turn < 20 && !Phases.GameOver; turn++)
+            {
+                WalkToAnEdge();
+                if (Phases.CurrentPhase is HeroPhase && Phases.CanEndTurn)
+                    EndTurn();
+                else
+                    PlayUntilAHeroTurn();
+                oneFound |= DeviceEvents.Screen().Contains("Find 2 chambers (<color=#ffe390>1</color>/2)");
+            }
+            Assert.True(oneFound);
+            AssertWon();
+        }
+
+        [Fact]
+        public void Quest6_TheOpenedChestBringsTheAmbush_TheHeroesHoldOutTwoTurns()
+        {
+            StartLaterQuest(6, "Quest 6: The Ruined Keep");
+            Assert.Contains("Open the keep's chest", DeviceEvents.Screen());
+            if (SquareOf(Phases.CurrentHero).x != 2)
+                EndTurn();
+
+            ClickSquare(new SquareId(3, 1));
             CloseNarrative();
             WaitForHeroTurn();
+            AssertObjective("Hold out for 2 turns", 0, 2);
+            EndTurn();
+            Assert.Contains("## Encounter ## InGame/Encounters/Ambush/Name_ID", Log.ToString());
+            AssertObjective("Hold out for 2 turns", 1, 2);
+            EndTurn();
+            AssertWon();
+        }
 
-            Assert.Equal("Quest_02", GameEngine.Module<IGameSessionModule>().CurrentQuestData.QuestId.ToString());
-            Assert.Equal(2, Phases.Heroes.Count);
-            Assert.Contains("Defeat a monster", DeviceEvents.Screen());
-            AssertNoError();
+        [Fact]
+        public void Quest7_TheVaultsSearchCountsItsRelicAndItsChest()
+        {
+            StartLaterQuest(7, "Quest 7: The Swamp");
+            AssertObjective("Search the vault", 0, 2);
+            Assert.Contains("Find the relic", DeviceEvents.Screen());
+            Assert.Contains("Open the chest", DeviceEvents.Screen());
+
+            UseItemBeside("Search the vault", 1);
+            WaitForHeroTurn();
+            EndTurn();
+            UseItemBeside("Search the vault", 2);
+            AssertWon();
         }
     }
 }

@@ -464,7 +464,12 @@ namespace Modules.GamePhases
 
 			isSettingPhase = true;
 			CanQuit = false;
+			bool wasOver = gameOver;
 			yield return StartCoroutine(EndCurrentPhase());
+			// OnPhaseEnd's listeners may end the game (a turn counted at the villain phase's end),
+			// so the phase asked for then gives way to the game over.
+			if (!wasOver && gameOver)
+				phase = EPhase.Game_Over;
 			currentPhase = CreatePhase(phase);
 			if (currentPhase != null)
 			{
