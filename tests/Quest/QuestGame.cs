@@ -103,12 +103,20 @@ namespace Tests.Quest
 
         private int answerFrames;
 
+        /// <summary>The narratives' texts Answer has read and closed, in order.</summary>
+        protected readonly System.Collections.Generic.List<string> Narratives = new System.Collections.Generic.List<string>();
+
+        /// <summary>What the test watches on the screen each frame Answer runs.</summary>
+        protected System.Action Watch;
+
         /// <summary>
         /// What a user does with the screen the game waits on: Continue on the encounter, a choice
-        /// in the quiet popup, a key on a narrative, Skip and Continue on the level-up screen.
+        /// in the quiet popup, a key on a narrative (its text kept in Narratives), Skip and Continue
+        /// on the level-up screen.
         /// </summary>
         protected void Answer()
         {
+            Watch?.Invoke();
             // A click or key every few frames, once the screen's intro is done.
             if (++answerFrames % 20 != 0)
                 return;
@@ -118,8 +126,13 @@ namespace Tests.Quest
                 if (GameObject.Find(button) != null)
                     DeviceEvents.Handle("click " + button);
             }
-            if (GameObject.Find("Narrative(Clone)/Centered") != null)
-                DeviceEvents.Handle("key Space");
+            GameObject narrative = GameObject.Find("Narrative(Clone)/Centered");
+            if (narrative == null)
+                return;
+            string text = narrative.GetComponent<TMPro.TextMeshProUGUI>().text;
+            if (Narratives.LastOrDefault() != text)
+                Narratives.Add(text);
+            DeviceEvents.Handle("key Space");
         }
 
         /// <summary>Of the squares the hero can walk to this turn, the nearest to target.</summary>
@@ -164,8 +177,8 @@ namespace Tests.Quest
         }
 
         /// <summary>
-        /// Plays on as a user would until the game is over: a hero beside a living monster strikes
-        /// it with its first power when that is ready, one that sees a monster walks to it, the
+        /// Plays on as a user would until the game is over: a hero beside a living monster or villain
+        /// strikes it with its first power when that is ready, one that sees one walks to it, the
         /// others walk to an edge to explore; then the turn ends.
         /// </summary>
         protected void PlayToTheEnd(int turns = 60)
@@ -178,7 +191,7 @@ namespace Tests.Quest
                     continue;
                 }
                 BaseHero hero = Phases.CurrentHero;
-                BaseMonster monster = Phases.Heroes.SelectMany(h => h.Monsters).OfType<BaseMonster>().Where(m => !m.IsDead())
+                BaseMonster monster = Phases.Heroes.SelectMany(h => h.Monsters).Concat(Phases.Bosses).OfType<BaseMonster>().Where(m => !m.IsDead())
                     .OrderBy(m => Distance(hero, m)).FirstOrDefault();
                 if (monster == null)
                     WalkToAnEdge();
