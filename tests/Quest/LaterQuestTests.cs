@@ -13,8 +13,9 @@ using Xunit;
 namespace Tests.Quest
 {
     /// <summary>
-    /// A quest past the first, opened on the map by Quest_01's recorded win, played from its
-    /// node on the shipped data as Quest_01 is.
+    /// A quest past the first, opened on the map by the recorded wins before it, played from its
+    /// node on the shipped data as Quest_01 is: each narrative read and closed as it comes, to the
+    /// quest's win.
     /// </summary>
     public class LaterQuestTests : QuestGame
     {
