@@ -31,12 +31,6 @@ namespace Tests.Quest
             Assert.Equal("Quest_" + number.ToString("00"), GameEngine.Module<IGameSessionModule>().CurrentQuestData.QuestId.ToString());
         }
 
-        /// <summary>The start tile's item beside the current hero: left of the left spawner, right of the right one.</summary>
-        private static SquareId ItemBeside()
-        {
-            return new SquareId(SquareOf(Phases.CurrentHero).x == 1 ? 0 : 3, 1);
-        }
-
         private static string Objective(string text, int count, int max)
         {
             return text + " (<color=#ffe390>" + count + "</color>/" + max + ")";
@@ -47,10 +41,13 @@ namespace Tests.Quest
             Assert.Contains(Objective(text, count, max), DeviceEvents.Screen());
         }
 
-        /// <summary>A click on the start tile's item beside the current hero, until the objective counts it.</summary>
+        /// <summary>
+        /// A click on the start tile's count-th item, the two side by side amid its spawners so
+        /// each hero stands beside both, until the objective counts it.
+        /// </summary>
         private void UseItemBeside(string objective, int count, int max = 2)
         {
-            ClickSquare(ItemBeside());
+            ClickSquare(new SquareId(count, 1));
             WaitUntil(() => DeviceEvents.Screen().Contains(Objective(objective, count, max)), 600, "not counted");
         }
 
