@@ -20,7 +20,7 @@ namespace Tests.Inventory
         [Fact]
         public void AChestOpenedWithAFullInventory_TheClickedHeldItemIsScrappedIntoMaterials_TheLootTakesItsPlace()
         {
-            StartQuest01(3, "ArtusCimber", "Dragonbait");
+            StartQuest01(5, "ArtusCimber", "Dragonbait");
             BaseHero hero = Phases.CurrentHero;
             IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
             // Four daggers found beside the healing potion fill the hero's slots.

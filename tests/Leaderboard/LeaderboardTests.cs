@@ -41,7 +41,7 @@ namespace Tests.Leaderboard
         /// </summary>
         private void Run(int explore, params string[] heroes)
         {
-            StartQuestOnTheMap("Endless", "Endless Dungeon", 2, heroes);
+            StartQuestOnTheMap("Endless", "Endless Dungeon", 1, heroes);
             PlayToTheEnd(200, explore);
             ToTheResults();
         }

@@ -33,7 +33,7 @@ namespace Tests.Phases
         [Fact]
         public void ATurnThatFindsNoTileDrawsAnEncounter_ItsCardShown_ContinuePlaysItOnTheHero()
         {
-            StartQuest01(2, "ArtusCimber", "Dragonbait");
+            StartQuest01(3, "ArtusCimber", "Dragonbait");
             BaseHero hero = Phases.CurrentHero;
 
             Click(HeroSection + "EndTurn");
@@ -50,7 +50,7 @@ namespace Tests.Phases
         [Fact]
         public void InTheQuietTheHeroPicksAMonster_ItComesForThatHero()
         {
-            StartQuest01(5, "ArtusCimber", "Dragonbait");
+            StartQuest01(37, "ArtusCimber", "Dragonbait");
             BaseHero hero = Phases.CurrentHero;
 
             Click(HeroSection + "EndTurn");
