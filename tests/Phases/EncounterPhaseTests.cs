@@ -13,8 +13,9 @@ using Xunit;
 namespace Tests.Phases
 {
     /// <summary>
-    /// A quest's ambush event, which no shipped quest holds: it plays its encounter before each
-    /// villain phase until disposed. The encounter a villain phase draws is VillainPhaseTests'.
+    /// A quest's ambush event plays its encounter before each villain phase until disposed, which no
+    /// play shows: Quest 6's ambush, from its chest objective, is LaterQuestTests'. The encounter a
+    /// villain phase draws is VillainPhaseTests'.
     /// </summary>
     public class EncounterPhaseTests : PhasesGame
     {

@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using Core.DataTypes;
+using Core.Enum;
 using Core.Interface;
 using Modules.Character;
 using Modules.GamePhases;
+using Modules.Progression;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +14,8 @@ namespace Tests.Quest
     /// <summary>
     /// A quest past the first, opened on the map by the recorded wins of the quests before it,
     /// played from its node on the shipped data to its win, its objective's text and counter
-    /// following the heroes' play, each narrative read and closed as it comes.
+    /// following the heroes' play, each narrative read and closed as it comes; the final quest's
+    /// first win shows the outro.
     /// </summary>
     public class LaterQuestTests : QuestGame
     {
@@ -175,7 +178,7 @@ namespace Tests.Quest
         }
 
         [Fact]
-        public void Quest11sGuardianSpawnsWithItsNarrativeMusicAndName_TakesItsTurns_ItsDeathWinsTheQuest()
+        public void Quest11sGuardianSpawnsWithItsNarrativeMusicAndName_TakesItsTurns_ItsDeathWinsTheQuest_TheFirstWinShowsTheOutro()
         {
             StartLaterQuest(11, "Quest 11: The Final Lair");
             bool named = false, bossMusic = false;
@@ -199,7 +202,32 @@ namespace Tests.Quest
             Assert.True(guardian.IsDead());
             Assert.Equal(new[] { "The Lair Guardian rises from its throne.", "The Lair Guardian crumbles to dust." }, Narratives);
             Assert.True(Phases.Win);
+
+            // The final quest's first win at a difficulty shows the outro (kept in the slot), which a
+            // key closes into the chest screen.
             WaitFor("OutroScreen(Clone)/Text", 600);
+            Assert.Contains("The final lair falls silent.", DeviceEvents.Screen());
+            EngineLoop.RunFrames(30);
+            Assert.Null(GameObject.Find("OpenChestScreen(Clone)"));
+            DeviceEvents.Handle("key Space");
+            WaitFor("OpenChestScreen(Clone)/Title/Text", 600);
+            WaitUntil(() => GameObject.Find("OutroScreen(Clone)") == null);
+            IQuestProgression quests = GameEngine.Module<IProgressionModule>().QuestProgression;
+            Assert.True(quests.IsOutroScreenShown(EDifficulty.Normal));
+            Assert.False(quests.IsOutroScreenShown(EDifficulty.Hard));
+
+            // The results' Restart plays the quest again; its win shows the chests alone.
+            OpenTheChestsToTheResults();
+            CloseTheLevelUps();
+            UnityEngine.Random.InitState(1);
+            Click("Result(Clone)/Restart");
+            WaitFor("GameLoading(Clone)/Fill", 600);
+            CloseNarrative();
+            WaitForHeroTurn();
+            PlayToTheEnd();
+            Assert.True(Phases.Win);
+            WaitFor("OpenChestScreen(Clone)/Title/Text", 600);
+            Assert.Null(GameObject.Find("OutroScreen(Clone)"));
             AssertNoError();
         }
     }

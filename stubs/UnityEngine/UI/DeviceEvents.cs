@@ -1,7 +1,8 @@
 // Stand-in for the player's devices and screen: the Player and tests hand it one device event a line.
 //   click <path>   a pointer click on the active GameObject at that path ("Canvas/Panel/Button", as
 //                  GameObject.Find; a segment after the first may be "Name#n", the n-th active child
-//                  of that name, counted from 1 as show prints it; a plain Name is the first). A UI object (with a RectTransform, or under a Canvas) gets it
+//                  of that name, counted from 1 as show prints it; a plain Name is the first). A UI
+//                  object (with a RectTransform, or under a Canvas) gets it
 //                  through the EventSystem as a mouse gives it: pointer exit/enter where the hovered
 //                  object changes, then a click on the first object up the hierarchy that handles it.
 //                  A world object has the mouse pressed at its screen point (Camera.main) for the next
