@@ -80,6 +80,7 @@ namespace Tests.Armory
             Click(Screen + "EquipmentPanel/CraftButton");
             // The popup shows the result, then its close button.
             WaitFor(Screen + "CraftingPopup/CloseButton");
+            Assert.DoesNotContain("no sound with id", Log.ToString());
 
             Assert.Equal(new[] { 50, 1, 0 }, new[] { Held(Gold), Held(Metal), Held(new ItemId("Wood")) });
             Assert.Contains(new ItemId("FineWeapon"), Equipped(EHero.Dragonbait));

@@ -7,6 +7,7 @@ using Modules.Character;
 using Modules.GamePhases;
 using Modules.Traps;
 using Tests.Quest;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Board
@@ -70,9 +71,9 @@ namespace Tests.Board
         }
 
         [Theory]
-        [InlineData(2, "disarmed", 10)]
-        [InlineData(1, "triggered", 8)]
-        public void AClickOnThePitBesideTheHeroRollsToDisarmItForTheAction_AFailedRollSetsItOff(int dice, string result, int hitPoints)
+        [InlineData(2, "disarmed", 10, "Disarmed")]
+        [InlineData(1, "triggered", 8, "Triggered")]
+        public void AClickOnThePitBesideTheHeroRollsToDisarmItForTheAction_AFailedRollSetsItOff(int dice, string result, int hitPoints, string text)
         {
             StartQuest01(1, "ArtusCimber", "Dragonbait");
             BaseHero hero = Phases.CurrentHero;
@@ -83,6 +84,8 @@ namespace Tests.Board
             WaitUntil(() => !Pit.Armed && Phases.CanEndTurn);
 
             Assert.Equal(new[] { result }, traps);
+            // Its floating text rises over the board.
+            Assert.Contains("Text \"" + text + "\"", DeviceEvents.Screen());
             Assert.Equal(square, SquareOf(hero));
             Assert.Equal(hitPoints, HitPoints(hero));
             Assert.False(Phases.HeroCanDoAction);
@@ -91,9 +94,9 @@ namespace Tests.Board
         }
 
         [Theory]
-        [InlineData(2, "dodged", 10)]
-        [InlineData(5, "triggered", 8)]
-        public void WalkingIntoThePitRollsToDodge_ADodgeLeavesItArmed_AFailedRollSetsItOff(int dice, string result, int hitPoints)
+        [InlineData(2, "dodged", 10, "Dodged")]
+        [InlineData(5, "triggered", 8, "Triggered")]
+        public void WalkingIntoThePitRollsToDodge_ADodgeLeavesItArmed_AFailedRollSetsItOff(int dice, string result, int hitPoints, string text)
         {
             StartQuest01(3, "ArtusCimber", "Dragonbait");
             BaseHero hero = Phases.CurrentHero;
@@ -105,6 +108,8 @@ namespace Tests.Board
 
             Assert.Equal(PitSquare, SquareOf(hero));
             Assert.Equal(new[] { result }, traps);
+            // Its floating text rises over the board.
+            Assert.Contains("Text \"" + text + "\"", DeviceEvents.Screen());
             Assert.Equal(hitPoints, HitPoints(hero));
             Assert.Equal(result == "dodged", Pit.Armed);
             AssertNoError();

@@ -53,6 +53,8 @@ namespace Tests.Misc
             Assert.Equal(new[] { "Dragonbait IconHero_Dragonbait", "ArtusCimber IconPlaceholder" }, TurnOrder());
             DeviceEvents.Handle("hover " + Hud + "Player/Powers/Slot0");
             Assert.Contains("ToolTip(Clone)\n  Title \"Smite\"\n  Description \"Deals 3 damage to an enemy.\"", DeviceEvents.Screen());
+            DeviceEvents.Handle("hover " + Hud + "General/Adrenaline/Activate");
+            Assert.Equal(new[] { "Adrenaline", "Defeat monsters to fill the gauge. A rush now lasts 0 turns." }, Texts("General/Adrenaline/ToolTip"));
 
             // The first hero's walk explores a tile, whose monster hexes the party.
             Act(new SquareId(SquareOf(first).x, 3));
@@ -67,6 +69,7 @@ namespace Tests.Misc
             WaitUntil(() => LifeBarOf(second) == "10/10" && Phases.CanEndTurn);
             Act(new SquareId(2, 2));
             Assert.Contains("Artus Cimber sets off a trap", Texts("Log/Lines"));
+            Assert.Contains("Triggered", Texts("Texts"));
             PlayUntilAHeroTurn();
 
             // The first strikes the monster down: its damage text rises, the experience's follows.

@@ -164,6 +164,8 @@ namespace Tests.Options
             OpenOptions();
             Slider language = Find<Slider>(Video + "Language/LanguageSlider");
             Assert.Equal("Main SDF", Find<TextMeshProUGUI>("Version").font.name);
+            // The game's version, as the main menu shows it.
+            Assert.StartsWith((string)GameEngine.Version + "[r.", Find<TextMeshProUGUI>("Version").text);
 
             DeviceEvents.Handle("slide " + Option + Video + "Language/LanguageSlider " + LocalizationManager.GetAllLanguages().IndexOf("French"));
             Assert.False(language.interactable);

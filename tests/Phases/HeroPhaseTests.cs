@@ -50,6 +50,7 @@ namespace Tests.Phases
             // The full gauge is the third level: all of it for a rush of three turns.
             Click(Hud + "General/Adrenaline/Activate");
             WaitUntil(() => hero.HasStatus(new StatusDataId("AdrenalineRush")));
+            Assert.Contains("Text \"Adrenaline rush\"", DeviceEvents.Screen());
             Assert.Equal(0, Session.GetAdrenalineInfo().adrenaline);
             Assert.Equal(30, Session.GetReservedAdrenaline());
 
@@ -78,6 +79,7 @@ namespace Tests.Phases
             WaitUntil(() => HitPoints(hero) == 10 && Phases.CanEndTurn);
 
             Assert.Equal(0, Inventory.GetQuantity(potion, hero.InventoryId));
+            Assert.Contains("GameAnalytics: resource Sink 1 item_potionofhealing (item:use)", Log.ToString());
             Assert.False(Phases.HeroCanDoAction);
             Assert.True(Phases.HeroCanMove);
             AssertNoError();

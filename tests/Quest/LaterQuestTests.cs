@@ -125,6 +125,7 @@ namespace Tests.Quest
             Assert.Contains("Open the chest", DeviceEvents.Screen());
 
             UseItemBeside("Search the vault", 1);
+            Assert.Contains("GameAnalytics: design reward:quest_item:item_relic", Log.ToString());
             WaitForHeroTurn();
             EndTurn();
             UseItemBeside("Search the vault", 2);
@@ -181,13 +182,14 @@ namespace Tests.Quest
         public void Quest11sGuardianSpawnsWithItsNarrativeMusicAndName_TakesItsTurns_ItsDeathWinsTheQuest_TheFirstWinShowsTheOutro()
         {
             StartLaterQuest(11, "Quest 11: The Final Lair");
-            bool named = false, bossMusic = false;
+            bool named = false, bossMusic = false, boltLogged = false;
             var spells = new List<string>();
             BaseVillain guardian = null;
             Watch = () =>
             {
                 named |= GameObject.Find(Hud + "VilainName/Text")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Lair Guardian";
                 bossMusic |= Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip?.name == "MUSIC_BossFight_In");
+                boltLogged |= GameObject.Find(Hud + "Log/Lines")?.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.Contains(" casts Guardian bolt on ")) == true;
                 if (guardian == null && Phases.Bosses.Count > 0)
                 {
                     guardian = (BaseVillain)Phases.Bosses[0];
@@ -198,6 +200,7 @@ namespace Tests.Quest
 
             Assert.True(named);
             Assert.True(bossMusic);
+            Assert.True(boltLogged);
             Assert.Contains("GuardianBolt in the villain phase", spells);
             Assert.True(guardian.IsDead());
             Assert.Equal(new[] { "The Lair Guardian rises from its throne.", "The Lair Guardian crumbles to dust." }, Narratives);

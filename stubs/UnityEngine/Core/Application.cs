@@ -100,7 +100,7 @@ namespace UnityEngine
             get { return RuntimePlatform.LinuxPlayer; }
         }
 
-        public static string version { get; set; } = "1.0";
+        public static string version { get; set; } = "1.0.0";
 
         public static string productName { get; set; } = "Game";
 
