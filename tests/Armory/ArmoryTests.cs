@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Core.DataTypes;
 using Core.Enum;
 using Core.Interface;
@@ -14,7 +16,7 @@ namespace Tests.Armory
 {
     /// <summary>
     /// The armory on the shipped data, from a new game's map: opened on a hero, its equipment tabs
-    /// equip and craft, as clicks do.
+    /// list the five rarities, equip and craft, as clicks do; crafts unlock their achievements.
     /// </summary>
     public class ArmoryTests : ShippedGame
     {
@@ -59,6 +61,21 @@ namespace Tests.Armory
             }
         }
 
+        /// <summary>Crafts the tab's item as clicks do and closes the popup.</summary>
+        private void Craft(string tab, string item)
+        {
+            Click(Screen + "Tabs/" + tab);
+            Click(Screen + "EquipmentPanel/" + item);
+            Click(Screen + "EquipmentPanel/CraftButton");
+            Click(Screen + "CraftingPopup/CloseButton");
+        }
+
+        /// <summary>The achievements unlocked so far, in the order they first were.</summary>
+        private string[] Achievements()
+        {
+            return Regex.Matches(Log.ToString(), "Achievement unlocked : (\\w+)").Select(m => m.Groups[1].Value).Distinct().ToArray();
+        }
+
         private static int Held(ItemId item)
         {
             IInventoryModule inventory = GameEngine.Module<IInventoryModule>();
@@ -89,6 +106,33 @@ namespace Tests.Armory
             // The shown hero wears it: the info tab's damage counts the weapon's bonus.
             Click(Screen + "Tabs/Info");
             Assert.Equal("110", Text("InfoPanel/Stats/DamageMultiplier/Value"));
+            Assert.Equal(new[] { "ACH_FIRST_CRAFT" }, Achievements());
+
+            // Each tab lists after its Common item one of the other rarities; every hero has one of
+            // each rarity to craft.
+            string[] tabs = { "MainWeapon", "SecondaryWeapon", "Armors", "Accessories" };
+            string[] rarities = { "Uncommon", "Rare", "Very rare", "Legendary" };
+            for (int i = 0; i < tabs.Length; i++)
+            {
+                Click(Screen + "Tabs/" + tabs[i]);
+                Click(Screen + "EquipmentPanel/Item1");
+                Assert.Contains(">" + rarities[i] + "<", Text("EquipmentPanel/Rarity"));
+            }
+            IArmoryModule armory = GameEngine.Module<IArmoryModule>();
+            Assert.All(new[] { EHero.ArtusCimber, EHero.Asharra, EHero.Birdsong, EHero.Dragonbait }, hero => Assert.All(
+                (ERarity[])Enum.GetValues(typeof(ERarity)), rarity => Assert.False(armory.IsAllUnlocked(hero, rarity))));
+
+            // The hero's last Common item completes its Common set alone, its Uncommon item the
+            // Uncommon one.
+            armory.Unlock(EHero.Dragonbait, new ItemId("FineOffhand"));
+            armory.Unlock(EHero.Dragonbait, new ItemId("ReinforcedArmor"));
+            Loot(("Metal", 2), ("Wood", 2), ("Leather", 1), ("Gem", 1), ("Gold", 25));
+            Craft("Accessories", "Item0");
+            Assert.Equal(new[] { "ACH_FIRST_CRAFT", "ACH_CRAFT_DRAGONBAIT_COMMON" }, Achievements());
+            Craft("MainWeapon", "Item1");
+            Assert.Equal(new[] { "ACH_FIRST_CRAFT", "ACH_CRAFT_DRAGONBAIT_COMMON", "ACH_CRAFT_DRAGONBAIT_UNCOMMON" }, Achievements());
+            Click(Screen + "Tabs/Info");
+            Assert.Equal("120", Text("InfoPanel/Stats/DamageMultiplier/Value"));
             AssertNoError();
         }
 
