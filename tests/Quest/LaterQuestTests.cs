@@ -54,6 +54,15 @@ namespace Tests.Quest
             WaitUntil(() => DeviceEvents.Screen().Contains(Objective(objective, count, max)), 600, "not counted");
         }
 
+        /// <summary>The quest's environment: its board scene, its ambience and music playing, not the other's.</summary>
+        private static void AssertBoardAndMusic(string scene, string environment)
+        {
+            Assert.Equal(scene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.NotNull(GameObject.Find("SoundModule/MUSIC_Ambient_" + environment));
+            Assert.NotNull(GameObject.Find("SoundModule/MUSIC_OOC_" + environment));
+            Assert.Null(GameObject.Find("SoundModule/MUSIC_Ambient_" + (environment == "Jungle" ? "Dungeon" : "Jungle")));
+        }
+
         private void AssertWon()
         {
             WaitUntil(() => Phases.Win, 600, "no win");
@@ -135,6 +144,7 @@ namespace Tests.Quest
         public void Quest8sFirstCryptTileShowsItsNarrative_ThenTheQuestIsWon()
         {
             StartLaterQuest(8, "Quest 8: The Temple");
+            AssertBoardAndMusic("BoardGame", "Dungeon");
             PlayToTheEnd();
             Assert.True(Phases.Win);
             Assert.Equal(new[] { "Smoke curls from a crypt. Something stirs inside.", "The path is clear. Find the way out." }, Narratives);
@@ -145,8 +155,14 @@ namespace Tests.Quest
         public void Quest9sFirstBlowOnAWarriorShowsItsNarrative_ItsWinShowsTheVictorysBeforeTheChests()
         {
             StartLaterQuest(9, "Quest 9: The Jungle Gate");
+            AssertBoardAndMusic("BoardGame_Jungle", "Jungle");
+            var drawn = new List<string>();
+            Board.OnTileCreation += tiles => drawn.Add(tiles.Id.ToString());
             PlayToTheEnd();
             Assert.True(Phases.Win);
+            // The jungle's tiles and the required exit only.
+            Assert.Contains("JungleRuins", drawn);
+            Assert.All(drawn, id => Assert.Contains(id, new[] { "JungleRuins", "JunglePath", "Exit" }));
             Assert.Equal(new[] { "The warrior reels from the blow." }, Narratives);
 
             WaitFor("Narrative(Clone)/Centered", 600);
