@@ -261,14 +261,14 @@ namespace Torrotor.Framework.AssetBundle
 
                     fileInfo.Delete();
                 }
-                    missingFiles.Add(new DownloadFileMetadata(sourceUrl.Combine(assetBundleName), fileInfo , assetBundleName));
+                    missingFiles.Add(new DownloadFileMetadata(sourceUrl != null ? sourceUrl.Combine(assetBundleName) : null, fileInfo , assetBundleName));
             }
 
             log.Trace(new Log(() =>
             {
                 foreach (DownloadFileMetadata file in missingFiles)
                 {
-                    log.Trace(new Log(() => file.Source.Url));
+                    log.Trace(new Log(() => file.Source != null ? file.Source.Url : file.Destination.FullName));
                 }
                 return string.Format("GetMissingFiles -- Count: {0}", missingFiles.Count);
             }));
@@ -597,6 +597,7 @@ namespace Torrotor.Framework.AssetBundle
 
                 filesToKeep.Add(versionName);
                 filesToKeep.Add("versioning.ab");
+                filesToKeep.Add(versionName + "_checksum");
 
                 ClearUnusedFiles(filesToKeep);
 
@@ -927,7 +928,7 @@ namespace Torrotor.Framework.AssetBundle
                 {
                     // Only meaningful once Complete; isError stays false while the request is in
                     // flight.
-                    get { return !Request.isError; }
+                    get { return !Request.isError && Request.responseCode < 400; }
                 }
 
                 public string Error

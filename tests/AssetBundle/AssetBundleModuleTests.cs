@@ -37,6 +37,8 @@ namespace Tests.AssetBundle
 
             Assert.Equal(File.ReadAllText(Path.Combine(Source, "configs")), File.ReadAllText(Path.Combine(LocalCopy, "configs")));
             Assert.False(File.Exists(Path.Combine(LocalCopy, "old")));
+            // The version's checksum file stays, with the manifest.
+            Assert.True(File.Exists(Path.Combine(LocalCopy, "1.0_checksum")));
         }
     }
 }

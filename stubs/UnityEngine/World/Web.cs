@@ -33,10 +33,11 @@ namespace UnityEngine
             foreach (Action serve in now) serve();
         }
 
-        /// <summary>Fetches url: its bytes, or null and an error (an HTTP error status still returns the body).</summary>
-        internal static byte[] Fetch(string url, out string error)
+        /// <summary>Fetches url: its bytes, or null and an error (an HTTP error status still returns the body, with its status code).</summary>
+        internal static byte[] Fetch(string url, out string error, out long responseCode)
         {
             error = null;
+            responseCode = 0;
             try
             {
                 if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
@@ -56,6 +57,7 @@ namespace UnityEngine
                     return null;
                 }
                 HttpResponseMessage response = http.GetAsync(uri).GetAwaiter().GetResult();
+                responseCode = (long)response.StatusCode;
                 return response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
             }
             catch (Exception e)
@@ -81,7 +83,8 @@ namespace UnityEngine
         private void Serve()
         {
             string errorText;
-            WebRequests.Fetch(requestUrl, out errorText);
+            long responseCode;
+            WebRequests.Fetch(requestUrl, out errorText, out responseCode);
             error = errorText;
             done = true;
         }
@@ -126,6 +129,8 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; private set; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
+        /// <summary>The HTTP status code; 0 for a file or no answer.</summary>
+        public long responseCode { get; private set; }
 
         /// <summary>Legacy flag: the source could not be reached or read.</summary>
         public bool isError { get { return error != null; } }
@@ -146,8 +151,10 @@ namespace UnityEngine.Networking
         private void Serve()
         {
             string errorText;
-            downloadHandler.bytes = WebRequests.Fetch(url, out errorText);
+            long code;
+            downloadHandler.bytes = WebRequests.Fetch(url, out errorText, out code);
             error = errorText;
+            responseCode = code;
             isDone = true;
             operation.SetDone();
         }
