@@ -15,7 +15,7 @@ public class AnchoredUiSystem : MonoBehaviour
     {
         foreach(AnchoredUiItem item in displayedItems)
         {
-            Destroy(item);
+            Destroy(item.gameObject);
         }
 
         displayedItems = null;
