@@ -200,15 +200,23 @@ public class ArmoryScreen : AnimateScreenBehaviour, IScreen
         // The previous hero entity is disposed before the new request starts; a request still
         // running is not waited for.
         var heroId = HeroUtil.GetEntityId(hero);
-        if (heroRequest != null)
+        if (heroEntity != null && heroRequest.entity == heroEntity)
         {
             heroRequest.entity.Dispose();
         }
-        heroRequest = GameEngine.Module<IEntityModule>().GetEntityRequest(heroId);
-        yield return heroRequest;
+        var request = GameEngine.Module<IEntityModule>().GetEntityRequest(heroId);
+        heroRequest = request;
+        yield return request;
+
+        // A request replaced by a newer one while loading frees its own entity and is not shown.
+        if (heroRequest != request)
+        {
+            request.entity.Dispose();
+            yield break;
+        }
 
         // The cast assumes every hero id resolves to a BaseHero.
-        heroEntity = (BaseHero)heroRequest.entity;
+        heroEntity = (BaseHero)request.entity;
         heroDisplayer.DisplayHero(heroEntity);
         armoryGeneralInfoPanel.SetHero(heroEntity);
     }
@@ -285,7 +293,7 @@ public class ArmoryScreen : AnimateScreenBehaviour, IScreen
         armoryTabSelector.RemoveTabSelectedListener(ArmoryTabSelector.ETab.INVENTORY, OnTabInventory);
         armoryTabSelector.RemoveTabSelectedListener(ArmoryTabSelector.ETab.GENERAL_INFO, OnTabGeneralInfo);
 
-        if (heroRequest != null)
+        if (heroRequest != null && heroRequest.entity != null)
         {
             heroRequest.entity.Dispose();
         }

@@ -153,6 +153,13 @@ namespace Tests.Armory
             Assert.False(Interactable("EquipmentPanel/EquipButton"));
             Click(Screen + "Tabs/Info");
             Assert.Equal("15", Text("InfoPanel/Stats/ArmorClass/Value"));
+
+            // Two heroes clicked before the first has loaded: the last one is shown.
+            Click(Screen + "Heroes/Hero2");
+            Click(Screen + "Heroes/Hero1");
+            EngineLoop.RunFrames(30);
+            Click(Screen + "Tabs/Info");
+            Assert.Equal("Arcane Focus", Text("InfoPanel/AbilityTitle"));
             AssertNoError();
         }
 
