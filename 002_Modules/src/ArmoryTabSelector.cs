@@ -90,8 +90,8 @@ public class ArmoryTabSelector : MonoBehaviour
 
     public void SelectTab(ETab tab)
     {
-        // Throws if a selector has a null Tab, i.e. an ETab value has no ArmoryTab in the list.
-        var selector = tabSelectors.Find(x => x.Tab.Tab == tab);
+        // Skips selectors with a null Tab, i.e. an ETab value that has no ArmoryTab in the list.
+        var selector = tabSelectors.Find(x => x.Tab != null && x.Tab.Tab == tab);
         if (selector != null)
         {
             selector.SelectTab();
@@ -115,8 +115,13 @@ public class ArmoryTabSelector : MonoBehaviour
 
     private void SelectTab(ETab tab, bool selected)
     {
-        // Throws when no ArmoryTab in the list has this ETab, or it has no Button.
-        var button = tabs.FirstOrDefault(x => x.Tab == tab).GetComponent<Button>();
+        // Skipped when no ArmoryTab in the list has this ETab; throws when it has no Button.
+        var armoryTab = tabs.FirstOrDefault(x => x.Tab == tab);
+        if (armoryTab == null)
+        {
+            return;
+        }
+        var button = armoryTab.GetComponent<Button>();
         if (selected)
         {
             button.Select();
@@ -147,7 +152,7 @@ public class ArmoryTabSelector : MonoBehaviour
 
     private TabSelector GetTabSelector(ETab tab)
     {
-        return tabSelectors.Find(x => x.Tab.Tab == tab);
+        return tabSelectors.Find(x => x.Tab != null && x.Tab.Tab == tab);
     }
 
     public void AddTabSelectedListener(ETab tab, Action<ETab> callback)
