@@ -92,11 +92,14 @@ public class AudioPanel : MonoBehaviour
 
     public void CancelChanges()
     {
-        // The sound module is restored, but the sliders, labels and current volume fields keep the
-        // edited values.
+        // The sound module and the sliders are restored to the values read on Awake; a slider
+        // that changes runs SetVolumeForGroup, which restores its label and volume field.
         soundModule.SetVolumeModifier(ESoundType.Music, savedMusicVolume);
         soundModule.SetVolumeModifier(ESoundType.Ambiance, savedAmbianceVolume);
         soundModule.SetVolumeModifier(ESoundType.Sfx, savedSfxVolume);
+        musicSlider.value = savedMusicVolume;
+        ambianceSlider.value = savedAmbianceVolume;
+        sfxSlider.value = savedSfxVolume;
         soundModule.UpdatePlayingSounds();
     }
 }
