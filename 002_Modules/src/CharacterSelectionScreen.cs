@@ -70,11 +70,19 @@ public class CharacterSelectionScreen : AnimateScreenBehaviour, IScreen
 
         if (heroRequest != null)
         {
-            heroRequest.entity.Dispose();
+            if (heroRequest.entity != null)
+            {
+                heroRequest.entity.Dispose();
+            }
+
+            heroRequest = null;
         }
 
         // Saving here keeps selection changes made through ToggleHeroSelection on this screen.
-        progressionModule.SaveProgression();
+        if (progressionModule != null)
+        {
+            progressionModule.SaveProgression();
+        }
 
         teamDisplayer.Dispose();
 
@@ -169,7 +177,7 @@ public class CharacterSelectionScreen : AnimateScreenBehaviour, IScreen
     {
         // Disposes the previous entity before requesting the next, so only one preview entity is
         // alive at a time.
-        if (heroRequest != null)
+        if (heroRequest != null && heroRequest.entity != null)
         {
             heroRequest.entity.Dispose();
         }

@@ -78,6 +78,12 @@ namespace Tests.CharacterSelection
             Click(Screen + "Powers/Slot0");
             Click(Screen + "Powers/List/SpellItem(Clone)/Select");
 
+            // Two heroes shown one after the other, the first still loading: no error.
+            Click(Screen + "Heroes/Hero1/Customize");
+            Click(Screen + "Heroes/Hero2/Customize");
+            EngineLoop.RunFrames(30);
+            AssertNoError();
+
             Click(Screen + "BackButton");
             WaitUntil(() => Shown(EScreen.Map) && !Shown(EScreen.CharacterSelection));
             SaveModule save = (SaveModule)GameEngine.Module<ISaveModule>();
