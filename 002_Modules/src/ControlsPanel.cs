@@ -82,8 +82,9 @@ public class ControlsPanel : MonoBehaviour
     
     public void CancelChanges()
     {
-        // Input goes back to the saved layout, but isQwerty and the visible UI stay on the edited
-        // choice.
+        // Input, isQwerty and the visible UI go back to the saved layout.
+        isQwerty = savedIsQwerty;
+        UpdateUI(isQwerty);
         inputModule.SwitchKeyboardQwertyAzerty(savedIsQwerty);
     }
 }
