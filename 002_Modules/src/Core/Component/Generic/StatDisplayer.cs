@@ -47,6 +47,10 @@ namespace Core.Component.Generic
 
         protected virtual void OnDestroy()
         {
+            if (currentHero != null)
+            {
+                currentHero.UnRegisterStatModifiedEvent(stat, UpdateHeroStat);
+            }
             currentHero = null;
         }
     }
