@@ -36,15 +36,15 @@ public class CraftingRecipeOverlay : MonoBehaviour
 
     /// <summary>
     /// Slot i shows requirement i; slots past the requirement count are hidden. With no recipe,
-    /// canBeShown stays as it was and Update hides the overlay.
+    /// canBeShown is cleared and Update hides the overlay.
     /// </summary>
     private void UpdateVisual()
     {
         var recipe = model.recipe;
+        canBeShown = recipe != null;
 
         if (recipe != null)
         {
-            canBeShown = true;
             var inventoryModule = GameEngine.Module<IInventoryModule>();
             for (int i = 0; i < recipeNeededVisual.Count; i++)
             {
