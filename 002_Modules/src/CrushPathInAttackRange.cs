@@ -27,6 +27,7 @@ public class CrushPathInAttackRange : MoveInAttackRange
     protected override List<SquareId> ComputeMovePath(IEntity source, IEntity target, List<TargetValidationBlock> validations, PathfindingRange minRange, PathfindingRange maxRange)
     {
         boardModule = GameEngine.Module<IBoardModule>();
+        willInterrupt = false;
 
         SquareId sourceSquareId = boardModule.GetSquareIdFromEntity(source);
 
@@ -225,12 +226,10 @@ public class CrushPathInAttackRange : MoveInAttackRange
         if (entity != null && !entity.IsDead())
         {
             List<SquareId> squareIds = PathfindingUtil.GetEntityOwnedSquares(entity, end);
-            // This list is not cleared between spells, so later spells also receive the earlier
-            // spells' targets.
-            List<IEntity> targetToAttack = new List<IEntity>();
 
             foreach (AttackSpellTarget attackSpellTarget in attackSpellTargets)
             {
+                List<IEntity> targetToAttack = new List<IEntity>();
                 foreach (TargetValidationBlock block in attackSpellTarget.tValidations)
                 {
                     foreach (SquareId squareId in squareIds)

@@ -21,7 +21,7 @@ public class CrushPathTowardsTarget : MoveTowardsTarget
     [SerializeField] AttackSpellId                  attackSpellOnBlocked;
     /// <summary>
     /// Set while trimming occupied end squares and read after the walk to call onInterrupt; it is
-    /// an instance field, so it carries between calls until a walk reaches the end of its path.
+    /// cleared each time a new path is computed.
     /// </summary>
     bool                                            willInterrupt = false;
 
@@ -101,6 +101,7 @@ public class CrushPathTowardsTarget : MoveTowardsTarget
     protected override List<SquareId> ComputeMovePath(IEntity source, List<TargetValidationBlock> validations)
     {
         boardModule = GameEngine.Module<IBoardModule>();
+        willInterrupt = false;
         SquareId sourceSquareId = boardModule.GetSquareIdFromEntity(source);
         List<SquareId> path = null;
 
@@ -269,11 +270,11 @@ public class CrushPathTowardsTarget : MoveTowardsTarget
         if (entity != null && !entity.IsDead())
         {
             var entityOwnedSquares = PathfindingUtil.GetEntityOwnedSquares(entity, end);
-            var entityOnSquare = new List<IEntity>();
 
             // Find enemies
             foreach (var attackTarget in attackSpellTargets)
             {
+                var entityOnSquare = new List<IEntity>();
                 foreach (var tvb in attackTarget.tValidations)
                 {
                     foreach (var squareId in entityOwnedSquares)
