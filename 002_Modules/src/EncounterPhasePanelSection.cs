@@ -144,8 +144,14 @@ public class EncounterPhasePanelSection : PhasePanelSection
 	protected override void Clear()
 	{
 		base.Clear();
-		noDiscoveryObject.SetActive(false);
-		hardTileObject.SetActive(false);
+		if (this.noDiscoveryObject != null)
+		{
+			noDiscoveryObject.SetActive(false);
+		}
+		if (this.hardTileObject != null)
+		{
+			hardTileObject.SetActive(false);
+		}
 		encounterName.text = string.Empty;
 		encounterDescription.text = string.Empty;
 		endOfTurnButton.gameObject.SetActive(false);
