@@ -114,7 +114,7 @@ public class FXInstancer : StateMachineBehaviour
     private void OnVfxDone(VfxObject vfx) {
         vfx.ClearOnVfxDoneDelegate();
         vfxs.Remove(vfx);
-        if (Loop) {
+        if (Loop && parent != null) {
             SpawnVfx(parent);
         }
     }
