@@ -63,6 +63,7 @@ public sealed class GameLauncher : MonoBehaviour
         {
             movieTexture.Stop();
         }
+        audioSource.Stop();
         if (splashStep == 1)
         {
             StartCoroutine(PlayVideo(STUDIO_VIDEO_PATH));
