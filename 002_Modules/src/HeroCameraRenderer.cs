@@ -47,6 +47,20 @@ public class HeroCameraRenderer : MonoBehaviour
         RecursiveSetLayer(LayerMask.NameToLayer("UI"), visual.transform);
     }
 
+    private void OnDestroy()
+    {
+        if (heroTexture != null)
+        {
+            if (camera != null)
+            {
+                camera.targetTexture = null;
+            }
+            heroTexture.Release();
+            Destroy(heroTexture);
+            heroTexture = null;
+        }
+    }
+
     private Transform GetHeroAnchor(EDisplayType displayType, EHero heroToDisplay)
     {
         switch (displayType)

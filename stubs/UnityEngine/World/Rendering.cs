@@ -25,6 +25,9 @@ namespace UnityEngine
             this.height = height;
             this.depth = depth;
         }
+
+        /// <summary>Frees the texture's GPU memory; the stand-in holds none.</summary>
+        public void Release() { }
     }
 
     public class Sprite : Object
