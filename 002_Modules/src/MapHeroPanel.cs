@@ -83,11 +83,12 @@ public class MapHeroPanel : MonoBehaviour
             StopCoroutine(heroLoadingRoutine);
         }
 
+        bool wasActive = gameObject.activeInHierarchy;
         gameObject.SetActive(true);
         isOpened = true;
 
         // Fade in
-        if (!gameObject.activeInHierarchy)
+        if (!wasActive)
         {
             gameObject.GetComponent<Animator>().SetTrigger("in");
         }
