@@ -466,13 +466,17 @@ public class MapScreen : AnimateScreenBehaviour, IScreen
             heroId = GameEngine.Module<IEntityModule>().GetHeroConfig(heroIds[index]).HeroId;
         }
 
-        // With no valid hero, loadingArmory stays true, and later armory clicks are ignored.
+        // With no valid hero, nothing is opened and loadingArmory is cleared again.
         if (heroId != EntityId.Invalid)
         {
             AnimateOut(() =>
             {
                 StartCoroutine(ShowArmory(heroId));
             });
+        }
+        else
+        {
+            loadingArmory = false;
         }
     }
 
