@@ -26,8 +26,8 @@ namespace Modules.Achievement
         IAssetRequest<AchievementModuleConfig> configRequest;
         int kotharPounceCount;
         /// <summary>
-        /// Starts true and is only ever set to false here, so one failed Kothar run blocks that
-        /// achievement until the module is rebuilt.
+        /// Starts true and is set back to true when a run starts with hero positioning, so one
+        /// failed Kothar run blocks that achievement only until the next run.
         /// </summary>
         bool kotharAchievementSucceed = true;
 
@@ -64,6 +64,7 @@ namespace Modules.Achievement
             this.config = this.configRequest.Asset;
 
             GameEngine.Module<IGamePhasesModule>().OnMonsterDefeated += AchievementModule_OnMonsterDefeated;
+            GameEngine.Module<IGamePhasesModule>().OnPhaseStart += AchievementModule_OnPhaseStart;
             GameEngine.Module<IArmoryModule>().OnUnlockedEvent += ArmoryModule_UnlockItem;
             InitCheats();
             yield return null;
@@ -204,6 +205,12 @@ namespace Modules.Achievement
             
         }
 
+        void AchievementModule_OnPhaseStart(IPhase phase)
+        {
+            if (phase is Modules.GamePhases.HeroPositioningPhase)
+                this.kotharAchievementSucceed = true;
+        }
+
         void AchievementModule_OnMonsterDefeated(BaseMonster monster)
         {
             var monsterEntry = config.MonsterDefeatedAchievements.FirstOrDefault(e => e.Monster == monster.Id);
@@ -266,6 +273,7 @@ namespace Modules.Achievement
             // Unhooks the same handlers Initialize_Internal added so a disposed module gets no
             // more events.
             GameEngine.Module<IGamePhasesModule>().OnMonsterDefeated -= AchievementModule_OnMonsterDefeated;
+            GameEngine.Module<IGamePhasesModule>().OnPhaseStart -= AchievementModule_OnPhaseStart;
             GameEngine.Module<IArmoryModule>().OnUnlockedEvent -= ArmoryModule_UnlockItem;
             base.Dispose();
         }
