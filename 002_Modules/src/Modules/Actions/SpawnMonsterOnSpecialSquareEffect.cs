@@ -80,7 +80,11 @@ namespace Modules.Actions
                     {
                         // The picked id is written into the field, so later runs of this instance
                         // reuse it instead of asking the pool again.
-                        entityId = gamePhasesModule.GetMonstersToSpawn(1)[0];
+                        foreach (var monsterId in gamePhasesModule.GetMonstersToSpawn(1))
+                        {
+                            entityId = monsterId;
+                            break;
+                        }
                     }
 
                     if (entityId != EntityId.Invalid)

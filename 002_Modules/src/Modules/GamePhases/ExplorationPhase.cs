@@ -109,6 +109,7 @@ namespace Modules.GamePhases
             // wait below can end.
             int nbMonsterToSpawn = monsterSpawner.Count;
             List<EntityId> monstersToSpawn = gamePhasesModule.GetMonstersToSpawn(nbMonsterToSpawn);
+            nbMonsterToSpawn = monstersToSpawn.Count;
             for(int i = 0; i < monstersToSpawn.Count; ++i)
             {
                 EntityId monsterId = monstersToSpawn[i];
