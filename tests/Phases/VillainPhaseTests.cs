@@ -40,10 +40,13 @@ namespace Tests.Phases
             WaitUntil(() => GameObject.Find(Encounter + "Name")?.GetComponent<TMPro.TextMeshProUGUI>().text == "Falling rocks", 600);
             Assert.Contains("The hero in play takes 1 damage.", DeviceEvents.Screen());
             Assert.Equal(10, HitPoints(hero));
+            // The villain phase's light.
+            WaitUntil(() => RenderSettings.ambientLight == new Color(1f, 0.5f, 0.5f, 1f), 200);
 
             ContinueUntil(() => HitPoints(hero) == 9);
             PlayUntilAHeroTurn();
             Assert.NotSame(hero, Phases.CurrentHero);
+            WaitUntil(() => RenderSettings.ambientLight == Color.white, 200);
             AssertNoError();
         }
 

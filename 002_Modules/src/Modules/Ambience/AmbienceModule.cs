@@ -185,13 +185,15 @@ namespace Modules.Ambience
                 , startVignette.VignetteColorOut, null, startVignette.VignetteColorCenter, null, startVignette.VignetteIntensity,
                 startVignette.VignetteSize, Color.white);
 
-            // Handles are dropped after stopping, so only the new vignette coroutine is tracked.
+            // Handles are dropped after stopping, so only the new coroutines are tracked.
             updateAmbiences.Clear();
 
             // Unsubscribes first so a preset applied again does not add a second sun gradient
             // handler.
             endAmbience.SunGradient.OnColorUpdate -= SunGradient;
             updateAmbiences.Add(StartCoroutine(cameraModule.SetCameraVignette(endAmbience)));
+            updateAmbiences.Add(StartCoroutine(LerpAmbiences(defaultEnvironment, endAmbience)));
+            updateAmbiences.Add(StartCoroutine(LerpFogs(defaultEnvironment, endAmbience)));
         }
 
         private IEnumerator LerpAmbiences(AmbienceInfo startAmbience, AmbienceInfo endAmbience)
