@@ -672,7 +672,7 @@ namespace Modules.Armory
             {
                 if(heroEntity.Entity == null || ( heroEntity.Entity as Modules.Character.BaseHero).IsDestroyed)
                 {
-                    return;
+                    continue;
                 }
                 foreach (StatModifierInfo statModInfo in statModifierInfos)
                 {
