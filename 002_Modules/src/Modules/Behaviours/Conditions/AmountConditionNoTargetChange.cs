@@ -26,8 +26,13 @@ namespace Modules.Behaviours.Conditions
             foreach (var entity in allEntities)
             {
                 
-                    // Unlike the base class, an empty id list matches nothing, so the count is
-                    // zero; a null list throws.
+                    // As in the base class, a null or empty id list counts every matching entity.
+                    if (entityIds == null || entityIds.Count == 0)
+                    {
+                        validTargets.Add(entity);
+                        continue;
+                    }
+
                     foreach (var entityId in entityIds)
                     {
                         if (entity.Id.Equals(entityId))
