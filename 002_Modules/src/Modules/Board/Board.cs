@@ -208,9 +208,9 @@ namespace Modules.Board
                         entityCreated.Add(entity); 
                         
                         SquareId squareId = rotation(new SquareId(x, y)) + boardRef;
-                        // Yields the list of completion callbacks returned by the spawn, not a
-                        // coroutine.
-                        yield return SpawnEntityOnSquare(squareId, entity);
+                        // Runs each completion callback returned by the spawn as a coroutine.
+                        foreach (Func<IEnumerator> onComplete in SpawnEntityOnSquare(squareId, entity))
+                            yield return onComplete();
                         
                         // Set the Position in World
                         entity.Position = boardModule.GetEntityPositionFromSquareId(squareId, entity);
