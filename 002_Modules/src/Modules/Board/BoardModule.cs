@@ -657,11 +657,12 @@ namespace Modules.Board
             this.tileExplorationSystem.Dispose();
             this.board.Dispose();
 
-            // Requests stay in the list after being unloaded, so a second call unloads them again.
+            // Requests are removed from the list once unloaded, so a later call unloads only newer ones.
             foreach (IAssetRequest<GameObject> request in visualsRequest)
             {
                 request.Unload();
             }           
+            visualsRequest.Clear();
         }
         #endregion
     }
