@@ -277,6 +277,7 @@ namespace Modules.Board
 
         public List<SquareId> GetSquaresInRange(IEntity source, SquareId origin, bool useLos, PathfindingRange minRange, PathfindingRange maxRange, PathfindingFilter filter = null, bool clearCache = true, bool excludeSelf = true)
         {
+            filter = filter ?? new PathfindingFilter();
             var squares = useLos ? GetSquaresInRangeAndLos(source, origin, minRange, maxRange, filter, excludeSelf) : GetSquaresInRange(source, origin, minRange, maxRange, filter, excludeSelf);
             if (clearCache)
             {
@@ -518,7 +519,7 @@ namespace Modules.Board
         {
             ClearCaches();
             var result = GetPath(source, start, end, CanMoveThroughSquare, filter, maxRange);
-            var resultAsSquareIds = result.Select(n => n.id).ToList();
+            var resultAsSquareIds = result?.Select(n => n.id).ToList() ?? new List<SquareId>();
 
             ClearCaches();
             return resultAsSquareIds;

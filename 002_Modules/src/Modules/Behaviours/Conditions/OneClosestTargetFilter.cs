@@ -61,7 +61,7 @@ namespace Modules.Behaviours.Conditions
                 List<SquareId> path = boardModule.GetPath(source, origin, targetSquare, moveFilter, null);
                 // An unreachable target gets int.MaxValue so it is chosen only if every target is
                 // unreachable.
-                result.Add(path != null ? path.Count : int.MaxValue);
+                result.Add(path.Count > 0 ? path.Count : int.MaxValue);
             }
 
             // The original flag must be restored before returning, since the source's occupancy is
