@@ -82,9 +82,9 @@ namespace Modules.Board {
                 // The entities are looked up with the same validations that enable dodging.
                 ReadOnlyCollection<IEntity> entities = GameEngine.Module<IBoardModule>().GetEntityOnSquare(square, dodgeValidation);
 
-                // With no confirmation callback, any square checked while dodge validations exist
-                // counts as a dodge, whether or not entities were found.
-                bool result = true;
+                // With no confirmation callback, a square counts as a dodge only when matching
+                // entities were found on it.
+                bool result = dodgeConfirmation != null || entities.Count > 0;
                 if (dodgeConfirmation != null) {
                     result &= dodgeConfirmation(entities);
                 }
