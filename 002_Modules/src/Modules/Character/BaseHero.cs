@@ -168,7 +168,7 @@ namespace Modules.Character
 			{
 				// Base powers occupy the first baseSpellCount entries of spells; powers added
 				// later by AddAttackSpell sit after them. Throws if baseSpellCount exceeds
-				// spells.Count, e.g. after RemoveAttackSpell drops a base power.
+				// spells.Count.
 				return new ReadOnlyCollection<UsableHeroAttackSpell>(spells.GetRange(0, baseSpellCount));
 			}
 		}
@@ -494,11 +494,15 @@ namespace Modules.Character
 
         public void RemoveAttackSpell(AttackSpellId id)
         {
-            // Removing a base power shrinks spells without changing baseSpellCount, which shifts
-            // the split between Spells and SecondarySpells.
+            // Removing a base power also lowers baseSpellCount, so the split between Spells and
+            // SecondarySpells holds.
             var spell = spells.FirstOrDefault(s => s.AttackSpell.Id == id);
             if (spell != null)
             {
+                if (spells.IndexOf(spell) < baseSpellCount)
+                {
+                    baseSpellCount--;
+                }
                 spell.Dispose();
                 spells.Remove(spell);
 
