@@ -9,7 +9,7 @@ namespace Modules.Character
     /// </summary>
     public class CharacterRotator : ICharacterRotator
     {
-        public float SpeedMultiplier { get; set; }
+        public float SpeedMultiplier { get { return speedMultiplier; } set { speedMultiplier = value; } }
 
         private const float MinAngleToRotate = 5f;
 
