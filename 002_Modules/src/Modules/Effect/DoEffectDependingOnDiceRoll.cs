@@ -42,17 +42,17 @@ namespace Modules.Effect
         }
 
         /// <summary>
-        /// The type of effectIfDiceIsOver is checked, but the value is taken from
-        /// effectIfDiceIsUnder. It returns 0 when the check fails.
+        /// The type of effectIfDiceIsOver is checked, and the value is taken from
+        /// effectIfDiceIsOver. It returns 0 when the check fails.
         /// </summary>
         public int GetModifiedDamage(IEntity source, int damageModifier)
         {
-            return this.effectIfDiceIsOver is ApplyDamage ? ((ApplyDamage)this.effectIfDiceIsUnder).GetModifiedDamage(source, damageModifier) : 0;
+            return this.effectIfDiceIsOver is ApplyDamage ? ((ApplyDamage)this.effectIfDiceIsOver).GetModifiedDamage(source, damageModifier) : 0;
         }
 
         public int GetModifiedHealing(int healingModifier)
         {
-            return this.effectIfDiceIsOver is ApplyHealing ? ((ApplyHealing)this.effectIfDiceIsUnder).GetModifiedHealing(healingModifier) : 0;
+            return this.effectIfDiceIsOver is ApplyHealing ? ((ApplyHealing)this.effectIfDiceIsOver).GetModifiedHealing(healingModifier) : 0;
         }
     }
 }
