@@ -32,6 +32,10 @@ namespace Modules.Effect
             if(source != null && !source.IsDead())
             {
                 var moveSquare = FindBestSquare(source, target);
+                if (moveSquare.Equals(SquareId.Invalid))
+                {
+                    yield break;
+                }
 
                 Func<IEnumerator> routine = boardModule.MoveEntityToSquare(boardModule.GetSquareIdFromEntity(source), moveSquare, source);
                 if (routine != null)
@@ -40,7 +44,6 @@ namespace Modules.Effect
                 }
 
                 // The position is snapped after the board move so the visual matches the square.
-                // If there is no best square, this uses SquareId.Invalid.
                 source.Position = boardModule.GetPositionFromSquareId(moveSquare);
             }
 

@@ -56,6 +56,12 @@ namespace Modules.Effect
                 }
 
                 var moveSquare = this.FindBestSquare(source, target);
+                if (moveSquare.Equals(SquareId.Invalid))
+                {
+                    source.SetAnimatorTrigger(pounceOutTrigger);
+                    yield return new WaitForSeconds(0.05f);
+                    yield break;
+                }
                 source.SetLookAtTarget(target.Position);
                 yield return MoveFromSquareToSquare(source, boardModule.GetSquareIdFromEntity(source), moveSquare);
                 // The facing is set again after the slide, because MoveFromSquareToSquare turns
