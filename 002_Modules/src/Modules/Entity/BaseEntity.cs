@@ -323,7 +323,8 @@ namespace Modules.Entity
 				assetRequestReference.Unload();
 			}
 			
-			if (visualAssetRequestReference != null)
+			// RemoveVisual unloads the request itself when the visual still exists.
+			if (visualAssetRequestReference != null && Visual == null)
 			{
 				visualAssetRequestReference.Unload();
 			}
