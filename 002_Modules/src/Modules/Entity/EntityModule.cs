@@ -143,7 +143,7 @@ namespace Modules.Entity
             configRequest.Unload();
             databaseRequest.Unload();
 
-            UnityEngine.Object.Destroy(container);
+            if (container != null) UnityEngine.Object.Destroy(container.gameObject);
             base.Dispose();
         }
     }
