@@ -84,5 +84,16 @@ namespace Tests.Phases
             Assert.Equal(0, hexes);
             AssertNoError();
         }
+
+        [Fact]
+        public void AMonsterSpawnedOnAHerosSquareTakesTheNearestFreeSquare()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            SquareId heroSquare = SquareOf(Phases.CurrentHero);
+
+            SquareId square = SquareOf(SpawnMonster(heroSquare));
+            Assert.Equal(1, Math.Abs(square.x - heroSquare.x) + Math.Abs(square.y - heroSquare.y));
+            AssertNoError();
+        }
     }
 }

@@ -699,7 +699,7 @@ namespace Modules.GamePhases
 			{
 				var tileId = boardModule.GetTileIdFromSquare(position);
 				var squares = boardModule.GetSquareIdsFromTile(tileId);
-				squares.Sort((s1, s2) => (Mathf.Abs(s1.x - position.x + s1.y - position.y) < Mathf.Abs(s2.x - position.x + s2.y - position.y)) ? 1 : -1);
+				squares.Sort((s1, s2) => (Mathf.Abs(s1.x - position.x) + Mathf.Abs(s1.y - position.y)).CompareTo(Mathf.Abs(s2.x - position.x) + Mathf.Abs(s2.y - position.y)));
 				foreach (var square in squares)
 				{
 
