@@ -29,6 +29,7 @@ namespace Modules.GamePhases
         private bool forceCancelPhase;
 
         private int bossIndex = -1;
+        private bool bossTurnsDone;
 
         private List<IEntity> bossesVillainPhase = new List<IEntity>();
         public List<IEntity> BossesVillainPhase { get { return bossesVillainPhase; } }
@@ -108,12 +109,17 @@ namespace Modules.GamePhases
             // pre-increment.
             monsterIndex = -1;
             bossIndex = -1;
+            bossTurnsDone = false;
 
             if (bossesVillainPhase.Count > 0)
             {
-                // Only the first boss turn is awaited; later bosses are started from
-                // OnBossTurnDone and run in parallel with the monster turns below.
+                // Later bosses are started from OnBossTurnDone; the monster turns below wait
+                // until every boss turn is over.
                 yield return StartNextBossTurn();
+                while (!bossTurnsDone && !forceCancelPhase)
+                {
+                    yield return null;
+                }
             }
 
             if (monstersVilainPhase.Count > 0)
@@ -207,6 +213,10 @@ namespace Modules.GamePhases
 
         private IEnumerator StartNextMonsterTurn()
         {
+            if (forceCancelPhase)
+            {
+                yield break;
+            }
             yield return GameEngine.CoroutineRunner.Invoke(gamePhasesModule.ActivatePendingSpells());
 
             yield return GameEngine.CoroutineRunner.Invoke(gamePhasesModule.LootKilledMonsters());
@@ -277,14 +287,17 @@ namespace Modules.GamePhases
                     yield return GameEngine.CoroutineRunner.Invoke(gamePhasesModule.LootKilledMonsters());
                 }
             }
+            else
+            {
+                bossTurnsDone = true;
+            }
         }
 
         override public void AddMonsters(List<IEntity> monsters)
         {
-            // The incoming list becomes the phase list with the old monsters appended after it,
-            // and it is the caller's list object itself.
-            monsters.AddRange(monstersVilainPhase);
-            monstersVilainPhase = monsters;
+            // The incoming monsters are appended after the current ones, so existing indexes
+            // stay valid.
+            monstersVilainPhase.AddRange(monsters);
             OnMonstersListReady();
         }
 
