@@ -154,6 +154,7 @@ namespace Modules.GameSession
             RemoveObjectiveListener(currentObjective);
             ClearCurrentQuestObjectiveEvents();
             RemoveNarrativeListeners();
+            DestroyQuestClone();
 
             // Both fields point at the template until EnterQuest replaces currentQuestData with a
             // clone.
@@ -187,6 +188,7 @@ namespace Modules.GameSession
 
             // The template is cloned so progress written into objectives and narratives stays off
             // the shared asset. Each restart starts again from the untouched template.
+            DestroyQuestClone();
             currentQuestData = GameObject.Instantiate(currentQuestDataTemplate.gameObject).GetComponent<QuestData>();
             // The clone must survive the scene loads done by the board loader and by the return to
             // the main menu.
@@ -231,6 +233,14 @@ namespace Modules.GameSession
                         }
                     }
                 }
+            }
+        }
+
+        private void DestroyQuestClone()
+        {
+            if (currentQuestData != null && currentQuestData != currentQuestDataTemplate)
+            {
+                GameObject.Destroy(currentQuestData.gameObject);
             }
         }
 
@@ -434,6 +444,7 @@ namespace Modules.GameSession
                 // Unsubscribed first so a repeated completion signal from the same objective
                 // cannot advance the index twice.
                 currentObjective.OnObjectiveComplete -= ListenForObjective;
+                RemoveObjectiveListener(currentObjective);
 
                 if(currentObjective.RuleToActivateAtCompletion.Count > 0)
                 {
