@@ -65,15 +65,14 @@ namespace Modules.Inventory
             }
             bool isStackable = itemData.IsStackable;
             bool hasItem = items.Find(x => x.ItemData.Id == itemData.Id) != null;
-            // An existing stack absorbs more without using a new slot; quantity is not checked
-            // against free slots here, so three non-stackable units report space if one slot is
-            // free.
+            // An existing stack absorbs more without using a new slot; a new stack needs one free
+            // slot and each non-stackable unit needs its own.
             if (hasItem && isStackable)
             {
                 return true;
             }
             int nb = items.Count;
-            return nb < nbSlot;
+            return nb + (isStackable ? 1 : Math.Max(quantity, 1)) <= nbSlot;
         }
 
         public void AddItem(ItemData itemData, int quantity = 1)
