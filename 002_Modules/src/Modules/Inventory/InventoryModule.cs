@@ -294,6 +294,17 @@ namespace Modules.Inventory
                 // entry may be dropped.
                 toInventory.AddItem(fromItem.ItemData, quantity);
                 fromInventory.RemoveItem(fromItem.ItemData, quantity);
+
+                //if its an equipement, then move the stat modifier to the receiving hero
+                if (GetItemData(itemId) is EquipmentData)
+                {
+                    var armoryModule = GameEngine.Module<IArmoryModule>();
+                    armoryModule.RemoveStatModifier(GetHeroByInventoryId(from), itemId);
+                    armoryModule.AddStatModifier(GetHeroByInventoryId(to), itemId);
+                }
+
+                CallOnInventoryChange(fromInventory.Id);
+                CallOnInventoryChange(toInventory.Id);
             }
         }
         #endregion
@@ -422,8 +433,8 @@ namespace Modules.Inventory
             var playerInventory = inventorySave.PlayerInventory;
             foreach(var itemSave in playerInventory)
             {
-                // Each saved stack queues a change event, and the flush then saves the slot back.
-                AddItemToPlayerInventory(itemSave.ItemId, itemSave.Quantity);
+                // Saved stacks are added directly, so no change event or save runs while loading.
+                inventories[GetPlayerInventoryId()].AddItem(GetItemData(itemSave.ItemId), itemSave.Quantity);
             }
 
             unlockedItems = inventorySave.UnlockedItems;
