@@ -150,7 +150,13 @@ namespace Modules.Pool
                 }
 
                 // Relies on the asset request loaded by AddToPool.
-                Object.Instantiate(poolGroup[id].assetRequest.Asset, poolGroup[id].groupParent, false);
+                var go = Object.Instantiate(poolGroup[id].assetRequest.Asset, poolGroup[id].groupParent, false);
+
+                var poolable = go.GetComponent<PooledObject>();
+                if (poolable != null)
+                {
+                    poolable.poolId = id;
+                }
             }
 
             return false;
