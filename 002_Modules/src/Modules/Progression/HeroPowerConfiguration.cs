@@ -51,11 +51,11 @@ namespace Modules.Progression
             spellSet.Clear();
             var maxSlots = heroSpelldatabase.SpellSlots.Count;
             // Extra saved entries are dropped; if the save holds fewer entries than there are
-            // slots, the set comes out shorter than the slot count and later slots get no default.
-            for (int i = 0; i < loadedSet.Count && i < maxSlots; i++)
+            // slots, the later slots get their default spell.
+            for (int i = 0; i < maxSlots; i++)
             {
                 //If a spell from save isn't found, replace by default
-                var spellId = heroSpelldatabase.Spells.Contains(loadedSet[i]) ? loadedSet[i] : heroSpelldatabase.SpellSlots[i].DefaultSpell;
+                var spellId = i < loadedSet.Count && heroSpelldatabase.Spells.Contains(loadedSet[i]) ? loadedSet[i] : heroSpelldatabase.SpellSlots[i].DefaultSpell;
                 spellSet.Add(spellId);
             }
         }
