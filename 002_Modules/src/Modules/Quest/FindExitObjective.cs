@@ -24,6 +24,7 @@ namespace Modules.Quest
         [SerializeField] 
         private int maxNumberOfTurn = -1;
         private int curNumberOfTurn;
+        private bool exitFound;
 
 
         public TileDesignId TileType
@@ -35,6 +36,7 @@ namespace Modules.Quest
         {
             if (tileCreated.Id.Equals(tileType))
             {
+                exitFound = true;
                 CurrentProgression++; 
 
                 ValidateCompletion();
@@ -49,7 +51,7 @@ namespace Modules.Quest
 
                 // Turns are counted only at villain phases, once per phase.
                 ++curNumberOfTurn;
-                if (returnToStartingTile && gamePhaseModule.AreAllHeroOnStartingTile())
+                if (returnToStartingTile && exitFound && gamePhaseModule.AreAllHeroOnStartingTile())
                 {
                     CurrentProgression++;
 
