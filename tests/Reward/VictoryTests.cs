@@ -53,6 +53,8 @@ namespace Tests.Reward
             Assert.True(listed.childCount > 0);
             int loot = Enumerable.Range(0, listed.childCount).Sum(i => int.Parse(listed.GetChild(i).Find("Quantity").GetComponent<TextMeshProUGUI>().text.Substring(1)));
             Assert.Equal(loot, Owned(Materials));
+            // A Common chest holds one or two materials, drawn: one here.
+            Assert.Equal(1, loot);
             Assert.Equal("Continue", GameObject.Find(Chests + "Button/Label").GetComponent<TextMeshProUGUI>().text);
 
             // The results: the quest's 75 gold and 150 XP (60 came from the kill), its chest, the

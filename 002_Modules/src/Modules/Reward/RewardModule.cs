@@ -355,9 +355,9 @@ namespace Modules.Reward
 
         private LootInfo GetLootFromRarityLootConfig(CraftingMatsLootConfig.RarityLootConfig rarityLootConfig)
         {
-            // The total is the larger of Min and Max and is never random, for example Min 2 and
-            // Max 5 give 5.
-            int totalLootItemNb = Mathf.Max(rarityLootConfig.MinItemNb, rarityLootConfig.MaxItemNb);
+            // The total is drawn at random between Min and Max inclusive, for example Min 2 and
+            // Max 5 give 2 to 5.
+            int totalLootItemNb = UnityEngine.Random.Range(rarityLootConfig.MinItemNb, Mathf.Max(rarityLootConfig.MinItemNb, rarityLootConfig.MaxItemNb) + 1);
             int maxDifferentItem = rarityLootConfig.MaxDifferentItemNb;
             IWeightSystem<GenericId> weightSystem = new WeightSystem<GenericId>();
             List<WeightSystem<GenericId>.WeightData> weights = new List<WeightSystem<GenericId>.WeightData>();
