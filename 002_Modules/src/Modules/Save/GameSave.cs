@@ -57,11 +57,13 @@ namespace Modules.Save
         public void SetSlotUsed(ESlots slot)
         {
             slotsUsed |= slot;
+            IsDirty = true;
         }
 
         public void RemoveSlotUsed(ESlots slot)
         {
             slotsUsed &= ~slot;
+            IsDirty = true;
             // Clearing a slot also clears the last selection when it pointed to that slot.
             if (lastSelectedSlot == slot)
             {
