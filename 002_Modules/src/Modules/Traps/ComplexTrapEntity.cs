@@ -149,8 +149,10 @@ namespace Modules.Traps {
 
             activated = false;
             visual.SetActive( false );
-            // Throws when no active visual was loaded, as activeVisual is then null.
-            activeVisual.SetActive( false );
+            // Skipped when no active visual was loaded, as activeVisual is then null.
+            if(activeVisual != null) {
+                activeVisual.SetActive( false );
+            }
         }
 
         public override void ArmTrap() {
@@ -158,7 +160,9 @@ namespace Modules.Traps {
 
             activated = false;
             visual.SetActive( true );
-            activeVisual.SetActive( false );
+            if(activeVisual != null) {
+                activeVisual.SetActive( false );
+            }
         }
 
         protected override IEnumerator TriggerTrap( IEntity triggerEntity, DiceRollResult diceResult = null ) {
@@ -190,7 +194,9 @@ namespace Modules.Traps {
             if(entityAloneOnSquare) {
                 activated = true;
                 visual.SetActive( false );
-                activeVisual.SetActive( true );
+                if(activeVisual != null) {
+                    activeVisual.SetActive( true );
+                }
                 OnTrapTrigger( triggerEntity, this, this.baseEffects.Count + this.trapEffects.Count, diceResult );
 
                 yield return PlayEffectLogic(

@@ -53,7 +53,10 @@ namespace Modules.Traps
 
             activated = true;
             visual.SetActive(false);
-            activeVisual.SetActive(true);
+            if (activeVisual != null)
+            {
+                activeVisual.SetActive(true);
+            }
 
             OnTrapTrigger(triggerEntity, this, baseEffects.Count + trapEffects.Count, diceResult);
             
