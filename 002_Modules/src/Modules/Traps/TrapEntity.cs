@@ -21,8 +21,8 @@ using UnityEngine;
 namespace Modules.Traps
 {
     /// <summary>
-    /// Board trap that fires on an enemy entering its square; while armed it also offers a disarm
-    /// action to entities on or next to its square.
+    /// Board trap that fires on an enemy entering its square; while armed and when disarming is
+    /// allowed it also offers a disarm action to entities on or next to its square.
     /// </summary>
     public class TrapEntity : BaseEntity, IInteractable
     {
@@ -297,7 +297,7 @@ namespace Modules.Traps
         {
             List<InteractableAction> actions = new List<InteractableAction>();
             
-            if (IsSourceInRange(source) && armed)
+            if (allowDisarm && IsSourceInRange(source) && armed)
             {
                 actions.Add(new InteractableAction("Loc Disarm", EInteractableActionType.DISARM_TRAP));
             }
