@@ -22,7 +22,7 @@ public class MoveAwayFromTarget : PerformMove
     }
 
     /// <summary>
-    /// Never cleared, so tile counts build up across calls on the same instance.
+    /// Cleared at the start of each path computation, so tile counts reflect the current board.
     /// </summary>
     private List<MoveAwayConditionValidator> validators = new List<MoveAwayConditionValidator>();
 
@@ -62,6 +62,8 @@ public class MoveAwayFromTarget : PerformMove
 
         var validSquares = new List<SquareId>();
         var step = 0;
+
+        validators.Clear();
 
         foreach (var targetEntity in targetEntities)
         {
