@@ -86,13 +86,18 @@ public class MoveTowardTargetEffect : BaseEffect
             }
         }
 
+        if (!directionFound)
+        {
+            yield break;
+        }
+
         var path = new List<SquareId>() { squareIdStart };
         var currentSquareId = squareIdStart;
         bool targetFound = false;
 
         // Steps square by square until the target is adjacent to the current square, and that
-        // square is not added to the path. If no direction was found, the direction stays zero and
-        // the loop does not move.
+        // square is not added to the path. If no direction was found, the effect ends before this
+        // loop.
         while (!targetFound)
         {
             foreach (var jumpDirection in directions)
