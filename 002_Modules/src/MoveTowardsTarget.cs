@@ -38,10 +38,11 @@ public class MoveTowardsTarget : PerformMove
 
         foreach (var validation in validations)
         {
-            // Adds to the serialized block lists, so each call grows tValidations by one more
-            // entry.
+            // Adds to the serialized block list for this search only; the entry is removed
+            // again afterwards.
             validation.EntityValidation.Add(new TargetValidation(true));
             target = boardModule.SearchForEntity(source, sourceSquareId, validation.EntityValidation, false, source.MoveFilter, true);
+            validation.EntityValidation.RemoveAt(validation.EntityValidation.Count - 1);
             if (target == null) continue;
             break;
         }
