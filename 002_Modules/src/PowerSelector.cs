@@ -199,8 +199,8 @@ public class PowerSelector : MonoBehaviour
 
                 Modules.AttackSpell.UsableHeroAttackSpell power = heroSpells[i];
 
+                slot.Init(true, i + 1);
                 slot.Active( IsPowerActive(power));
-                slot.Init(power.Available && !power.IsPassive && power.AttackSpell.CanPayCost(), i + 1);
                 slot.UpdateSpellIcon(power.Icon);
 
 
