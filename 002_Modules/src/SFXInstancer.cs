@@ -112,7 +112,7 @@ public class SFXInstancer : StateMachineBehaviour {
 		sfx.OnSoundComplete = null;
 		sfxs.Remove(sfx);
 
-		if (Loop) {
+		if (Loop && parent != null) {
 			// Looping respawns on completion, so a looped sound follows whatever parent is
 			// current.
 			SpawnSfx(parent, id, OnUpdatedSoundComplete);
