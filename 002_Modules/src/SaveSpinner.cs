@@ -28,11 +28,12 @@ public class SaveSpinner : MonoBehaviour, IScreen
 
     public Coroutine Hide()
     {
-        // Stopping the coroutine leaves the spinner in its current visible state, and timerRoutine
-        // is not cleared here.
+        // Stopping the coroutine also hides the spinner and clears timerRoutine.
         if (timerRoutine != null)
         {
             StopCoroutine(timerRoutine);
+            timerRoutine = null;
+            spinner.SetActive(false);
         }
 
         return null;
@@ -75,7 +76,7 @@ public class SaveSpinner : MonoBehaviour, IScreen
             yield return null;
         }
         spinner.SetActive(false);
-        // Cleared only on a normal finish, so the next ShowSpinner can start a new routine.
+        // Cleared on finish (or in Hide), so the next ShowSpinner can start a new routine.
         timerRoutine = null;
     }
 
