@@ -50,8 +50,13 @@ public class SelectItemPopup : MonoBehaviour, IScreen
 
         if (popupInfo != null)
         {
-            // Slots are added without removing earlier ones, so showing the popup twice lists the
-            // items twice.
+            // Slots and selections from an earlier showing are removed before the items are listed again.
+            foreach (SelectItemPopupItemSlot oldSlot in itemSlot)
+            {
+                Destroy(oldSlot.gameObject);
+            }
+            itemSlot.Clear();
+            itemSlotSelected.Clear();
             CreateItemSlots();
         }
 
