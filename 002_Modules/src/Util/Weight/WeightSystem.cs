@@ -283,7 +283,7 @@ namespace Util.Weight
 
         public WeightSystem<T> Clone()
         {
-            var copy = new WeightSystem<T>(baseRefreshRate,baseOnDrawReduceWeight,false);
+            var copy = new WeightSystem<T>(baseRefreshRate,baseOnDrawReduceWeight,stackMode);
 
             copy.weights = new List<WeightItem<T>>();
             if(weights!=null)
