@@ -251,10 +251,9 @@ public class VideoPanel : MonoBehaviour
         saveModule.GameSave.SettingsSave.FullScreen = isFullscreen;
         saveModule.GameSave.SettingsSave.Language = language;
         saveModule.SaveGameSave();
-        // Here graphicPreset, an IndexInQualitySettings value, is used as an index into
-        // QualityLevels. The two only match when the list follows the order of the quality
-        // settings.
-        AnalyticsManager.SaveSettings(resolutionWidth, resolutionHeight, language, isFullscreen, graphicSettingsConfig.QualityLevels[graphicPreset].Id.ToLower());
+        // graphicPreset is an IndexInQualitySettings value, so the level is looked up by that
+        // value rather than by its position in QualityLevels.
+        AnalyticsManager.SaveSettings(resolutionWidth, resolutionHeight, language, isFullscreen, graphicSettingsConfig.QualityLevels.Find(x => x.IndexInQualitySettings == graphicPreset).Id.ToLower());
     }
 
     public void CancelChanges()
@@ -263,7 +262,15 @@ public class VideoPanel : MonoBehaviour
         // the saved screen state.
         GraphicsUtil.SetQualityLevel(savedGraphicPreset);
         ResolutionUtil.SetSavedResolution();
-        LocalizationManager.CurrentLanguage = savedLanguage;
+        GameEngine.CoroutineRunner.Invoke(RevertLanguageRoutine(savedLanguage));
+    }
+
+    private IEnumerator RevertLanguageRoutine(string language)
+    {
+        // Same order as ChangeLanguageRoutine, without touching the slider.
+        yield return GameEngine.Module<IScreenModule>().FontSwitchingSystem.SwitchLanguageFonts(language);
+        LocalizationManager.CurrentLanguage = language;
+        GameEngine.Module<IScreenModule>().NotifyLanguageChanged();
     }
 
     private void OnDestroy()

@@ -89,7 +89,7 @@ namespace Tests.Options
         }
 
         [Fact]
-        public void BackKeepsTheNewVolumesAndRollsBackQualityAndLayout()
+        public void BackKeepsTheNewVolumesAndRollsBackQualityLanguageAndLayout()
         {
             OpenOptions();
             DeviceEvents.Handle("slide " + Option + Audio + "SfxSlider 50");
@@ -98,6 +98,8 @@ namespace Tests.Options
             Assert.Equal(1, QualitySettings.GetQualityLevel());
             Assert.Contains("GraphicPreset \"Low\"", DeviceEvents.Screen());
             Assert.True(KeyMovesTheCamera(KeyCode.Z));
+            DeviceEvents.Handle("slide " + Option + Video + "Language/LanguageSlider " + LocalizationManager.GetAllLanguages().IndexOf("French"));
+            WaitUntil(() => Find<Slider>(Video + "Language/LanguageSlider").interactable);
 
             CloseWith("BackButton");
             SettingsSave saved = SavedSettings();
@@ -106,6 +108,13 @@ namespace Tests.Options
             Assert.Equal(3, QualitySettings.GetQualityLevel());
             Assert.True(saved.IsQwerty);
             Assert.True(KeyMovesTheCamera(KeyCode.W));
+            Assert.Equal("English", LocalizationManager.CurrentLanguage);
+            Assert.Equal("English", saved.Language);
+
+            // The next screen shown has the English fonts again.
+            Click("MainMenu(Clone)/Menu/MainMenuPanel/OptionsButton");
+            WaitUntil(() => GameEngine.Module<IScreenModule>().IsShown(EScreen.Option));
+            Assert.Equal("Main SDF", Find<TextMeshProUGUI>("Version").font.name);
         }
 
         [Fact]
