@@ -79,7 +79,7 @@ namespace Modules.Achievement
         /// </summary>
         public void OnQuestCompleted(QuestId id)
         {
-            var questEntry = config.QuestAchievements.FirstOrDefault(e => (QuestId) e.Quest == id);
+            var questEntry = config.QuestAchievements.FirstOrDefault(e => e.Quest == id);
             if (questEntry != null)
                 UnlockAchievement(questEntry.AchievementId);
 

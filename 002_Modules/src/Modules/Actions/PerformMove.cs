@@ -53,7 +53,7 @@ namespace Modules.Actions
             // the camera never reads a dead object.
             var cCtx = new CameraFollowContext(false, source.Position, 10, delegate
             {
-                if (source != null && (UnityEngine.Object)source.Transform != null) return source.Position;
+                if (source != null && source.Transform != null) return source.Position;
                 return Vector3.zero;
             });
 

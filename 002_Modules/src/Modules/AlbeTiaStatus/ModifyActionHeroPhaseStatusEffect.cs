@@ -142,7 +142,7 @@ namespace Modules.AlbeTiaStatus
             }
             else
             {
-                heroPhase.RemoveOneActionTokenOfType(new[] { tokenType }, -(int)quantity);
+                heroPhase.RemoveOneActionTokenOfType(new[] { tokenType }, -quantity);
             }
 
             return true;

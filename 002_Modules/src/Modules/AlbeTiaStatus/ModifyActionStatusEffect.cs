@@ -42,7 +42,7 @@ namespace Modules.AlbeTiaStatus
             else
             {
                 // Zero or negative quantity removes tokens using the magnitude, e.g. -1 becomes 1.
-                heroPhase.RemoveOneActionTokenOfType(new[] { tokenType }, -(int)quantity);
+                heroPhase.RemoveOneActionTokenOfType(new[] { tokenType }, -quantity);
             }
 
             // The stack is consumed only after tokens were changed.

@@ -15,9 +15,8 @@ namespace Modules.Effect
         #region Base Effect
         public override IEnumerator PerformEffect(BaseEffectArgs args)
         {
-            BaseEffectArgs data = args as BaseEffectArgs;
             // Any value other than Source selects the target.
-            IEntity animated = entity == EBaseEffectTarget.Source ? data.Source : data.Target;
+            IEntity animated = entity == EBaseEffectTarget.Source ? args.Source : args.Target;
             // Dead or missing entities are skipped so no trigger is set on them.
             if (animated != null && !animated.IsDead ()) {
                 animated.SetAnimatorTrigger(animationTrigger);

@@ -45,7 +45,7 @@ namespace Modules.Entity
             }
 
             // once succesfull load asset, instantiate it
-            GameObject eInstance = GameObject.Instantiate(request.Asset) as GameObject;
+            GameObject eInstance = GameObject.Instantiate(request.Asset);
             eInstance.transform.SetParent(container);
             entity = eInstance.GetComponent<BaseEntity>();
             // The entity holds the asset request so the bundle stays loaded as long as the
