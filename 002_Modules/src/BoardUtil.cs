@@ -203,17 +203,16 @@ public class BoardUtil
 
         List<SquareId> movePath = new List<SquareId>();
         PathfindingTarget ptarget = null;
-        IEntity enemy = source;
         PathfindingTargetArgs args = new PathfindingTargetArgs()
         {
-            moveRange = enemy.Speed,
+            moveRange = source.Speed,
             origin = sourceId,
             source = source,
             targetMinRange = minRange,
             targetMaxRange = maxRange,
             targetValidations = validations,
-            moveFilter = enemy.MoveFilter,
-            targetFilter = enemy.RangeFilter
+            moveFilter = source.MoveFilter,
+            targetFilter = source.RangeFilter
         };
 
         List<PathfindingTarget> targetsAvailable = board.GetTargets(args, true, true);
@@ -232,7 +231,7 @@ public class BoardUtil
         {
             // The path ends at the square the target is attacked from, not at the target's own
             // square.
-            movePath = board.GetPath(source, sourceId, ptarget.TargetedFrom, enemy.MoveFilter);
+            movePath = board.GetPath(source, sourceId, ptarget.TargetedFrom, source.MoveFilter);
         }
         return movePath;
     }

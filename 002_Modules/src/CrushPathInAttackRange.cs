@@ -33,21 +33,20 @@ public class CrushPathInAttackRange : MoveInAttackRange
 
         List<SquareId> path = new List<SquareId>();
         PathfindingTarget pTarget = null;
-        IEntity e = source;
         List<PathfindingTarget> targets = new List<PathfindingTarget>();
 
         foreach (TargetValidationBlock validationBlock in validations)
         {
             PathfindingTargetArgs targetArgs = new PathfindingTargetArgs()
             {
-                moveRange = e.Speed,
+                moveRange = source.Speed,
                 origin = sourceSquareId,
                 source = source,
                 targetMinRange = minRange,
                 targetMaxRange = maxRange,
                 targetValidations = validationBlock.EntityValidation,
-                moveFilter = e.MoveFilter,
-                targetFilter = e.RangeFilter
+                moveFilter = source.MoveFilter,
+                targetFilter = source.RangeFilter
             };
 
             targets.AddRange(boardModule.GetTargets(targetArgs, true, true));
@@ -75,7 +74,7 @@ public class CrushPathInAttackRange : MoveInAttackRange
 
         if (pTarget != null)
         {
-            path = boardModule.GetPath(source, sourceSquareId, pTarget.TargetedFrom, e.MoveFilter);
+            path = boardModule.GetPath(source, sourceSquareId, pTarget.TargetedFrom, source.MoveFilter);
             path = ValidateEndSquare(source, path);
         }
 

@@ -107,19 +107,18 @@ public class CrushPathTowardsTarget : MoveTowardsTarget
 
         PathfindingTarget target = null;
 
-        IEntity br = source;
 
         foreach (var validation in validations)
         {
             // The first validation block that finds an entity wins; later blocks are not tried.
-            target = boardModule.SearchForEntity(source, sourceSquareId, validation.EntityValidation, false, br.MoveFilter, true);
+            target = boardModule.SearchForEntity(source, sourceSquareId, validation.EntityValidation, false, source.MoveFilter, true);
             if (target == null) continue;
             break;
         }
 
         if (target == null) return new List<SquareId>();
 
-        path = boardModule.GetLimitedPath(source, sourceSquareId, target.TargetedFrom, br.Speed, br.MoveFilter);
+        path = boardModule.GetLimitedPath(source, sourceSquareId, target.TargetedFrom, source.Speed, source.MoveFilter);
 
         // Runs twice; each pass removes occupied end squares until a free one is found or the path
         // is empty.

@@ -44,9 +44,8 @@ public class MoveAwayFromTarget : PerformMove
         SquareId sourceSquareId = boardModule.GetSquareIdFromEntity(source);
         List<SquareId> path = new List<SquareId>();
 
-        IEntity br = source;
 
-        PathfindingRange speed = br.Speed;
+        PathfindingRange speed = source.Speed;
 
         if (!overrideSpeed.IsZero())
         {

@@ -37,7 +37,6 @@ public class MoveInAttackRange : PerformMove
 
         PathfindingTarget resultTargetedSquare = null;
 
-        IEntity br = source;
 
         var potentialTargets = new List<PathfindingTarget>();
 
@@ -45,14 +44,14 @@ public class MoveInAttackRange : PerformMove
         {
             var pta = new PathfindingTargetArgs
             {
-                moveRange = br.Speed,
+                moveRange = source.Speed,
                 origin = sourceSquareId,
                 source = source,
                 targetMinRange = minRange,
                 targetMaxRange = maxRange,
                 targetValidations = validation.EntityValidation,
-                moveFilter = br.MoveFilter,
-                targetFilter = br.RangeFilter
+                moveFilter = source.MoveFilter,
+                targetFilter = source.RangeFilter
             };
             
             potentialTargets.AddRange(boardModule.GetTargets(pta, true, excludeSelf));
@@ -80,7 +79,7 @@ public class MoveInAttackRange : PerformMove
         if (resultTargetedSquare != null)
         {
             // Uses GetPath, not GetLimitedPath, so the path is not capped by speed here.
-            path = boardModule.GetPath(source, sourceSquareId, resultTargetedSquare.TargetedFrom, br.MoveFilter);
+            path = boardModule.GetPath(source, sourceSquareId, resultTargetedSquare.TargetedFrom, source.MoveFilter);
         }
 
 

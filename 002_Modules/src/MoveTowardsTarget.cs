@@ -34,7 +34,6 @@ public class MoveTowardsTarget : PerformMove
 
         PathfindingTarget target = null;
 
-        IEntity br = source;
 
         foreach (var validation in validations)
         {
@@ -49,7 +48,7 @@ public class MoveTowardsTarget : PerformMove
 
         if (target == null) return new List<SquareId>();
 
-        path = boardModule.GetLimitedPath(source, sourceSquareId, target.TargetedFrom, br.Speed, br.MoveFilter);
+        path = boardModule.GetLimitedPath(source, sourceSquareId, target.TargetedFrom, source.Speed, source.MoveFilter);
 
         return path;
     }
