@@ -95,7 +95,7 @@ public class ResultSummaryStats : MonoBehaviour
 
         // Whole minutes and leftover seconds, zero-padded: a timer of 125.7 gives 2 minutes and 5
         // seconds, shown as "2:05".
-        int minutes = (int)(newProgression.Timer / 60f);
+        int minutes = (int)(newProgression.Timer / scPerMinute);
         int seconds = (int)(newProgression.Timer - (minutes * scPerMinute));
         time.text = minutes + ":" + (seconds < 10 ? "0" + seconds : seconds.ToString());
     }
