@@ -101,11 +101,11 @@ public class BoardUtil
     public static ELosDirection GetLosForSquare(IEntity target, SquareId square, ELosDirection direction = ELosDirection.Forward)
     {
         // The vector runs from the square to the target, using the square's y as the world z axis.
-        Vector3 direction2 = new Vector3(target.Position.x - square.x, 0, target.Position.z - square.y);
+        Vector3 squareToTarget = new Vector3(target.Position.x - square.x, 0, target.Position.z - square.y);
         // Forward is rounded to whole axes so a slightly turned unit still counts as facing a grid
         // direction. Vector3.Angle returns 0 to 180 degrees, so left and right are not told apart
         // here.
-        float degAngle = Vector3.Angle(new Vector3(Mathf.RoundToInt(target.Transform.forward.x), 0, Mathf.RoundToInt(target.Transform.forward.z)), direction2);
+        float degAngle = Vector3.Angle(new Vector3(Mathf.RoundToInt(target.Transform.forward.x), 0, Mathf.RoundToInt(target.Transform.forward.z)), squareToTarget);
         // Example with a threshold of 45: an angle of 100 gives 100/45 = 2.22, which rounds to 2,
         // and 2 * 45 = 90. The resulting number is cast to the enum, so each ELosDirection value
         // must equal its angle in degrees.

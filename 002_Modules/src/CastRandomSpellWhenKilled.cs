@@ -42,7 +42,7 @@ public class CastRandomSpellWhenKilled : MonoBehaviour
 
 
 
-    private void CastRandomSpellOnDie(BaseCharacter arg1, IEntity arg2)
+    private void CastRandomSpellOnDie(BaseCharacter character, IEntity source)
     {
         var phasesModule = GameEngine.Module<IGamePhasesModule>();
         // Copies the position now, while the character is still valid at its death spot.
@@ -51,8 +51,8 @@ public class CastRandomSpellWhenKilled : MonoBehaviour
         // can be picked. An empty list would make the indexing throw.
         int random = Random.Range(0, spells.Count);
         // Frees the square so the board stops treating the dead character as occupying it.
-        arg1.OccupySquare = false;
-        spellCasted = new SpellCardWithPosition(spells[random], position, arg1); ;
+        character.OccupySquare = false;
+        spellCasted = new SpellCardWithPosition(spells[random], position, character); ;
         phasesModule.AddPendingSpellId(spellCasted);
         
     }

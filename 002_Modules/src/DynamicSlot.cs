@@ -77,7 +77,7 @@ public class DynamicSlot : MonoBehaviour
 		this.toolTipDisplayer.InitWithStatus(status);
 	}
 
-	public void Init(ItemData itemData, IEntity source1, Action onClick, int powerIndex, InputActionId shortcut, bool displaySlotFrame = true)
+	public void Init(ItemData itemData, IEntity source, Action onClick, int powerIndex, InputActionId shortcut, bool displaySlotFrame = true)
 	{
 		this.onClick = onClick;
 		this.shortcut = shortcut;
@@ -87,7 +87,7 @@ public class DynamicSlot : MonoBehaviour
 		this.isAvailable = true;
 		this.slotButton.interactable = true;
 		this.iconImage.color = activeColor;
-		this.toolTipDisplayer.InitWithItemDetail(itemData, (Modules.Character.BaseHero)source1);
+		this.toolTipDisplayer.InitWithItemDetail(itemData, (Modules.Character.BaseHero)source);
 	}
 
 	public void SetTooltipDirection(EDirection direction)

@@ -84,10 +84,10 @@ public class FloatingTextItem : MonoBehaviour
         }
         defaultText.gameObject.SetActive(false);
 
-        FloatingTextLink link2 = textLinks.FirstOrDefault(x => x.type == type);
-        if (link2 != null)
+        FloatingTextLink matchingLink = textLinks.FirstOrDefault(x => x.type == type);
+        if (matchingLink != null)
         {
-            text = link2.text;
+            text = matchingLink.text;
         }
         else
         {

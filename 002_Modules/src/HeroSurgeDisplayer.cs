@@ -36,15 +36,15 @@ public class HeroSurgeDisplayer : HeroStatDisplayer
 
     public override void UpdateHeroStat(BaseHero hero)
     {
-        var selfDolar = hero.GetStat(EStat.SurgeValue);
+        var surgeValue = hero.GetStat(EStat.SurgeValue);
         var bonus = hero.GetStat(EStat.SurgeBonus);
         float multiplier = hero.GetStat(EStat.SurgeMultiplier) / 100.0f;
 
         StatInfo info = hero.GetStatInfo(EStat.HitPoints);
         // Integer division happens first: max 27, value 4, bonus 2 and multiplier 150 give (6 + 2)
         // * 1.5 = 12.
-        var surgeValue = Mathf.RoundToInt((info.max / selfDolar + bonus) * multiplier);
-        valueText.text = surgeValue.ToString();
+        var healAmount = Mathf.RoundToInt((info.max / surgeValue + bonus) * multiplier);
+        valueText.text = healAmount.ToString();
 
     }
 
@@ -53,15 +53,15 @@ public class HeroSurgeDisplayer : HeroStatDisplayer
     /// </summary>
     public override void UpdateHeroStat(int current, int min, int max)
     {
-        int selfDolar = currentHero.GetStat(EStat.SurgeValue);
+        int surgeValue = currentHero.GetStat(EStat.SurgeValue);
         int bonus = currentHero.GetStat(EStat.SurgeBonus);
         float multiplier = currentHero.GetStat(EStat.SurgeMultiplier) / 100.0f;
 
         StatInfo info = currentHero.GetStatInfo(EStat.HitPoints);
 
-        var surgeValue = Mathf.RoundToInt((info.max / selfDolar + bonus) * multiplier);
+        var healAmount = Mathf.RoundToInt((info.max / surgeValue + bonus) * multiplier);
         
-        valueText.text = surgeValue.ToString();
+        valueText.text = healAmount.ToString();
     }
 
     protected override void OnDestroy()

@@ -32,9 +32,9 @@ public class InventorySave : SaveData
     public void SavePlayerInventory(List<InventoryItem> items)
     {
         playerInventory.Clear();
-        foreach (var kv in items)
+        foreach (var inventoryItem in items)
         {
-            ItemSave item = new ItemSave(kv.ItemData.Id, kv.Quantity);
+            ItemSave item = new ItemSave(inventoryItem.ItemData.Id, inventoryItem.Quantity);
 
             playerInventory.Add(item);
         }
@@ -60,9 +60,9 @@ public class InventorySave : SaveData
 
         List<ItemSave> inv = new List<ItemSave>();
 
-        foreach (var kv in items)
+        foreach (var inventoryItem in items)
         {
-            ItemSave item = new ItemSave(kv.ItemData.Id, kv.Quantity);
+            ItemSave item = new ItemSave(inventoryItem.ItemData.Id, inventoryItem.Quantity);
 
             inv.Add(item);
         }

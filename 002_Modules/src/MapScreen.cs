@@ -241,12 +241,12 @@ public class MapScreen : AnimateScreenBehaviour, IScreen
     private void DisplayTutorialHints()
     {
         ITutorialModule tutorialModule = GameEngine.Module<ITutorialModule>();
-        int armoryCount = tutorialModule.GetTutorialCompleteOccurence(ETutorialSteps.ArmoryHint);
+        int armoryHintCount = tutorialModule.GetTutorialCompleteOccurence(ETutorialSteps.ArmoryHint);
         int xpBarHintCount = tutorialModule.GetTutorialCompleteOccurence(ETutorialSteps.XpBarHint);
 
         // Whichever hint has been completed fewer times is picked, so the two hints take turns;
         // ties go to the armory hint. For example, armory 2 and xp 1 picks the xp hint.
-        ETutorialSteps tutorialStep = armoryCount <= xpBarHintCount ? ETutorialSteps.ArmoryHint : ETutorialSteps.XpBarHint;
+        ETutorialSteps tutorialStep = armoryHintCount <= xpBarHintCount ? ETutorialSteps.ArmoryHint : ETutorialSteps.XpBarHint;
 
         if (!tutorialModule.IsTutorialCompleted(tutorialStep))
         {

@@ -83,11 +83,11 @@ public class MoveAwayFromTarget : PerformMove
 
                 if (step == 0)
                 {
-                    if (IsInValidators(tId) == null) validSquares.Add(sq);
+                    if (FindValidator(tId) == null) validSquares.Add(sq);
                 }
                 else
                 {
-                    var mav = IsInValidators(tId);
+                    var mav = FindValidator(tId);
 
                     if (mav != null && mav.heroCount <= step) validSquares.Add(sq);
                 }
@@ -101,7 +101,7 @@ public class MoveAwayFromTarget : PerformMove
         return path;
     }
 
-    MoveAwayConditionValidator IsInValidators(TileId tileId)
+    MoveAwayConditionValidator FindValidator(TileId tileId)
     {
         return validators.Find(x=> x.id == tileId);
     }

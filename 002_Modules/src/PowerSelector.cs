@@ -248,8 +248,8 @@ public class PowerSelector : MonoBehaviour
         {
             for(int i = 0; i < hotKeySlot.Count; i++)
             {
-                Modules.AlbeTiaInput.InputInfo actiona = inputModule.GetInputInfo(hotKeySlot[i]);
-                if(actiona != null && actiona.Type == Core.Enum.EInputType.KeyDown)
+                Modules.AlbeTiaInput.InputInfo inputInfo = inputModule.GetInputInfo(hotKeySlot[i]);
+                if(inputInfo != null && inputInfo.Type == Core.Enum.EInputType.KeyDown)
                 {
                     // Selects the button visually even when the power is not usable.
                     SelectSlot(i);

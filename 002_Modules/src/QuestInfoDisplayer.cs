@@ -157,8 +157,8 @@ public class QuestInfoDisplayer : MonoBehaviour
 
 	public void OnStartQuestClick()
 	{
-		MapScreen csScreen = GameEngine.Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map);
-		csScreen.OpenCharacterSelection(data, currentDifficulty);
+		MapScreen mapScreen = GameEngine.Module<IScreenModule>().GetScreen<MapScreen>(EScreen.Map);
+		mapScreen.OpenCharacterSelection(data, currentDifficulty);
 	}
 
 	private void DisposeQuest()

@@ -68,15 +68,14 @@ public class RateGameManager
 
         //check if user is not a new user by retrieving the number of equipment in his collection
         IArmoryModule armoryModule = GameEngine.Module<IArmoryModule>();
-        int armoryCount = armoryModule.GetCraftEquipmentCount(false);
-        bool enoughTotalCrafting = (armoryCount >= NB_TOTAL_CRAFTING_NEEDED);
+        int craftedEquipmentCount = armoryModule.GetCraftEquipmentCount(false);
+        bool enoughTotalCrafting = (craftedEquipmentCount >= NB_TOTAL_CRAFTING_NEEDED);
 
         //if all conditions are valid, return true
         bool conditionsSpecialForRating = (craftingDone && enoughTotalCrafting);
         // The popup shows after 3 consecutive quests, or after at least one crafting this session
         // together with at least 2 crafted pieces of equipment.
-        bool roolCheck = (consecutiveCompletedQuestEach || conditionsSpecialForRating);
-        return roolCheck;
+        return consecutiveCompletedQuestEach || conditionsSpecialForRating;
     }
 
     private static IEnumerator DisplayRateGamePopup()

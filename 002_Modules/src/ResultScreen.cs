@@ -386,8 +386,8 @@ public class ResultScreen : AnimateScreenBehaviour, IScreen
             button.Select();
         }
         else {
-            var eventSystem = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-            UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, eventSystem, UnityEngine.EventSystems.ExecuteEvents.pointerExitHandler);
+            var pointerEventData = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+            UnityEngine.EventSystems.ExecuteEvents.Execute(button.gameObject, pointerEventData, UnityEngine.EventSystems.ExecuteEvents.pointerExitHandler);
         }
     }
 

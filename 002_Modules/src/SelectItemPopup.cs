@@ -20,7 +20,7 @@ public class SelectItemPopup : MonoBehaviour, IScreen
     [SerializeField]
     private GameObject layout;
 
-    private List<SelectItemPopupItemSlot> itemSlot = new List<SelectItemPopupItemSlot>();
+    private List<SelectItemPopupItemSlot> itemSlots = new List<SelectItemPopupItemSlot>();
     private List<SelectItemPopupItemSlot> itemSlotSelected = new List<SelectItemPopupItemSlot>();
     //-------------------- IScreen --------------------
     public GameObject GameObject
@@ -51,11 +51,11 @@ public class SelectItemPopup : MonoBehaviour, IScreen
         if (popupInfo != null)
         {
             // Slots and selections from an earlier showing are removed before the items are listed again.
-            foreach (SelectItemPopupItemSlot oldSlot in itemSlot)
+            foreach (SelectItemPopupItemSlot oldSlot in itemSlots)
             {
                 Destroy(oldSlot.gameObject);
             }
-            itemSlot.Clear();
+            itemSlots.Clear();
             itemSlotSelected.Clear();
             CreateItemSlots();
         }
@@ -84,12 +84,12 @@ public class SelectItemPopup : MonoBehaviour, IScreen
                     itemSlotGo.transform.localScale = Vector3.one;
                     itemSlotGo.SetActive(true);
                 
-                    SelectItemPopupItemSlot temp = itemSlotGo.GetComponent<SelectItemPopupItemSlot>();
+                    SelectItemPopupItemSlot itemSlot = itemSlotGo.GetComponent<SelectItemPopupItemSlot>();
                     
-                    temp.SetItem(item.ItemId, 1);
-                    temp.OnSelected += OnItemSelected;
+                    itemSlot.SetItem(item.ItemId, 1);
+                    itemSlot.OnSelected += OnItemSelected;
                     
-                    itemSlot.Add(temp);
+                    itemSlots.Add(itemSlot);
                 }
             }
         }

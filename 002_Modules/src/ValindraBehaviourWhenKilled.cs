@@ -20,7 +20,7 @@ public class ValindraBehaviourWhenKilled : MonoBehaviour
         baseCharacter.OnDie += PlayDeathBehaviour;
     }
 
-    private void PlayDeathBehaviour(BaseCharacter arg1, Core.Interface.IEntity arg2)
+    private void PlayDeathBehaviour(BaseCharacter character, Core.Interface.IEntity source)
     {
         StartCoroutine(DeathBehaviour());
     }

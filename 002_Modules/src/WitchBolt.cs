@@ -72,9 +72,9 @@ public class WitchBolt : HeroAttackSpell
 
             // The cast assumes the target is a BaseCharacter so it can subscribe to death and
             // disposal.
-            var lastValiTarget = lastTarget as BaseCharacter;
-            lastValiTarget.OnDie += OnLastTargetDie;
-            lastValiTarget.OnDisposed += OnLastTargetDisposed;
+            var lastTargetBaseChar = lastTarget as BaseCharacter;
+            lastTargetBaseChar.OnDie += OnLastTargetDie;
+            lastTargetBaseChar.OnDisposed += OnLastTargetDisposed;
         }
 
         if (OnAttackSpellComplete != null)
