@@ -141,9 +141,7 @@ namespace Modules.AttackSpell
 
         private bool StopEffectRoutine(IEntity source, IEntity target)
         {
-            IEntity s = source;
-            IEntity t = target;
-            return (s != null && s.IsDead()) || (t != null && t.IsDead());
+            return (source != null && source.IsDead()) || (target != null && target.IsDead());
         }
 
         protected virtual IEnumerator ApplyResultEffects(IEntity target, System.Collections.ObjectModel.ReadOnlyCollection<Effect.BaseEffect> effects, DiceRollResult hitResult, System.Action onDone)

@@ -273,10 +273,7 @@ namespace Modules.Board
                 // Each request is kept so that DisposeBoard can unload the asset later.
                 visualsRequest.Add(request);
 
-                var tafIns = GameObject.Instantiate(request.Asset);
-
-
-                Transform visual = tafIns.transform;
+                Transform visual = GameObject.Instantiate(request.Asset).transform;
                 if (spawnAnimation)
                 {
                     var tileVis = visual.GetComponent<TileVisual>();

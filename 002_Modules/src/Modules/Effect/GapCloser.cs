@@ -23,11 +23,9 @@ namespace Modules.Effect
         {
             boardModule = GameEngine.Module<IBoardModule>();
 
-            BaseEffectArgs data = args;
-
             // The entity field picks which side moves. The other side is the one it closes in on.
-            IEntity source = entity == EBaseEffectTarget.Source ? data.Source : data.Target;
-            IEntity target = entity == EBaseEffectTarget.Source ? data.Target : data.Source;
+            IEntity source = entity == EBaseEffectTarget.Source ? args.Source : args.Target;
+            IEntity target = entity == EBaseEffectTarget.Source ? args.Target : args.Source;
 
             if(source != null && !source.IsDead())
             {

@@ -34,10 +34,9 @@ namespace Modules.Effect
         {
             boardModule = GameEngine.Module<IBoardModule>();
 
-            BaseEffectArgs data = args;
 
-            IEntity source = data.Source;
-            IEntity target = data.Target;
+            IEntity source = args.Source;
+            IEntity target = args.Target;
 
             SquareId originSquareId = boardModule.GetSquareIdFromEntity(source);
 

@@ -28,10 +28,9 @@ namespace Modules.Effect
             float waitingTime = 0;
             bool triggerReceived = false;
 
-            BaseEffectArgs data = args;
             BaseCharacter character = entity == EBaseEffectTarget.Source
-                                          ? data.Source as BaseCharacter
-                                          : data.Target as BaseCharacter;
+                                          ? args.Source as BaseCharacter
+                                          : args.Target as BaseCharacter;
 
             while (!triggerReceived && !character.IsDead())
             {
