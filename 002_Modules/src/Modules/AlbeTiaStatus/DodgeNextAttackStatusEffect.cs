@@ -25,11 +25,11 @@ namespace Modules.AlbeTiaStatus
             AttackSpell.AttackSpell.OnDetermineHitResults += OnDetermineHitResults;
         }
 
-        private AttackSpell.AttackSpell.DetermineHitResultsInfo OnDetermineHitResults(IEntity arg1, IEntity arg2)
+        private AttackSpell.AttackSpell.DetermineHitResultsInfo OnDetermineHitResults(IEntity source, IEntity target)
         {
             // Forces a miss against the owner and spends a stack; for any other target, success is
             // false so normal hit resolution applies.
-            if (arg2 == owner)
+            if (target == owner)
             {
                 status.ModifyStack(-1);
                 return new AttackSpell.AttackSpell.DetermineHitResultsInfo

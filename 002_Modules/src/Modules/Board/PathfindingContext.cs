@@ -68,10 +68,10 @@ namespace Modules.Board {
             foreach (TargetValidation validation in list2) {
                 // Duplicates are detected through Equals, not IsEqual, so two separate instances
                 // with equal settings may both end up in the list.
-                TargetValidation alreadyContains = list1.Find(v => v.Equals(validation));
+                TargetValidation existing = list1.Find(v => v.Equals(validation));
                 // Validations taken from the other filter are added by reference, not cloned, so
                 // both filters then share those instances.
-                if (alreadyContains == null) {
+                if (existing == null) {
                     list1.Add(validation);
                 }
             }

@@ -832,13 +832,13 @@ namespace Modules.GamePhases
 
 			var boardModule = GameEngine.Module<IBoardModule>();
 			TileId tileId = boardModule.GetTileIdFromPosition(CurrentHero.Position);
-			TileId tileId2 = boardModule.GetTileIdFromPosition(entity.Position);
+			TileId entityTileId = boardModule.GetTileIdFromPosition(entity.Position);
 
 			float angle = 0;
-			if (tileId.x != tileId2.x)
-				angle = tileId.x > tileId2.x ? 90f : -90f;
+			if (tileId.x != entityTileId.x)
+				angle = tileId.x > entityTileId.x ? 90f : -90f;
 			else
-				angle = tileId.y > tileId2.y ? 0f : 180f;
+				angle = tileId.y > entityTileId.y ? 0f : 180f;
 
 			var q = Quaternion.identity;
 			q.eulerAngles = new Vector3(0, angle, 0);

@@ -1129,8 +1129,8 @@ namespace Modules.GamePhases
 				CheckIfMonsterIsInLineOfSight(monster);
 
 			// Monsters in the villain-phase list are checked as well.
-			var monsters2 = gamePhasesModule.GetMonsterListVilainPhase();
-			foreach (BaseMonster monster in monsters2)
+			var villainPhaseMonsters = gamePhasesModule.GetMonsterListVilainPhase();
+			foreach (BaseMonster monster in villainPhaseMonsters)
 				CheckIfMonsterIsInLineOfSight(monster);
 		}
 

@@ -137,9 +137,9 @@ namespace Modules.Reward
 
             weightSystem.Init(weights.ToArray());
             GenericId rarityId = weightSystem.DrawElement();
-            RarityIdLink rarityIdLink2 = GetRarityIdLink(rarityId);
+            RarityIdLink drawnLink = GetRarityIdLink(rarityId);
             // The id drawn always comes from the links, so the reverse lookup finds a match.
-            return new Chest(rarityIdLink2.Rarity, isDungeonChest);
+            return new Chest(drawnLink.Rarity, isDungeonChest);
         }
 
         public Chest GetRandomChest(List<ERarity> rarities)
