@@ -83,8 +83,7 @@ namespace UnityEngine
         private void Serve()
         {
             string errorText;
-            long responseCode;
-            WebRequests.Fetch(requestUrl, out errorText, out responseCode);
+            WebRequests.Fetch(requestUrl, out errorText, out _);
             error = errorText;
             done = true;
         }
