@@ -80,10 +80,10 @@ namespace Modules.Actions
                     {
                         // The picked id is written into the field, so later runs of this instance
                         // reuse it instead of asking the pool again.
-                        foreach (var monsterId in gamePhasesModule.GetMonstersToSpawn(1))
+                        var monsterIds = gamePhasesModule.GetMonstersToSpawn(1);
+                        if (monsterIds.Count > 0)
                         {
-                            entityId = monsterId;
-                            break;
+                            entityId = monsterIds[0];
                         }
                     }
 
