@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using Core.DataTypes;
 using Core.Interface;
 using Modules.Save;
@@ -140,7 +141,7 @@ namespace Tests.Save
         }
 
         [Fact]
-        public void AHandleWritesABinaryFileAndReadsTheSameDataBack()
+        public void AHandleWritesABinaryFileAndReadsTheSameDataBack_AFileOfAnotherTypeIsRefused()
         {
             StartToTheMainMenu();
             ISaveHandle<MCASave> handle = GameEngine.Module<ISaveModule>().GetMCASaveHandle();
@@ -152,6 +153,10 @@ namespace Tests.Save
             List<QuestId> read = handle.LoadBinaryFile<List<QuestId>>("quests");
             Assert.NotSame(quests, read);
             Assert.Equal(quests, read);
+
+            // A file replaced by one that holds another type is refused before any of it is built.
+            handle.SaveBinaryFile("quests", new List<string> { "Quest_01" });
+            Assert.Throws<SerializationException>(() => handle.LoadBinaryFile<List<QuestId>>("quests"));
             AssertNoError();
         }
     }

@@ -7,6 +7,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -405,6 +407,7 @@ namespace Modules.Save
 
         private static T LoadBinaryFile<T>(FileInfo fileInfo)
         {
+            binaryFormatter.Binder = new SaveTypeBinder(typeof(T));
             using (FileStream fileStream = fileInfo.OpenRead())
                 return (T)binaryFormatter.Deserialize(fileStream);
         }
@@ -449,6 +452,45 @@ namespace Modules.Save
             SaveSpinner saveSpinner = GameEngine.Module<IScreenModule>().GetScreen<SaveSpinner>
                 (EScreen.SaveSpinner);
             saveSpinner.ShowSpinner();
+        }
+
+        /// <summary>
+        /// Lets a binary file build only the types that the asked type's serialized fields hold, so
+        /// a file replaced outside the game can't build any other type.
+        /// </summary>
+        private sealed class SaveTypeBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> allowedTypes = new HashSet<Type>();
+
+            public SaveTypeBinder(Type saveType) => Allow(saveType);
+
+            private void Allow(Type type)
+            {
+                if (!allowedTypes.Add(type))
+                    return;
+
+                if (type.IsArray)
+                    Allow(type.GetElementType());
+                foreach (Type argument in type.GetGenericArguments())
+                    Allow(argument);
+                for (Type declaring = type; declaring != null; declaring = declaring.BaseType)
+                {
+                    foreach (FieldInfo field in declaring.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (!field.IsNotSerialized)
+                            Allow(field.FieldType);
+                    }
+                }
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !allowedTypes.Contains(type))
+                    throw new SerializationException("A save file can't hold " + typeName);
+
+                return type;
+            }
         }
 
         private sealed class SaveHandle<K> : ISaveHandle<K> where K : new()
