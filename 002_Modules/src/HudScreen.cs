@@ -611,7 +611,7 @@ public class HudScreen : AnimateScreenBehaviour, IScreen {
     /// <param name="isCinematic">Is cinematic mode activated</param>
     public IEnumerator ToggleCinematicMode(bool isCinematic, Action middleSteps = null) {
         // Fade out all ui
-        yield return FadeHud(false, 2f);
+        yield return FadeHud(true, 2f);
 
         ToggleGeneralHud(!isCinematic);
         // Even outside cinematic mode, the character HUD stays hidden during the villain phase,
@@ -625,7 +625,7 @@ public class HudScreen : AnimateScreenBehaviour, IScreen {
         }
 
         // Fade in ui
-        yield return FadeHud(true, 2f);
+        yield return FadeHud(false, 2f);
     }
     #endregion
 

@@ -215,6 +215,8 @@ namespace Tests.Quest
             PlayToTheEnd();
 
             Assert.True(named);
+            // The HUD, faded out for the guardian's intro, is faded back in after it.
+            Assert.Equal(1f, GameObject.Find("Hud(Clone)").GetComponent<CanvasGroup>().alpha);
             Assert.True(bossMusic);
             Assert.True(boltLogged);
             Assert.Contains("GuardianBolt in the villain phase", spells);
