@@ -137,8 +137,8 @@ namespace Modules.Traps {
         }
 
         public override void DisarmTrap( IEntity source = null, DiceRollResult diceResult = null ) {
-            // Deactivation effects start on this object before base disarm runs, targeting the
-            // stored triggerer.
+            // Deactivation effects start on this object before base disarm runs, targeting what
+            // the deactivation conditions pick.
             if(activated) {
                 StartCoroutine( PlayEffectLogic(
                                     onDeactivationTargetingConditions,
@@ -241,9 +241,7 @@ namespace Modules.Traps {
             //Record result while waiting for coroutines
             bool waitingForEncounterEffects = true;
 
-            // The effects target only the triggerer; the list gathered from the conditions is not
-            // passed on.
-            GameEngine.CoroutineRunner.Invoke( PlayEffects( this, new List<IEntity>() { trigerrer }, () => { waitingForEncounterEffects = false; }, behaviours ) );
+            GameEngine.CoroutineRunner.Invoke( PlayEffects( this, targets, () => { waitingForEncounterEffects = false; }, behaviours ) );
 
             while(waitingForEncounterEffects) {
                 yield return null;
