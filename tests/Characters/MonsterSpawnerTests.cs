@@ -21,6 +21,7 @@ namespace Tests.Characters
      ""initialPercent"": 100, ""drawNeeded"": 0, ""stopAtTargetCount"": 1},
     {""$type"": ""SpawningRuleset""}]}";
 
+        private readonly WeightSystem<EntityId> weights;
         private readonly MonsterSpawner spawner;
 
         public MonsterSpawnerTests()
@@ -28,7 +29,7 @@ namespace Tests.Characters
             WriteResource("Adventure", Adventure);
 
             GameObject adventure = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Adventure"));
-            var weights = new WeightSystem<EntityId>(1f, 0f, false);
+            weights = new WeightSystem<EntityId>(1f, 0f, false);
             // The Orc has no weight: only the rule can draw it.
             weights.Init(new[]
             {
@@ -52,6 +53,27 @@ namespace Tests.Characters
             List<EntityId> monsters = spawner.GetMonstersToSpawn(2, new List<EntityId> { new EntityId("Orc") });
 
             Assert.Equal(new[] { "Goblin", "Goblin" }, monsters.Select(m => m.ToString()));
+        }
+
+        [Fact]
+        public void TheSpawnersDrawsLeaveTheSystemItWasClonedFromAsItWas()
+        {
+            spawner.GetMonstersToSpawn(3);
+            // The rule's one forced Orc is still to come in the system the spawner was cloned from.
+            Assert.Equal("Orc", weights.DrawElement().ToString());
+
+            // A draw that empties the Goblin's weight, then a clone that empties the Orc's: the
+            // original still holds the Orc's weight alone.
+            var original = new WeightSystem<EntityId>(0f, -1f, false);
+            original.Init(new[]
+            {
+                new WeightSystem<EntityId>.WeightData(new EntityId("Goblin"), 1f),
+                new WeightSystem<EntityId>.WeightData(new EntityId("Orc"), 1f)
+            });
+            original.DrawElement(true, new EntityId("Goblin"));
+            original.Clone().DrawElement(true, new EntityId("Orc"));
+            UnityEngine.Random.InitState(1);
+            Assert.Equal("Orc", original.DrawElement().ToString());
         }
     }
 }

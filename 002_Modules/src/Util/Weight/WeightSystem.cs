@@ -287,11 +287,11 @@ namespace Util.Weight
 
             copy.weights = new List<WeightItem<T>>();
             if(weights!=null)
-                copy.weights.AddRange(weights);
+                copy.weights.AddRange(weights.Select(weight => weight.Clone()));
             
             copy.ruleData = new List<RuleData>();
             if (ruleData != null)
-                copy.ruleData.AddRange(ruleData);
+                copy.ruleData.AddRange(ruleData.Select(rule => rule.Clone()));
             
             copy.drawCount = drawCount;
             return copy;
