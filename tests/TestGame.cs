@@ -77,7 +77,7 @@ namespace Tests
     ""attackSpellDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""AttackSpells""},
     ""statusDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""Statuses""},
     ""questDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""Quests""},
-    ""spellCardDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""SpellCards""}},
+    ""spellCardDatabase"": {""assetBundle"": ""$BUNDLE"", ""assetName"": ""SpellCards""}, ""fakeEntity"": {""id"": ""EncounterFakeEntity""}},
   ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},".Replace("$BUNDLE", bundle);
         }
 

@@ -21,7 +21,11 @@ namespace Tests.Characters
     ""attackSpellDatabase"": {""assetBundle"": ""statuses"", ""assetName"": ""AttackSpells""},
     ""statusDatabase"": {""assetBundle"": ""statuses"", ""assetName"": ""Statuses""},
     ""questDatabase"": {""assetBundle"": ""statuses"", ""assetName"": ""Quests""},
-    ""spellCardDatabase"": {""assetBundle"": ""statuses"", ""assetName"": ""SpellCards""}},
+    ""spellCardDatabase"": {""assetBundle"": ""statuses"", ""assetName"": ""SpellCards""}, ""fakeEntity"": {""id"": ""EncounterFakeEntity""}},
+  ""EntityModuleConfig"": {""$type"": ""EntityModuleConfig"", ""monsterConfigs"": [], ""heroConfigs"": [],
+    ""entityDatabase"": {""assetBundle"": ""statuses"", ""assetName"": ""Entities""}},
+  ""Entities"": {""$type"": ""EntityDatabase"", ""database"": [
+    {""id"": {""id"": ""EncounterFakeEntity""}, ""assetPath"": {""assetBundle"": ""statuses"", ""assetName"": ""Knight""}}]},
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": []},
   ""Quests"": {""$type"": ""QuestDatabase"", ""database"": []},
   ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
@@ -45,6 +49,7 @@ namespace Tests.Characters
         {
             WriteLocalCopy(Bundle);
             StartEngine();
+            Add<IEntityModule>(new EntityModule(Asset("EntityModuleConfig")));
             Add<IDatabasesHolder>(new DatabasesHolder(Asset("DatabasesHolderConfig")));
 
             IAssetRequest<GameObject> knight = GameEngine.AssetBundleModule.GetAsset<GameObject>(Asset("Knight"));

@@ -22,6 +22,7 @@ namespace Tests.Phases
         private const string Assets = @"
   ""Entities"": {""$type"": ""EntityDatabase"", ""database"": [
     {""id"": {""id"": ""ArtusCimber""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""ArtusCimber""}},
+    {""id"": {""id"": ""EncounterFakeEntity""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Fake""}},
     {""id"": {""id"": ""Dungeon""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Dungeon""}}]},
   ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []},

@@ -53,6 +53,8 @@ namespace Tests.Phases
     {""id"": ""FX_Border"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""FX""}, ""duration"": 0},
     {""id"": ""FX_Explore"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""FX""}, ""duration"": 0}]},
   ""FX"": {""$type"": ""GameObject"", ""name"": ""FX""},
+  ""Fake"": {""$type"": ""GameObject"", ""name"": ""Fake"", ""components"": [
+    {""$type"": ""BaseEntity"", ""id"": {""id"": ""EncounterFakeEntity""}, ""teamId"": {""id"": ""Monsters""}, ""type"": ""Marker"", ""genericToolTipInfos"": {}}]},
   ""BoardModuleConfig"": {""$type"": ""BoardModuleConfig"", ""tilesDatabase"": ""Tiles"", ""tileLength"": 4, ""squareLength"": 1,
     ""tileWeightRefreshRate"": 0, ""tileWeightOnDrawReduceWeight"": 0,
     ""safetyTileEntry"": [{""environment"": ""Dungeon"", ""safetyTile"": {""id"": ""Crypt""}}], ""tileSeparationVfx"": {""id"": ""FX_Border""}, ""tileExplorationVfx"": {""id"": ""FX_Explore""}},

@@ -19,8 +19,6 @@ namespace Tests.Phases
     {""id"": {""id"": ""Shaman""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Shaman""}}]},
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []},
     ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
-  ""Fake"": {""$type"": ""GameObject"", ""name"": ""Fake"", ""components"": [
-    {""$type"": ""BaseEntity"", ""id"": {""id"": ""EncounterFakeEntity""}, ""teamId"": {""id"": ""Monsters""}, ""type"": ""Marker"", ""genericToolTipInfos"": {}}]},
   ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": [
     {""id"": {""id"": ""Hex""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Hex""}}]},
   ""Hex"": {""$type"": ""GameObject"", ""name"": ""Hex"", ""components"": [

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Core.DataTypes;
+using Core.Interface;
 using Modules.Character;
+using Modules.SpellCard;
 using Tests.Quest;
 using UnityEngine;
 using Xunit;
@@ -82,6 +84,20 @@ namespace Tests.Phases
 
             Assert.Equal(new[] { "BatiriSpear" }, used);
             Assert.Equal(0, hexes);
+            AssertNoError();
+        }
+
+        [Fact]
+        public void ASpellCardAskedForByPositionIsCastFromThere()
+        {
+            StartQuest01(1, "ArtusCimber", "Dragonbait");
+            var position = new Vector3(2f, 0f, 3f);
+
+            ISpellCardRequest request = GameEngine.Module<IDatabasesHolder>().GetSpellCardRequest(new SpellCardWithPosition(new SpellCardId("Hex"), position, null));
+            WaitUntil(() => !request.MoveNext(), 60);
+
+            Assert.IsType<FakeEntity>(request.spellCard.Source);
+            Assert.Equal(position, request.spellCard.Source.Position);
             AssertNoError();
         }
 

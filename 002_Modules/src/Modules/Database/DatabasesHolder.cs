@@ -63,6 +63,12 @@ namespace Modules.Database
             AddManagedRequest(spellCardDatabaseRequest);
             yield return spellCardDatabaseRequest;
             spellCardDatabase = spellCardDatabaseRequest.Asset;
+
+            // Kept across scene loads, as spell cards with no source are cast from it in quests.
+            var fakeEntityRequest = GameEngine.Module<IEntityModule>().GetEntityRequest(config.FakeEntity);
+            yield return fakeEntityRequest;
+            fakeEntity = fakeEntityRequest.entity;
+            Object.DontDestroyOnLoad(fakeEntity.Transform.gameObject);
         }
 
         public IAttackSpellRequest GetAttackSpellRequest(AttackSpellId id)
