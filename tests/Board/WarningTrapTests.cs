@@ -26,10 +26,6 @@ namespace Tests.Board
   ""SpellCards"": {""$type"": ""SpellCardDatabase"", ""database"": []},
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [
     {""id"": {""id"": ""Bolt""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Bolt""}}]},
-  ""Bolt"": {""$type"": ""GameObject"", ""name"": ""Bolt"",
-    ""components"": [{""$type"": ""AttackSpell"", ""id"": {""id"": ""Bolt""}, ""autoHit"": true, ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [],
-      ""hitEffects"": [{""$ref"": ""Damage""}], ""critEffects"": [{""$ref"": ""Damage""}]}],
-    ""children"": [{""name"": ""Damage"", ""components"": [{""$type"": ""ApplyDamage"", ""entity"": ""Target"", ""damage"": 2}]}]},
   ""InventoryModuleConfig"": {""$type"": ""InventoryModuleConfig"", ""itemDatabase"": {""$type"": ""ItemDatabase"", ""items"": []},
     ""playerInventoryId"": {""id"": ""Player""}, ""questInventoryId"": {""id"": ""Quest""}, ""defaultInventory"": [], ""heroPackSystemConfig"": {""packs"": []}},
   ""WarningTrap"": {""$type"": ""GameObject"", ""name"": ""WarningTrap"", ""components"": [{""$type"": ""StatsSystem"", ""defaultStatsSets"": [""HeroStats""]},

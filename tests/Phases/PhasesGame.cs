@@ -53,6 +53,10 @@ namespace Tests.Phases
     {""id"": ""FX_Border"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""FX""}, ""duration"": 0},
     {""id"": ""FX_Explore"", ""prefab"": {""assetBundle"": ""phases"", ""assetName"": ""FX""}, ""duration"": 0}]},
   ""FX"": {""$type"": ""GameObject"", ""name"": ""FX""},
+  ""Bolt"": {""$type"": ""GameObject"", ""name"": ""Bolt"",
+    ""components"": [{""$type"": ""AttackSpell"", ""id"": {""id"": ""Bolt""}, ""autoHit"": true, ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [],
+      ""hitEffects"": [{""$ref"": ""Damage""}], ""critEffects"": [{""$ref"": ""Damage""}]}],
+    ""children"": [{""name"": ""Damage"", ""components"": [{""$type"": ""ApplyDamage"", ""entity"": ""Target"", ""damage"": 2}]}]},
   ""Fake"": {""$type"": ""GameObject"", ""name"": ""Fake"", ""components"": [
     {""$type"": ""BaseEntity"", ""id"": {""id"": ""EncounterFakeEntity""}, ""teamId"": {""id"": ""Monsters""}, ""type"": ""Marker"", ""genericToolTipInfos"": {}}]},
   ""BoardModuleConfig"": {""$type"": ""BoardModuleConfig"", ""tilesDatabase"": ""Tiles"", ""tileLength"": 4, ""squareLength"": 1,

@@ -27,10 +27,6 @@ namespace Tests.Phases
       {""name"": ""Bolt"", ""components"": [{""$type"": ""PerformAttackSpell"", ""attackSpellId"": {""id"": ""Bolt""}}]}]},
   ""AttackSpells"": {""$type"": ""AttackSpellDatabase"", ""database"": [
     {""id"": {""id"": ""Bolt""}, ""assetPath"": {""assetBundle"": ""phases"", ""assetName"": ""Bolt""}}]},
-  ""Bolt"": {""$type"": ""GameObject"", ""name"": ""Bolt"",
-    ""components"": [{""$type"": ""AttackSpell"", ""id"": {""id"": ""Bolt""}, ""autoHit"": true, ""targetValidation"": [], ""baseEffects"": [], ""missEffects"": [],
-      ""hitEffects"": [{""$ref"": ""Damage""}], ""critEffects"": [{""$ref"": ""Damage""}]}],
-    ""children"": [{""name"": ""Damage"", ""components"": [{""$type"": ""ApplyDamage"", ""entity"": ""Target"", ""damage"": 2}]}]},
   ""ShamanStats"": {""$type"": ""DefaultStatsSet"", ""stats"": [
     {""stat"": ""HitPoints"", ""value"": 4, ""min"": 0, ""max"": 4}, {""stat"": ""DamageMultiplier"", ""value"": 100, ""min"": 0, ""max"": 1000}]},
   ""Shaman"": {""$type"": ""GameObject"", ""name"": ""Shaman"", ""components"": [{""$type"": ""StatsSystem"", ""defaultStatsSets"": [""ShamanStats""]},
