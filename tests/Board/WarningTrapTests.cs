@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Core.DataTypes;
 using Core.Enum;
 using Modules.Board;
 using Modules.Character;
-using Modules.GamePhases;
 using Modules.Traps;
 using Tests.Phases;
 using Xunit;
@@ -73,9 +71,8 @@ namespace Tests.Board
         [Fact]
         public void AComplexTrapSetOff_ItsActivationHitsTheTargetsItsConditionsPick()
         {
-            BaseHero hero = PlayHero(new SquareId(0, 0));
             BaseHero other = Spawn<BaseHero>("ArtusCimber", new SquareId(3, 3));
-            typeof(GamePhasesModule).GetField("heroes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, new List<BaseHero> { hero, other });
+            BaseHero hero = PlayHero(new SquareId(0, 0), other);
             var trap = Spawn<ComplexTrapEntity>("ComplexTrap", new SquareId(1, 0));
             Run(trap.AddVisual());
 

@@ -149,13 +149,15 @@ namespace Tests.Phases
         }
 
         /// <summary>
-        /// The party of one hero in play with its turn, as CreateHeroesWithInitiative and
-        /// SelectNextHero leave the module.
+        /// The party of one hero in play with its turn, and any others given, as
+        /// CreateHeroesWithInitiative and SelectNextHero leave the module.
         /// </summary>
-        protected BaseHero PlayHero(SquareId square)
+        protected BaseHero PlayHero(SquareId square, params BaseHero[] others)
         {
             BaseHero hero = Spawn<BaseHero>("ArtusCimber", square);
-            typeof(GamePhasesModule).GetField("heroes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, new List<BaseHero> { hero });
+            var party = new List<BaseHero> { hero };
+            party.AddRange(others);
+            typeof(GamePhasesModule).GetField("heroes", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, party);
             typeof(GamePhasesModule).GetField("heroIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(phases, 0);
             return hero;
         }
